@@ -1,0 +1,24 @@
+using Sysworx.Forms;
+using Sysworx.Runtime.Wrappers.ELOIndexServerBS;
+using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Defines;
+using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using ECMCommander.ComServer;
+using ECMCommander.UI;
+using ECMCommander.UI.Preview;
+using Sysworx.ECM.PaperlessNGX;
+
+namespace ECMCommander.Forms
+{
+  /// <summary>
+  /// Supplies the document list and client while keywording documents in a Paperless-ngx folder.
+  /// </summary>
+  public interface INGXKeywordingFolderContext
+  {
+    PaperlessClient Client { get; }
+    /// <summary>
+    /// Gives the document after the current one in the folder.
+    /// </summary>
+    PaperlessDocument SelectNext(PaperlessDocument currentDocument);
+    void RefreshDocument(PaperlessDocument document);
+  }
+}
