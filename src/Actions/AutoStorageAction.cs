@@ -1,5 +1,5 @@
 using ECMCommander.Interfaces;
-using Sysworx.Forms;
+using Belveza.Forms;
 
 namespace ECMCommander.Actions
 {

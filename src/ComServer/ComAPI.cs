@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Text;
 using log4net;
 using System.Threading;
-using Sysworx.GrapevineWrapper;
+using Belveza.GrapevineWrapper;
 using System.Windows.Forms;
 
 namespace ECMCommander.ComServer

@@ -1,7 +1,7 @@
 using System;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Defines;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Defines;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using log4net;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;

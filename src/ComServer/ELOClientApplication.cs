@@ -58,14 +58,14 @@ namespace ECMCommander.ComServer
     /// </summary>
     public object AutomationObject => (object) new ELOComServer();
 
-    public Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode GetCurrentObject()
+    public Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode GetCurrentObject()
     {
       lock (ELOClientApplication.m_syncObject)
       {
         if (ELOComServerStack.MainForm != null)
           return ELOComServerStack.MainForm.GetCurrentObject();
       }
-      return (Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode) null;
+      return (Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode) null;
     }
 
     public void GotoId(string idObject)
@@ -96,11 +96,11 @@ namespace ECMCommander.ComServer
       }
     }
 
-    public Sysworx.Runtime.Wrappers.ELOIndexServerBS.IELOIXWrapper IXWrapper
+    public Belveza.Runtime.Wrappers.ELOIndexServerBS.IELOIXWrapper IXWrapper
     {
       get
       {
-        return ELOComServerStack.MainForm != null ? ELOComServerStack.MainForm.IXWrapper : (Sysworx.Runtime.Wrappers.ELOIndexServerBS.IELOIXWrapper) null;
+        return ELOComServerStack.MainForm != null ? ELOComServerStack.MainForm.IXWrapper : (Belveza.Runtime.Wrappers.ELOIndexServerBS.IELOIXWrapper) null;
       }
     }
 

@@ -1,7 +1,7 @@
 using DevExpress.XtraBars.Ribbon;
 using ECMCommander.Controls;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using System.ComponentModel;
 using System.Windows.Forms;
 

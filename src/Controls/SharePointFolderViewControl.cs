@@ -7,7 +7,7 @@ using ECMCommander;
 using ECMCommander.Configuration;
 using ECMCommander.Localization;
 using Microsoft.SharePoint.Client;
-using Sysworx.Sharepoint;
+using Belveza.Sharepoint;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

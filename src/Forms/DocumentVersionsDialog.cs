@@ -14,8 +14,8 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using ECMCommander.Interfaces;
 using ECMCommander.UI;
-using Sysworx.Forms;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Forms;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
 namespace ECMCommander.Forms
 {

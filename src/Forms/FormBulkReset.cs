@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Sysworx.Forms.Attributes;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Forms.Attributes;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
 namespace ECMCommander.Forms
 {

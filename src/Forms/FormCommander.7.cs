@@ -19,10 +19,10 @@ using ECMCommander.UI;
 using ECMCommander.UI.Preview;
 using log4net;
 using log4net.Core;
-using Sysworx.Forms;
-using Sysworx.Runtime.Wrappers.ELO;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Workflow;
+using Belveza.Forms;
+using Belveza.Runtime.Wrappers.ELO;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Workflow;
 
 namespace ECMCommander.Forms {
     public partial class FormCommander : RibbonForm, IActivator, IViewerSite, IExplorerSite,
@@ -30,7 +30,7 @@ namespace ECMCommander.Forms {
 
         private void rbtnStartWorkflow_ItemClick(object sender, ItemClickEventArgs e) {
             using (DataListDialog dlg = new DataListDialog()) {
-                Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowTable templates =
+                Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELOWorkflowTable templates =
                     AppEngine.IXWrapperInterface.GetWorkflowTemplates();
                 int x = templates.Rows.Count;
                 dlg.SetColumnData(new string[] { "Name", "Hidden" }, new string[] { "Name", "Technisch" },
@@ -57,11 +57,11 @@ namespace ECMCommander.Forms {
                 return;
             }
 
-            var options = new Sysworx.Imaging.Barcode.BarcodeSplitOptions {
+            var options = new Belveza.Imaging.Barcode.BarcodeSplitOptions {
                 InputPath = inputPath,
                 OutputPath = inputPath,
-                OutputFormat = Sysworx.Imaging.Barcode.OutputFormat.Pdf,
-                EngineType = Sysworx.Imaging.Barcode.BarcodeEngineType.ZXingNet,
+                OutputFormat = Belveza.Imaging.Barcode.OutputFormat.Pdf,
+                EngineType = Belveza.Imaging.Barcode.BarcodeEngineType.ZXingNet,
                 ProfileName = "Default",
                 Multipage = true,
                 ArchiveFiles = true,
@@ -86,7 +86,7 @@ namespace ECMCommander.Forms {
             }
 
             try {
-                using (var dlg = new Sysworx.Imaging.Barcode.UI.FormBarcodeClient()) {
+                using (var dlg = new Belveza.Imaging.Barcode.UI.FormBarcodeClient()) {
                     dlg.BarcodeSplitOptions = options;
                     dlg.ShowDialog(this);
                 }
@@ -122,7 +122,7 @@ namespace ECMCommander.Forms {
             bool enabled = ActiveExplorer is IRepositoryExplorer && ((IRepositoryExplorer) ActiveExplorer).SelectedNode != null;
 
             if (enabled) {
-                Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode node = enabled ? ((IRepositoryExplorer) ActiveExplorer).SelectedNode : null;
+                Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode node = enabled ? ((IRepositoryExplorer) ActiveExplorer).SelectedNode : null;
 
                 string dir = AppEngine.Environment.CheckoutDir;
                 // The local file name combines the short name and the ID, so two documents with
@@ -223,7 +223,7 @@ namespace ECMCommander.Forms {
             // If listing the profiles fails, the list stays empty and the fallbacks below leave
             // EditValue unchanged.
             try {
-                using (var reader = new Sysworx.Imaging.Barcode.BarcodeReader(null)) {
+                using (var reader = new Belveza.Imaging.Barcode.BarcodeReader(null)) {
                     repositoryItemComboBox3.Items.AddRange(reader.GetProfileNames());
                 }
             } catch {
@@ -243,7 +243,7 @@ namespace ECMCommander.Forms {
 
         private void BarcodeProfileRepository_ButtonClick(object sender, DevExpress.XtraEditors.Controls.ButtonPressedEventArgs e) {
             if (e.Button.Kind == DevExpress.XtraEditors.Controls.ButtonPredefines.Plus) {
-                using (var dlg = new Sysworx.Imaging.Barcode.UI.FormBarcodeProfileEditor()) {
+                using (var dlg = new Belveza.Imaging.Barcode.UI.FormBarcodeProfileEditor()) {
                     // A new profile starts as a copy of the Default settings under a placeholder
                     // name that the user can change in the editor.
                     dlg.LoadProfile("Default");
@@ -262,7 +262,7 @@ namespace ECMCommander.Forms {
                 string profileName = Convert.ToString(barEditItem1.EditValue);
                 if (string.IsNullOrEmpty(profileName)) profileName = "Default";
 
-                using (var dlg = new Sysworx.Imaging.Barcode.UI.FormBarcodeProfileEditor()) {
+                using (var dlg = new Belveza.Imaging.Barcode.UI.FormBarcodeProfileEditor()) {
                     dlg.LoadProfile(profileName);
 
                     if (dlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK) {
@@ -278,9 +278,9 @@ namespace ECMCommander.Forms {
         /// caller's input path, output path and selected files. If the profile cannot be loaded,
         /// options stays exactly as the caller built it.
         /// </summary>
-        private static void ApplyBarcodeProfileOptions(string profileName, Sysworx.Imaging.Barcode.BarcodeSplitOptions options) {
-            Sysworx.Imaging.Barcode.BarcodeSplitOptions profileOptions;
-            if (!Sysworx.Imaging.Barcode.UI.FormBarcodeProfileEditor.TryLoadSplitOptions(profileName, out profileOptions)) return;
+        private static void ApplyBarcodeProfileOptions(string profileName, Belveza.Imaging.Barcode.BarcodeSplitOptions options) {
+            Belveza.Imaging.Barcode.BarcodeSplitOptions profileOptions;
+            if (!Belveza.Imaging.Barcode.UI.FormBarcodeProfileEditor.TryLoadSplitOptions(profileName, out profileOptions)) return;
 
             // Save these before the reflection loop. InputFile is copied to an array so that later
             // changes to the list cannot affect the saved copy.
@@ -288,7 +288,7 @@ namespace ECMCommander.Forms {
             string outputPath = options.OutputPath;
             string[] inputFiles = options.InputFile.ToArray();
 
-            foreach (System.Reflection.PropertyInfo property in typeof(Sysworx.Imaging.Barcode.BarcodeSplitOptions).GetProperties(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)) {
+            foreach (System.Reflection.PropertyInfo property in typeof(Belveza.Imaging.Barcode.BarcodeSplitOptions).GetProperties(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)) {
                 if (!property.CanRead || !property.CanWrite) continue;
                 // These are skipped so the profile never replaces the current postbox location or
                 // the file selection. OriginalArguments is skipped as well, so whatever the caller

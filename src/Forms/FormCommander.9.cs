@@ -34,7 +34,7 @@ using DevExpress.Drawing;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using DevExpress.XtraGrid;
-using Sysworx.Runtime.XMLTransformation;
+using Belveza.Runtime.XMLTransformation;
 using DevExpress.Printing;
 using DevExpress.XtraPrinting;
 using System.Security.Cryptography;
@@ -47,13 +47,13 @@ using ECMCommander.Core;
 using ECMCommander.Core.Export;
 using ECMCommander.Configuration;
 using ECMCommander.Scripting.JavaClient;
-using Sysworx.Runtime.Scripting;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Enumerations;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Scripting;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Enumerations;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 
-using Sysworx.Sharepoint;
-using Sysworx.Security;
+using Belveza.Sharepoint;
+using Belveza.Security;
 
 using ECMCommander.UI.Config;
 using Newtonsoft.Json;
@@ -61,10 +61,10 @@ using ECMCommander.Interfaces;
 using ECMCommander.Interfaces.AppEngine;
 using ECMCommander.Interfaces.AppEngine.ResourceAccessObjects.FND;
 using ECMCommander.UC.Workflow;
-using Sysworx.Runtime.XmlRpc;
+using Belveza.Runtime.XmlRpc;
 using Grapevine;
 using System.Security.Principal;
-using Sysworx.ECM.PaperlessNGX;
+using Belveza.ECM.PaperlessNGX;
 
 namespace ECMCommander.Forms
 {

@@ -8,7 +8,7 @@ using ECMCommander.Localization;
 
 using EloixClient.IndexServer;
 
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 
 namespace ECMCommander.Forms
 {

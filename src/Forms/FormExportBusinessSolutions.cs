@@ -10,8 +10,8 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraTab;
 using ECMCommander.Interfaces;
 using ECMCommander.UI;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
 namespace ECMCommander.Forms
 {

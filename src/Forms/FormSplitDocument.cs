@@ -8,12 +8,12 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraBars;
 using ECMCommander.Configuration;
 using ECMCommander.Imaging;
-using Sysworx.Imaging;
-using Sysworx.Imaging.Barcode;
-using Sysworx.Imaging.Barcode.UI;
-using Sysworx.Imaging.PdfIum;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Imaging;
+using Belveza.Imaging.Barcode;
+using Belveza.Imaging.Barcode.UI;
+using Belveza.Imaging.PdfIum;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
 namespace ECMCommander.Forms
 {
@@ -235,7 +235,7 @@ namespace ECMCommander.Forms
             };
             lblFulltextInfoLink.LinkClicked += (s, e) =>
             {
-                Sysworx.Forms.DialogTools.ShowInfoBox(BuildFulltextInfoText(m_selectedPage), "Volltext-Information", false);
+                Belveza.Forms.DialogTools.ShowInfoBox(BuildFulltextInfoText(m_selectedPage), "Volltext-Information", false);
             };
 
             m_lblBarcodeStatus = new Label()
@@ -253,7 +253,7 @@ namespace ECMCommander.Forms
             };
             lblBarcodeInfoLink.LinkClicked += (s, e) =>
             {
-                Sysworx.Forms.DialogTools.ShowInfoBox(BuildBarcodeInfoText(m_selectedPage), "Barcode-Information", false);
+                Belveza.Forms.DialogTools.ShowInfoBox(BuildBarcodeInfoText(m_selectedPage), "Barcode-Information", false);
             };
 
             m_lblAIStatus = new Label()
@@ -1323,13 +1323,13 @@ namespace ECMCommander.Forms
         /// Token authentication is preferred; user name and password are used only when no token is
         /// set.
         /// </summary>
-        private static Sysworx.ECM.PaperlessNGX.PaperlessClient CreateNgxClient()
+        private static Belveza.ECM.PaperlessNGX.PaperlessClient CreateNgxClient()
         {
             var profile = Program.ConnectionRegistry?.ActiveProfile ?? Program.ConnectionProfile;
             if (profile == null) return null;
             return !string.IsNullOrEmpty(profile.Token)
-                ? new Sysworx.ECM.PaperlessNGX.PaperlessClient(profile.IndexServerURL, profile.Token)
-                : new Sysworx.ECM.PaperlessNGX.PaperlessClient(profile.IndexServerURL, profile.UserName, profile.PasswordDecrypted);
+                ? new Belveza.ECM.PaperlessNGX.PaperlessClient(profile.IndexServerURL, profile.Token)
+                : new Belveza.ECM.PaperlessNGX.PaperlessClient(profile.IndexServerURL, profile.UserName, profile.PasswordDecrypted);
         }
 
         private void SetGroupDocTypeByName(int firstPageId, string maskName)

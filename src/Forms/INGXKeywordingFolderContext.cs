@@ -1,11 +1,11 @@
-using Sysworx.Forms;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Defines;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Forms;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Defines;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using ECMCommander.ComServer;
 using ECMCommander.UI;
 using ECMCommander.UI.Preview;
-using Sysworx.ECM.PaperlessNGX;
+using Belveza.ECM.PaperlessNGX;
 
 namespace ECMCommander.Forms
 {

@@ -7,7 +7,7 @@ using DevExpress.XtraEditors;
 using ECMCommander.Interfaces;
 using ECMCommander.UI;
 
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
 namespace ECMCommander.Forms
 {

@@ -1,8 +1,8 @@
-using Sysworx.Runtime.Scripting;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS.Objects;
-using Sysworx.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Scripting;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using log4net;
-using Sysworx.Forms;
+using Belveza.Forms;
 using DevExpress.XtraEditors;
 
 namespace ECMCommander.Scripting
