@@ -5,17 +5,6 @@ using DevExpress.XtraEditors;
 namespace ECMCommander
 {
     #region "Enums"
-    /// <summary>
-    /// How SendMail hands a message to the mail client. Auto becomes UseOutlook; every value other
-    /// than UseOutlook goes through the XML file and MAPISendMail.dll.
-    /// </summary>
-    public enum DLLCallMode
-    {
-        Auto = 0,
-        UseOutlook = 1,
-        RunDLL = 2,
-        Direct = 3
-    }
     #endregion
     #region "MAPISendMail"
     public class MAPISendMail

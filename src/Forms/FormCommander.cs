@@ -125,19 +125,6 @@ namespace ECMCommander.Forms
     private PreviewImageControl pvcImage;
     private PreviewVideoControl pvcVideo;
 
-    /// <summary>
-    /// Der kombinierte ECM Explorer
-    /// </summary>
-    public IExplorer ActiveExplorer
-    {
-      get
-      {
-        // Only the archive navigation item maps to the archive tree. Every other selected item,
-        // including search or tasks, yields the clipboard explorer.
-        return this.selectNavBarItem == nbiArchive ? (IExplorer)this.arcTree : (IExplorer)this.clipboard;
-      }
-    }
-
     private DevExpress.XtraBars.Bar barViewer;
     private DevExpress.XtraEditors.Repository.RepositoryItemSpinEdit repositoryItemSpinEdit1;
     private DevExpress.XtraBars.StandaloneBarDockControl viewerBarDockCtl;
