@@ -58,7 +58,7 @@ using Belveza.Security;
 using ECMCommander.UI.Config;
 using Newtonsoft.Json;
 using ECMCommander.Interfaces;
-using ECMCommander.Interfaces.AppEngine;
+using static ECMCommander.Interfaces.AppEngine;
 using ECMCommander.Interfaces.AppEngine.ResourceAccessObjects.FND;
 using ECMCommander.UC.Workflow;
 using Belveza.Runtime.XmlRpc;
