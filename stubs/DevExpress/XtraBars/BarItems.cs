@@ -119,7 +119,7 @@ namespace DevExpress.XtraBars
             return v;
         }
 
-        internal static ViewPlace PlaceOf(ToolStripItem v) => v.Owner is ToolStripDropDown ? ViewPlace.Menu : v.Owner is StatusStrip ? ViewPlace.Status : ViewPlace.Bar;
+        internal virtual bool ShowsLargeInRibbon => (RibbonStyle & RibbonItemStyles.Large) != 0 || ImageOptions.LargeImage != null || ImageOptions.SvgImage != null;
 
         internal virtual void UpdateView(ToolStripItem v, BarItemLink link)
         {
@@ -294,6 +294,8 @@ namespace DevExpress.XtraBars
 
         public event EventHandler EditValueChanged;
 
+        internal override bool ShowsLargeInRibbon => false;
+
         internal override ToolStripItem NewView(BarItemLink link, ViewPlace place)
         {
             if (m_edit == null) return base.NewView(link, place);
@@ -332,6 +334,7 @@ namespace DevExpress.XtraBars
         public DevExpress.XtraEditors.Controls.BorderStyles Border { get; set; }
         public Size Size { get; set; }
         public StringAlignment TextAlignment { get; set; }
+        internal override bool ShowsLargeInRibbon => false;
 
         internal override ToolStripItem NewView(BarItemLink link, ViewPlace place)
         {
@@ -365,8 +368,8 @@ namespace DevExpress.XtraBars
         public bool BeginGroup { get => m_beginGroup; set { m_beginGroup = value; Collection?.OnChanged(); } }
         public bool Visible { get => m_visible; set { m_visible = value; Collection?.OnChanged(); } }
         public string Caption => Item.Caption;
-        /// <summary>Shown large (image above the caption), as in a ribbon group when the item has a large image.</summary>
-        internal bool Large { get; set; }
+        /// <summary>Shown large (image above the caption): in a ribbon group, when the item has a large image.</summary>
+        internal bool Large => Collection?.Owner is Ribbon.RibbonPageGroup && Item.ShowsLargeInRibbon;
     }
 
     public class BarItemLinkCollection : IEnumerable<BarItemLink>
@@ -446,7 +449,7 @@ namespace DevExpress.XtraBars
     /// <summary>Builds the views of a link list into a ToolStrip item collection.</summary>
     internal static class LinkViews
     {
-        public static void Fill(ToolStripItemCollection target, IEnumerable<BarItemLink> links, ViewPlace place, Func<BarItemLink, bool> large = null)
+        public static void Fill(ToolStripItemCollection target, IEnumerable<BarItemLink> links, ViewPlace place)
         {
             foreach (ToolStripItem old in target.Cast<ToolStripItem>().ToList())
             {
@@ -468,7 +471,6 @@ namespace DevExpress.XtraBars
                     }
                     if (first && link.BeginGroup && target.Count > 0) target.Add(new ToolStripSeparator());
                     first = false;
-                    l.Large = large?.Invoke(l) == true;
                     var v = l.Item.CreateView(l, place);
                     if (v != null) target.Add(v);
                 }
