@@ -30,7 +30,9 @@ namespace DevExpress.XtraBars
     public class ItemClickEventArgs : EventArgs
     {
         public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
+        public ItemClickEventArgs(BarItem item, BarItemLink link, MouseButtons button) : this(item, link) { Button = button; }
         public BarItem Item { get; }
+        public MouseButtons Button { get; }
         public BarItemLink Link { get; }
     }
     public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
@@ -71,6 +73,8 @@ namespace DevExpress.XtraBars
         public BarItemAppearances ItemAppearance { get; } = new BarItemAppearances();
         public Image Glyph { get => ImageOptions.Image; set => ImageOptions.Image = value; }
         public Image LargeGlyph { get => ImageOptions.LargeImage; set => ImageOptions.LargeImage = value; }
+        /// <summary>Index of the image in the manager's Images list.</summary>
+        public int ImageIndex { get => ImageOptions.ImageIndex; set => ImageOptions.ImageIndex = value; }
 
         public BarManager Manager
         {
@@ -174,6 +178,9 @@ namespace DevExpress.XtraBars
         public BarButtonStyle ButtonStyle { get; set; }
         /// <summary>Pressed state of a button with ButtonStyle Check.</summary>
         public bool Down { get => m_down; set { m_down = value; Changed(); } }
+
+        /// <summary>Toggles the pressed state as a click does, raising ItemClick.</summary>
+        public void Toggle() => OnClick(Links.FirstOrDefault());
 
         internal override void OnClick(BarItemLink link)
         {
@@ -433,7 +440,7 @@ namespace DevExpress.XtraBars
         public LinkPersistInfo(BarItem item, bool beginGroup) { Item = item; BeginGroup = beginGroup; }
         public LinkPersistInfo(BarLinkUserDefines userDefine, BarItem item, BarItemPaintStyle paintStyle) { Item = item; }
         public LinkPersistInfo(BarLinkUserDefines userDefine, BarItem item, bool beginGroup, BarItemPaintStyle paintStyle) { Item = item; BeginGroup = beginGroup; }
-        public LinkPersistInfo(BarLinkUserDefines userDefine, BarItem item, string caption, bool beginGroup, bool visible, bool userDefinedCaption, int width, int userImageIndex, BarItemPaintStyle paintStyle) { Item = item; BeginGroup = beginGroup; }
+        public LinkPersistInfo(BarLinkUserDefines userDefine, BarItem item, string caption, bool beginGroup, bool visible, bool userDefinedCaption, int width, Image userGlyph, BarItemPaintStyle paintStyle) { Item = item; BeginGroup = beginGroup; }
         public BarItem Item { get; }
         public bool BeginGroup { get; }
     }

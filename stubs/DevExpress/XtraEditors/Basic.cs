@@ -111,6 +111,14 @@ namespace DevExpress.XtraEditors
         public AppearanceObject Appearance { get; }
         public ImageOptions ImageOptions { get; } = new ImageOptions();
         public object StyleController { get; set; }
+
+        /// <summary>The tool tip shown over the button.</summary>
+        public string ToolTip
+        {
+            get => m_toolTip?.GetToolTip(this);
+            set { if (m_toolTip == null) { m_toolTip = new ToolTip(); Disposed += (s, e) => m_toolTip.Dispose(); } m_toolTip.SetToolTip(this, value); }
+        }
+        ToolTip m_toolTip;
     }
 
     /// <summary>A panel with DevExpress border styles; Default and the flat styles draw a single line.</summary>

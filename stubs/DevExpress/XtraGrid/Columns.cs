@@ -24,9 +24,10 @@ namespace DevExpress.XtraGrid.Columns
     public class OptionsColumn
     {
         internal Action Changed;
-        bool m_allowEdit = true, m_allowSort = true, m_readOnly;
+        bool m_allowEdit = true, m_readOnly;
+        DefaultBoolean m_allowSort = DefaultBoolean.Default;
         public bool AllowEdit { get => m_allowEdit; set { m_allowEdit = value; Changed?.Invoke(); } }
-        public bool AllowSort { get => m_allowSort; set { m_allowSort = value; Changed?.Invoke(); } }
+        public DefaultBoolean AllowSort { get => m_allowSort; set { m_allowSort = value; Changed?.Invoke(); } }
         public bool ReadOnly { get => m_readOnly; set { m_readOnly = value; Changed?.Invoke(); } }
         public bool FixedWidth { get; set; }
         public bool AllowSize { get; set; } = true;
@@ -82,6 +83,13 @@ namespace DevExpress.XtraGrid.Columns
             set { m_width = value; View?.OnColumnChanged(this); }
         }
         internal int DesignWidth { get => m_width; set => m_width = value; }
+
+        /// <summary>The narrowest width the user can drag the column to.</summary>
+        public int MinWidth { get => m_minWidth; set { m_minWidth = value; View?.OnColumnChanged(this); } }
+        int m_minWidth = 20;
+
+        /// <summary>Gives the column the width its shown contents need.</summary>
+        public void BestFit() => View?.BestFit(this);
 
         public RepositoryItem ColumnEdit { get => m_edit; set { m_edit = value; View?.OnColumnChanged(this); } }
         public ColumnSortOrder SortOrder { get => m_sortOrder; set { m_sortOrder = value; if (m_sortIndex < 0 && value != ColumnSortOrder.None) m_sortIndex = 0; View?.OnSortChanged(); } }

@@ -413,9 +413,9 @@ namespace DevExpress.XtraGrid.Views.Base
             dc.HeaderText = c.Caption;
             dc.Visible = c.Visible;
             dc.ReadOnly = !c.OptionsColumn.AllowEdit || c.OptionsColumn.ReadOnly;
-            dc.SortMode = c.OptionsColumn.AllowSort ? DataGridViewColumnSortMode.Automatic : DataGridViewColumnSortMode.NotSortable;
+            dc.SortMode = c.OptionsColumn.AllowSort != DefaultBoolean.False ? DataGridViewColumnSortMode.Automatic : DataGridViewColumnSortMode.NotSortable;
             dc.Frozen = c.Fixed == FixedStyle.Left;
-            dc.MinimumWidth = 10;
+            dc.MinimumWidth = Math.Max(2, c.MinWidth);
             if (Grid.AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill) dc.FillWeight = Math.Max(1, c.DesignWidth);
             else dc.Width = Math.Max(10, c.DesignWidth);
         }
@@ -563,14 +563,16 @@ namespace DevExpress.XtraGrid.Views.Base
         /// <summary>Widths that fit the shown contents.</summary>
         public void BestFitColumns()
         {
-            if (Grid == null) return;
-            foreach (var kv in m_shown.Where(kv => kv.Value.Visible))
-            {
-                int w = Math.Max(40, kv.Value.GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCells, true));
-                kv.Key.DesignWidth = w;
-                if (Grid.AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill) kv.Value.FillWeight = w;
-                else kv.Value.Width = w;
-            }
+            foreach (var c in m_shown.Keys.Where(c => c.Visible).ToList()) BestFit(c);
+        }
+
+        internal void BestFit(GridColumn c)
+        {
+            if (Grid == null || !m_shown.TryGetValue(c, out var dc) || !dc.Visible) return;
+            int w = Math.Max(c.MinWidth, dc.GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCells, true));
+            c.DesignWidth = w;
+            if (Grid.AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill) dc.FillWeight = w;
+            else dc.Width = w;
         }
     }
 }

@@ -230,6 +230,15 @@ namespace DevExpress.XtraTreeList
             node.ImageIndex = node.SelectedImageIndex = e.NodeImageIndex;
         }
 
+        /// <summary>All checked nodes, in tree order.</summary>
+        public List<TreeListNode> GetAllCheckedNodes()
+        {
+            var result = new List<TreeListNode>();
+            void Walk(TreeListNodes nodes) { foreach (var n in nodes) { if (n.Checked) result.Add(n); Walk(n.Nodes); } }
+            Walk(Nodes);
+            return result;
+        }
+
         public void ForceInitialize() => Refresh();
         public void BeginInit() => BeginUpdate();
         public void EndInit() => EndUpdate();
