@@ -218,7 +218,7 @@ namespace DevExpress.XtraBars
         protected override void OnLayout(LayoutEventArgs levent)
         {
             base.OnLayout(levent);
-            if (Controls.Count > 0) FitToBars();
+            FitToBars();
         }
     }
 
@@ -228,7 +228,7 @@ namespace DevExpress.XtraBars
     }
 
     /// <summary>A context menu showing the views of its item links.</summary>
-    public class PopupMenu : ContextMenuStrip
+    public class PopupMenu : ContextMenuStrip, ISupportInitialize
     {
         public PopupMenu() { Init(); }
         public PopupMenu(IContainer container) : base(container) { Init(); }
@@ -255,5 +255,7 @@ namespace DevExpress.XtraBars
         public void AddItems(BarItem[] items) { foreach (var i in items) ItemLinks.Add(i); }
         public void ShowPopup(Point screenPoint) => Show(screenPoint);
         public void HidePopup() => Close();
+        public void BeginInit() => SuspendLayout();
+        public void EndInit() => ResumeLayout();
     }
 }

@@ -174,8 +174,8 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonPage(string text) : base(text)
         {
             m_flow = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false, AutoScroll = true, Padding = new Padding(2) };
-            Controls.Add(m_flow);
             Groups = new RibbonPageGroupCollection(this, m_flow);
+            Controls.Add(m_flow);
         }
 
         public RibbonControl Ribbon { get; internal set; }
@@ -231,9 +231,9 @@ namespace DevExpress.XtraBars.Ribbon
         {
             Text = text;
             Margin = new Padding(1, 0, 1, 0);
-            m_strip = new ToolStrip { Dock = DockStyle.Fill, GripStyle = ToolStripGripStyle.Hidden, BackColor = Color.Transparent, CanOverflow = true };
-            m_strip.Renderer = new ToolStripSystemRenderer();
+            m_strip = new ToolStrip { Dock = DockStyle.Fill, GripStyle = ToolStripGripStyle.Hidden, CanOverflow = true, RenderMode = ToolStripRenderMode.System };
             Controls.Add(m_strip);
+            m_strip.Layout += (s, e) => Fit();
             ItemLinks = new BarItemLinkCollection(this);
             ItemLinks.Changed += (s, e) => { LinkViews.Fill(m_strip.Items, ItemLinks, ViewPlace.Ribbon); Fit(); };
         }

@@ -1,6 +1,6 @@
 // Stand-in for the DevExpress.XtraEditors controls and forms that are not value editors:
 // XtraForm, XtraUserControl, XtraMessageBox, LabelControl, HyperlinkLabelControl, SimpleButton,
-// PanelControl, SplitContainerControl, SplitterControl, each on the nearest WinForms class.
+// BaseButton, PanelControl, SplitContainerControl, SplitterControl, each on the nearest WinForms class.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -101,7 +101,9 @@ namespace DevExpress.XtraEditors
         public AppearanceObject Appearance { get; }
     }
 
-    public class SimpleButton : Button
+    public class BaseButton : Button { }
+
+    public class SimpleButton : BaseButton
     {
         public SimpleButton()
         {

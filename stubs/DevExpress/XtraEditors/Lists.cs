@@ -39,7 +39,7 @@ namespace DevExpress.XtraEditors
     }
     public delegate void ListBoxDrawItemEventHandler(object sender, ListBoxDrawItemEventArgs e);
 
-    public class BaseCheckedListBoxControl : CheckedListBox
+    public class BaseCheckedListBoxControl : CheckedListBox, System.ComponentModel.ISupportInitialize
     {
         public BaseCheckedListBoxControl()
         {
@@ -54,6 +54,9 @@ namespace DevExpress.XtraEditors
         public new CheckedItemCollection CheckedItems { get; }
 
         public int ItemCount => base.Items.Count;
+
+        public void BeginInit() => BeginUpdate();
+        public void EndInit() => EndUpdate();
 
         public object GetItemValue(int index) => ((CheckedListBoxItem)base.Items[index]).Value;
 
