@@ -62,6 +62,13 @@ namespace DevExpress.XtraBars.Helpers
             foreach (var skin in Skins.SkinManager.Default.Skins)
                 group.Items.Add(new GalleryItem { Caption = skin.SkinName, Value = skin.SkinName, Checked = skin.SkinName == UserLookAndFeel.Default.SkinName });
             galleryItem.Gallery.ItemClick += (s, e) => UserLookAndFeel.Default.SetSkinStyle((string)e.Item.Value);
+            // A skin chosen elsewhere is checked in the gallery too.
+            UserLookAndFeel.Default.StyleChanged += (s, e) =>
+            {
+                foreach (var item in group.Items) item.Checked = (string)item.Value == UserLookAndFeel.Default.SkinName;
+                galleryItem.RefreshViews();
+            };
+            galleryItem.RefreshViews();
         }
     }
 }

@@ -191,7 +191,16 @@ namespace DevExpress.XtraBars.Ribbon
         protected override void OnLayout(LayoutEventArgs levent)
         {
             base.OnLayout(levent);
-            foreach (var g in Groups) g.Fit();
+            FitGroups();
+        }
+
+        /// <summary>Groups fill the page's height, leaving room for the scroll bar when they are wider than the page.</summary>
+        internal void FitGroups()
+        {
+            if (Groups == null) return;
+            int width = Groups.Where(g => g.Visible).Sum(g => g.Width + g.Margin.Horizontal) + m_flow.Padding.Horizontal;
+            int h = ClientSize.Height - m_flow.Padding.Vertical - 2 - (width > ClientSize.Width ? SystemInformation.HorizontalScrollBarHeight : 0);
+            foreach (var g in Groups) if (g.Height != Math.Max(40, h)) g.Height = Math.Max(40, h);
         }
     }
 
@@ -212,6 +221,7 @@ namespace DevExpress.XtraBars.Ribbon
             m_flow.Controls.Add(group);
             m_flow.Controls.SetChildIndex(group, index);
             group.Fit();
+            m_page.FitGroups();
         }
         public void AddRange(RibbonPageGroup[] groups) { foreach (var g in groups) Add(g); }
         public void Remove(RibbonPageGroup group) { m_groups.Remove(group); m_flow.Controls.Remove(group); group.Page = null; }
@@ -240,15 +250,18 @@ namespace DevExpress.XtraBars.Ribbon
 
         public BarItemLinkCollection ItemLinks { get; }
         public RibbonPage Page { get; internal set; }
+
+        /// <summary>Whether the group is shown when its page is (the control's own Visible also depends on the page).</summary>
+        public new bool Visible { get => m_visible; set { m_visible = value; base.Visible = value; Page?.FitGroups(); } }
+        bool m_visible = true;
         public bool ShowCaptionButton { get; set; }
         public bool AllowTextClipping { get; set; }
 
-        /// <summary>As wide as its items (or its caption), as high as the page allows.</summary>
+        /// <summary>As wide as its items (or its caption); the page sets the height.</summary>
         internal void Fit()
         {
             int w = Math.Max(m_strip.PreferredSize.Width, TextRenderer.MeasureText(Text ?? "", Font).Width + 8) + 8;
-            int h = Parent != null ? Math.Max(40, Parent.ClientSize.Height - Parent.Padding.Vertical - 2 - (Parent is ScrollableControl sc && sc.HorizontalScroll.Visible ? SystemInformation.HorizontalScrollBarHeight : 0)) : 90;
-            Size = new Size(w, h);
+            if (Width != w) { Width = w; Page?.FitGroups(); }
         }
 
         protected override void OnTextChanged(EventArgs e) { base.OnTextChanged(e); Fit(); }
@@ -324,6 +337,9 @@ namespace DevExpress.XtraBars
     public class RibbonGalleryBarItem : BarItem
     {
         public RibbonGallery Gallery { get; } = new RibbonGallery();
+
+        /// <summary>Shows the gallery's current check in the views.</summary>
+        internal void RefreshViews() => Changed();
 
         internal override ToolStripItem NewView(BarItemLink link, ViewPlace place)
         {

@@ -245,7 +245,8 @@ namespace DevExpress.XtraLayout
             if (item.TextVisible && !string.IsNullOrEmpty(item.Text))
             {
                 var label = TextLabel(item);
-                var ts = item.TextSize.IsEmpty ? TextRenderer.MeasureText(item.Text, Font) : item.TextSize;
+                var measured = TextRenderer.MeasureText(item.Text, Font);
+                var ts = new Size(Math.Max(item.TextSize.Width, measured.Width), measured.Height);
                 if (item.TextLocation == Locations.Top)
                 {
                     label.SetBounds(r.X, r.Y, r.Width, ts.Height);
