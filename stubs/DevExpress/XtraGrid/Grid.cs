@@ -85,7 +85,7 @@ namespace DevExpress.XtraGrid
     /// <summary>A text cell whose editor follows the repository item of its column or of CustomRowCellEdit.</summary>
     internal class GridCell : DataGridViewTextBoxCell
     {
-        RepositoryItem Repository => DataGridView is GridControl g && g.MainView is GridView v && RowIndex >= 0 ? v.EditRepository(RowIndex, OwningColumn) : null;
+        RepositoryItem Repository => DataGridView is GridControl g && g.MainView is GridView v ? v.EditRepository(RowIndex >= 0 ? RowIndex : g.CurrentCellAddress.Y, OwningColumn ?? g.CurrentCell?.OwningColumn) : null;
 
         public override Type EditType
         {
@@ -96,9 +96,13 @@ namespace DevExpress.XtraGrid
             }
         }
 
+        // Mono's text cell puts its own text box in place of the editing control, so for the
+        // combo and date editors the text cell's initialisation is left out there.
+        static readonly bool s_mono = Type.GetType("Mono.Runtime") != null;
+
         public override void InitializeEditingControl(int rowIndex, object initialFormattedValue, DataGridViewCellStyle style)
         {
-            base.InitializeEditingControl(rowIndex, initialFormattedValue, style);
+            if (!s_mono || EditType == base.EditType) base.InitializeEditingControl(rowIndex, initialFormattedValue, style);
             if (DataGridView.EditingControl is ComboEditingControl combo && Repository is RepositoryItemComboBox rc)
             {
                 combo.Items.Clear();
