@@ -32,15 +32,26 @@ namespace DevExpress.XtraEditors
             int x = host.Width - rightGap;
             foreach (var eb in buttons.Where(b => b.Visible && b.Kind != ButtonPredefines.Combo && b.Kind != ButtonPredefines.DropDown).Reverse())
             {
-                var b = new Button { Text = eb.DisplayText, Tag = eb, Enabled = eb.Enabled, Width = 22, FlatStyle = FlatStyle.Flat, Cursor = Cursors.Default, TabStop = false };
-                b.FlatAppearance.BorderSize = 0;
-                b.Height = Math.Max(12, host.Height - 2);
+                var b = new EditorButtonControl { Caption = eb.DisplayText, Tag = eb, Enabled = eb.Enabled, Width = 22, Cursor = Cursors.Default, TabStop = false, BackColor = SystemColors.Control, Padding = Padding.Empty };
+                b.Height = Math.Max(12, host.ClientSize.Height);
                 x -= b.Width;
-                b.Location = new Point(x, 1);
+                b.Location = new Point(x, 0);
                 b.Anchor = AnchorStyles.Top | AnchorStyles.Right;
                 b.Click += (s, e) => click(eb);
                 host.Controls.Add(b);
             }
+        }
+    }
+
+    /// <summary>A small button drawing its caption itself, so that it shows even where the editor is low.</summary>
+    internal class EditorButtonControl : Button
+    {
+        public string Caption { get; set; }
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            TextRenderer.DrawText(e.Graphics, Caption, Font, ClientRectangle, Enabled ? ForeColor : SystemColors.GrayText,
+                TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
         }
     }
 

@@ -47,12 +47,17 @@ namespace DevExpress.XtraTab
         public event TabPageChangedEventHandler SelectedPageChanged;
         public event EventHandler CloseButtonClick;
 
+        protected override void OnDeselecting(TabControlCancelEventArgs e)
+        {
+            base.OnDeselecting(e);
+            m_previous = e.TabPage as XtraTabPage;
+        }
+
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             base.OnSelectedIndexChanged(e);
             var page = SelectedTabPage;
             SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(m_previous, page));
-            m_previous = page;
         }
 
         bool HasCloseButton(int index) => m_closeMode == ClosePageButtonShowMode.InAllTabPageHeaders || m_closeMode == ClosePageButtonShowMode.InAllTabPagesAndTabControlHeader || index == SelectedIndex;
