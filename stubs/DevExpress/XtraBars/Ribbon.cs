@@ -51,6 +51,7 @@ namespace DevExpress.XtraBars.Ribbon
             m_appButton = new ToolStripDropDownButton(ApplicationButtonText) { Available = false, ShowDropDownArrow = false };
             m_top.Items.Add(m_appButton);
             m_quickItems = new List<ToolStripItem>();
+            m_top.Visible = false;
             Controls.Add(m_tabs);
             Controls.Add(m_top);
             Pages = new RibbonPageCollection(this);
@@ -70,7 +71,10 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonControlStyle RibbonStyle { get; set; }
         public RibbonStatusBar StatusBar { get; set; }
         public string ApplicationButtonText { get; set; } = "Datei";
-        public bool ShowApplicationButton { get => m_appButton.Available; set => m_appButton.Available = value; }
+        public bool ShowApplicationButton { get => m_appButton.Available; set { m_appButton.Available = value; UpdateTopStrip(); } }
+
+        /// <summary>The strip above the tabs shows only while it has the application button or quick toolbar items.</summary>
+        void UpdateTopStrip() => m_top.Visible = m_appButton.Available || m_quickItems.Count > 0;
 
         /// <summary>The menu that drops down from the application button.</summary>
         public object ApplicationButtonDropDownControl
@@ -80,6 +84,7 @@ namespace DevExpress.XtraBars.Ribbon
             {
                 if (value is ToolStripDropDown dd) { m_appButton.DropDown = dd; m_appButton.Available = true; }
                 else m_appButton.Available = false;
+                UpdateTopStrip();
             }
         }
 
@@ -122,6 +127,7 @@ namespace DevExpress.XtraBars.Ribbon
                 m_quickItems.Add(v);
                 m_top.Items.Add(v);
             }
+            UpdateTopStrip();
         }
 
         /// <summary>Shows the visible pages as tabs, in the order of Pages.</summary>
@@ -239,13 +245,13 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonPageGroup() : this("") { }
         public RibbonPageGroup(string text)
         {
-            Text = text;
             Margin = new Padding(1, 0, 1, 0);
             m_strip = new ToolStrip { Dock = DockStyle.Fill, GripStyle = ToolStripGripStyle.Hidden, CanOverflow = true, RenderMode = ToolStripRenderMode.System };
             Controls.Add(m_strip);
             m_strip.Layout += (s, e) => Fit();
             ItemLinks = new BarItemLinkCollection(this);
             ItemLinks.Changed += (s, e) => { LinkViews.Fill(m_strip.Items, ItemLinks, ViewPlace.Ribbon); Fit(); };
+            Text = text;
         }
 
         public BarItemLinkCollection ItemLinks { get; }
