@@ -16,7 +16,6 @@ using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Scripting;
 using ECMCommander.Interfaces;
-using ECMCommander.Attributes;
 
 using log4net;
 namespace ECMCommander.ComServer
