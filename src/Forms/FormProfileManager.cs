@@ -110,6 +110,7 @@ namespace ECMCommander.Forms
 			Panel panelButtons = new Panel();
 			SplitContainer split = new SplitContainer();
 			this.SuspendLayout();
+			this.ClientSize = new Size(680, 460);
 
 			this.lstProfiles.Dock = DockStyle.Fill;
 			this.lstProfiles.IntegralHeight = false;
@@ -121,8 +122,9 @@ namespace ECMCommander.Forms
 			this.propProfile.ToolbarVisible = false;
 			this.propProfile.PropertyValueChanged += propProfile_PropertyValueChanged;
 
+			split.Size = new Size(680, 419);
+			split.SplitterDistance = 220;
 			split.Dock = DockStyle.Fill;
-			split.SplitterDistance = 200;
 			split.Panel1.Controls.Add(this.lstProfiles);
 			split.Panel2.Controls.Add(this.propProfile);
 
@@ -145,15 +147,14 @@ namespace ECMCommander.Forms
 			this.cmdClose.Size = new Size(94, 25);
 			this.cmdClose.DialogResult = DialogResult.OK;
 
+			panelButtons.Size = new Size(680, 41);
 			panelButtons.Dock = DockStyle.Bottom;
-			panelButtons.Height = 41;
 			panelButtons.Controls.Add(this.cmdNew);
 			panelButtons.Controls.Add(this.cmdDelete);
 			panelButtons.Controls.Add(this.cmdClose);
 
 			this.AcceptButton = this.cmdClose;
 			this.CancelButton = this.cmdClose;
-			this.ClientSize = new Size(680, 460);
 			this.Controls.Add(split);
 			this.Controls.Add(panelButtons);
 			this.MinimizeBox = false;
