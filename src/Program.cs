@@ -238,21 +238,27 @@ namespace ECMCommander
 
         private static bool LoginMulti(FormLogin dlg)
         {
+            // Die Auswahl wird mit den Schluesseln des Anmeldedialogs gemerkt (ELOIXProfile: URL).
             List<ConnectionProfile> profiles = new List<ConnectionProfile>();
+            List<string> selectedKeys = new List<string>();
             foreach (object item in dlg.CheckedProfiles)
             {
-                if (item is ConnectionProfile)
-                    profiles.Add((ConnectionProfile)item);
+                ConnectionProfile profile = item as ConnectionProfile;
+                if (profile != null)
+                    selectedKeys.Add(OpenConnectionRegistry.GetProfileKey(profile));
                 else if (item is ELOIXProfile)
                 {
                     ELOIXProfile p = (ELOIXProfile)item;
                     string url = p.GetConfig().IndexServerURL;
-                    profiles.Add(ProfileManager.Profiles.LookupConnectionProfile(url) ?? new ConnectionProfile { ProfileName = p.BaseName, IndexServerURL = url, Type = "ELO" });
+                    selectedKeys.Add(url);
+                    profile = ProfileManager.Profiles.LookupConnectionProfile(url) ?? new ConnectionProfile { ProfileName = p.BaseName, IndexServerURL = url, Type = "ELO" };
                 }
+                if (profile != null && !profiles.Contains(profile))
+                    profiles.Add(profile);
             }
 
             CommanderUiSettings settings = CommanderUiSettings.Load();
-            settings.MultiProfileSelectedKeys = profiles.Select(OpenConnectionRegistry.GetProfileKey).ToList();
+            settings.MultiProfileSelectedKeys = selectedKeys;
             settings.Save();
 
             ConnectionRegistry = new OpenConnectionRegistry(profiles, dlg.MultiRememberCredentials);
