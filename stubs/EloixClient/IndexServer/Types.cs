@@ -151,6 +151,7 @@ namespace EloixClient.IndexServer
         public bool prefixAsterix;
         public bool postfixAsterix;
         public bool nextTab;
+        public string defaultValue;
         public string comment;
     }
 

@@ -60,6 +60,16 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
         public ELOUserProfile UserProfile => m_userProfile ?? (m_userProfile = new ELOUserProfile(this, m_ix.checkoutUserProfile(m_ix.User.id)));
 
+        public string CachePath
+        {
+            get
+            {
+                string dir = Path.Combine(Path.GetTempPath(), "ECMCommanderCache", IXRepository.SafeName(m_config.IndexServerURL));
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+
         public ScriptManager ScriptManager => m_scriptManager ?? (m_scriptManager = new ScriptManager(this));
 
         // ---------------------------------------------------------------- session

@@ -28,6 +28,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         StoreCapabilities StoreCapabilities { get; }
         ELOMaskCache MaskCache { get; }
 
+        /// <summary>The local folder for copies of this repository's files.</summary>
+        string CachePath { get; }
+
         void Login();
         void Logout();
         string GetArcName();

@@ -32,7 +32,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                 ret.Lines.Add(new ELODocMaskLine(l.key, l.name)
                 {
                     Index = l.id, Min = l.min, Max = l.max, Type = l.type, Visible = !l.hidden, ReadOnly = l.readOnly, Important = l.important,
-                    OnlyBuzzwords = l.onlyBuzzwords, PrefixAsterix = l.prefixAsterix, PostfixAsterix = l.postfixAsterix, NextTab = l.nextTab
+                    OnlyBuzzwords = l.onlyBuzzwords, PrefixAsterix = l.prefixAsterix, PostfixAsterix = l.postfixAsterix, NextTab = l.nextTab,
+                    DefaultValue = l.defaultValue
                 });
             return ret;
         }
@@ -45,7 +46,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
                 lines = Lines.Select((l, i) => new DocMaskLine
                 {
                     id = i, key = l.Name, name = l.Caption, min = l.Min, max = l.Max, type = l.Type, hidden = !l.Visible, readOnly = l.ReadOnly,
-                    important = l.Important, onlyBuzzwords = l.OnlyBuzzwords, prefixAsterix = l.PrefixAsterix, postfixAsterix = l.PostfixAsterix, nextTab = l.NextTab
+                    important = l.Important, onlyBuzzwords = l.OnlyBuzzwords, prefixAsterix = l.PrefixAsterix, postfixAsterix = l.PostfixAsterix, nextTab = l.NextTab,
+                    defaultValue = l.DefaultValue
                 }).ToArray()
             };
         }
@@ -77,6 +79,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public bool PrefixAsterix { get; set; }
         public bool PostfixAsterix { get; set; }
         public bool NextTab { get; set; }
+
+        /// <summary>The value a new entry starts with.</summary>
+        public string DefaultValue { get; set; }
 
         /// <summary>Lines kept by the system (key starting with "ELO_") are not offered for input.</summary>
         public bool SystemLine => Name != null && Name.StartsWith("ELO_", StringComparison.OrdinalIgnoreCase);

@@ -196,6 +196,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
 
         public ELOObjectKey GetByName(string name) => this.FirstOrDefault(k => string.Equals(k.Name, name, StringComparison.OrdinalIgnoreCase));
 
+        /// <summary>The first value of a line, null when the node has no such line.</summary>
+        public string GetValue(string name) => GetByName(name)?.Value;
+
         public void SetValue(string name, string value) => SetValue(name, value == null ? new string[0] : new[] { value });
 
         public void SetValue(string name, string[] values)

@@ -74,7 +74,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Scripting
             m_wrapper = wrapper;
         }
 
-        private string CacheFolder => System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ECMCommanderScripts", IXRepository.SafeName(m_wrapper.Config.IndexServerURL));
+        private string CacheFolder => System.IO.Path.Combine(m_wrapper.CachePath, "scripts");
 
         /// <summary>The scripts of the repository, loaded on first use.</summary>
         public ELOScriptCollection Scripts
@@ -125,6 +125,13 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Scripting
             Scripts.RemoveAll(s => string.Equals(s.ObjectID, current.GUID, StringComparison.OrdinalIgnoreCase));
             Scripts.Add(script);
             return script;
+        }
+
+        /// <summary>Runs the repository script of a name; a text that names no script is run as JavaScript source.</summary>
+        public void RunScript(string scriptNameOrSource, IntPtr windowHandle, object automationObject)
+        {
+            ELOScript script = Scripts[scriptNameOrSource] ?? new ELOScript(this) { Name = "Script.js", SourceCode = scriptNameOrSource };
+            RunScript(script, windowHandle, automationObject);
         }
 
         /// <summary>Runs a JavaScript script with the automation object as global "Elo"; other kinds are reported as not runnable.</summary>
