@@ -22,7 +22,6 @@ using log4net.Core;
 using Belveza.Forms;
 using Belveza.Runtime.Wrappers.ELO;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
-using Belveza.Runtime.Wrappers.ELOIndexServerBS.Workflow;
 
 namespace ECMCommander.Forms {
     public partial class FormCommander : RibbonForm, IActivator, IViewerSite, IExplorerSite,

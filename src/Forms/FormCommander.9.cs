@@ -49,7 +49,6 @@ using ECMCommander.Configuration;
 using ECMCommander.Scripting.JavaClient;
 using Belveza.Runtime.Scripting;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
-using Belveza.Runtime.Wrappers.ELOIndexServerBS.Enumerations;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 
 using Belveza.Sharepoint;

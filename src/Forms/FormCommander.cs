@@ -17,10 +17,7 @@ using Belveza.Forms.IDE;
 using DevExpress.XtraNavBar;
 using Belveza.Runtime.Scripting;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
-using Belveza.Runtime.Wrappers.ELOIndexServerBS.DataAccess;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
-using Belveza.Runtime.Wrappers.ELOIndexServerBS.Views;
-using Belveza.Runtime.Wrappers.ELOIndexServerBS.Xpo;
 using Belveza.Runtime.InteropServices.MAPI;
 
 using ECMCommander.UI;
