@@ -938,6 +938,22 @@ namespace EloixClient.IndexServer
                 return m_repo.Data.StoreInfos.Where(s => ids == null || ids.Contains(s.id.ToString()) || ids.Contains(s.name)).Select(Clone).ToArray();
         }
 
+        /// <summary>Stores a storage path (administrators only); a new one gets the next id.</summary>
+        public int checkinStorage(StoreInfo storeInfo)
+        {
+            lock (m_repo.Lock)
+            {
+                if (!IsAdmin) throw new IXException("Nur ein Administrator darf Ablagepfade anlegen.");
+                StoreInfo c = Clone(storeInfo);
+                if (c.id <= 0) c.id = m_repo.Next("store");
+                if (string.IsNullOrEmpty(c.pathName)) c.pathName = c.name;
+                m_repo.Data.StoreInfos.RemoveAll(x => x.id == c.id);
+                m_repo.Data.StoreInfos.Add(c);
+                m_repo.Save();
+                return c.id;
+            }
+        }
+
         public ServerInfo getServerInfo()
         {
             lock (m_repo.Lock)

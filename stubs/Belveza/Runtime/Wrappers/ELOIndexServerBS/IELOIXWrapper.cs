@@ -5,7 +5,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
@@ -173,26 +172,5 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     public class ELOTransferStatus
     {
         public long BytesTransferred { get; internal set; }
-    }
-
-    /// <summary>A job of the Index Server the program follows.</summary>
-    public class ELOJobStateHolder
-    {
-        public JobState State { get; set; }
-
-        /// <summary>The server's cleanup job, asked for with cleanupState instead of by GUID.</summary>
-        public bool IsCleanup { get; set; }
-    }
-
-    /// <summary>The jobs started in this program.</summary>
-    public static class ELOJobManager
-    {
-        public static BindingList<ELOJobStateHolder> JobList { get; } = new BindingList<ELOJobStateHolder>();
-
-        public static void AddJob(ELOJobStateHolder job)
-        {
-            lock (JobList)
-                JobList.Add(job);
-        }
     }
 }
