@@ -642,6 +642,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
 
         public ELOUserInfo GetUserInfo(string userNameOrId) => ELOUserInfo.From(m_ix.checkoutUsers(new[] { userNameOrId })[0]);
 
+        /// <summary>All users and groups of the repository.</summary>
+        public ELOUserInfoList GetUserInfoList()
+        {
+            var ret = new ELOUserInfoList();
+            ret.AddRange(m_ix.checkoutUsers(null).Select(ELOUserInfo.From));
+            return ret;
+        }
+
         public string LookupUserID(int userId) => m_ix.checkoutUsers(new[] { userId.ToString() })[0].name;
 
         public int LookupUserName(string userName) => m_ix.checkoutUsers(null).FirstOrDefault(u => string.Equals(u.name, userName, StringComparison.OrdinalIgnoreCase))?.id ?? -1;

@@ -89,6 +89,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         void WriteReminder(ELOReminder reminder);
 
         ELOUserInfo GetUserInfo(string userNameOrId);
+        ELOUserInfoList GetUserInfoList();
         string LookupUserID(int userId);
         int LookupUserName(string userName);
         void SetUserPassword(string userName, string password);

@@ -116,6 +116,13 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Scripting
             return new ELOScript(this) { Name = n.ShortName, ObjectID = n.GUID, Path = file };
         }
 
+        /// <summary>Reads the scripts of the repository again.</summary>
+        public void RefreshScripts()
+        {
+            m_scripts = null;
+            m_scripts = Scripts;
+        }
+
         /// <summary>Reads a script document again and replaces it in the list.</summary>
         public ELOScript RefreshScript(ELORepositoryNode node)
         {
