@@ -101,13 +101,6 @@ namespace EloixClient.IndexServer
         public const int FLAG_ADMIN = 0x01;
     }
 
-    public static class NoteC
-    {
-        public const int TYPE_NORMAL = 1;
-        public const int TYPE_PERSONAL = 2;
-        public const int TYPE_STAMP = 3;
-    }
-
     public static class WFNodeC
     {
         public const int TYPE_BEGINNODE = 1;

@@ -260,17 +260,6 @@ namespace EloixClient.IndexServer
             }
         }
 
-        /// <summary>Takes an object out of the recycle bin.</summary>
-        public void restoreSord(string objId)
-        {
-            lock (m_repo.Lock)
-            {
-                Sord s = Need(objId);
-                s.deleted = false;
-                m_repo.Save();
-            }
-        }
-
         /// <summary>
         /// Places an object under another parent: without an old parent as a reference, from its
         /// main parent as a move, otherwise moves the reference.
@@ -448,19 +437,6 @@ namespace EloixClient.IndexServer
             if (v == null)
                 throw new IXException("Dokumentversion nicht gefunden: " + versionIdOrUrl);
             return File.OpenRead(m_repo.FilePath(v));
-        }
-
-        /// <summary>Makes a version the work version of its document.</summary>
-        public void setWorkVersion(int versionId)
-        {
-            lock (m_repo.Lock)
-            {
-                Document d;
-                DocVersion v = m_repo.FindVersion(versionId, out d);
-                if (v == null) throw new IXException("Dokumentversion nicht gefunden: " + versionId);
-                foreach (DocVersion o in d.docs.Contains(v) ? d.docs : d.atts) o.workVersion = o == v;
-                m_repo.Save();
-            }
         }
 
         /// <summary>Removes an older version and its file; the work version stays.</summary>
@@ -1226,21 +1202,6 @@ namespace EloixClient.IndexServer
         {
             lock (m_repo.Lock)
                 return m_repo.Data.Colors.Select(Clone).ToArray();
-        }
-
-        public void checkinColors(ColorData[] colors)
-        {
-            lock (m_repo.Lock)
-            {
-                foreach (ColorData c in colors)
-                {
-                    ColorData x = Clone(c);
-                    if (x.id <= 0) x.id = m_repo.Next("color");
-                    m_repo.Data.Colors.RemoveAll(o => o.id == x.id);
-                    m_repo.Data.Colors.Add(x);
-                }
-                m_repo.Save();
-            }
         }
 
         public string[] checkoutCounterNames()

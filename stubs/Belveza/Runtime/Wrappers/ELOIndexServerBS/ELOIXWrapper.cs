@@ -487,7 +487,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             if (File.Exists(options.ExportFileName)) File.Delete(options.ExportFileName);
             using (ZipArchive zip = ZipFile.Open(options.ExportFileName, ZipArchiveMode.Create))
             {
-                exportNode(zip, root, string.Empty, entries);
+                exportNode(zip, root, string.Empty, entries, new HashSet<string>(StringComparer.OrdinalIgnoreCase));
                 if (options.IncludeMetadata)
                     using (var w = new StreamWriter(zip.CreateEntry(ExportIndexFile).Open(), Encoding.UTF8))
                         w.Write(JsonConvert.SerializeObject(entries, Formatting.Indented));
@@ -500,7 +500,16 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             return string.IsNullOrEmpty(name) ? "_" : name;
         }
 
-        private void exportNode(ZipArchive zip, ELORepositoryNode node, string parentPath, List<ExportEntry> entries)
+        /// <summary>A path not used yet in the export: equal names get " (2)", " (3)", ...</summary>
+        private static string unique(HashSet<string> used, string parentPath, string name, string suffix)
+        {
+            string path = parentPath + name + suffix;
+            for (int i = 2; !used.Add(path); i++)
+                path = parentPath + name + " (" + i + ")" + suffix;
+            return path;
+        }
+
+        private void exportNode(ZipArchive zip, ELORepositoryNode node, string parentPath, List<ExportEntry> entries, HashSet<string> used)
         {
             var e = new ExportEntry
             {
@@ -510,15 +519,15 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             };
             if (node.IsFolder)
             {
-                e.Path = parentPath + safe(node.ShortName) + "/";
+                e.Path = unique(used, parentPath, safe(node.ShortName), "/");
                 zip.CreateEntry(e.Path);
                 entries.Add(e);
                 foreach (ELORepositoryNode child in CollectChildList(node.ID.ToString(), null, true, true))
-                    exportNode(zip, child, e.Path, entries);
+                    exportNode(zip, child, e.Path, entries, used);
             }
             else
             {
-                e.Path = parentPath + safe(node.ShortName) + node.GetExtension();
+                e.Path = unique(used, parentPath, safe(node.ShortName), node.GetExtension());
                 if (node.DocVersion != null)
                 {
                     using (Stream dst = zip.CreateEntry(e.Path).Open())
