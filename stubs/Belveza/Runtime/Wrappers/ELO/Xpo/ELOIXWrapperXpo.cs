@@ -3,16 +3,17 @@
 // reach the same kind of store, keyed by the connection string.
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration;
+using EloixClient.Server;
 
 namespace Belveza.Runtime.Wrappers.ELO.Xpo
 {
     public class ELOIXWrapperXpo : ELOIXWrapper
     {
-        /// <summary>With openAtOnce the connection is opened in the constructor.</summary>
+        /// <summary>With openAtOnce the database (the store of the connection string) is opened in the constructor; Login signs in.</summary>
         public ELOIXWrapperXpo(ELOIXConfigXpo config, bool openAtOnce) : base(config)
         {
             if (openAtOnce)
-                Login();
+                IXRepository.Open(config.IndexServerURL, true);
         }
     }
 }
