@@ -10,12 +10,13 @@ using Belveza.Imaging.PdfIum;
 namespace ECMCommander
 {
     /// <summary>
-    /// Druckt eine Datei: PDF-Seiten und Bilder (jedes Bild, jeder TIFF-Rahmen eine Seite)
-    /// seitenfuellend, alles andere als Text.
+    /// Druckt eine Datei seitenweise: PDF-Seiten, Bilder (jeder TIFF-Rahmen eine Seite) und Text
+    /// (auf A4-Seiten gesetzt). Ist kein Drucker installiert, zeigt ein Vorschaufenster die Seiten.
     /// </summary>
     public static class PrintDocumentHelper
     {
         private static readonly string[] m_imageExtensions = { ".bmp", ".png", ".jpg", ".jpeg", ".gif", ".tif", ".tiff" };
+        private const int Dpi = 150;
 
         /// <param name="preview">true: Druckvorschau zeigen (dort wird gedruckt); false: direkt auf den Standarddrucker.</param>
         public static void PrintDocument(string fileName, bool preview)
@@ -23,45 +24,27 @@ namespace ECMCommander
             if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
                 throw new FileNotFoundException("Keine Datei zum Drucken vorhanden.", fileName);
 
-            string ext = Path.GetExtension(fileName).ToLowerInvariant();
-            List<Image> pages = null;
-            string[] lines = null;
-            if (ext == ".pdf")
-                pages = loadPdfPages(fileName);
-            else if (Array.IndexOf(m_imageExtensions, ext) >= 0)
-                pages = loadImagePages(fileName);
-            else
-                lines = File.ReadAllLines(fileName);
-
-            int pageIndex = 0;
-            int lineIndex = 0;
-            using (PrintDocument doc = new PrintDocument { DocumentName = Path.GetFileName(fileName) })
-            using (Font font = new Font(FontFamily.GenericMonospace, 9f))
+            List<Image> pages = renderPages(fileName);
+            try
             {
-                doc.BeginPrint += (s, e) => { pageIndex = 0; lineIndex = 0; };
-                doc.PrintPage += (s, e) =>
+                if (PrinterSettings.InstalledPrinters.Count == 0)
                 {
-                    if (pages != null)
-                    {
-                        drawScaled(e.Graphics, pages[pageIndex], e.MarginBounds);
-                        pageIndex++;
-                        e.HasMorePages = pageIndex < pages.Count;
-                    }
-                    else
-                    {
-                        float y = e.MarginBounds.Top;
-                        float lineHeight = font.GetHeight(e.Graphics);
-                        while (lineIndex < lines.Length && y + lineHeight <= e.MarginBounds.Bottom)
-                        {
-                            e.Graphics.DrawString(lines[lineIndex++], font, Brushes.Black, e.MarginBounds.Left, y);
-                            y += lineHeight;
-                        }
-                        e.HasMorePages = lineIndex < lines.Length;
-                    }
-                };
+                    showPages(Path.GetFileName(fileName), pages);
+                    return;
+                }
 
-                try
+                int pageIndex = 0;
+                using (PrintDocument doc = new PrintDocument { DocumentName = Path.GetFileName(fileName) })
                 {
+                    doc.BeginPrint += (s, e) => pageIndex = 0;
+                    doc.PrintPage += (s, e) =>
+                    {
+                        Image page = pages[pageIndex++];
+                        Rectangle bounds = e.MarginBounds;
+                        float scale = Math.Min((float)bounds.Width / page.Width, (float)bounds.Height / page.Height);
+                        e.Graphics.DrawImage(page, bounds.Left, bounds.Top, page.Width * scale, page.Height * scale);
+                        e.HasMorePages = pageIndex < pages.Count;
+                    };
                     if (preview)
                     {
                         using (PrintPreviewDialog dlg = new PrintPreviewDialog { Document = doc, Width = 800, Height = 900 })
@@ -70,46 +53,83 @@ namespace ECMCommander
                     else
                         doc.Print();
                 }
-                finally
-                {
-                    if (pages != null)
-                        foreach (Image page in pages)
-                            page.Dispose();
-                }
+            }
+            finally
+            {
+                foreach (Image page in pages)
+                    page.Dispose();
             }
         }
 
-        private static List<Image> loadPdfPages(string fileName)
+        private static List<Image> renderPages(string fileName)
         {
             List<Image> pages = new List<Image>();
-            using (PDFIumFileHandle handle = new PDFIumFileHandle(fileName, null))
+            string ext = Path.GetExtension(fileName).ToLowerInvariant();
+            if (ext == ".pdf")
             {
-                int count = handle.GetPageCount();
-                for (int i = 0; i < count; i++)
-                    pages.Add(handle.GetPageImage(i, 150f));
+                using (PDFIumFileHandle handle = new PDFIumFileHandle(fileName, null))
+                {
+                    int count = handle.GetPageCount();
+                    for (int i = 0; i < count; i++)
+                        pages.Add(handle.GetPageImage(i, Dpi));
+                }
             }
+            else if (Array.IndexOf(m_imageExtensions, ext) >= 0)
+            {
+                using (Image image = Image.FromFile(fileName))
+                {
+                    int frames = image.GetFrameCount(FrameDimension.Page);
+                    for (int i = 0; i < frames; i++)
+                    {
+                        image.SelectActiveFrame(FrameDimension.Page, i);
+                        pages.Add(new Bitmap(image));
+                    }
+                }
+            }
+            else
+                pages.AddRange(renderText(File.ReadAllLines(fileName)));
             return pages;
         }
 
-        private static List<Image> loadImagePages(string fileName)
+        /// <summary>Setzt Textzeilen auf A4-Seiten (Rand 2 cm, 9 pt Festbreitenschrift).</summary>
+        private static IEnumerable<Image> renderText(string[] lines)
         {
-            List<Image> pages = new List<Image>();
-            using (Image image = Image.FromFile(fileName))
+            Size a4 = new Size(827 * Dpi / 100, 1169 * Dpi / 100);
+            int margin = 79 * Dpi / 100;
+            int line = 0;
+            using (Font font = new Font(FontFamily.GenericMonospace, 9f))
             {
-                int frames = image.GetFrameCount(FrameDimension.Page);
-                for (int i = 0; i < frames; i++)
+                do
                 {
-                    image.SelectActiveFrame(FrameDimension.Page, i);
-                    pages.Add(new Bitmap(image));
+                    Bitmap page = new Bitmap(a4.Width, a4.Height);
+                    page.SetResolution(Dpi, Dpi);
+                    using (Graphics g = Graphics.FromImage(page))
+                    {
+                        g.Clear(Color.White);
+                        float lineHeight = font.GetHeight(g);
+                        for (float y = margin; line < lines.Length && y + lineHeight <= a4.Height - margin; y += lineHeight)
+                            g.DrawString(lines[line++], font, Brushes.Black, margin, y);
+                    }
+                    yield return page;
                 }
+                while (line < lines.Length);
             }
-            return pages;
         }
 
-        private static void drawScaled(Graphics g, Image image, Rectangle bounds)
+        /// <summary>Vorschau ohne Drucker: die Seiten untereinander in einem Fenster.</summary>
+        private static void showPages(string title, List<Image> pages)
         {
-            float scale = Math.Min((float)bounds.Width / image.Width, (float)bounds.Height / image.Height);
-            g.DrawImage(image, bounds.Left, bounds.Top, image.Width * scale, image.Height * scale);
+            using (Form form = new Form { Text = title, Width = 800, Height = 900, StartPosition = FormStartPosition.CenterScreen })
+            {
+                FlowLayoutPanel panel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, FlowDirection = FlowDirection.TopDown, WrapContents = false, BackColor = Color.Gray };
+                foreach (Image page in pages)
+                {
+                    int width = 720;
+                    panel.Controls.Add(new PictureBox { Image = page, SizeMode = PictureBoxSizeMode.Zoom, Width = width, Height = page.Height * width / Math.Max(1, page.Width), Margin = new Padding(20, 10, 10, 10) });
+                }
+                form.Controls.Add(panel);
+                form.ShowDialog();
+            }
         }
     }
 }
