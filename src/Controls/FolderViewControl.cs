@@ -9,7 +9,7 @@ using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Columns;
 using ECMCommander.Configuration;
-using static ECMCommander.Interfaces.AppEngine;
+using ECMCommander.Interfaces;
 using ECMCommander.UI;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 

@@ -58,7 +58,6 @@ using ECMCommander.UI.Config;
 using Newtonsoft.Json;
 using ECMCommander.Interfaces;
 using static ECMCommander.Interfaces.AppEngine;
-using ECMCommander.Interfaces.AppEngine.ResourceAccessObjects.FND;
 using ECMCommander.UC.Workflow;
 using Belveza.Runtime.XmlRpc;
 using Grapevine;

@@ -2,9 +2,7 @@
 
 using ECMCommander.Commands;
 using ECMCommander.Controls;
-using ECMCommander.Tasks;
 using ECMCommander.Localization;
-using ECMCommander.Threading;
 using log4net;
 using Belveza.Data.Market;
 using Belveza.IO;
