@@ -164,7 +164,8 @@ namespace DevExpress.XtraEditors
         {
             get
             {
-                if (SelectedIndex >= 0) return SelectedItem;
+                // Text typed over a selected item counts as the value, as in the DevExpress editor.
+                if (SelectedIndex >= 0 && (DropDownStyle == ComboBoxStyle.DropDownList || Text == GetItemText(SelectedItem))) return SelectedItem;
                 if (DropDownStyle == ComboBoxStyle.DropDownList) return m_value;
                 return m_value != null && Text == Convert.ToString(m_value) ? m_value : (string.IsNullOrEmpty(Text) ? m_value : Text);
             }
@@ -185,6 +186,23 @@ namespace DevExpress.XtraEditors
 
         public event EventHandler EditValueChanged;
         public event ClosedEventHandler Closed;
+
+        /// <summary>Takes the list and style of the repository item, keeping the value; EditValueChanged only if it changed.</summary>
+        internal void SyncItems(IEnumerable<object> items, ComboBoxStyle style)
+        {
+            object value = EditValue;
+            m_setting = true;
+            if (DropDownStyle != style) DropDownStyle = style;
+            BeginUpdate();
+            Items.Clear();
+            foreach (var i in items) Items.Add(i);
+            EndUpdate();
+            int idx = value == null ? -1 : Items.IndexOf(value);
+            SelectedIndex = idx;
+            if (idx < 0) { m_value = value; if (style == ComboBoxStyle.DropDown) Text = value == null ? "" : Convert.ToString(value); }
+            m_setting = false;
+            RaiseIfChanged();
+        }
 
         void RaiseIfChanged()
         {

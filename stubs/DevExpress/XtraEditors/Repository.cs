@@ -147,15 +147,14 @@ namespace DevExpress.XtraEditors.Repository
             if (c is ComboBox cb)
             {
                 var style = TextEditStyle == TextEditStyles.Standard ? ComboBoxStyle.DropDown : ComboBoxStyle.DropDownList;
-                if (cb.DropDownStyle != style) cb.DropDownStyle = style;
                 cb.DrawMode = m_drawItem != null ? DrawMode.OwnerDrawFixed : DrawMode.Normal;
-                object keep = cb.SelectedItem; string text = cb.Text;
-                cb.BeginUpdate();
-                cb.Items.Clear();
-                foreach (var i in Items) cb.Items.Add(i);
-                cb.EndUpdate();
-                if (keep != null && cb.Items.Contains(keep)) cb.SelectedItem = keep;
-                else if (style == ComboBoxStyle.DropDown) cb.Text = text;
+                if (cb is ComboBoxEdit ce) ce.SyncItems(Items, style);
+                else
+                {
+                    cb.DropDownStyle = style;
+                    cb.Items.Clear();
+                    foreach (var i in Items) cb.Items.Add(i);
+                }
             }
         }
     }

@@ -171,8 +171,9 @@ namespace DevExpress.XtraLayout
 
         public OptionsCustomizationForm OptionsCustomizationForm { get; } = new OptionsCustomizationForm();
 
-        /// <summary>Raised after every layout pass.</summary>
+        /// <summary>Raised after a layout pass that changed the bounds of an item.</summary>
         public event EventHandler LayoutUpdate;
+        string m_lastBounds;
 
         public void BeginInit() => m_init++;
         public void EndInit() { if (m_init > 0) m_init--; PerformLayout(); }
@@ -182,6 +183,9 @@ namespace DevExpress.XtraLayout
             base.OnLayout(levent);
             if (m_init > 0 || m_root == null) return;
             Arrange();
+            string bounds = string.Join(";", m_root.Items.Select(i => i.IsVisible ? i.Bounds.ToString() : "-"));
+            if (bounds == m_lastBounds) return;
+            m_lastBounds = bounds;
             LayoutUpdate?.Invoke(this, EventArgs.Empty);
         }
 
