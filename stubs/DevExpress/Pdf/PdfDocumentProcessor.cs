@@ -33,12 +33,6 @@ namespace DevExpress.Pdf
             m_doc = new PdfSharp.Pdf.PdfDocument();
         }
 
-        public void LoadDocument(string path)
-        {
-            m_doc?.Dispose();
-            m_doc = PdfReader.Open(path, PdfDocumentOpenMode.Modify);
-        }
-
         /// <summary>Appends all pages of the file to the open document.</summary>
         public void AppendDocument(string path)
         {
@@ -52,8 +46,6 @@ namespace DevExpress.Pdf
         {
             foreach (int n in pageNumbers) m_doc.Pages.RemoveAt(n - 1);
         }
-
-        public void DeletePage(int pageNumber) => m_doc.Pages.RemoveAt(pageNumber - 1);
 
         public void SaveDocument(string path) => m_doc.Save(path);
 

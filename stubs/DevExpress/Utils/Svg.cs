@@ -22,8 +22,6 @@ namespace DevExpress.Utils.Svg
             return new SvgImage(ms.ToArray());
         }
 
-        public static SvgImage FromFile(string path) => new SvgImage(File.ReadAllBytes(path));
-
         /// <summary>Draws the image at the given size; null when the data is not drawable SVG.</summary>
         public Image Render(Size size)
         {

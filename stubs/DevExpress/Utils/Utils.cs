@@ -7,12 +7,12 @@ using System.Drawing;
 namespace DevExpress.Utils
 {
     public enum DefaultBoolean { True, False, Default }
-    public enum FormatType { None, Numeric, DateTime, Custom }
-    public enum HorzAlignment { Default, Near, Center, Far }
-    public enum VertAlignment { Default, Top, Center, Bottom }
-    public enum Locations { Default, Top, Left, Bottom, Right }
-    public enum Trimming { Default, None, Character, Word, EllipsisCharacter, EllipsisWord, EllipsisPath }
-    public enum WordWrap { Default, Wrap, NoWrap }
+    public enum FormatType { None, Numeric, DateTime }
+    public enum HorzAlignment { Default, Center, Far }
+    public enum VertAlignment { Default, Center }
+    public enum Locations { Default, Top }
+    public enum Trimming { Default, EllipsisCharacter }
+    public enum WordWrap { Default, Wrap }
 
     /// <summary>Display format of a column or editor: a .NET format string for the value.</summary>
     public class FormatInfo
@@ -91,7 +91,6 @@ namespace DevExpress.Utils
         public Size SvgImageSize { get; set; }
         public int ImageIndex { get => m_index; set { m_index = value; OnChanged(); } }
         public int SmallImageIndex { get => m_index; set { m_index = value; OnChanged(); } }
-        public int LargeImageIndex { get; set; } = -1;
         void OnChanged() => Changed?.Invoke(this, EventArgs.Empty);
 
         /// <summary>The small image: the set image, else the SVG image drawn at 16x16.</summary>

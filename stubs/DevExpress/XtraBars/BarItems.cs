@@ -16,24 +16,22 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraBars
 {
-    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
-    public enum BarItemPaintStyle { Standard, Caption, CaptionInMenu, CaptionGlyph }
+    public enum BarItemVisibility { Always, Never }
+    public enum BarItemPaintStyle { Standard, CaptionGlyph }
     public enum BarItemLinkAlignment { Default, Left, Right }
-    public enum BarButtonStyle { Default, DropDown, Check, CheckDropDown }
+    public enum BarButtonStyle { Default, Check }
     public enum BarStaticItemSize { None, Content, Spring }
-    public enum BarLinkUserDefines { None, Caption, PaintStyle, Width, Glyph, KeyTip, ImageIndex }
-    public enum CheckBoxVisibility { None, BeforeText, AfterText }
-    public enum BarDockStyle { None, Left, Top, Right, Bottom, Standalone }
-    public enum BarCanDockStyle { Floating = 1, Left = 2, Top = 4, Right = 8, Bottom = 16, Standalone = 32, All = 63 }
-    public enum RibbonItemStyles { Default = 0, Large = 1, SmallWithText = 2, SmallWithoutText = 4, All = 7 }
+    public enum BarLinkUserDefines { PaintStyle }
+    public enum CheckBoxVisibility { None, BeforeText }
+    public enum BarDockStyle { Top, Bottom, Standalone }
+    public enum BarCanDockStyle { Bottom = 16 }
+    public enum RibbonItemStyles { Default, Large }
 
     public class ItemClickEventArgs : EventArgs
     {
-        public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
-        public ItemClickEventArgs(BarItem item, BarItemLink link, MouseButtons button) : this(item, link) { Button = button; }
+        public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; }
+        public ItemClickEventArgs(BarItem item, BarItemLink link, MouseButtons button) : this(item, link) { }
         public BarItem Item { get; }
-        public MouseButtons Button { get; }
-        public BarItemLink Link { get; }
     }
     public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
 
@@ -82,20 +80,9 @@ namespace DevExpress.XtraBars
             set { m_manager = value; if (value != null && !value.Items.Contains(this)) value.Items.Add(this); }
         }
 
-        /// <summary>The links that show this item.</summary>
-        public IReadOnlyList<BarItemLink> Links => m_links;
-
         public event ItemClickEventHandler ItemClick;
 
-        /// <summary>Clicks the item as the user would.</summary>
-        public void PerformClick() => OnClick(m_links.FirstOrDefault());
-
-        internal virtual void OnClick(BarItemLink link)
-        {
-            var e = new ItemClickEventArgs(this, link);
-            ItemClick?.Invoke(this, e);
-            m_manager?.RaiseItemClick(this, e);
-        }
+        internal virtual void OnClick(BarItemLink link) => ItemClick?.Invoke(this, new ItemClickEventArgs(this, link));
 
         /// <summary>Refreshes every view after a property change.</summary>
         protected void Changed()
@@ -131,13 +118,13 @@ namespace DevExpress.XtraBars
             v.Text = large ? WrapCaption(m_caption) : m_caption;
             v.ToolTipText = m_hint ?? "";
             v.Enabled = m_enabled;
-            v.Available = m_visibility != BarItemVisibility.Never && m_visibility != BarItemVisibility.OnlyInCustomizing && (link == null || link.Visible);
+            v.Available = m_visibility != BarItemVisibility.Never;
             v.Alignment = Alignment == BarItemLinkAlignment.Right ? ToolStripItemAlignment.Right : ToolStripItemAlignment.Left;
             Image img = large ? ImageOptions.GetLarge() : ImageOptions.GetSmall();
             if (img == null && ImageOptions.ImageIndex >= 0 && m_manager?.Images is ImageList il && ImageOptions.ImageIndex < il.Images.Count)
                 img = il.Images[ImageOptions.ImageIndex];
             v.Image = img;
-            v.DisplayStyle = img == null || PaintStyle == BarItemPaintStyle.Caption ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
+            v.DisplayStyle = img == null ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
             v.TextImageRelation = large ? TextImageRelation.ImageAboveText : TextImageRelation.ImageBeforeText;
             var app = ItemAppearance.Normal;
             if (!app.ForeColor.IsEmpty) v.ForeColor = app.ForeColor;
@@ -173,18 +160,17 @@ namespace DevExpress.XtraBars
         bool m_down;
         public BarButtonItem() { }
         public BarButtonItem(BarManager manager, string caption) { Caption = caption; Manager = manager; }
-        public BarButtonItem(BarManager manager, string caption, int imageIndex) : this(manager, caption) { ImageOptions.ImageIndex = imageIndex; }
 
         public BarButtonStyle ButtonStyle { get; set; }
         /// <summary>Pressed state of a button with ButtonStyle Check.</summary>
         public bool Down { get => m_down; set { m_down = value; Changed(); } }
 
         /// <summary>Toggles the pressed state as a click does, raising ItemClick.</summary>
-        public void Toggle() => OnClick(Links.FirstOrDefault());
+        public void Toggle() => OnClick(m_links.FirstOrDefault());
 
         internal override void OnClick(BarItemLink link)
         {
-            if (ButtonStyle == BarButtonStyle.Check || ButtonStyle == BarButtonStyle.CheckDropDown) Down = !Down;
+            if (ButtonStyle == BarButtonStyle.Check) Down = !Down;
             base.OnClick(link);
         }
 
@@ -196,19 +182,11 @@ namespace DevExpress.XtraBars
         }
     }
 
-    public class BarLargeButtonItem : BarButtonItem
-    {
-        public BarLargeButtonItem() { }
-        public BarLargeButtonItem(BarManager manager, string caption) : base(manager, caption) { }
-    }
+    public class BarLargeButtonItem : BarButtonItem { }
 
     public class BarCheckItem : BarItem
     {
         bool m_checked;
-        public BarCheckItem() { }
-        public BarCheckItem(BarManager manager, string caption) { Caption = caption; Manager = manager; }
-        public BarCheckItem(BarManager manager, bool isChecked) { Manager = manager; m_checked = isChecked; }
-
         public bool Checked
         {
             get => m_checked;
@@ -217,12 +195,11 @@ namespace DevExpress.XtraBars
                 if (m_checked == value) return;
                 m_checked = value;
                 Changed();
-                CheckedChanged?.Invoke(this, new ItemClickEventArgs(this, Links.FirstOrDefault()));
+                CheckedChanged?.Invoke(this, new ItemClickEventArgs(this, m_links.FirstOrDefault()));
             }
         }
         public bool BindableChecked { get => Checked; set => Checked = value; }
         public CheckBoxVisibility CheckBoxVisibility { get; set; }
-        public int GroupIndex { get; set; }
 
         /// <summary>Raised when the check state changes, by a click or by code.</summary>
         public event ItemClickEventHandler CheckedChanged;
@@ -245,16 +222,13 @@ namespace DevExpress.XtraBars
     public class BarSubItem : BarItem
     {
         public BarSubItem() { ItemLinks = new BarItemLinkCollection(this); }
-        public BarSubItem(BarManager manager, string caption) : this() { Caption = caption; Manager = manager; }
 
         public BarItemLinkCollection ItemLinks { get; }
         public LinksInfo LinksPersistInfo => new LinksInfo(ItemLinks);
 
         public event EventHandler Popup;
-        public event EventHandler CloseUp;
 
         public BarItemLink AddItem(BarItem item) => ItemLinks.Add(item);
-        public void AddItems(BarItem[] items) { foreach (var i in items) ItemLinks.Add(i); }
 
         internal override ToolStripItem NewView(BarItemLink link, ViewPlace place)
         {
@@ -266,7 +240,6 @@ namespace DevExpress.XtraBars
                 LinkViews.Fill(v.DropDownItems, ItemLinks, ViewPlace.Menu);
                 if (v.DropDownItems.Count == 0) v.DropDownItems.Add(new ToolStripMenuItem("-") { Enabled = false });
             };
-            v.DropDownClosed += (s, e) => CloseUp?.Invoke(this, EventArgs.Empty);
             if (place != ViewPlace.Menu) v.Click += (s, e) => OnClick(link);
             return v;
         }
@@ -280,7 +253,6 @@ namespace DevExpress.XtraBars
         bool m_syncing;
 
         public BarEditItem() { }
-        public BarEditItem(BarManager manager) { Manager = manager; }
         public BarEditItem(BarManager manager, RepositoryItem edit) { Manager = manager; Edit = edit; }
 
         public RepositoryItem Edit { get => m_edit; set { m_edit = value; Changed(); } }
@@ -321,7 +293,7 @@ namespace DevExpress.XtraBars
         {
             if (!(v is ToolStripControlHost host)) { base.UpdateView(v, link); return; }
             v.Enabled = Enabled;
-            v.Available = Visibility != BarItemVisibility.Never && (link == null || link.Visible);
+            v.Available = Visibility != BarItemVisibility.Never;
             var label = host.Control.Controls[0];
             label.Text = Caption;
             label.Visible = !string.IsNullOrEmpty(Caption);
@@ -355,8 +327,7 @@ namespace DevExpress.XtraBars
     public class BarButtonGroup : BarItem
     {
         public BarButtonGroup() { ItemLinks = new BarItemLinkCollection(this); }
-        public BarItemLinkCollection ItemLinks { get; }
-        public void AddItem(BarItem item) => ItemLinks.Add(item);
+        internal BarItemLinkCollection ItemLinks { get; }
         internal override ToolStripItem NewView(BarItemLink link, ViewPlace place) => null;
     }
 
@@ -367,14 +338,12 @@ namespace DevExpress.XtraBars
     /// <summary>The link of an item in a bar, group, menu or status bar.</summary>
     public class BarItemLink
     {
-        bool m_beginGroup, m_visible = true;
+        bool m_beginGroup;
         internal BarItemLink(BarItem item, BarItemLinkCollection collection) { Item = item; Collection = collection; }
 
         public BarItem Item { get; }
         internal BarItemLinkCollection Collection { get; set; }
         public bool BeginGroup { get => m_beginGroup; set { m_beginGroup = value; Collection?.OnChanged(); } }
-        public bool Visible { get => m_visible; set { m_visible = value; Collection?.OnChanged(); } }
-        public string Caption => Item.Caption;
         /// <summary>Shown large (image above the caption): in a ribbon group, when the item has a large image.</summary>
         internal bool Large => Collection?.Owner is Ribbon.RibbonPageGroup && Item.ShowsLargeInRibbon;
     }
@@ -384,8 +353,8 @@ namespace DevExpress.XtraBars
         readonly List<BarItemLink> m_links = new List<BarItemLink>();
         internal BarItemLinkCollection(object owner) { Owner = owner; }
 
-        public object Owner { get; }
-        public event EventHandler Changed;
+        internal object Owner { get; }
+        internal event EventHandler Changed;
         internal void OnChanged() => Changed?.Invoke(this, EventArgs.Empty);
 
         public int Count => m_links.Count;
@@ -410,8 +379,6 @@ namespace DevExpress.XtraBars
             return l;
         }
 
-        public void AddRange(BarItem[] items) { foreach (var i in items) Add(i); }
-
         public void Remove(BarItemLink link)
         {
             if (!m_links.Remove(link)) return;
@@ -419,7 +386,6 @@ namespace DevExpress.XtraBars
             link.Collection = null;
             OnChanged();
         }
-        public void RemoveAt(int index) => Remove(m_links[index]);
 
         public void Clear()
         {
@@ -428,7 +394,6 @@ namespace DevExpress.XtraBars
             OnChanged();
         }
 
-        public int IndexOf(BarItemLink link) => m_links.IndexOf(link);
         public IEnumerator<BarItemLink> GetEnumerator() => m_links.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -439,10 +404,9 @@ namespace DevExpress.XtraBars
         public LinkPersistInfo(BarItem item) { Item = item; }
         public LinkPersistInfo(BarItem item, bool beginGroup) { Item = item; BeginGroup = beginGroup; }
         public LinkPersistInfo(BarLinkUserDefines userDefine, BarItem item, BarItemPaintStyle paintStyle) { Item = item; }
-        public LinkPersistInfo(BarLinkUserDefines userDefine, BarItem item, bool beginGroup, BarItemPaintStyle paintStyle) { Item = item; BeginGroup = beginGroup; }
         public LinkPersistInfo(BarLinkUserDefines userDefine, BarItem item, string caption, bool beginGroup, bool visible, bool userDefinedCaption, int width, Image userGlyph, BarItemPaintStyle paintStyle) { Item = item; BeginGroup = beginGroup; }
-        public BarItem Item { get; }
-        public bool BeginGroup { get; }
+        internal BarItem Item { get; }
+        internal bool BeginGroup { get; }
     }
 
     public class LinksInfo
@@ -450,7 +414,6 @@ namespace DevExpress.XtraBars
         readonly BarItemLinkCollection m_links;
         internal LinksInfo(BarItemLinkCollection links) { m_links = links; }
         public void AddRange(LinkPersistInfo[] infos) { foreach (var i in infos) m_links.Add(i.Item, i.BeginGroup); }
-        public void Add(LinkPersistInfo info) => m_links.Add(info.Item, info.BeginGroup);
     }
 
     /// <summary>Builds the views of a link list into a ToolStrip item collection.</summary>

@@ -31,21 +31,12 @@ namespace DevExpress.XtraBars
         public BarDockControls DockControls { get; }
         public List<RepositoryItem> RepositoryItems { get; } = new List<RepositoryItem>();
         public object Images { get; set; }
-        public object LargeImages { get; set; }
         public int MaxItemId { get; set; }
-        public bool AllowCustomization { get; set; }
-        public bool AllowQuickCustomization { get; set; }
-        public bool AllowShowToolbarsPopup { get; set; }
         public Bar MainMenu { get; set; }
         public Bar StatusBar { get; set; }
 
         /// <summary>The form (or control) on which missing dock controls are made.</summary>
         public Control Form { get => m_form; set { m_form = value; UpdateDocking(); } }
-
-        public event ItemClickEventHandler ItemClick;
-        internal void RaiseItemClick(BarItem item, ItemClickEventArgs e) => ItemClick?.Invoke(this, e);
-
-        public int GetNewItemId() => ++MaxItemId;
 
         public void BeginInit() => m_init++;
         public void EndInit() { if (m_init > 0) m_init--; UpdateDocking(); }
@@ -60,7 +51,6 @@ namespace DevExpress.XtraBars
             {
                 BarDockControl target;
                 if (bar.DockStyle == BarDockStyle.Standalone) target = bar.StandaloneBarDockControl;
-                else if (bar.DockStyle == BarDockStyle.None) target = null;
                 else target = FindOrMakeDockControl(bar.DockStyle);
                 if (target != null && bar.Parent != target)
                 {
@@ -72,7 +62,7 @@ namespace DevExpress.XtraBars
 
         BarDockControl FindOrMakeDockControl(BarDockStyle side)
         {
-            var dock = side == BarDockStyle.Top ? DockStyle.Top : side == BarDockStyle.Bottom ? DockStyle.Bottom : side == BarDockStyle.Left ? DockStyle.Left : DockStyle.Right;
+            var dock = side == BarDockStyle.Top ? DockStyle.Top : DockStyle.Bottom;
             var dc = DockControls.FirstOrDefault(d => !(d is StandaloneBarDockControl) && d.Dock == dock);
             if (dc == null && m_form != null)
             {
@@ -89,9 +79,6 @@ namespace DevExpress.XtraBars
         readonly BarManager m_manager;
         readonly List<Bar> m_bars = new List<Bar>();
         internal BarCollection(BarManager manager) { m_manager = manager; }
-        public int Count => m_bars.Count;
-        public Bar this[int index] => m_bars[index];
-        public Bar this[string name] => m_bars.FirstOrDefault(b => b.BarName == name);
         public void Add(Bar bar)
         {
             if (m_bars.Contains(bar)) return;
@@ -100,8 +87,6 @@ namespace DevExpress.XtraBars
             m_manager.UpdateDocking();
         }
         public void AddRange(Bar[] bars) { foreach (var b in bars) Add(b); }
-        public void Remove(Bar bar) { m_bars.Remove(bar); bar.Parent?.Controls.Remove(bar); }
-        public bool Contains(Bar bar) => m_bars.Contains(bar);
         public IEnumerator<Bar> GetEnumerator() => m_bars.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -111,9 +96,6 @@ namespace DevExpress.XtraBars
         readonly BarManager m_manager;
         readonly List<BarItem> m_items = new List<BarItem>();
         internal BarItems(BarManager manager) { m_manager = manager; }
-        public int Count => m_items.Count;
-        public BarItem this[int index] => m_items[index];
-        public BarItem this[string name] => m_items.FirstOrDefault(i => i.Name == name);
         public void Add(BarItem item)
         {
             if (m_items.Contains(item)) return;
@@ -122,8 +104,7 @@ namespace DevExpress.XtraBars
         }
         public void AddRange(BarItem[] items) { foreach (var i in items) Add(i); }
         public void Remove(BarItem item) => m_items.Remove(item);
-        public bool Contains(BarItem item) => m_items.Contains(item);
-        public int IndexOf(BarItem item) => m_items.IndexOf(item);
+        internal bool Contains(BarItem item) => m_items.Contains(item);
         public IEnumerator<BarItem> GetEnumerator() => m_items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -133,7 +114,6 @@ namespace DevExpress.XtraBars
         readonly BarManager m_manager;
         readonly List<BarDockControl> m_controls = new List<BarDockControl>();
         internal BarDockControls(BarManager manager) { m_manager = manager; }
-        public int Count => m_controls.Count;
         public void Add(BarDockControl dc)
         {
             if (m_controls.Contains(dc)) return;
@@ -170,18 +150,16 @@ namespace DevExpress.XtraBars
             ItemLinks = new BarItemLinkCollection(this);
             ItemLinks.Changed += (s, e) => LinkViews.Fill(Items, ItemLinks, ViewPlace.Bar);
         }
-        public Bar(BarManager manager) : this() { manager?.Bars.Add(this); }
         public Bar(BarManager manager, string name) : this() { BarName = name; Text = name; manager?.Bars.Add(this); }
 
         public string BarName { get; set; }
         public int DockCol { get; set; }
         public int DockRow { get; set; }
         public Point FloatLocation { get; set; }
-        public BarCanDockStyle CanDockStyle { get; set; } = BarCanDockStyle.All;
+        public BarCanDockStyle CanDockStyle { get; set; }
         public BarOptions OptionsBar { get; } = new BarOptions();
         public BarItemLinkCollection ItemLinks { get; }
         public LinksInfo LinksPersistInfo => new LinksInfo(ItemLinks);
-        public BarManager Manager => m_manager;
 
         public BarDockStyle DockStyle { get => m_dockStyle; set { m_dockStyle = value; m_manager?.UpdateDocking(); } }
         public StandaloneBarDockControl StandaloneBarDockControl { get => m_standalone; set { m_standalone = value; m_manager?.UpdateDocking(); } }
@@ -193,7 +171,6 @@ namespace DevExpress.XtraBars
             if (m_manager != null && item.Manager == null) item.Manager = m_manager;
             return ItemLinks.Add(item);
         }
-        public void AddItems(BarItem[] items) { foreach (var i in items) AddItem(i); }
 
         protected override void SetVisibleCore(bool value)
         {
@@ -227,34 +204,21 @@ namespace DevExpress.XtraBars
     {
     }
 
-    /// <summary>A context menu showing the views of its item links.</summary>
+    /// <summary>A context menu showing the views of its item links, built when it opens.</summary>
     public class PopupMenu : ContextMenuStrip, ISupportInitialize
     {
-        public PopupMenu() { Init(); }
-        public PopupMenu(IContainer container) : base(container) { Init(); }
-        public PopupMenu(BarManager manager) { Manager = manager; Init(); }
-
-        void Init()
+        public PopupMenu(IContainer container) : base(container)
         {
             ItemLinks = new BarItemLinkCollection(this);
             Items.Add(new ToolStripMenuItem("-") { Enabled = false });
             Opening += (s, e) =>
             {
-                BeforePopup?.Invoke(this, e);
                 LinkViews.Fill(Items, ItemLinks, ViewPlace.Menu);
                 if (Items.Count == 0) e.Cancel = true;
             };
         }
 
-        public BarItemLinkCollection ItemLinks { get; private set; }
-        public LinksInfo LinksPersistInfo => new LinksInfo(ItemLinks);
-        public BarManager Manager { get; set; }
-        public event CancelEventHandler BeforePopup;
-
-        public BarItemLink AddItem(BarItem item) => ItemLinks.Add(item);
-        public void AddItems(BarItem[] items) { foreach (var i in items) ItemLinks.Add(i); }
-        public void ShowPopup(Point screenPoint) => Show(screenPoint);
-        public void HidePopup() => Close();
+        public BarItemLinkCollection ItemLinks { get; }
         public void BeginInit() => SuspendLayout();
         public void EndInit() => ResumeLayout();
     }

@@ -37,7 +37,6 @@ namespace DevExpress.XtraBars.Navigation
             Padding = new Padding(8, 4, 8, 4);
         }
 
-        public NavigationBarItem SelectedItem { get; set; }
         public event NavigationBarItemClickEventHandler ItemClick;
 
         protected override void OnItemClicked(ToolStripItemClickedEventArgs e)
@@ -45,7 +44,6 @@ namespace DevExpress.XtraBars.Navigation
             base.OnItemClicked(e);
             if (e.ClickedItem is NavigationBarItem item)
             {
-                SelectedItem = item;
                 foreach (ToolStripItem i in Items) if (i is NavigationBarItem n) n.Checked = n == item;
                 ItemClick?.Invoke(this, new NavigationBarItemEventArgs(item));
             }
@@ -62,31 +60,28 @@ namespace DevExpress.XtraBars.Alerter
     {
         public AlertInfo(string caption, string text) { Caption = caption; Text = text; }
         public AlertInfo(string caption, string text, Image image) : this(caption, text) { Image = image; }
-        public string Caption { get; set; }
-        public string Text { get; set; }
-        public Image Image { get; set; }
+        internal string Caption { get; }
+        internal string Text { get; }
+        internal Image Image { get; }
     }
 
     public class AlertControl : Component
     {
-        public AlertControl() { }
         public AlertControl(IContainer container) { container?.Add(this); }
 
         /// <summary>How long an alert stays, in milliseconds.</summary>
         public int AutoFormDelay { get; set; } = 7000;
 
-        public void Show(Form owner, AlertInfo info) => Show(owner, info.Caption, info.Text, info.Image);
-        public void Show(Form owner, string caption, string text) => Show(owner, caption, text, null);
-
-        public void Show(Form owner, string caption, string text, Image image)
+        /// <summary>Shows the alert at the lower right of the owner's screen, closing after AutoFormDelay.</summary>
+        public void Show(Form owner, AlertInfo info)
         {
             var form = new Form
             {
                 FormBorderStyle = FormBorderStyle.FixedToolWindow, ShowInTaskbar = false, TopMost = true,
-                StartPosition = FormStartPosition.Manual, Text = caption, Size = new Size(320, 110), BackColor = SystemColors.Info
+                StartPosition = FormStartPosition.Manual, Text = info.Caption, Size = new Size(320, 110), BackColor = SystemColors.Info
             };
-            if (image != null) form.Controls.Add(new PictureBox { Image = image, Dock = DockStyle.Left, Width = image.Width + 12, SizeMode = PictureBoxSizeMode.CenterImage });
-            var label = new Label { Text = text, Dock = DockStyle.Fill, Padding = new Padding(8), TextAlign = ContentAlignment.MiddleLeft };
+            if (info.Image != null) form.Controls.Add(new PictureBox { Image = info.Image, Dock = DockStyle.Left, Width = info.Image.Width + 12, SizeMode = PictureBoxSizeMode.CenterImage });
+            var label = new Label { Text = info.Text, Dock = DockStyle.Fill, Padding = new Padding(8), TextAlign = ContentAlignment.MiddleLeft };
             form.Controls.Add(label);
             label.BringToFront();
             Rectangle area = Screen.FromControl(owner ?? form).WorkingArea;

@@ -14,8 +14,8 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraBars.Ribbon
 {
-    public enum RibbonControlStyle { Default, Office2007, Office2010, Office2013, Office2019, OfficeUniversal, TabletOffice }
-    public enum RibbonVisibility { Auto, Visible, Hidden }
+    public enum RibbonControlStyle { Office2010 }
+    public enum RibbonVisibility { Visible, Hidden }
 
     public class RibbonForm : XtraForm
     {
@@ -23,7 +23,7 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonControl Ribbon { get => m_ribbon; set { m_ribbon = value; } }
         public RibbonStatusBar StatusBar { get; set; }
 
-        /// <summary>Hidden hides the ribbon; Visible and Auto show it.</summary>
+        /// <summary>Hidden hides the ribbon, Visible shows it.</summary>
         public RibbonVisibility RibbonVisibility
         {
             get => m_ribbon == null || m_ribbon.Visible ? RibbonVisibility.Visible : RibbonVisibility.Hidden;
@@ -36,17 +36,15 @@ namespace DevExpress.XtraBars.Ribbon
         readonly ToolStrip m_top;
         readonly ToolStripDropDownButton m_appButton;
         readonly TabControl m_tabs;
-        bool m_syncing;
+        const string ApplicationButtonText = "Datei";
 
         public RibbonControl()
         {
             Dock = DockStyle.Top;
             Height = 150;
             Manager = new BarManager();
-            ExpandCollapseItem = new BarButtonItem { Caption = "Menüband minimieren" };
-            ExpandCollapseItem.ItemClick += (s, e) => Minimized = !Minimized;
+            ExpandCollapseItem = new BarButtonItem();
             m_tabs = new TabControl { Dock = DockStyle.Fill };
-            m_tabs.SelectedIndexChanged += (s, e) => { if (!m_syncing) SelectedPageChanged?.Invoke(this, EventArgs.Empty); };
             m_top = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
             m_appButton = new ToolStripDropDownButton(ApplicationButtonText) { Available = false, ShowDropDownArrow = false };
             m_top.Items.Add(m_appButton);
@@ -70,8 +68,6 @@ namespace DevExpress.XtraBars.Ribbon
         public int MaxItemId { get => Manager.MaxItemId; set => Manager.MaxItemId = value; }
         public RibbonControlStyle RibbonStyle { get; set; }
         public RibbonStatusBar StatusBar { get; set; }
-        public string ApplicationButtonText { get; set; } = "Datei";
-        public bool ShowApplicationButton { get => m_appButton.Available; set { m_appButton.Available = value; UpdateTopStrip(); } }
 
         /// <summary>The strip above the tabs shows only while it has the application button or quick toolbar items.</summary>
         void UpdateTopStrip() => m_top.Visible = m_appButton.Available || m_quickItems.Count > 0;
@@ -87,30 +83,6 @@ namespace DevExpress.XtraBars.Ribbon
                 UpdateTopStrip();
             }
         }
-
-        /// <summary>A minimized ribbon shows only its tab headers.</summary>
-        public bool Minimized
-        {
-            get => m_minimized;
-            set { m_minimized = value; Height = value ? m_top.Height + m_tabs.ItemSize.Height + 6 : m_fullHeight; }
-        }
-        bool m_minimized;
-        int m_fullHeight = 150;
-
-        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
-        {
-            if (!m_minimized && (specified & BoundsSpecified.Height) != 0) m_fullHeight = height;
-            base.SetBoundsCore(x, y, width, height, specified);
-        }
-
-        public RibbonPage SelectedPage
-        {
-            get => m_tabs.SelectedTab as RibbonPage;
-            set { if (value != null && m_tabs.TabPages.Contains(value)) m_tabs.SelectedTab = value; }
-        }
-
-        public event EventHandler SelectedPageChanged;
-        public event ItemClickEventHandler ItemClick { add => Manager.ItemClick += value; remove => Manager.ItemClick -= value; }
 
         public void BeginInit() => SuspendLayout();
         public void EndInit() { ResumeLayout(); FillQuickToolbar(); }
@@ -133,17 +105,12 @@ namespace DevExpress.XtraBars.Ribbon
         /// <summary>Shows the visible pages as tabs, in the order of Pages.</summary>
         internal void SyncTabs()
         {
-            m_syncing = true;
             var selected = m_tabs.SelectedTab;
             var wanted = Pages.Where(p => p.Visible).Cast<TabPage>().ToList();
-            if (!wanted.SequenceEqual(m_tabs.TabPages.Cast<TabPage>()))
-            {
-                m_tabs.TabPages.Clear();
-                foreach (var p in wanted) m_tabs.TabPages.Add(p);
-                if (selected != null && wanted.Contains(selected)) m_tabs.SelectedTab = selected;
-            }
-            m_syncing = false;
-            if (m_tabs.SelectedTab != selected) SelectedPageChanged?.Invoke(this, EventArgs.Empty);
+            if (wanted.SequenceEqual(m_tabs.TabPages.Cast<TabPage>())) return;
+            m_tabs.TabPages.Clear();
+            foreach (var p in wanted) m_tabs.TabPages.Add(p);
+            if (selected != null && wanted.Contains(selected)) m_tabs.SelectedTab = selected;
         }
     }
 
@@ -154,18 +121,13 @@ namespace DevExpress.XtraBars.Ribbon
         internal RibbonPageCollection(RibbonControl ribbon) { m_ribbon = ribbon; }
         public int Count => m_pages.Count;
         public RibbonPage this[int index] => m_pages[index];
-        public RibbonPage this[string text] => m_pages.FirstOrDefault(p => p.Text == text);
-        public void Add(RibbonPage page) => Insert(m_pages.Count, page);
-        public void Insert(int index, RibbonPage page)
+        public void Add(RibbonPage page)
         {
-            m_pages.Insert(index, page);
+            m_pages.Add(page);
             page.Ribbon = m_ribbon;
             m_ribbon.SyncTabs();
         }
         public void AddRange(RibbonPage[] pages) { foreach (var p in pages) Add(p); }
-        public void Remove(RibbonPage page) { m_pages.Remove(page); page.Ribbon = null; m_ribbon.SyncTabs(); }
-        public bool Contains(RibbonPage page) => m_pages.Contains(page);
-        public int IndexOf(RibbonPage page) => m_pages.IndexOf(page);
         public IEnumerator<RibbonPage> GetEnumerator() => m_pages.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -184,7 +146,7 @@ namespace DevExpress.XtraBars.Ribbon
             Controls.Add(m_flow);
         }
 
-        public RibbonControl Ribbon { get; internal set; }
+        internal RibbonControl Ribbon { get; set; }
         public RibbonPageGroupCollection Groups { get; }
 
         /// <summary>Hiding a page removes its tab.</summary>
@@ -218,21 +180,15 @@ namespace DevExpress.XtraBars.Ribbon
         internal RibbonPageGroupCollection(RibbonPage page, FlowLayoutPanel flow) { m_page = page; m_flow = flow; }
         public int Count => m_groups.Count;
         public RibbonPageGroup this[int index] => m_groups[index];
-        public RibbonPageGroup this[string text] => m_groups.FirstOrDefault(g => g.Text == text);
-        public void Add(RibbonPageGroup group) => Insert(m_groups.Count, group);
-        public void Insert(int index, RibbonPageGroup group)
+        public void Add(RibbonPageGroup group)
         {
-            m_groups.Insert(index, group);
+            m_groups.Add(group);
             group.Page = m_page;
             m_flow.Controls.Add(group);
-            m_flow.Controls.SetChildIndex(group, index);
             group.Fit();
             m_page.FitGroups();
         }
         public void AddRange(RibbonPageGroup[] groups) { foreach (var g in groups) Add(g); }
-        public void Remove(RibbonPageGroup group) { m_groups.Remove(group); m_flow.Controls.Remove(group); group.Page = null; }
-        public bool Contains(RibbonPageGroup group) => m_groups.Contains(group);
-        public int IndexOf(RibbonPageGroup group) => m_groups.IndexOf(group);
         public IEnumerator<RibbonPageGroup> GetEnumerator() => m_groups.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -255,13 +211,11 @@ namespace DevExpress.XtraBars.Ribbon
         }
 
         public BarItemLinkCollection ItemLinks { get; }
-        public RibbonPage Page { get; internal set; }
+        internal RibbonPage Page { get; set; }
 
         /// <summary>Whether the group is shown when its page is (the control's own Visible also depends on the page).</summary>
         public new bool Visible { get => m_visible; set { m_visible = value; base.Visible = value; Page?.FitGroups(); } }
         bool m_visible = true;
-        public bool ShowCaptionButton { get; set; }
-        public bool AllowTextClipping { get; set; }
 
         /// <summary>As wide as its items (or its caption); the page sets the height.</summary>
         internal void Fit()
@@ -287,20 +241,14 @@ namespace DevExpress.XtraBars.Ribbon
     /// <summary>The application button's menu.</summary>
     public class ApplicationMenu : PopupMenu
     {
-        public ApplicationMenu() { }
         public ApplicationMenu(IContainer container) : base(container) { }
         public RibbonControl Ribbon { get; set; }
     }
 
     public class GalleryItem
     {
-        public GalleryItem() { }
-        public GalleryItem(Image image, string caption, string description) { Image = image; Caption = caption; Description = description; }
         public string Caption { get; set; }
-        public string Description { get; set; }
         public object Value { get; set; }
-        public object Tag { get; set; }
-        public Image Image { get; set; }
         public bool Checked { get; set; }
     }
 
@@ -361,7 +309,7 @@ namespace DevExpress.XtraBars
                     if (!string.IsNullOrEmpty(g.Caption)) v.DropDownItems.Add(new ToolStripLabel(g.Caption) { Font = new Font(v.Font, FontStyle.Bold) });
                     foreach (var gi in g.Items)
                     {
-                        var mi = new ToolStripMenuItem(gi.Caption, gi.Image) { Checked = gi.Checked };
+                        var mi = new ToolStripMenuItem(gi.Caption) { Checked = gi.Checked };
                         mi.Click += (o, a) => { Gallery.Click(this, gi); Changed(); };
                         v.DropDownItems.Add(mi);
                     }

@@ -15,18 +15,12 @@ namespace DevExpress.XtraEditors
         readonly Form m_form;
         internal FormIconOptions(Form form) { m_form = form; }
         public Icon Icon { get => m_form.Icon; set { if (value != null) m_form.Icon = value; } }
-        public Svg.SvgImage SvgImage { get; set; }
     }
 
     public class XtraForm : Form
     {
-        public XtraForm()
-        {
-            IconOptions = new FormIconOptions(this);
-            Appearance = AppearanceObject.For(this);
-        }
+        public XtraForm() { IconOptions = new FormIconOptions(this); }
         public FormIconOptions IconOptions { get; }
-        public AppearanceObject Appearance { get; }
     }
 
     public class XtraUserControl : UserControl
@@ -63,7 +57,6 @@ namespace DevExpress.XtraEditors
 
         public AppearanceObject Appearance { get; }
         public object StyleController { get; set; }
-        public bool AllowHtmlString { get; set; }
 
         /// <summary>Horizontal/Default: the label grows with its text; Vertical: it keeps its width and wraps; None: fixed.</summary>
         public LabelAutoSizeMode AutoSizeMode
@@ -97,21 +90,13 @@ namespace DevExpress.XtraEditors
 
     public class HyperlinkLabelControl : LinkLabel
     {
-        public HyperlinkLabelControl() { AutoSize = true; Appearance = AppearanceObject.For(this); }
-        public AppearanceObject Appearance { get; }
+        public HyperlinkLabelControl() { AutoSize = true; }
     }
 
     public class BaseButton : Button { }
 
     public class SimpleButton : BaseButton
     {
-        public SimpleButton()
-        {
-            Appearance = AppearanceObject.For(this);
-            ImageOptions.Changed += (s, e) => { Image = ImageOptions.GetSmall(); TextImageRelation = Image != null ? TextImageRelation.ImageBeforeText : TextImageRelation.Overlay; };
-        }
-        public AppearanceObject Appearance { get; }
-        public ImageOptions ImageOptions { get; } = new ImageOptions();
         public object StyleController { get; set; }
 
         /// <summary>The tool tip shown over the button.</summary>
@@ -142,8 +127,7 @@ namespace DevExpress.XtraEditors
             set
             {
                 m_border = value;
-                base.BorderStyle = value == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None
-                    : value == BorderStyles.Style3D ? System.Windows.Forms.BorderStyle.Fixed3D : System.Windows.Forms.BorderStyle.FixedSingle;
+                base.BorderStyle = value == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle;
             }
         }
 
@@ -155,13 +139,6 @@ namespace DevExpress.XtraEditors
     public class SplitContainerControl : SplitContainer
     {
         int m_position = -1;
-
-        /// <summary>True (the default): the panels stand side by side.</summary>
-        public bool Horizontal
-        {
-            get => Orientation == Orientation.Vertical;
-            set => Orientation = value ? Orientation.Vertical : Orientation.Horizontal;
-        }
 
         public int SplitterPosition
         {

@@ -1,5 +1,5 @@
 // Stand-in for the DevExpress.XtraEditors value editors (TextEdit, ButtonEdit, MemoEdit,
-// ComboBoxEdit, CheckEdit, SpinEdit, DateEdit, RadioGroup, TokenEdit, SearchControl,
+// ComboBoxEdit, CheckEdit, SpinEdit, RadioGroup, TokenEdit, SearchControl,
 // MarqueeProgressBarControl), each on the nearest WinForms control, holding EditValue.
 using System;
 using System.Collections.Generic;
@@ -30,9 +30,9 @@ namespace DevExpress.XtraEditors
                 old.Dispose();
             }
             int x = host.Width - rightGap;
-            foreach (var eb in buttons.Where(b => b.Visible && b.Kind != ButtonPredefines.Combo && b.Kind != ButtonPredefines.DropDown).Reverse())
+            foreach (var eb in buttons.Where(b => b.Kind != ButtonPredefines.Combo).Reverse())
             {
-                var b = new EditorButtonControl { Caption = eb.DisplayText, Tag = eb, Enabled = eb.Enabled, Width = 22, Cursor = Cursors.Default, TabStop = false, BackColor = SystemColors.Control, Padding = Padding.Empty };
+                var b = new EditorButtonControl { Caption = eb.DisplayText, Tag = eb, Width = 22, Cursor = Cursors.Default, TabStop = false, BackColor = SystemColors.Control, Padding = Padding.Empty };
                 b.Height = Math.Max(12, host.ClientSize.Height);
                 x -= b.Width;
                 b.Location = new Point(x, 0);
@@ -87,14 +87,11 @@ namespace DevExpress.XtraEditors
             }
         }
 
-        public object StyleController { get; set; }
-
         public event EventHandler EditValueChanged;
 
         protected virtual void OnEditValueChanged(EventArgs e)
         {
             EditValueChanged?.Invoke(this, e);
-            m_props.RaiseEditValueChanged(this);
         }
 
         protected override void OnTextChanged(EventArgs e)
@@ -156,7 +153,6 @@ namespace DevExpress.XtraEditors
         }
 
         public RepositoryItemComboBox Properties => m_props;
-        public object StyleController { get; set; }
 
         /// <summary>The selected item; when none is selected, the typed text or the value set that is not in the list.</summary>
         [Browsable(false)]
@@ -210,7 +206,6 @@ namespace DevExpress.XtraEditors
             if (Equals(v, m_lastRaised)) return;
             m_lastRaised = v;
             EditValueChanged?.Invoke(this, EventArgs.Empty);
-            m_props.RaiseEditValueChanged(this);
         }
 
         protected override void OnSelectedIndexChanged(EventArgs e)
@@ -244,10 +239,8 @@ namespace DevExpress.XtraEditors
             e.DrawBackground();
             if (e.Index < 0) return;
             var app = new DevExpress.Utils.AppearanceObject { ForeColor = e.ForeColor, Font = e.Font };
-            var args = new ListBoxDrawItemEventArgs(e.Graphics, e.Bounds, e.Index, Items[e.Index], app);
-            m_props.RaiseDrawItem(this, args);
-            if (!args.Handled)
-                TextRenderer.DrawText(e.Graphics, GetItemText(Items[e.Index]), app.Font ?? e.Font, e.Bounds,
+            m_props.RaiseDrawItem(this, new ListBoxDrawItemEventArgs(Items[e.Index], app));
+            TextRenderer.DrawText(e.Graphics, GetItemText(Items[e.Index]), app.Font ?? e.Font, e.Bounds,
                     (e.State & DrawItemState.Selected) != 0 ? e.ForeColor : app.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
             e.DrawFocusRectangle();
         }
@@ -268,7 +261,6 @@ namespace DevExpress.XtraEditors
         }
 
         public RepositoryItemCheckEdit Properties => m_props;
-        public object StyleController { get; set; }
 
         [Browsable(false)]
         public object EditValue { get => Checked; set => Checked = value is bool b ? b : value != null && value != DBNull.Value && Convert.ToBoolean(value); }
@@ -283,7 +275,6 @@ namespace DevExpress.XtraEditors
                 foreach (var other in Parent.Controls.OfType<CheckEdit>())
                     if (other != this && other.m_props.RadioGroupIndex == m_props.RadioGroupIndex) other.Checked = false;
             EditValueChanged?.Invoke(this, e);
-            m_props.RaiseEditValueChanged(this);
         }
 
         protected override void OnClick(EventArgs e)
@@ -315,48 +306,6 @@ namespace DevExpress.XtraEditors
         {
             base.OnValueChanged(e);
             EditValueChanged?.Invoke(this, e);
-            m_props.RaiseEditValueChanged(this);
-        }
-    }
-
-    public class DateEdit : DateTimePicker, IEditValue
-    {
-        readonly RepositoryItemDateEdit m_props;
-        bool m_empty;
-
-        public DateEdit() : this(null) { }
-        internal DateEdit(RepositoryItemDateEdit props)
-        {
-            m_props = props ?? new RepositoryItemDateEdit();
-            m_props.Attach(this);
-            Format = DateTimePickerFormat.Short;
-        }
-
-        public RepositoryItemDateEdit Properties => m_props;
-
-        public DateTime DateTime { get => Value; set => EditValue = value; }
-
-        /// <summary>The date, or null when the editor was cleared.</summary>
-        [Browsable(false)]
-        public object EditValue
-        {
-            get => m_empty ? null : (object)Value;
-            set
-            {
-                m_empty = value == null || value == DBNull.Value;
-                if (!m_empty) Value = value is DateTime d ? d : Convert.ToDateTime(value);
-                EditValueChanged?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        public event EventHandler EditValueChanged;
-
-        protected override void OnValueChanged(EventArgs e)
-        {
-            m_empty = false;
-            base.OnValueChanged(e);
-            EditValueChanged?.Invoke(this, e);
-            m_props.RaiseEditValueChanged(this);
         }
     }
 
@@ -386,7 +335,6 @@ namespace DevExpress.XtraEditors
                 for (int i = 0; i < buttons.Count; i++) buttons[i].Checked = i == value;
                 SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
                 EditValueChanged?.Invoke(this, EventArgs.Empty);
-                m_props.RaiseEditValueChanged(this);
             }
         }
 
@@ -438,7 +386,6 @@ namespace DevExpress.XtraEditors
     /// <summary>A token of a token editor: a value and the text shown for it.</summary>
     public class TokenEditToken
     {
-        public TokenEditToken() { }
         public TokenEditToken(string description, object value) { Description = description; Value = value; }
         public string Description { get; set; }
         public object Value { get; set; }
@@ -512,7 +459,7 @@ namespace DevExpress.XtraEditors
         {
             base.OnItemCheck(ice);
             // ItemCheck comes before the check state changes; the value is reported afterwards.
-            if (!m_building) BeginInvoke((Action)(() => { EditValueChanged?.Invoke(this, EventArgs.Empty); m_props.RaiseEditValueChanged(this); }));
+            if (!m_building) BeginInvoke((Action)(() => EditValueChanged?.Invoke(this, EventArgs.Empty)));
         }
     }
 

@@ -13,10 +13,7 @@ namespace DevExpress.XtraEditors.Controls
 {
     public class ListBoxItem
     {
-        public ListBoxItem() { }
-        public ListBoxItem(object value) { Value = value; }
-        public object Value { get; set; }
-        public object Tag { get; set; }
+        public object Value { get; protected set; }
         public override string ToString() => Value?.ToString() ?? "";
     }
 }
@@ -26,16 +23,9 @@ namespace DevExpress.XtraEditors
     /// <summary>Arguments of the owner-drawn items of a list or combo box: the handler may change the appearance.</summary>
     public class ListBoxDrawItemEventArgs : EventArgs
     {
-        public ListBoxDrawItemEventArgs(Graphics g, Rectangle bounds, int index, object item, AppearanceObject appearance)
-        {
-            Graphics = g; Bounds = bounds; Index = index; Item = item; Appearance = appearance;
-        }
-        public Graphics Graphics { get; }
-        public Rectangle Bounds { get; }
-        public int Index { get; }
+        public ListBoxDrawItemEventArgs(object item, AppearanceObject appearance) { Item = item; Appearance = appearance; }
         public object Item { get; }
         public AppearanceObject Appearance { get; }
-        public bool Handled { get; set; }
     }
     public delegate void ListBoxDrawItemEventHandler(object sender, ListBoxDrawItemEventArgs e);
 
@@ -74,22 +64,12 @@ namespace DevExpress.XtraEditors
 
             public int Count => Inner.Count;
             public CheckedListBoxItem this[int index] => (CheckedListBoxItem)Inner[index];
-            public int Add(CheckedListBoxItem item) => Inner.Add(item, item.CheckState);
-            public int Add(object value) => Add(value as CheckedListBoxItem ?? new CheckedListBoxItem(value));
-            public int Add(object value, bool isChecked) => Add(new CheckedListBoxItem(value, isChecked));
-            public int Add(object value, string description) => Add(new CheckedListBoxItem(value, description));
-            public int Add(object value, CheckState state, bool enabled) => Add(new CheckedListBoxItem(value, null, state) { Enabled = enabled });
-            public void AddRange(object[] values) { foreach (var v in values) Add(v); }
-            public void Clear() => Inner.Clear();
-            public void RemoveAt(int index) => Inner.RemoveAt(index);
-            public void Remove(object value) { int i = IndexOf(value); if (i >= 0) Inner.RemoveAt(i); }
-            public int IndexOf(object value)
+            public int Add(object value, bool isChecked)
             {
-                for (int i = 0; i < Inner.Count; i++)
-                    if (Inner[i] == value || Equals(((CheckedListBoxItem)Inner[i]).Value, value)) return i;
-                return -1;
+                var item = new CheckedListBoxItem(value, isChecked);
+                return Inner.Add(item, item.CheckState);
             }
-            public bool Contains(object value) => IndexOf(value) >= 0;
+            public void Clear() => Inner.Clear();
             public IEnumerator GetEnumerator() => Inner.GetEnumerator();
         }
 
@@ -98,8 +78,6 @@ namespace DevExpress.XtraEditors
             readonly BaseCheckedListBoxControl m_owner;
             internal CheckedItemCollection(BaseCheckedListBoxControl owner) { m_owner = owner; }
             IEnumerable<object> Values => ((CheckedListBox)m_owner).CheckedItems.Cast<CheckedListBoxItem>().Select(i => i.Value);
-            public int Count => ((CheckedListBox)m_owner).CheckedItems.Count;
-            public object this[int index] => Values.ElementAt(index);
             public IEnumerator GetEnumerator() => Values.GetEnumerator();
         }
     }
@@ -109,11 +87,5 @@ namespace DevExpress.XtraEditors
         public CheckedListBoxControl() { CheckOnClick = true; }
     }
 
-    public class ListBoxControl : ListBox
-    {
-        public ListBoxControl() { IntegralHeight = false; }
-
-        public int ItemCount => Items.Count;
-        public object GetItemValue(int index) => Items[index];
-    }
+    public class ListBoxControl : ListBox { }
 }

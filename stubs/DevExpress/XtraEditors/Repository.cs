@@ -17,19 +17,13 @@ namespace DevExpress.XtraEditors.Repository
         bool m_readOnly;
         int m_init;
 
-        public RepositoryItem() { Appearance.Changed += (s, e) => Changed(); }
-
         public string Name { get; set; }
-        public object Tag { get; set; }
         public bool AutoHeight { get; set; } = true;
         public bool ReadOnly { get => m_readOnly; set { m_readOnly = value; Changed(); } }
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
         public FormatInfo EditFormat { get; } = new FormatInfo();
         public string NullText { get; set; } = "";
         public BorderStyles BorderStyle { get; set; }
-
-        public event EventHandler EditValueChanged;
 
         /// <summary>The editors this item's settings are applied to.</summary>
         protected IEnumerable<Control> Editors => m_editors;
@@ -52,14 +46,11 @@ namespace DevExpress.XtraEditors.Repository
         protected virtual void ApplyTo(Control c)
         {
             if (c is TextBoxBase tb) tb.ReadOnly = m_readOnly;
-            Appearance.ApplyTo(c);
             if (BorderStyle == BorderStyles.NoBorder && c is TextBoxBase t) t.BorderStyle = System.Windows.Forms.BorderStyle.None;
         }
 
         /// <summary>Makes a new editor bound to this item (used by bar edit items and grid cells).</summary>
         public virtual Control CreateEditor() { var e = new TextEdit(); Attach(e); return e; }
-
-        internal void RaiseEditValueChanged(object sender) => EditValueChanged?.Invoke(sender, EventArgs.Empty);
 
         public void BeginInit() => m_init++;
         public void EndInit() { if (m_init > 0) m_init--; Changed(); }
@@ -76,7 +67,6 @@ namespace DevExpress.XtraEditors.Repository
         string m_nullValuePrompt;
         public char PasswordChar { get => m_passwordChar; set { m_passwordChar = value; Changed(); } }
         public string NullValuePrompt { get => m_nullValuePrompt; set { m_nullValuePrompt = value; Changed(); } }
-        public int MaxLength { get; set; }
         public MaskProperties Mask { get; } = new MaskProperties();
         public override Control CreateEditor() => new TextEdit(this);
 
@@ -86,7 +76,6 @@ namespace DevExpress.XtraEditors.Repository
             if (c is TextBox tb)
             {
                 if (m_passwordChar != '\0') tb.PasswordChar = m_passwordChar;
-                if (MaxLength > 0) tb.MaxLength = MaxLength;
             }
         }
     }
@@ -130,7 +119,6 @@ namespace DevExpress.XtraEditors.Repository
         public ComboBoxItemCollection Items { get; } = new ComboBoxItemCollection();
         public bool AutoComplete { get => m_autoComplete; set { m_autoComplete = value; Changed(); } }
         public DefaultBoolean AllowNullInput { get; set; }
-        public int DropDownRows { get; set; } = 7;
 
         public event CancelEventHandler QueryPopUp;
         /// <summary>Raised for each list item drawn; a handler that sets the appearance colours the item.</summary>
@@ -159,19 +147,18 @@ namespace DevExpress.XtraEditors.Repository
         }
     }
 
+    /// <summary>Date editor settings; in a grid cell the date is edited with a date picker.</summary>
     public class RepositoryItemDateEdit : RepositoryItemButtonEdit
     {
         protected override ButtonPredefines DefaultButtonKind => ButtonPredefines.Combo;
-        public override Control CreateEditor() => new DateEdit(this);
     }
 
     public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
     {
-        bool m_float = true; decimal m_min, m_max, m_inc = 1;
+        bool m_float = true; decimal m_min, m_max;
         public bool IsFloatValue { get => m_float; set { m_float = value; Changed(); } }
         public decimal MinValue { get => m_min; set { m_min = value; Changed(); } }
         public decimal MaxValue { get => m_max; set { m_max = value; Changed(); } }
-        public decimal Increment { get => m_inc; set { m_inc = value; Changed(); } }
         public override Control CreateEditor() => new SpinEdit(this);
 
         protected override void ApplyTo(Control c)
@@ -183,7 +170,6 @@ namespace DevExpress.XtraEditors.Repository
                 n.Minimum = m_min == 0 && m_max == 0 ? decimal.MinValue : m_min;
                 n.Maximum = m_min == 0 && m_max == 0 ? decimal.MaxValue : m_max;
                 n.DecimalPlaces = m_float ? 2 : 0;
-                n.Increment = m_inc;
             }
         }
     }
@@ -227,9 +213,7 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemProgressBar : RepositoryItem
     {
-        public int Minimum { get; set; }
-        public int Maximum { get; set; } = 100;
-        public override Control CreateEditor() => new ProgressBar { Minimum = Minimum, Maximum = Maximum };
+        public override Control CreateEditor() => new ProgressBar();
     }
 
     public class RepositoryItemMarqueeProgressBar : RepositoryItem
@@ -269,7 +253,7 @@ namespace DevExpress.XtraEditors.Repository
         public RepositoryItemTokenEdit() { Tokens.Changed += (s, e) => Changed(); }
         public TokenEditTokenCollection Tokens { get; } = new TokenEditTokenCollection();
         public TokenEditMode EditMode { get; set; }
-        public char[] Separators { get; } = { ',', ';' };
+        internal char[] Separators { get; } = { ',', ';' };
         public override Control CreateEditor() => new TokenEdit(this);
 
         protected override void ApplyTo(Control c)

@@ -19,18 +19,16 @@ namespace DevExpress.XtraGrid.Columns
 {
     using DevExpress.Data;
 
-    public enum FixedStyle { None, Left, Right }
+    public enum FixedStyle { None, Left }
 
     public class OptionsColumn
     {
         internal Action Changed;
-        bool m_allowEdit = true, m_readOnly;
+        bool m_allowEdit = true;
         DefaultBoolean m_allowSort = DefaultBoolean.Default;
         public bool AllowEdit { get => m_allowEdit; set { m_allowEdit = value; Changed?.Invoke(); } }
         public DefaultBoolean AllowSort { get => m_allowSort; set { m_allowSort = value; Changed?.Invoke(); } }
-        public bool ReadOnly { get => m_readOnly; set { m_readOnly = value; Changed?.Invoke(); } }
         public bool FixedWidth { get; set; }
-        public bool AllowSize { get; set; } = true;
     }
 
     public class GridColumn
@@ -47,8 +45,7 @@ namespace DevExpress.XtraGrid.Columns
         }
 
         public string Name { get; set; }
-        public object Tag { get; set; }
-        public ColumnView View { get; internal set; }
+        internal ColumnView View { get; set; }
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
 
@@ -56,8 +53,6 @@ namespace DevExpress.XtraGrid.Columns
 
         /// <summary>The header text; without one, the field name split into words.</summary>
         public string Caption { get => m_caption ?? SplitWords(m_fieldName); set { m_caption = value; View?.OnColumnChanged(this); } }
-
-        public string GetCaption() => Caption;
 
         /// <summary>Position among the visible columns; -1 hides the column.</summary>
         public int VisibleIndex
@@ -118,7 +113,6 @@ namespace DevExpress.XtraGrid.Columns
         public GridColumn this[int index] => m_columns[index];
         /// <summary>The column of the field, or null.</summary>
         public GridColumn this[string fieldName] => m_columns.FirstOrDefault(c => c.FieldName == fieldName) ?? m_columns.FirstOrDefault(c => c.Name == fieldName);
-        public GridColumn ColumnByFieldName(string fieldName) => this[fieldName];
 
         public void Add(GridColumn column)
         {
@@ -133,12 +127,6 @@ namespace DevExpress.XtraGrid.Columns
             return c;
         }
         public void AddRange(GridColumn[] columns) { foreach (var c in columns) { c.View = m_view; m_columns.Add(c); } m_view.OnColumnsChanged(); }
-        public GridColumn AddField(string fieldName)
-        {
-            var c = new GridColumn { FieldName = fieldName };
-            Add(c);
-            return c;
-        }
         public GridColumn AddVisible(string fieldName) => AddVisible(fieldName, null);
         public GridColumn AddVisible(string fieldName, string caption)
         {
@@ -146,9 +134,7 @@ namespace DevExpress.XtraGrid.Columns
             Add(c);
             return c;
         }
-        public void Remove(GridColumn column) { if (m_columns.Remove(column)) { column.View = null; m_view.OnColumnsChanged(); } }
         public void Clear() { foreach (var c in m_columns) c.View = null; m_columns.Clear(); m_view.OnColumnsChanged(); }
-        public int IndexOf(GridColumn column) => m_columns.IndexOf(column);
         public IEnumerator<GridColumn> GetEnumerator() => m_columns.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -20,8 +20,8 @@ namespace DevExpress.XtraGrid
 {
     public class GridControl : DataGridView
     {
-        public const int InvalidRowHandle = int.MinValue;
-        public const int NewItemRowHandle = int.MinValue + 1;
+        internal const int InvalidRowHandle = int.MinValue;
+        internal const int NewItemRowHandle = int.MinValue + 1;
 
         object m_source;
         BaseView m_mainView;
@@ -47,8 +47,6 @@ namespace DevExpress.XtraGrid
             set { m_source = value; (m_mainView as ColumnView)?.Bind(); }
         }
 
-        public new string DataMember { get; set; }
-
         public BaseView MainView
         {
             get => m_mainView;
@@ -64,17 +62,10 @@ namespace DevExpress.XtraGrid
             }
         }
 
-        public BaseView DefaultView => m_mainView;
-        public BaseView FocusedView => m_mainView;
         public ViewCollection ViewCollection { get; } = new ViewCollection();
         public List<RepositoryItem> RepositoryItems { get; } = new List<RepositoryItem>();
 
-        /// <summary>Reads the rows of the data source again (for lists changed in place).</summary>
-        public void RefreshDataSource() => (m_mainView as ColumnView)?.Bind();
-
         internal void SetBoundSource(object source) => base.DataSource = source;
-
-        public void ForceInitialize() => (m_mainView as ColumnView)?.Bind();
     }
 
     public class ViewCollection : List<BaseView>
@@ -163,21 +154,10 @@ namespace DevExpress.XtraGrid
 
 namespace DevExpress.XtraGrid.Views.Base
 {
-    public class FocusedRowChangedEventArgs : EventArgs
-    {
-        public FocusedRowChangedEventArgs(int prevFocusedRowHandle, int focusedRowHandle) { PrevFocusedRowHandle = prevFocusedRowHandle; FocusedRowHandle = focusedRowHandle; }
-        public int PrevFocusedRowHandle { get; }
-        public int FocusedRowHandle { get; }
-    }
+    public class FocusedRowChangedEventArgs : EventArgs { }
     public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
 
-    public class CellValueChangedEventArgs : EventArgs
-    {
-        public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value) { RowHandle = rowHandle; Column = column; Value = value; }
-        public int RowHandle { get; }
-        public GridColumn Column { get; }
-        public object Value { get; }
-    }
+    public class CellValueChangedEventArgs : EventArgs { }
     public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
 
     public class ColumnViewOptionsBehavior
@@ -188,8 +168,6 @@ namespace DevExpress.XtraGrid.Views.Base
         public bool Editable { get => m_editable; set { m_editable = value; Changed?.Invoke(); } }
         public DefaultBoolean AllowAddRows { get => m_add; set { m_add = value; Changed?.Invoke(); } }
         public DefaultBoolean AllowDeleteRows { get => m_delete; set { m_delete = value; Changed?.Invoke(); } }
-        public bool ReadOnly { get => !m_editable; set => Editable = !value; }
-        public bool PopulateServiceColumns { get; set; }
     }
 
     public class ColumnViewOptionsSelection
@@ -198,15 +176,12 @@ namespace DevExpress.XtraGrid.Views.Base
         bool m_multi;
         public bool MultiSelect { get => m_multi; set { m_multi = value; Changed?.Invoke(); } }
         public bool EnableAppearanceFocusedCell { get; set; } = true;
-        public bool EnableAppearanceFocusedRow { get; set; } = true;
     }
 
     public class ColumnViewOptionsCustomization
     {
         public bool AllowGroup { get; set; } = true;
         public bool AllowFilter { get; set; } = true;
-        public bool AllowSort { get; set; } = true;
-        public bool AllowColumnMoving { get; set; } = true;
     }
 
     public abstract class BaseView : Component, ISupportInitialize
@@ -227,11 +202,7 @@ namespace DevExpress.XtraGrid.Views.Base
         }
 
         public event EventHandler DoubleClick;
-        public event EventHandler Click;
-        public event KeyEventHandler KeyDown;
         internal void RaiseDoubleClick(EventArgs e) => DoubleClick?.Invoke(this, e);
-        internal void RaiseClick(EventArgs e) => Click?.Invoke(this, e);
-        internal void RaiseKeyDown(KeyEventArgs e) => KeyDown?.Invoke(this, e);
 
         protected abstract void Attach(GridControl grid);
         protected abstract void Detach(GridControl grid);
@@ -276,8 +247,6 @@ namespace DevExpress.XtraGrid.Views.Base
             g.ColumnWidthChanged += OnColumnWidthChanged;
             g.Sorted += OnSorted;
             g.DoubleClick += OnDoubleClick;
-            g.Click += OnClick;
-            g.KeyDown += OnKeyDown;
             g.CellFormatting += OnCellFormatting;
             g.MouseUp += OnMouseUp;
             ApplyOptions();
@@ -292,15 +261,11 @@ namespace DevExpress.XtraGrid.Views.Base
             g.ColumnWidthChanged -= OnColumnWidthChanged;
             g.Sorted -= OnSorted;
             g.DoubleClick -= OnDoubleClick;
-            g.Click -= OnClick;
-            g.KeyDown -= OnKeyDown;
             g.CellFormatting -= OnCellFormatting;
             g.MouseUp -= OnMouseUp;
         }
 
         void OnDoubleClick(object s, EventArgs e) => RaiseDoubleClick(e);
-        void OnClick(object s, EventArgs e) => RaiseClick(e);
-        void OnKeyDown(object s, KeyEventArgs e) => RaiseKeyDown(e);
         void OnSelectionChanged(object s, EventArgs e) { if (!m_binding) SelectionChanged?.Invoke(this, e); }
         void OnSorted(object s, EventArgs e)
         {
@@ -318,16 +283,14 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             int now = FocusedRowHandle;
             if (now == m_lastFocused) return;
-            int prev = m_lastFocused;
             m_lastFocused = now;
-            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(prev, now));
+            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs());
         }
 
         void OnCellValueChanged(object s, DataGridViewCellEventArgs e)
         {
             if (m_binding || e.RowIndex < 0 || e.ColumnIndex < 0) return;
-            var col = Grid.Columns[e.ColumnIndex].Tag as GridColumn;
-            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(e.RowIndex, col, Grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value));
+            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs());
         }
 
         void OnCellFormatting(object s, DataGridViewCellFormattingEventArgs e)
@@ -416,7 +379,7 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             dc.HeaderText = c.Caption;
             dc.Visible = c.Visible;
-            dc.ReadOnly = !c.OptionsColumn.AllowEdit || c.OptionsColumn.ReadOnly;
+            dc.ReadOnly = !c.OptionsColumn.AllowEdit;
             dc.SortMode = c.OptionsColumn.AllowSort != DefaultBoolean.False ? DataGridViewColumnSortMode.Automatic : DataGridViewColumnSortMode.NotSortable;
             dc.Frozen = c.Fixed == FixedStyle.Left;
             dc.MinimumWidth = Math.Max(2, c.MinWidth);
@@ -457,9 +420,8 @@ namespace DevExpress.XtraGrid.Views.Base
 
         /// <summary>The number of data rows shown (the new item row not counted).</summary>
         public int RowCount => Grid == null ? 0 : Grid.Rows.Count - (NewRowIndex >= 0 ? 1 : 0);
-        public int DataRowCount => RowCount;
 
-        public bool IsValidRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < RowCount;
+        internal bool IsValidRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < RowCount;
 
         public int FocusedRowHandle
         {
@@ -484,8 +446,6 @@ namespace DevExpress.XtraGrid.Views.Base
         /// <summary>The row object (a DataRowView for tables).</summary>
         public object GetRow(int rowHandle) => IsValidRowHandle(rowHandle) ? Grid.Rows[rowHandle].DataBoundItem : null;
         public object GetFocusedRow() => GetRow(FocusedRowHandle);
-        public DataRow GetDataRow(int rowHandle) => (GetRow(rowHandle) as DataRowView)?.Row;
-        public DataRow GetFocusedDataRow() => GetDataRow(FocusedRowHandle);
 
         public object GetRowCellValue(int rowHandle, GridColumn column) => GetRowCellValue(rowHandle, column?.FieldName);
         public object GetRowCellValue(int rowHandle, string fieldName)
@@ -494,18 +454,16 @@ namespace DevExpress.XtraGrid.Views.Base
             if (row == null || string.IsNullOrEmpty(fieldName)) return null;
             return TypeDescriptor.GetProperties(row).Find(fieldName, true)?.GetValue(row);
         }
-        public object GetFocusedRowCellValue(string fieldName) => GetRowCellValue(FocusedRowHandle, fieldName);
-        public object GetFocusedRowCellValue(GridColumn column) => GetRowCellValue(FocusedRowHandle, column);
 
-        public void SetRowCellValue(int rowHandle, string fieldName, object value) => SetRowCellValue(rowHandle, Columns[fieldName] ?? new GridColumn { FieldName = fieldName }, value);
-        public void SetRowCellValue(int rowHandle, GridColumn column, object value)
+        /// <summary>Writes a field of a row, as an edit in the cell would.</summary>
+        public void SetRowCellValue(int rowHandle, string fieldName, object value)
         {
             var row = GetRow(rowHandle);
-            var pd = row == null ? null : TypeDescriptor.GetProperties(row).Find(column.FieldName, true);
+            var pd = row == null ? null : TypeDescriptor.GetProperties(row).Find(fieldName, true);
             if (pd == null) return;
             pd.SetValue(row, value);
             Grid.InvalidateRow(rowHandle);
-            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, column, value));
+            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs());
         }
 
         public void SelectRow(int rowHandle)
@@ -514,14 +472,7 @@ namespace DevExpress.XtraGrid.Views.Base
             if (Grid.SelectionMode == DataGridViewSelectionMode.FullRowSelect) Grid.Rows[rowHandle].Selected = true;
             else foreach (DataGridViewCell c in Grid.Rows[rowHandle].Cells) c.Selected = true;
         }
-        public void UnselectRow(int rowHandle)
-        {
-            if (!IsValidRowHandle(rowHandle)) return;
-            Grid.Rows[rowHandle].Selected = false;
-            foreach (DataGridViewCell c in Grid.Rows[rowHandle].Cells) c.Selected = false;
-        }
         public void ClearSelection() => Grid?.ClearSelection();
-        public void SelectAll() => Grid?.SelectAll();
         public bool IsRowSelected(int rowHandle) => IsValidRowHandle(rowHandle) && (Grid.Rows[rowHandle].Selected || Grid.Rows[rowHandle].Cells.Cast<DataGridViewCell>().Any(c => c.Selected));
 
         /// <summary>The selected rows in shown order; without a selection, the focused row.</summary>
@@ -532,7 +483,6 @@ namespace DevExpress.XtraGrid.Views.Base
             if (rows.Length == 0 && IsValidRowHandle(FocusedRowHandle)) rows = new[] { FocusedRowHandle };
             return rows;
         }
-        public int SelectedRowsCount => GetSelectedRows().Length;
 
         /// <summary>Ends the cell edit and writes the value to the row.</summary>
         public bool PostEditor()
@@ -541,7 +491,6 @@ namespace DevExpress.XtraGrid.Views.Base
             return Grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
         }
         public void CloseEditor() => Grid?.EndEdit();
-        public void ShowEditor() => Grid?.BeginEdit(true);
 
         /// <summary>Ends the edit of the current row, so that a DataTable gets the row's changes.</summary>
         public bool UpdateCurrentRow()
@@ -559,10 +508,6 @@ namespace DevExpress.XtraGrid.Views.Base
             if (Grid?.DataSource != null && Grid.BindingContext?[Grid.DataSource] is CurrencyManager cm) cm.Refresh();
             Grid?.Invalidate();
         }
-        public void RefreshRow(int rowHandle) { if (IsValidRowHandle(rowHandle)) Grid.InvalidateRow(rowHandle); }
-
-        public void BeginUpdate() => Grid?.SuspendLayout();
-        public void EndUpdate() => Grid?.ResumeLayout();
 
         /// <summary>Widths that fit the shown contents.</summary>
         public void BestFitColumns()
@@ -585,16 +530,10 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 {
     public class GridHitInfo
     {
-        internal GridHitInfo(int rowHandle, GridColumn column, bool inColumnHeader)
-        {
-            RowHandle = rowHandle; Column = column; InColumn = inColumnHeader;
-        }
+        internal GridHitInfo(int rowHandle, bool inColumnHeader) { RowHandle = rowHandle; InColumn = inColumnHeader; }
         public int RowHandle { get; }
-        public GridColumn Column { get; }
         public bool InRow => RowHandle >= 0;
-        public bool InRowCell => InRow && Column != null;
-        public bool InColumn { get; }
-        public bool InDataRow => InRow;
+        internal bool InColumn { get; }
     }
 }
 
@@ -602,19 +541,18 @@ namespace DevExpress.XtraGrid.Views.Grid
 {
     using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 
-    public enum NewItemRowPosition { None, Top, Bottom }
-    public enum GridMultiSelectMode { RowSelect, CellSelect, CheckBoxRowSelect }
-    public enum GridMenuType { Column, Group, Summary, User, Row, AutoFilter }
+    public enum NewItemRowPosition { None, Bottom }
+    public enum GridMultiSelectMode { RowSelect }
+    public enum GridMenuType { Column, User, Row }
 
     public class GridOptionsView
     {
         internal Action Changed;
-        bool m_indicator = true, m_columns = true, m_autoWidth = true;
+        bool m_indicator = true, m_autoWidth = true;
         NewItemRowPosition m_newRow;
         public bool ShowGroupPanel { get; set; } = true;
         public bool ShowAutoFilterRow { get; set; }
         public bool ShowIndicator { get => m_indicator; set { m_indicator = value; Changed?.Invoke(); } }
-        public bool ShowColumnHeaders { get => m_columns; set { m_columns = value; Changed?.Invoke(); } }
         public bool ColumnAutoWidth { get => m_autoWidth; set { m_autoWidth = value; Changed?.Invoke(); } }
         public NewItemRowPosition NewItemRowPosition { get => m_newRow; set { m_newRow = value; Changed?.Invoke(); } }
     }
@@ -626,7 +564,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public class CustomRowCellEditEventArgs : EventArgs
     {
-        public CustomRowCellEditEventArgs(int rowHandle, GridColumn column, RepositoryItem item) { RowHandle = rowHandle; Column = column; RepositoryItem = item; }
+        internal CustomRowCellEditEventArgs(int rowHandle, GridColumn column, RepositoryItem item) { RowHandle = rowHandle; Column = column; RepositoryItem = item; }
         public int RowHandle { get; }
         public GridColumn Column { get; }
         public RepositoryItem RepositoryItem { get; set; }
@@ -635,11 +573,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public class PopupMenuShowingEventArgs : EventArgs
     {
-        public PopupMenuShowingEventArgs(GridMenuType menuType, GridHitInfo hitInfo, Point point) { MenuType = menuType; HitInfo = hitInfo; Point = point; }
+        internal PopupMenuShowingEventArgs(GridMenuType menuType, GridHitInfo hitInfo, Point point) { MenuType = menuType; HitInfo = hitInfo; Point = point; }
         public GridMenuType MenuType { get; }
         public GridHitInfo HitInfo { get; }
         public Point Point { get; }
-        public bool Allow { get; set; } = true;
     }
     public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
 
@@ -661,7 +598,6 @@ namespace DevExpress.XtraGrid.Views.Grid
             var g = GridControl;
             if (g == null || OptionsView == null) return;
             g.RowHeadersVisible = OptionsView.ShowIndicator;
-            g.ColumnHeadersVisible = OptionsView.ShowColumnHeaders;
             g.AutoSizeColumnsMode = OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
             g.AllowUserToAddRows = OptionsBehavior.Editable && OptionsView.NewItemRowPosition != NewItemRowPosition.None && OptionsBehavior.AllowAddRows != DefaultBoolean.False;
         }
@@ -676,14 +612,11 @@ namespace DevExpress.XtraGrid.Views.Grid
             return e.RepositoryItem;
         }
 
-        public GridHitInfo CalcHitInfo(Point clientPoint)
+        GridHitInfo CalcHitInfo(Point clientPoint)
         {
-            var g = GridControl;
-            if (g == null) return new GridHitInfo(GridControl.InvalidRowHandle, null, false);
-            var h = g.HitTest(clientPoint.X, clientPoint.Y);
+            var h = GridControl.HitTest(clientPoint.X, clientPoint.Y);
             int row = h.RowIndex >= 0 && h.RowIndex < RowCount ? h.RowIndex : GridControl.InvalidRowHandle;
-            var col = h.ColumnIndex >= 0 ? g.Columns[h.ColumnIndex].Tag as GridColumn : null;
-            return new GridHitInfo(row, col, h.Type == DataGridViewHitTestType.ColumnHeader);
+            return new GridHitInfo(row, h.Type == DataGridViewHitTestType.ColumnHeader);
         }
 
         /// <summary>A right click raises PopupMenuShowing with the row under the mouse.</summary>

@@ -14,22 +14,22 @@ using DevExpress.XtraLayout.Utils;
 
 namespace DevExpress.XtraLayout.Utils
 {
-    public enum LayoutVisibility { Always, Never, OnlyInCustomization, OnlyInRuntime }
+    public enum LayoutVisibility { Always, Never }
 
     public struct Padding
     {
-        public Padding(int all) : this(all, all, all, all) { }
+        internal Padding(int all) : this(all, all, all, all) { }
         public Padding(int left, int right, int top, int bottom) { Left = left; Right = right; Top = top; Bottom = bottom; }
-        public int Left { get; set; }
-        public int Right { get; set; }
-        public int Top { get; set; }
-        public int Bottom { get; set; }
+        internal int Left { get; }
+        internal int Right { get; }
+        internal int Top { get; }
+        internal int Bottom { get; }
     }
 }
 
 namespace DevExpress.XtraLayout
 {
-    public enum SizeConstraintsType { Default, SupportHorzAlignment, Custom }
+    public enum SizeConstraintsType { Default, Custom }
 
     public class OptionsCustomizationForm
     {
@@ -48,12 +48,11 @@ namespace DevExpress.XtraLayout
         public bool TextVisible { get; set; } = true;
         public Locations TextLocation { get; set; }
         public Size TextSize { get; set; }
-        public object Tag { get; set; }
         public Utils.Padding Padding { get; set; } = new Utils.Padding(2);
         public Size MaxSize { get; set; }
         public Size MinSize { get; set; }
         public SizeConstraintsType SizeConstraintsType { get; set; }
-        public LayoutControlGroup Parent { get; internal set; }
+        internal LayoutControlGroup Parent { get; set; }
 
         public Point Location { get => m_location; set { m_location = value; Relayout(); } }
         public Size Size { get => m_size; set { m_size = value; Relayout(); } }
@@ -67,7 +66,7 @@ namespace DevExpress.XtraLayout
             set { m_visibility = value; Relayout(); }
         }
 
-        internal bool IsVisible => m_visibility != LayoutVisibility.Never && m_visibility != LayoutVisibility.OnlyInCustomization;
+        internal bool IsVisible => m_visibility != LayoutVisibility.Never;
 
         /// <summary>The width shown; setting it resizes the item and moves the items right of it.</summary>
         public int Width
@@ -89,8 +88,6 @@ namespace DevExpress.XtraLayout
             }
         }
 
-        public int Height => Bounds.Height > 0 ? Bounds.Height : m_size.Height;
-
         internal virtual LayoutControl Owner => Parent?.Owner;
         protected void Relayout() => Owner?.PerformLayout();
 
@@ -101,9 +98,6 @@ namespace DevExpress.XtraLayout
     public class LayoutControlItem : BaseLayoutItem
     {
         Control m_control;
-
-        public LayoutControlItem() { }
-        public LayoutControlItem(LayoutControl layoutControl, Control control) { Control = control; layoutControl?.Root.Items.Add(this); }
 
         public Control Control
         {
@@ -119,8 +113,6 @@ namespace DevExpress.XtraLayout
         }
     }
 
-    public class EmptySpaceItem : BaseLayoutItem { }
-
     public class SplitterItem : BaseLayoutItem
     {
         internal bool IsVertical => Size.Height >= Size.Width;
@@ -130,8 +122,11 @@ namespace DevExpress.XtraLayout
     {
         readonly LayoutControlGroup m_group;
         internal LayoutGroupItemCollection(LayoutControlGroup group) { m_group = group; }
-        public new void Add(BaseLayoutItem item) { base.Add(item); item.Parent = m_group; m_group.Owner?.PerformLayout(); }
-        public void AddRange(BaseLayoutItem[] items) { foreach (var i in items) Add(i); }
+        public void AddRange(BaseLayoutItem[] items)
+        {
+            foreach (var i in items) { Add(i); i.Parent = m_group; }
+            m_group.Owner?.PerformLayout();
+        }
     }
 
     public class LayoutControlGroup : BaseLayoutItem
@@ -147,12 +142,6 @@ namespace DevExpress.XtraLayout
         public bool GroupBordersVisible { get; set; } = true;
         internal override LayoutControl Owner => m_owner ?? base.Owner;
         internal void SetOwner(LayoutControl owner) => m_owner = owner;
-        public LayoutControlItem AddItem(string text, Control control)
-        {
-            var item = new LayoutControlItem { Text = text, Control = control, TextVisible = !string.IsNullOrEmpty(text) };
-            Items.Add(item);
-            return item;
-        }
     }
 
     public class LayoutControl : Panel, ISupportInitialize

@@ -12,8 +12,8 @@ using DevExpress.Utils;
 
 namespace DevExpress.XtraNavBar
 {
-    public enum NavBarViewKind { Default, ExplorerBar, SideBar, NavigationPane, Skin }
-    public enum NavBarGroupStyle { Default, SmallIconsText, LargeIconsText, SmallIconsList, LargeIconsList, ControlContainer }
+    public enum NavBarViewKind { Default, ExplorerBar, NavigationPane }
+    public enum NavBarGroupStyle { Default, ControlContainer }
 
     public class NavBarGroupEventArgs : EventArgs
     {
@@ -24,10 +24,9 @@ namespace DevExpress.XtraNavBar
 
     public class NavBarHitInfo
     {
-        internal NavBarHitInfo(NavBarGroup group, bool inCaption) { Group = group; InGroupCaption = inCaption; }
+        internal NavBarHitInfo(NavBarGroup group) { Group = group; }
         public NavBarGroup Group { get; }
         public bool InGroup => Group != null;
-        public bool InGroupCaption { get; }
     }
 
     public class OptionsNavPane
@@ -47,7 +46,6 @@ namespace DevExpress.XtraNavBar
         bool m_visible = true;
 
         public NavBarGroup() { ImageOptions.Changed += (s, e) => NavBar?.UpdateHeader(this); }
-        public NavBarGroup(string caption) : this() { m_caption = caption; }
 
         public string Caption { get => m_caption; set { m_caption = value ?? ""; NavBar?.UpdateHeader(this); } }
         public string Name { get; set; }
@@ -57,7 +55,7 @@ namespace DevExpress.XtraNavBar
         public NavBarGroupStyle GroupStyle { get; set; }
         public ImageOptions ImageOptions { get; } = new ImageOptions();
         public NavBarGroupControlContainer ControlContainer { get; set; }
-        public NavBarControl NavBar { get; internal set; }
+        internal NavBarControl NavBar { get; set; }
 
         public bool Visible
         {
@@ -72,7 +70,6 @@ namespace DevExpress.XtraNavBar
         readonly List<NavBarGroup> m_groups = new List<NavBarGroup>();
         internal NavBarGroupCollection(NavBarControl owner) { m_owner = owner; }
         public int Count => m_groups.Count;
-        public NavBarGroup this[int index] => m_groups[index];
         public NavBarGroup Add(NavBarGroup group)
         {
             m_groups.Add(group);
@@ -80,7 +77,6 @@ namespace DevExpress.XtraNavBar
             m_owner.OnGroupsChanged();
             return group;
         }
-        public NavBarGroup Add() => Add(new NavBarGroup());
         public void AddRange(NavBarGroup[] groups) { foreach (var g in groups) Add(g); }
         public void Remove(NavBarGroup group)
         {
@@ -89,7 +85,7 @@ namespace DevExpress.XtraNavBar
             m_owner.OnGroupsChanged();
         }
         public int IndexOf(NavBarGroup group) => m_groups.IndexOf(group);
-        public bool Contains(NavBarGroup group) => m_groups.Contains(group);
+        internal bool Contains(NavBarGroup group) => m_groups.Contains(group);
         public IEnumerator<NavBarGroup> GetEnumerator() => m_groups.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -115,7 +111,6 @@ namespace DevExpress.XtraNavBar
         public NavBarViewKind PaintStyleKind { get; set; }
         public ViewInfo.BaseViewInfoRegistrator View { get; set; }
         public object SmallImages { get; set; }
-        public object LargeImages { get; set; }
 
         /// <summary>With captions hidden only the active group's container shows.</summary>
         public bool HideGroupCaptions { get => m_hideCaptions; set { m_hideCaptions = value; PerformLayout(); } }
@@ -133,21 +128,19 @@ namespace DevExpress.XtraNavBar
                 if (value != null) value.Expanded = true;
                 PerformLayout();
                 if (m_init == 0) ActiveGroupChanged?.Invoke(this, new NavBarGroupEventArgs(value));
-                if (value != null) GroupExpanded?.Invoke(this, new NavBarGroupEventArgs(value));
             }
         }
 
         public event NavBarGroupEventHandler ActiveGroupChanged;
         public event NavBarGroupEventHandler GroupCollapsed;
-        public event NavBarGroupEventHandler GroupExpanded;
 
         public NavBarHitInfo CalcHitInfo(Point clientPoint)
         {
             foreach (var kv in m_headers)
-                if (kv.Value.Visible && kv.Value.Bounds.Contains(clientPoint)) return new NavBarHitInfo(kv.Key, true);
+                if (kv.Value.Visible && kv.Value.Bounds.Contains(clientPoint)) return new NavBarHitInfo(kv.Key);
             var c = m_active?.ControlContainer;
-            if (c != null && c.Visible && c.Bounds.Contains(clientPoint)) return new NavBarHitInfo(m_active, false);
-            return new NavBarHitInfo(null, false);
+            if (c != null && c.Visible && c.Bounds.Contains(clientPoint)) return new NavBarHitInfo(m_active);
+            return new NavBarHitInfo(null);
         }
 
         public void BeginInit() => m_init++;

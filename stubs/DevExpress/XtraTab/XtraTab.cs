@@ -7,25 +7,19 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraTab
 {
-    public enum ClosePageButtonShowMode { Default, InActiveTabPageHeader, InAllTabPageHeaders, InActiveTabPageAndTabControlHeader, InAllTabPagesAndTabControlHeader, InTabControlHeader }
+    public enum ClosePageButtonShowMode { Default, InAllTabPageHeaders }
 
     public class TabPageChangedEventArgs : EventArgs
     {
-        public TabPageChangedEventArgs(XtraTabPage prevPage, XtraTabPage page) { PrevPage = prevPage; Page = page; }
-        public XtraTabPage PrevPage { get; }
+        internal TabPageChangedEventArgs(XtraTabPage page) { Page = page; }
         public XtraTabPage Page { get; }
     }
     public delegate void TabPageChangedEventHandler(object sender, TabPageChangedEventArgs e);
 
-    public class XtraTabPage : TabPage
-    {
-        public XtraTabPage() { }
-        public XtraTabPage(string text) : base(text) { }
-    }
+    public class XtraTabPage : TabPage { }
 
     public class XtraTabControl : TabControl
     {
-        XtraTabPage m_previous;
         ClosePageButtonShowMode m_closeMode;
 
         public XtraTabPage SelectedTabPage { get => SelectedTab as XtraTabPage; set => SelectedTab = value; }
@@ -37,8 +31,7 @@ namespace DevExpress.XtraTab
             set
             {
                 m_closeMode = value;
-                bool draw = value == ClosePageButtonShowMode.InAllTabPageHeaders || value == ClosePageButtonShowMode.InActiveTabPageHeader
-                    || value == ClosePageButtonShowMode.InActiveTabPageAndTabControlHeader || value == ClosePageButtonShowMode.InAllTabPagesAndTabControlHeader;
+                bool draw = value == ClosePageButtonShowMode.InAllTabPageHeaders;
                 DrawMode = draw ? TabDrawMode.OwnerDrawFixed : TabDrawMode.Normal;
                 Padding = draw ? new Point(16, 3) : new Point(6, 3);
             }
@@ -47,20 +40,11 @@ namespace DevExpress.XtraTab
         public event TabPageChangedEventHandler SelectedPageChanged;
         public event EventHandler CloseButtonClick;
 
-        protected override void OnDeselecting(TabControlCancelEventArgs e)
-        {
-            base.OnDeselecting(e);
-            m_previous = e.TabPage as XtraTabPage;
-        }
-
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             base.OnSelectedIndexChanged(e);
-            var page = SelectedTabPage;
-            SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(m_previous, page));
+            SelectedPageChanged?.Invoke(this, new TabPageChangedEventArgs(SelectedTabPage));
         }
-
-        bool HasCloseButton(int index) => m_closeMode == ClosePageButtonShowMode.InAllTabPageHeaders || m_closeMode == ClosePageButtonShowMode.InAllTabPagesAndTabControlHeader || index == SelectedIndex;
 
         Rectangle CloseRect(int index)
         {
@@ -73,7 +57,7 @@ namespace DevExpress.XtraTab
             base.OnDrawItem(e);
             var r = GetTabRect(e.Index);
             TextRenderer.DrawText(e.Graphics, TabPages[e.Index].Text, Font, new Rectangle(r.X + 4, r.Y, r.Width - 20, r.Height), ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
-            if (HasCloseButton(e.Index)) TextRenderer.DrawText(e.Graphics, "×", Font, CloseRect(e.Index), ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(e.Graphics, "×", Font, CloseRect(e.Index), ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
@@ -81,7 +65,7 @@ namespace DevExpress.XtraTab
             base.OnMouseUp(e);
             if (DrawMode != TabDrawMode.OwnerDrawFixed) return;
             for (int i = 0; i < TabCount; i++)
-                if (HasCloseButton(i) && CloseRect(i).Contains(e.Location))
+                if (CloseRect(i).Contains(e.Location))
                 {
                     CloseButtonClick?.Invoke(this, new ViewInfo.ClosePageButtonEventArgs(TabPages[i] as XtraTabPage));
                     return;
@@ -94,7 +78,7 @@ namespace DevExpress.XtraTab.ViewInfo
 {
     public class ClosePageButtonEventArgs : EventArgs
     {
-        public ClosePageButtonEventArgs(XtraTabPage page) { Page = page; }
+        internal ClosePageButtonEventArgs(XtraTabPage page) { Page = page; }
         public XtraTabPage Page { get; }
     }
 }

@@ -13,7 +13,7 @@ using DevExpress.XtraTreeList.Nodes;
 
 namespace DevExpress.XtraTreeList.Data
 {
-    public enum UnboundColumnType { Bound, Integer, Decimal, DateTime, String, Boolean, Object }
+    public enum UnboundColumnType { Bound, String }
 }
 
 namespace DevExpress.XtraTreeList.Columns
@@ -26,23 +26,19 @@ namespace DevExpress.XtraTreeList.Columns
         public Data.UnboundColumnType UnboundType { get; set; }
         public int VisibleIndex { get; set; } = -1;
         public bool Visible { get => VisibleIndex >= 0; set => VisibleIndex = value ? Math.Max(0, VisibleIndex) : -1; }
-        public int Width { get; set; } = 100;
-        public int AbsoluteIndex { get; internal set; }
+        internal int AbsoluteIndex { get; set; }
     }
 
     public class TreeListColumnCollection : IEnumerable<TreeListColumn>
     {
         readonly List<TreeListColumn> m_columns = new List<TreeListColumn>();
-        public int Count => m_columns.Count;
-        public TreeListColumn this[int index] => m_columns[index];
-        public TreeListColumn this[string fieldName] => m_columns.FirstOrDefault(c => c.FieldName == fieldName);
         public TreeListColumn Add()
         {
             var c = new TreeListColumn();
             Add(c);
             return c;
         }
-        public void Add(TreeListColumn column) { column.AbsoluteIndex = m_columns.Count; m_columns.Add(column); }
+        void Add(TreeListColumn column) { column.AbsoluteIndex = m_columns.Count; m_columns.Add(column); }
         public void AddRange(TreeListColumn[] columns) { foreach (var c in columns) Add(c); }
         public IEnumerator<TreeListColumn> GetEnumerator() => m_columns.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -63,10 +59,8 @@ namespace DevExpress.XtraTreeList.Nodes
         }
 
         public new TreeListNodes Nodes { get; }
-        public TreeList TreeList => TreeView as TreeList;
+        TreeList TreeList => TreeView as TreeList;
         public TreeListNode ParentNode => Parent as TreeListNode;
-        public bool HasChildren => base.Nodes.Count > 0;
-        public int Id => Index;
 
         /// <summary>Setting the tag asks the tree's GetSelectImage handlers for the node's image.</summary>
         public new object Tag
@@ -81,23 +75,10 @@ namespace DevExpress.XtraTreeList.Nodes
             set => Checked = value == CheckState.Checked;
         }
 
-        public bool Expanded { get => IsExpanded; set { if (value) base.Expand(); else Collapse(); } }
-
         /// <summary>Expands the node, with all its descendants when recursive is set.</summary>
         public void Expand(bool recursive) { if (recursive) ExpandAll(); else base.Expand(); }
 
-        public object GetValue(int columnIndex) => columnIndex >= 0 && columnIndex < m_values.Length ? m_values[columnIndex] : null;
-        public object GetValue(TreeListColumn column) => GetValue(column.AbsoluteIndex);
-        public object GetValue(string fieldName) => TreeList?.Columns[fieldName] is TreeListColumn c ? GetValue(c) : null;
-        public string GetDisplayText(int columnIndex) => Convert.ToString(GetValue(columnIndex));
-
-        public void SetValue(int columnIndex, object value)
-        {
-            if (columnIndex >= m_values.Length) Array.Resize(ref m_values, columnIndex + 1);
-            m_values[columnIndex] = value;
-            TreeList?.UpdateNodeText(this);
-        }
-        public void SetValue(TreeListColumn column, object value) => SetValue(column.AbsoluteIndex, value);
+        internal object GetValue(int columnIndex) => columnIndex >= 0 && columnIndex < m_values.Length ? m_values[columnIndex] : null;
     }
 
     public class TreeListNodes : IEnumerable<TreeListNode>
@@ -106,11 +87,7 @@ namespace DevExpress.XtraTreeList.Nodes
         internal TreeListNodes(TreeNodeCollection nodes) { m_nodes = nodes; }
         public int Count => m_nodes.Count;
         public TreeListNode this[int index] => (TreeListNode)m_nodes[index];
-        public TreeListNode FirstNode => Count > 0 ? this[0] : null;
-        public TreeListNode LastNode => Count > 0 ? this[Count - 1] : null;
         public void Clear() => m_nodes.Clear();
-        public void Remove(TreeListNode node) => m_nodes.Remove(node);
-        public int IndexOf(TreeListNode node) => m_nodes.IndexOf(node);
         public IEnumerator<TreeListNode> GetEnumerator() => m_nodes.Cast<TreeListNode>().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -128,21 +105,18 @@ namespace DevExpress.XtraTreeList
     public class BeforeExpandEventArgs : NodeEventArgs
     {
         public BeforeExpandEventArgs(TreeListNode node) : base(node) { }
-        public bool CanExpand { get; set; } = true;
     }
     public delegate void BeforeExpandEventHandler(object sender, BeforeExpandEventArgs e);
 
     public class FocusedNodeChangedEventArgs : NodeEventArgs
     {
-        public FocusedNodeChangedEventArgs(TreeListNode oldNode, TreeListNode node) : base(node) { OldNode = oldNode; }
-        public TreeListNode OldNode { get; }
+        public FocusedNodeChangedEventArgs(TreeListNode node) : base(node) { }
     }
     public delegate void FocusedNodeChangedEventHandler(object sender, FocusedNodeChangedEventArgs e);
 
     public class GetSelectImageEventArgs : NodeEventArgs
     {
-        public GetSelectImageEventArgs(TreeListNode node, bool focusedNode) : base(node) { FocusedNode = focusedNode; }
-        public bool FocusedNode { get; }
+        public GetSelectImageEventArgs(TreeListNode node) : base(node) { }
         public int NodeImageIndex { get; set; } = -1;
     }
     public delegate void GetSelectImageEventHandler(object sender, GetSelectImageEventArgs e);
@@ -165,13 +139,11 @@ namespace DevExpress.XtraTreeList
     public class TreeListOptionsSelection
     {
         public bool EnableAppearanceFocusedCell { get; set; } = true;
-        public bool MultiSelect { get; set; }
     }
 
     public class TreeList : TreeView, ISupportInitialize
     {
         object m_selectImages;
-        TreeListNode m_focused;
 
         public TreeList()
         {
@@ -191,12 +163,6 @@ namespace DevExpress.XtraTreeList
         {
             get => m_selectImages;
             set { m_selectImages = value; ImageList = value as ImageList; }
-        }
-
-        public TreeListNode FocusedNode
-        {
-            get => SelectedNode as TreeListNode;
-            set => SelectedNode = value;
         }
 
         public new event BeforeExpandEventHandler BeforeExpand;
@@ -225,7 +191,7 @@ namespace DevExpress.XtraTreeList
         {
             if (GetSelectImage == null) return;
             if (m_selectImages is SvgImageCollection svg && (ImageList == null || ImageList.Images.Count != svg.Count)) ImageList = svg.ToImageList();
-            var e = new GetSelectImageEventArgs(node, node == m_focused);
+            var e = new GetSelectImageEventArgs(node);
             GetSelectImage(this, e);
             node.ImageIndex = node.SelectedImageIndex = e.NodeImageIndex;
         }
@@ -248,18 +214,14 @@ namespace DevExpress.XtraTreeList
             base.OnBeforeExpand(e);
             if (e.Node is TreeListNode n)
             {
-                var a = new BeforeExpandEventArgs(n);
-                BeforeExpand?.Invoke(this, a);
-                e.Cancel = !a.CanExpand;
+                BeforeExpand?.Invoke(this, new BeforeExpandEventArgs(n));
             }
         }
 
         protected override void OnAfterSelect(TreeViewEventArgs e)
         {
             base.OnAfterSelect(e);
-            var old = m_focused;
-            m_focused = e.Node as TreeListNode;
-            FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(old, m_focused));
+            FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(e.Node as TreeListNode));
         }
 
         /// <summary>Only a check by the user raises AfterCheckNode, as in the DevExpress tree.</summary>
