@@ -165,6 +165,9 @@ namespace DevExpress.XtraTreeList
             set { m_selectImages = value; ImageList = value as ImageList; }
         }
 
+        /// <summary>The focused (selected) node.</summary>
+        public TreeListNode FocusedNode { get => SelectedNode as TreeListNode; set => SelectedNode = value; }
+
         public new event BeforeExpandEventHandler BeforeExpand;
         public event FocusedNodeChangedEventHandler FocusedNodeChanged;
         public event GetSelectImageEventHandler GetSelectImage;
