@@ -1,0 +1,40 @@
+using System;
+using Belveza.Runtime.InteropServices.MAPI;
+using MimeKit;
+
+namespace ECMCommander.UI
+{
+    /// <summary>
+    /// Wandelt eine Outlook-Nachricht (.msg) in eine Internet-Nachricht (.eml) um: Kopf, Text und HTML-Text.
+    /// </summary>
+    internal static class MailConverter
+    {
+        public static void MsgToEml(string msgFile, string emlFile)
+        {
+            MAPIMessage msg = new MAPIMessage(msgFile);
+            MimeMessage mime = new MimeMessage();
+            mime.Subject = msg.Subject ?? string.Empty;
+            addAddresses(mime.From, msg.From);
+            addAddresses(mime.To, msg.To);
+            addAddresses(mime.Cc, msg.Cc);
+            if (msg.Date.HasValue)
+                mime.Date = new DateTimeOffset(msg.Date.Value);
+            BodyBuilder body = new BodyBuilder { TextBody = msg.Body, HtmlBody = msg.HtmlBody };
+            mime.Body = body.ToMessageBody();
+            mime.WriteTo(emlFile);
+        }
+
+        private static void addAddresses(InternetAddressList list, string addresses)
+        {
+            if (string.IsNullOrWhiteSpace(addresses))
+                return;
+            InternetAddressList parsed;
+            if (InternetAddressList.TryParse(addresses, out parsed))
+                list.AddRange(parsed);
+            else
+                foreach (string name in addresses.Split(';'))
+                    if (!string.IsNullOrWhiteSpace(name))
+                        list.Add(new MailboxAddress(name.Trim(), string.Empty));
+        }
+    }
+}
