@@ -163,6 +163,8 @@ namespace EloixClient.IndexServer
         public string onEnter;
         public string onExit;
         public string yesNoCondition;
+        /// <summary>The form of the node, "[formname(...)]"; empty when the node has none.</summary>
+        public string formSpec;
         public string enterDateIso;
         public string exitDateIso;
         public string postponeDateIso;

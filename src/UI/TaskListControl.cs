@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using DevExpress.XtraEditors;
+using ECMCommander.Interfaces;
+using EloixClient.IndexServer;
+using EloixClient.Server;
+
+namespace ECMCommander.UI
+{
+    /// <summary>
+    /// Die Aufgaben (aktiven Workflow-Knoten) des angemeldeten Benutzers. Die Auswahl zeigt das
+    /// Objekt der Aufgabe in der Vorschau; Weiterleiten, Delegieren, Zurueckstellen, Uebernehmen,
+    /// Workflow-Verlauf und Workflow-Uebersicht.
+    /// </summary>
+    public class TaskListControl : XtraUserControl, IRepositoryExplorer
+    {
+        /// <summary>Eine Aufgabe: der Workflow-Knoten und das Objekt, an dem der Workflow laeuft.</summary>
+        public class UserTask
+        {
+            public WFCollectNode Task { get; internal set; }
+            public WFNode WFNode { get; internal set; }
+            public ELORepositoryNode Node { get; internal set; }
+            public DateTime ActivateDate { get { return IsoDate.Parse(Task.activateDateIso); } }
+            public DateTime PostponeDate { get { return IsoDate.Parse(Task.postponeDateIso); } }
+        }
+
+        private readonly ListView m_list;
+        private UserTask m_selected;
+
+        public event ItemEventHandler QueryUnloadItem;
+        public event ItemEventHandler SelectedItemChanged;
+
+        public TaskListControl()
+        {
+            m_list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false, BorderStyle = BorderStyle.None };
+            m_list.Columns.Add("Aufgabe", 140);
+            m_list.Columns.Add("Objekt", 140);
+            m_list.Columns.Add("Workflow", 120);
+            m_list.Columns.Add("Benutzer", 90);
+            m_list.Columns.Add("Seit", 110);
+            m_list.Columns.Add("Prio", 40);
+            m_list.SelectedIndexChanged += list_SelectedIndexChanged;
+            m_list.DoubleClick += (s, e) => WorkflowHandoff();
+            ContextMenuStrip menu = new ContextMenuStrip();
+            menu.Items.Add("Weiterleiten ...", null, (s, e) => WorkflowHandoff());
+            menu.Items.Add("Delegieren ...", null, (s, e) => WorkflowDelegate());
+            menu.Items.Add("Übernehmen", null, (s, e) => WorkflowTakeover());
+            menu.Items.Add("Zurückstellen ...", null, (s, e) => WorkflowPostpone());
+            menu.Items.Add("Workflow-Verlauf", null, (s, e) => WorkflowShow());
+            menu.Items.Add(new ToolStripSeparator());
+            menu.Items.Add("Aktualisieren", null, (s, e) => RefreshView());
+            m_list.ContextMenuStrip = menu;
+            Controls.Add(m_list);
+            VisibleChanged += (s, e) => { if (Visible && m_list.Items.Count == 0 && !DesignMode) RefreshView(); };
+        }
+
+        /// <summary>Auch die Aufgaben der Gruppen des Benutzers zeigen.</summary>
+        [DefaultValue(false)]
+        public bool IncludeGroupTasks { get; set; }
+
+        /// <summary>Auch zurueckgestellte Aufgaben zeigen (sonst erst ab ihrem Datum).</summary>
+        [DefaultValue(false)]
+        public bool ShowPostponed { get; set; }
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public UserTask SelectedTask
+        {
+            get { return m_selected; }
+        }
+
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public ELORepositoryNode SelectedNode
+        {
+            get { return m_selected != null ? m_selected.Node : null; }
+        }
+
+        private static IXConnIXServicePortIF_2 indexServer
+        {
+            get
+            {
+                IELOHasIxInterface ix = AppEngine.IXWrapperInterface as IELOHasIxInterface;
+                if (ix == null)
+                    throw new InvalidOperationException("Aufgaben sind mit diesem Client nicht verfügbar.");
+                return ix.IndexServer;
+            }
+        }
+
+        /// <summary>Liest die Aufgaben neu.</summary>
+        public void RefreshView()
+        {
+            if (AppEngine.IXWrapperInterface == null)
+                return;
+            int selFlow = m_selected != null ? m_selected.Task.flowId : -1, selNode = m_selected != null ? m_selected.Task.nodeId : -1;
+            m_list.BeginUpdate();
+            try
+            {
+                m_list.Items.Clear();
+                foreach (WFCollectNode task in indexServer.findTasks(IncludeGroupTasks).OrderByDescending(t => t.activateDateIso))
+                {
+                    UserTask userTask = new UserTask { Task = task };
+                    bool postponed = userTask.PostponeDate > DateTime.Now;
+                    if (postponed && !ShowPostponed)
+                        continue;
+                    ListViewItem item = new ListViewItem(new[] { task.nodeName, task.objName, task.flowName, task.userName, userTask.ActivateDate == DateTime.MinValue ? string.Empty : userTask.ActivateDate.ToString("dd.MM.yyyy HH:mm"), task.prio.ToString() }) { Tag = userTask };
+                    if (postponed)
+                        item.ForeColor = SystemColors.GrayText;
+                    m_list.Items.Add(item);
+                    if (task.flowId == selFlow && task.nodeId == selNode)
+                        item.Selected = true;
+                }
+            }
+            finally
+            {
+                m_list.EndUpdate();
+            }
+            if (m_list.SelectedItems.Count == 0)
+                select(null);
+        }
+
+        private void list_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            ListViewItem item = m_list.SelectedItems.Cast<ListViewItem>().FirstOrDefault();
+            if (item == null)
+                return;
+            select((UserTask)item.Tag);
+        }
+
+        private void select(UserTask task)
+        {
+            if (m_selected != null && m_selected.Node != null)
+                QueryUnloadItem?.Invoke(this, m_selected.Node);
+            m_selected = task;
+            if (task != null)
+            {
+                // Knoten und Objekt werden erst bei der Auswahl gelesen.
+                task.WFNode = indexServer.checkoutWorkFlow(task.Task.flowId).nodes.FirstOrDefault(n => n.id == task.Task.nodeId);
+                task.Node = AppEngine.IXWrapperInterface.ReadNode(task.Task.objGuid ?? task.Task.objId.ToString());
+            }
+            SelectedItemChanged?.Invoke(this, task != null ? task.Node : null);
+        }
+
+        /// <summary>Nimmt die gewaehlte Aufgabe aus der Liste (z.B. nachdem ihr Formular sie erledigt hat).</summary>
+        public void RemoveCurrentTask()
+        {
+            ListViewItem item = m_list.SelectedItems.Cast<ListViewItem>().FirstOrDefault();
+            if (item == null)
+                return;
+            int index = item.Index;
+            m_list.Items.Remove(item);
+            m_selected = null;
+            if (m_list.Items.Count > 0)
+                m_list.Items[Math.Min(index, m_list.Items.Count - 1)].Selected = true;
+            else
+                SelectedItemChanged?.Invoke(this, null);
+        }
+
+        private bool hasTask()
+        {
+            if (m_selected != null)
+                return true;
+            XtraMessageBox.Show("Bitte wählen Sie eine Aufgabe aus.", "Aufgaben", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            return false;
+        }
+
+        /// <summary>Leitet die Aufgabe weiter: bei mehreren Folgeknoten waehlt der Benutzer, welche aktiv werden.</summary>
+        public void WorkflowHandoff()
+        {
+            if (!hasTask())
+                return;
+            WFEditNode edit = indexServer.beginEditWorkFlowNode(m_selected.Task.flowId, m_selected.Task.nodeId, null);
+            using (Form dlg = new Form { Text = "Weiterleiten: " + m_selected.Task.nodeName, StartPosition = FormStartPosition.CenterParent, ClientSize = new Size(420, 320), MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            {
+                CheckedListBox succ = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true };
+                foreach (WFNode n in edit.succNodes)
+                    succ.Items.Add(new NodeItem(n), edit.succNodes.Length == 1);
+                TextBox comment = new TextBox { Dock = DockStyle.Bottom, Height = 60, Multiline = true, Text = edit.node.comment ?? string.Empty };
+                FlowLayoutPanel buttons = dialogButtons(dlg);
+                dlg.Controls.Add(succ);
+                dlg.Controls.Add(new Label { Dock = DockStyle.Top, Text = edit.succNodes.Length > 0 ? "Folgeknoten:" : "Der Workflow endet mit diesem Knoten.", Height = 20 });
+                dlg.Controls.Add(comment);
+                dlg.Controls.Add(new Label { Dock = DockStyle.Bottom, Text = "Kommentar:", Height = 20 });
+                dlg.Controls.Add(buttons);
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                    return;
+                int[] ids = succ.CheckedItems.Cast<NodeItem>().Select(i => i.Node.id).ToArray();
+                if (edit.succNodes.Length > 0 && ids.Length == 0)
+                {
+                    XtraMessageBox.Show("Bitte wählen Sie mindestens einen Folgeknoten.", "Weiterleiten", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return;
+                }
+                indexServer.endEditWorkFlowNode(m_selected.Task.flowId, m_selected.Task.nodeId, false, false, null, comment.Text, ids);
+            }
+            RemoveCurrentTask();
+        }
+
+        /// <summary>Delegiert die Aufgabe an einen anderen Benutzer (der Verantwortliche bleibt).</summary>
+        public void WorkflowDelegate()
+        {
+            string user = chooseUser("Delegieren an");
+            if (user == null)
+                return;
+            indexServer.assignWorkFlowNode(m_selected.Task.flowId, m_selected.Task.nodeId, user, true);
+            RefreshView();
+        }
+
+        /// <summary>Uebernimmt die Aufgabe (z.B. einer Gruppe) fuer den angemeldeten Benutzer.</summary>
+        public void WorkflowTakeover()
+        {
+            if (!hasTask())
+                return;
+            indexServer.assignWorkFlowNode(m_selected.Task.flowId, m_selected.Task.nodeId, AppEngine.IXWrapperInterface.ActiveUserName, false);
+            RefreshView();
+        }
+
+        /// <summary>Stellt die Aufgabe bis zu einem Datum zurueck.</summary>
+        public void WorkflowPostpone()
+        {
+            if (!hasTask())
+                return;
+            using (Form dlg = new Form { Text = "Zurückstellen bis", StartPosition = FormStartPosition.CenterParent, ClientSize = new Size(280, 90), FormBorderStyle = FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            {
+                DateTimePicker date = new DateTimePicker { Dock = DockStyle.Top, Value = DateTime.Today.AddDays(1), MinDate = DateTime.Today };
+                dlg.Controls.Add(date);
+                dlg.Controls.Add(dialogButtons(dlg));
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                    return;
+                indexServer.postponeWorkFlowNode(m_selected.Task.flowId, m_selected.Task.nodeId, date.Value.Date);
+            }
+            RefreshView();
+        }
+
+        /// <summary>Zeigt den Verlauf des Workflows der Aufgabe (alle Knoten mit Bearbeiter und Zeiten).</summary>
+        public void WorkflowShow()
+        {
+            if (!hasTask())
+                return;
+            WFDiagram flow = indexServer.checkoutWorkFlow(m_selected.Task.flowId);
+            using (WorkflowOverviewDialog dlg = new WorkflowOverviewDialog(flow))
+                dlg.ShowDialog(this);
+        }
+
+        /// <summary>Zeigt die laufenden Workflows (templates = false) oder die Vorlagen.</summary>
+        public void WorkflowOverview(bool templates)
+        {
+            using (WorkflowOverviewDialog dlg = new WorkflowOverviewDialog(templates))
+                dlg.ShowDialog(this);
+        }
+
+        private string chooseUser(string caption)
+        {
+            if (!hasTask())
+                return null;
+            using (UserDialog dlg = new UserDialog())
+            {
+                dlg.Text = caption;
+                dlg.SuppressOwnName = true;
+                if (dlg.ShowDialog(this) != DialogResult.OK || dlg.UserIDList.Length == 0)
+                    return null;
+                return AppEngine.IXWrapperInterface.LookupUserID(dlg.UserIDList[0]);
+            }
+        }
+
+        private class NodeItem
+        {
+            public NodeItem(WFNode node) { Node = node; }
+            public WFNode Node { get; private set; }
+            public override string ToString() { return Node.name + (string.IsNullOrEmpty(Node.userName) ? string.Empty : " (" + Node.userName + ")"); }
+        }
+
+        /// <summary>OK und Abbrechen fuer die kleinen Dialoge.</summary>
+        internal static FlowLayoutPanel dialogButtons(Form dlg)
+        {
+            FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(4) };
+            Button cancel = new Button { Text = "Abbrechen", DialogResult = DialogResult.Cancel };
+            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+            buttons.Controls.Add(cancel);
+            buttons.Controls.Add(ok);
+            dlg.AcceptButton = ok;
+            dlg.CancelButton = cancel;
+            return buttons;
+        }
+
+        #region IExplorer
+
+        public string FileName
+        {
+            get { return m_selected != null && m_selected.Node != null ? m_selected.Node.ShortName : null; }
+        }
+
+        /// <summary>Beendet den Workflow der gewaehlten Aufgabe (nach Rueckfrage).</summary>
+        public void Delete()
+        {
+            if (!hasTask())
+                return;
+            if (XtraMessageBox.Show("Workflow \"" + m_selected.Task.flowName + "\" beenden?", "Aufgaben", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                return;
+            indexServer.endEditWorkFlowNode(m_selected.Task.flowId, m_selected.Task.nodeId, true, false, null, m_selected.Task.comment, null);
+            RemoveCurrentTask();
+        }
+
+        /// <summary>Aufgaben haben keine Ordner: legt den Ordner unter dem Objekt der Aufgabe an, wenn es ein Ordner ist.</summary>
+        public void NewFolder()
+        {
+            ELORepositoryNode parent = SelectedNode;
+            if (parent == null || !parent.IsFolder)
+                return;
+            string name = Utils.PromptText("Name des neuen Ordners:", "Neuer Ordner", string.Empty);
+            if (string.IsNullOrWhiteSpace(name))
+                return;
+            ELORepositoryNode folder = AppEngine.IXWrapperInterface.CreateNode(parent.ID.ToString());
+            folder.ShortName = name.Trim();
+            folder.Type = Math.Min(253, parent.Type + 1);
+            AppEngine.IXWrapperInterface.WriteNode(folder);
+        }
+
+        public ExplorerActions SupportedActions
+        {
+            get
+            {
+                if (m_selected == null)
+                    return ExplorerActions.None;
+                ExplorerActions a = ExplorerActions.FinishAction | ExplorerActions.WorkflowDelegateAction | ExplorerActions.PostponeAction
+                    | ExplorerActions.WorkflowShowLog | ExplorerActions.TakeoverResponsibleUserAction | ExplorerActions.DeleteAction;
+                if (m_selected.Node != null && m_selected.Node.IsDocument)
+                    a |= ExplorerActions.PrintAction;
+                if (m_selected.WFNode != null && !string.IsNullOrEmpty(m_selected.WFNode.formSpec))
+                    a |= ExplorerActions.TaskDisplayForm;
+                return a;
+            }
+        }
+
+        public bool SupportsAction(ExplorerActions action)
+        {
+            return action != ExplorerActions.None && (SupportedActions & action) == action;
+        }
+
+        public int RowCount
+        {
+            get { return m_list.Items.Count; }
+        }
+
+        #endregion
+    }
+}
