@@ -20,11 +20,11 @@ namespace ECMCommander.UI
     /// </summary>
     public class TaskListControl : XtraUserControl, IRepositoryExplorer
     {
-        /// <summary>Eine Aufgabe: der Workflow-Knoten und das Objekt, an dem der Workflow laeuft.</summary>
+        /// <summary>Eine Aufgabe: der Workflow-Knoten (mit Formular) und das Objekt, an dem der Workflow laeuft.</summary>
         public class UserTask
         {
             public WFCollectNode Task { get; internal set; }
-            public WFNode WFNode { get; internal set; }
+            public WFCollectNode WFNode { get { return Task; } }
             public ELORepositoryNode Node { get; internal set; }
             public DateTime ActivateDate { get { return IsoDate.Parse(Task.activateDateIso); } }
             public DateTime PostponeDate { get { return IsoDate.Parse(Task.postponeDateIso); } }
@@ -138,8 +138,7 @@ namespace ECMCommander.UI
             m_selected = task;
             if (task != null)
             {
-                // Knoten und Objekt werden erst bei der Auswahl gelesen.
-                task.WFNode = indexServer.checkoutWorkFlow(task.Task.flowId).nodes.FirstOrDefault(n => n.id == task.Task.nodeId);
+                // Das Objekt wird erst bei der Auswahl gelesen.
                 task.Node = AppEngine.IXWrapperInterface.ReadNode(task.Task.objGuid ?? task.Task.objId.ToString());
             }
             SelectedItemChanged?.Invoke(this, task != null ? task.Node : null);

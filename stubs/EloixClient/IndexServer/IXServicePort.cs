@@ -1119,7 +1119,8 @@ namespace EloixClient.IndexServer
                             objId = f.objId, objGuid = s?.guid, objName = s?.name,
                             userId = n.delegateUserId >= 0 ? n.delegateUserId : n.userId,
                             userName = m_repo.Data.Users.FirstOrDefault(u => u.id == (n.delegateUserId >= 0 ? n.delegateUserId : n.userId))?.name,
-                            prio = f.prio, comment = n.comment, activateDateIso = n.enterDateIso, postponeDateIso = n.postponeDateIso
+                            prio = f.prio, comment = n.comment, activateDateIso = n.enterDateIso, postponeDateIso = n.postponeDateIso,
+                            formSpec = n.formSpec
                         });
                     }
                 return ret.ToArray();

@@ -194,5 +194,7 @@ namespace EloixClient.IndexServer
         public string comment;
         public string activateDateIso;
         public string postponeDateIso;
+        /// <summary>The form of the node (WFNode.formSpec).</summary>
+        public string formSpec;
     }
 }
