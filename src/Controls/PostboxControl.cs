@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using DevExpress.XtraEditors;
+using ECMCommander.UI;
 using ECMCommander.ComServer;
 using ECMCommander.Interfaces;
 using PdfSharp.Pdf;
@@ -175,7 +176,7 @@ namespace ECMCommander.Controls
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public IPostboxEntry[] SelectedEntries
         {
-            get { return m_list.SelectedItems.Cast<ListViewItem>().Select(i => (IPostboxEntry)i.Tag).ToArray(); }
+            get { return m_list.Selection().Select(i => (IPostboxEntry)i.Tag).ToArray(); }
         }
 
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -183,7 +184,7 @@ namespace ECMCommander.Controls
         {
             get
             {
-                ListViewItem item = m_list.FocusedItem != null && m_list.FocusedItem.Selected ? m_list.FocusedItem : m_list.SelectedItems.Cast<ListViewItem>().FirstOrDefault();
+                ListViewItem item = m_list.FocusedItem != null && m_list.FocusedItem.Selected ? m_list.FocusedItem : m_list.Selection().FirstOrDefault();
                 return item != null ? (IPostboxEntry)item.Tag : null;
             }
         }
@@ -271,7 +272,7 @@ namespace ECMCommander.Controls
             PostboxEntryWrapper result = m_entries[index + 1];
             if (select)
             {
-                m_list.SelectedItems.Clear();
+                m_list.ClearSelection();
                 ListViewItem item = itemOf(result);
                 item.Selected = true;
                 item.Focused = true;
@@ -305,7 +306,7 @@ namespace ECMCommander.Controls
         /// <summary>Skript-Schnittstelle: keine Zeile auswaehlen.</summary>
         public void UnselectAll()
         {
-            m_list.SelectedItems.Clear();
+            m_list.ClearSelection();
         }
 
         /// <summary>Skript-Schnittstelle: waehlt eine Zeile (ab 0); additive behaelt die uebrige Auswahl. 1 oder -1 (keine solche Zeile).</summary>
@@ -314,7 +315,7 @@ namespace ECMCommander.Controls
             if (lineNo < 0 || lineNo >= m_list.Items.Count)
                 return -1;
             if (!additive)
-                m_list.SelectedItems.Clear();
+                m_list.ClearSelection();
             m_list.Items[lineNo].Selected = true;
             m_list.Items[lineNo].Focused = true;
             m_list.Items[lineNo].EnsureVisible();
@@ -633,7 +634,7 @@ namespace ECMCommander.Controls
         {
             get
             {
-                if (m_list.SelectedItems.Count == 0)
+                if (m_list.Selection().Length == 0)
                     return ExplorerActions.None;
                 return ExplorerActions.DeleteAction | ExplorerActions.PrintAction | ExplorerActions.SendToMarkedInPostbox;
             }

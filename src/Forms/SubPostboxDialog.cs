@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
+using ECMCommander.UI;
 
 namespace ECMCommander.Forms
 {
@@ -26,7 +27,7 @@ namespace ECMCommander.Forms
             m_list.Columns.Add("Unter-Postbox", 180);
             m_list.Columns.Add("Dateien", 60, HorizontalAlignment.Right);
             m_list.Columns.Add("Ort", 250);
-            m_list.DoubleClick += (s, e) => { if (m_list.SelectedItems.Count > 0) { DialogResult = DialogResult.OK; } };
+            m_list.DoubleClick += (s, e) => { if (m_list.Selection().Length > 0) { DialogResult = DialogResult.OK; } };
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(4) };
             SimpleButton cancel = new SimpleButton { Text = "Abbrechen", DialogResult = DialogResult.Cancel, Width = 100 };
             SimpleButton ok = new SimpleButton { Text = "Holen", DialogResult = DialogResult.OK, Width = 100 };
@@ -64,13 +65,13 @@ namespace ECMCommander.Forms
         {
             if (DialogResult != DialogResult.OK)
                 return;
-            if (m_list.SelectedItems.Count == 0 || string.IsNullOrEmpty(LocalPostboxPath))
+            if (m_list.Selection().Length == 0 || string.IsNullOrEmpty(LocalPostboxPath))
             {
                 XtraMessageBox.Show("Bitte wählen Sie eine Unter-Postbox aus.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 e.Cancel = true;
                 return;
             }
-            string source = (string)m_list.SelectedItems[0].Tag;
+            string source = (string)m_list.Selection()[0].Tag;
             try
             {
                 string ext = ECMCommander.Controls.PostboxControl.KEYWORDING_EXTENSION;

@@ -77,9 +77,9 @@ namespace ECMCommander.UI
 
         private void gotoSelected()
         {
-            if (m_list.SelectedItems.Count == 0)
+            if (m_list.Selection().Length == 0)
                 return;
-            ELORepositoryNode node = (ELORepositoryNode)m_list.SelectedItems[0].Tag;
+            ELORepositoryNode node = (ELORepositoryNode)m_list.Selection()[0].Tag;
             ECMCommander.ComServer.IMainForm main = ExplorerSite as ECMCommander.ComServer.IMainForm;
             if (main != null)
                 main.GotoId(node.GUID);

@@ -196,15 +196,17 @@ namespace ECMCommander.UI
                 node.Text = fresh.ShortName;
                 applyColor(node);
             }
-            bool expanded = node.IsExpanded;
             if (repNode == null || ((ELORepositoryNode)node.Tag).IsFolder)
             {
-                node.Nodes.Clear();
-                node.Nodes.Add(new TreeNode("...") { Tag = LoadMarker });
-                if (expanded)
-                    node.Expand();
+                // ein aufgeklappter Zweig wird gleich neu gelesen, ein zugeklappter beim naechsten Aufklappen
+                if (node.IsExpanded)
+                    LoadChildren(node);
                 else
+                {
+                    node.Nodes.Clear();
+                    node.Nodes.Add(new TreeNode("...") { Tag = LoadMarker });
                     applyImage(node);
+                }
             }
             else
                 node.Nodes.Clear();

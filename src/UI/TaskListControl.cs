@@ -119,13 +119,13 @@ namespace ECMCommander.UI
             {
                 m_list.EndUpdate();
             }
-            if (m_list.SelectedItems.Count == 0)
+            if (m_list.Selection().Length == 0)
                 select(null);
         }
 
         private void list_SelectedIndexChanged(object sender, EventArgs e)
         {
-            ListViewItem item = m_list.SelectedItems.Cast<ListViewItem>().FirstOrDefault();
+            ListViewItem item = m_list.Selection().FirstOrDefault();
             if (item == null)
                 return;
             select((UserTask)item.Tag);
@@ -147,7 +147,7 @@ namespace ECMCommander.UI
         /// <summary>Nimmt die gewaehlte Aufgabe aus der Liste (z.B. nachdem ihr Formular sie erledigt hat).</summary>
         public void RemoveCurrentTask()
         {
-            ListViewItem item = m_list.SelectedItems.Cast<ListViewItem>().FirstOrDefault();
+            ListViewItem item = m_list.Selection().FirstOrDefault();
             if (item == null)
                 return;
             int index = item.Index;

@@ -33,7 +33,7 @@ namespace ECMCommander.UI
             m_list = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false };
             m_list.Columns.Add("Name", 220);
             m_list.Columns.Add("Art", 80);
-            m_list.DoubleClick += (s, e) => { if (!MultiSelect && m_list.SelectedItems.Count > 0) { DialogResult = DialogResult.OK; } };
+            m_list.DoubleClick += (s, e) => { if (!MultiSelect && m_list.Selection().Length > 0) { DialogResult = DialogResult.OK; } };
             FlowLayoutPanel buttons = TaskListControl.dialogButtons(this);
             Controls.Add(m_list);
             Controls.Add(m_txtFilter);
@@ -87,7 +87,7 @@ namespace ECMCommander.UI
         {
             if (DialogResult != DialogResult.OK)
                 return;
-            var items = MultiSelect ? m_list.CheckedItems.Cast<ListViewItem>() : m_list.SelectedItems.Cast<ListViewItem>();
+            var items = MultiSelect ? m_list.CheckedItems.Cast<ListViewItem>() : m_list.Selection();
             m_result = items.Select(i => ((ELOUserInfo)i.Tag).ID).ToArray();
             if (m_result.Length == 0)
             {

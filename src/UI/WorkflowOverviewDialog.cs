@@ -84,7 +84,7 @@ namespace ECMCommander.UI
         private void showNodes()
         {
             m_nodes.Items.Clear();
-            WFDiagram flow = m_flows.SelectedItems.Count > 0 ? (WFDiagram)m_flows.SelectedItems[0].Tag : null;
+            WFDiagram flow = m_flows.Selection().Length > 0 ? (WFDiagram)m_flows.Selection()[0].Tag : null;
             if (flow == null)
                 return;
             foreach (WFNode n in flow.nodes.OrderBy(n => n.enterDateIso ?? "\uffff").ThenBy(n => n.id))

@@ -47,6 +47,12 @@ namespace ECMCommander.UI.Preview
                     using (System.Drawing.Icon associated = System.Drawing.Icon.ExtractAssociatedIcon(fileName))
                         if (associated != null)
                             icon = new System.Drawing.Icon(associated, m_size, m_size);
+                    // ohne Symbol dieser Groesse (z.B. unter Mono) wird gezeichnet
+                    if (icon != null && icon.Width != m_size)
+                    {
+                        icon.Dispose();
+                        icon = null;
+                    }
                 }
                 catch (Exception)
                 {
