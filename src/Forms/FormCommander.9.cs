@@ -49,7 +49,6 @@ using ECMCommander.Configuration;
 using ECMCommander.Scripting.JavaClient;
 using Belveza.Runtime.Scripting;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
-using Belveza.Runtime.Wrappers.ELOIndexServerBS.Enumerations;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 
 using Belveza.Sharepoint;
@@ -59,7 +58,6 @@ using ECMCommander.UI.Config;
 using Newtonsoft.Json;
 using ECMCommander.Interfaces;
 using static ECMCommander.Interfaces.AppEngine;
-using ECMCommander.Interfaces.AppEngine.ResourceAccessObjects.FND;
 using ECMCommander.UC.Workflow;
 using Belveza.Runtime.XmlRpc;
 using Grapevine;
