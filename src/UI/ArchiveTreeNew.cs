@@ -94,7 +94,14 @@ namespace ECMCommander.UI
         public string RootObjectID
         {
             get { return m_rootObjectID; }
-            set { m_rootObjectID = string.IsNullOrEmpty(value) ? "1" : value; }
+            set
+            {
+                string root = string.IsNullOrEmpty(value) ? "1" : value;
+                // ein schon aufgebauter Baum einer anderen Wurzel wird beim naechsten Expand neu aufgebaut
+                if (root != m_rootObjectID && (m_multiProfiles == null || m_multiProfiles.Count == 0))
+                    m_tree.Nodes.Clear();
+                m_rootObjectID = root;
+            }
         }
 
         /// <summary>Ordnermaske (Name oder ID) fuer neue Ordner; null = Standard.</summary>
