@@ -90,7 +90,17 @@ namespace ECMCommander.UI
         {
             base.OnHandleCreated(e);
             if (!DesignMode && AppEngine.IXWrapperInterface != null)
-                reload();
+            {
+                try
+                {
+                    reload();
+                }
+                catch (Exception)
+                {
+                    // ohne erreichbares Repository bleibt der Baum leer
+                    m_tree.Nodes.Clear();
+                }
+            }
         }
 
         protected override IEnumerable<ELORepositoryNode> ReadChildren(IELOIXWrapper wrapper, ELORepositoryNode parent)

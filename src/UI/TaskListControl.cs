@@ -57,7 +57,7 @@ namespace ECMCommander.UI
             menu.Items.Add("Aktualisieren", null, (s, e) => RefreshView());
             m_list.ContextMenuStrip = menu;
             Controls.Add(m_list);
-            VisibleChanged += (s, e) => { if (Visible && m_list.Items.Count == 0 && !DesignMode) RefreshView(); };
+            VisibleChanged += (s, e) => { if (Visible && m_list.Items.Count == 0 && !DesignMode && AppEngine.IXWrapperInterface is IELOHasIxInterface) RefreshView(); };
         }
 
         /// <summary>Auch die Aufgaben der Gruppen des Benutzers zeigen.</summary>
