@@ -160,6 +160,7 @@ namespace DevExpress.XtraBars
         public BarOptions OptionsBar { get; } = new BarOptions();
         public BarItemLinkCollection ItemLinks { get; }
         public LinksInfo LinksPersistInfo => new LinksInfo(ItemLinks);
+        public BarManager Manager => m_manager;
 
         public BarDockStyle DockStyle { get => m_dockStyle; set { m_dockStyle = value; m_manager?.UpdateDocking(); } }
         public StandaloneBarDockControl StandaloneBarDockControl { get => m_standalone; set { m_standalone = value; m_manager?.UpdateDocking(); } }

@@ -297,8 +297,13 @@ namespace DevExpress.XtraEditors
 
         public RepositoryItemSpinEdit Properties => m_props;
 
+        /// <summary>The value, kept within the editor's range.</summary>
         [Browsable(false)]
-        public object EditValue { get => Value; set => Value = value == null || value == DBNull.Value ? 0 : Convert.ToDecimal(value); }
+        public object EditValue
+        {
+            get => Value;
+            set => Value = Math.Max(Minimum, Math.Min(Maximum, value == null || value == DBNull.Value ? 0 : Convert.ToDecimal(value)));
+        }
 
         public event EventHandler EditValueChanged;
 
