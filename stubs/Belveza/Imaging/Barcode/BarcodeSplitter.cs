@@ -129,9 +129,12 @@ namespace Belveza.Imaging.Barcode
                 ms.Position = 0;
                 using (XImage picture = XImage.FromStream(ms))
                 {
+                    // Images without a resolution count as 96 dpi.
+                    double dpiX = image.HorizontalResolution > 1 ? image.HorizontalResolution : 96;
+                    double dpiY = image.VerticalResolution > 1 ? image.VerticalResolution : 96;
                     PdfPage page = pdf.AddPage();
-                    page.Width = XUnit.FromPoint(image.Width * 72.0 / image.HorizontalResolution);
-                    page.Height = XUnit.FromPoint(image.Height * 72.0 / image.VerticalResolution);
+                    page.Width = XUnit.FromPoint(image.Width * 72.0 / dpiX);
+                    page.Height = XUnit.FromPoint(image.Height * 72.0 / dpiY);
                     using (XGraphics g = XGraphics.FromPdfPage(page))
                         g.DrawImage(picture, 0, 0, page.Width.Point, page.Height.Point);
                 }
