@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Belveza.Forms.Attributes;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 
 namespace ECMCommander.Forms

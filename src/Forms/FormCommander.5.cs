@@ -55,7 +55,6 @@ using ECMCommander.UI.Exchange;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.WS;
 using ECMCommander.Forms.CMD;
 using ECMCommander.Forms.ReconstructIndex;
-using Grapevine.Client;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.COM;
 using System.Linq;
 using DevExpress.XtraBars.Ribbon.ViewInfo;

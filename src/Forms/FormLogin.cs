@@ -6,8 +6,6 @@ using ECMCommander.Tasks;
 using ECMCommander.Localization;
 using ECMCommander.Threading;
 using log4net;
-using Belveza.Data.Market;
-using Belveza.IO;
 using Belveza.Runtime;
 using Belveza.Runtime.Wrappers.ELO;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
