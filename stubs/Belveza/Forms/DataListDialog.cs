@@ -1,0 +1,59 @@
+// Stand-in for the maker's Belveza.Forms.DataListDialog: shows the rows of a data source in the
+// columns set with SetColumnData, to pick one with OK.
+using System.Windows.Forms;
+
+namespace Belveza.Forms
+{
+    public class DataListDialog : Form
+    {
+        private readonly DataGridView m_grid;
+
+        public DataListDialog()
+        {
+            Text = "Auswahl";
+            Width = 520;
+            Height = 400;
+            StartPosition = FormStartPosition.CenterParent;
+            ShowInTaskbar = false;
+            MinimizeBox = false;
+
+            m_grid = new DataGridView
+            {
+                Dock = DockStyle.Fill,
+                AutoGenerateColumns = false,
+                ReadOnly = true,
+                AllowUserToAddRows = false,
+                AllowUserToDeleteRows = false,
+                SelectionMode = DataGridViewSelectionMode.FullRowSelect,
+                MultiSelect = false,
+                RowHeadersVisible = false
+            };
+            m_grid.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) DialogResult = DialogResult.OK; };
+
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40, FlowDirection = FlowDirection.RightToLeft };
+            var cancel = new Button { Text = "Abbrechen", DialogResult = DialogResult.Cancel };
+            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+            buttons.Controls.Add(cancel);
+            buttons.Controls.Add(ok);
+            AcceptButton = ok;
+            CancelButton = cancel;
+            Controls.Add(m_grid);
+            Controls.Add(buttons);
+        }
+
+        /// <summary>The shown columns: field names, their captions and widths, index by index.</summary>
+        public void SetColumnData(string[] fieldNames, string[] captions, int[] widths)
+        {
+            m_grid.Columns.Clear();
+            for (int i = 0; i < fieldNames.Length; i++)
+                m_grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = fieldNames[i], HeaderText = captions[i], Width = widths[i] });
+        }
+
+        public object DataSource
+        {
+            get { return m_grid.DataSource; }
+            set { m_grid.DataSource = value; }
+        }
+
+    }
+}
