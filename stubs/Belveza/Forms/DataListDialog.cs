@@ -54,6 +54,5 @@ namespace Belveza.Forms
             get { return m_grid.DataSource; }
             set { m_grid.DataSource = value; }
         }
-
     }
 }
