@@ -165,7 +165,8 @@ namespace Grapevine.Server
             m_routes.Clear();
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (assembly.IsDynamic)
+                // Only assemblies built against this library can hold routes.
+                if (assembly.IsDynamic || (assembly != typeof(RestServer).Assembly && !assembly.GetReferencedAssemblies().Any(n => n.Name == "Grapevine")))
                     continue;
                 Type[] types;
                 try { types = assembly.GetTypes(); }
