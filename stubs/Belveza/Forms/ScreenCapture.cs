@@ -1,5 +1,5 @@
-// Stand-in for the maker's Belveza.Forms.ScreenCapture: saves a window of this program as an
-// image file (ScreenshotHelper, Ctrl+B).
+// Stand-in for the maker's Belveza.Forms.ScreenCapture: saves a window of this program, as it is
+// on the screen, as an image file (ScreenshotHelper, Ctrl+B).
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -9,15 +9,17 @@ namespace Belveza.Forms
 {
     public class ScreenCapture
     {
-        /// <summary>Draws the window with the given handle into an image file of the given format.</summary>
+        /// <summary>Copies the window with the given handle, as it is on the screen, into an image file of the given format.</summary>
         public void CaptureWindowToFile(IntPtr handle, string fileName, ImageFormat format)
         {
             Control control = Control.FromHandle(handle);
             if (control == null)
                 throw new ArgumentException("Kein Fenster dieses Programms: " + handle, nameof(handle));
-            using (var bitmap = new Bitmap(Math.Max(1, control.Width), Math.Max(1, control.Height)))
+            Rectangle bounds = control.Parent == null ? control.Bounds : control.RectangleToScreen(control.ClientRectangle);
+            using (var bitmap = new Bitmap(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height)))
             {
-                control.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    g.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size);
                 bitmap.Save(fileName, format);
             }
         }

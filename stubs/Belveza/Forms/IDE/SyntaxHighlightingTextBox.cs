@@ -24,6 +24,13 @@ namespace Belveza.Forms.IDE
             }
         }
 
+        /// <summary>Colours set before the box has a window are not kept by every runtime, so they are set again.</summary>
+        protected override void OnHandleCreated(System.EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            Highlight();
+        }
+
         protected override void OnTextChanged(System.EventArgs e)
         {
             if (!m_highlighting)
