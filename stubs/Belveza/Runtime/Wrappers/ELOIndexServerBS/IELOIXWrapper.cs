@@ -5,7 +5,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
@@ -27,6 +26,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         ELOServerInfo ServerInfo { get; }
         StoreCapabilities StoreCapabilities { get; }
         ELOMaskCache MaskCache { get; }
+
+        /// <summary>The local folder for copies of this repository's files.</summary>
+        string CachePath { get; }
 
         void Login();
         void Logout();
@@ -87,6 +89,7 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
         void WriteReminder(ELOReminder reminder);
 
         ELOUserInfo GetUserInfo(string userNameOrId);
+        ELOUserInfoList GetUserInfoList();
         string LookupUserID(int userId);
         int LookupUserName(string userName);
         void SetUserPassword(string userName, string password);
@@ -170,26 +173,5 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
     public class ELOTransferStatus
     {
         public long BytesTransferred { get; internal set; }
-    }
-
-    /// <summary>A job of the Index Server the program follows.</summary>
-    public class ELOJobStateHolder
-    {
-        public JobState State { get; set; }
-
-        /// <summary>The server's cleanup job, asked for with cleanupState instead of by GUID.</summary>
-        public bool IsCleanup { get; set; }
-    }
-
-    /// <summary>The jobs started in this program.</summary>
-    public static class ELOJobManager
-    {
-        public static BindingList<ELOJobStateHolder> JobList { get; } = new BindingList<ELOJobStateHolder>();
-
-        public static void AddJob(ELOJobStateHolder job)
-        {
-            lock (JobList)
-                JobList.Add(job);
-        }
     }
 }
