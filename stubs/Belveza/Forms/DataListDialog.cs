@@ -11,12 +11,6 @@ namespace Belveza.Forms
         public DataListDialog()
         {
             Text = "Auswahl";
-            Width = 520;
-            Height = 400;
-            StartPosition = FormStartPosition.CenterParent;
-            ShowInTaskbar = false;
-            MinimizeBox = false;
-
             m_grid = new DataGridView
             {
                 Dock = DockStyle.Fill,
@@ -29,16 +23,8 @@ namespace Belveza.Forms
                 RowHeadersVisible = false
             };
             m_grid.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) DialogResult = DialogResult.OK; };
-
-            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40, FlowDirection = FlowDirection.RightToLeft };
-            var cancel = new Button { Text = "Abbrechen", DialogResult = DialogResult.Cancel };
-            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-            buttons.Controls.Add(cancel);
-            buttons.Controls.Add(ok);
-            AcceptButton = ok;
-            CancelButton = cancel;
             Controls.Add(m_grid);
-            Controls.Add(buttons);
+            DialogLayout.Setup(this, 520, 400, "OK", DialogResult.OK);
         }
 
         /// <summary>The shown columns: field names, their captions and widths, index by index.</summary>

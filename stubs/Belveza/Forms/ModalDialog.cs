@@ -11,25 +11,12 @@ namespace Belveza.Forms
 
         public ModalDialog()
         {
-            Width = 640;
-            Height = 480;
-            StartPosition = FormStartPosition.CenterParent;
-            ShowInTaskbar = false;
-            MinimizeBox = false;
-
             m_group = new GroupBox { Dock = DockStyle.Fill, Padding = new Padding(6) };
-            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(4) };
-            var cancel = new Button { Text = "Abbrechen", DialogResult = DialogResult.Cancel };
-            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-            // A modeless dialog (Show) does not close through DialogResult, so the buttons close it.
-            ok.Click += (s, e) => { DialogResult = DialogResult.OK; Close(); };
-            cancel.Click += (s, e) => { DialogResult = DialogResult.Cancel; Close(); };
-            buttons.Controls.Add(cancel);
-            buttons.Controls.Add(ok);
-            AcceptButton = ok;
-            CancelButton = cancel;
             Controls.Add(m_group);
-            Controls.Add(buttons);
+            DialogLayout.Setup(this, 640, 480, "OK", DialogResult.OK);
+            // A modeless dialog (Show) does not close through DialogResult, so the buttons close it.
+            ((Button)AcceptButton).Click += (s, e) => { DialogResult = DialogResult.OK; Close(); };
+            ((Button)CancelButton).Click += (s, e) => { DialogResult = DialogResult.Cancel; Close(); };
         }
 
         /// <summary>The caption of the group around the hosted control.</summary>

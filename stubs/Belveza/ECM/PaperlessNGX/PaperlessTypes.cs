@@ -123,6 +123,14 @@ namespace Belveza.ECM.PaperlessNGX
 
         [JsonIgnore] public bool HasNext { get { return PageSize > 0 && Page * PageSize < Count; } }
         [JsonIgnore] public bool HasPrevious { get { return Page > 1; } }
+
+        /// <summary>The item with this id, else the one with this name; null when none matches.</summary>
+        protected T Lookup(string idOrName, bool ignoreCase, Func<T, int?> id, Func<T, string> name)
+        {
+            int number;
+            T byId = int.TryParse(idOrName, out number) ? Results.FirstOrDefault(i => id(i) == number) : default(T);
+            return byId != null ? byId : Results.FirstOrDefault(i => string.Compare(name(i), idOrName, ignoreCase) == 0);
+        }
     }
 
     public class PaperlessDocumentResults : PaperlessResults<PaperlessDocument>
@@ -136,10 +144,7 @@ namespace Belveza.ECM.PaperlessNGX
         /// <summary>The type with this id, else the one with this name; null when none matches.</summary>
         public PaperlessDocumentType LookupDocType(string idOrName, bool ignoreCase)
         {
-            int id;
-            if (int.TryParse(idOrName, out id) && Results.Any(t => t.Id == id))
-                return Results.First(t => t.Id == id);
-            return Results.FirstOrDefault(t => string.Compare(t.Name, idOrName, ignoreCase) == 0);
+            return Lookup(idOrName, ignoreCase, t => t.Id, t => t.Name);
         }
     }
 
@@ -148,10 +153,7 @@ namespace Belveza.ECM.PaperlessNGX
         /// <summary>The tag with this id, else the one with this name; null when none matches.</summary>
         public PaperlessTagDefinition LookupDefinition(string idOrName, bool ignoreCase)
         {
-            int id;
-            if (int.TryParse(idOrName, out id) && Results.Any(t => t.Id == id))
-                return Results.First(t => t.Id == id);
-            return Results.FirstOrDefault(t => string.Compare(t.Name, idOrName, ignoreCase) == 0);
+            return Lookup(idOrName, ignoreCase, t => t.Id, t => t.Name);
         }
     }
 

@@ -14,30 +14,16 @@ namespace Belveza.Imaging.Barcode.UI
         public FormBarcodeProfileEditor()
         {
             Text = "Barcode-Profil";
-            Width = 480;
-            Height = 460;
-            StartPosition = FormStartPosition.CenterParent;
-            ShowInTaskbar = false;
-            MinimizeBox = false;
-
             var top = new Panel { Dock = DockStyle.Top, Height = 32 };
             top.Controls.Add(new Label { Text = "Profilname:", Left = 6, Top = 8, AutoSize = true });
             m_name = new TextBox { Left = 90, Top = 5, Width = 360, Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right };
             top.Controls.Add(m_name);
             m_grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false, SelectedObject = m_options };
 
-            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40, FlowDirection = FlowDirection.RightToLeft };
-            var cancel = new Button { Text = "Abbrechen", DialogResult = DialogResult.Cancel };
-            var ok = new Button { Text = "Speichern" };
-            ok.Click += (s, e) => Save();
-            buttons.Controls.Add(cancel);
-            buttons.Controls.Add(ok);
-            AcceptButton = ok;
-            CancelButton = cancel;
-
             Controls.Add(m_grid);
             Controls.Add(top);
-            Controls.Add(buttons);
+            // Saving sets the dialog result itself, after the name has been checked.
+            Belveza.Forms.DialogLayout.Setup(this, 480, 460, "Speichern", DialogResult.None).Click += (s, e) => Save();
         }
 
         /// <summary>The name the profile is saved under.</summary>
