@@ -57,7 +57,6 @@ using ECMCommander.UI.Config;
 using Newtonsoft.Json;
 using ECMCommander.Interfaces;
 using static ECMCommander.Interfaces.AppEngine;
-using ECMCommander.Interfaces.AppEngine.ResourceAccessObjects.FND;
 using ECMCommander.UC.Workflow;
 using Grapevine;
 using System.Security.Principal;

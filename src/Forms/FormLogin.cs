@@ -2,9 +2,7 @@
 
 using ECMCommander.Commands;
 using ECMCommander.Controls;
-using ECMCommander.Tasks;
 using ECMCommander.Localization;
-using ECMCommander.Threading;
 using log4net;
 using Belveza.Runtime;
 using Belveza.Runtime.Wrappers.ELO;
