@@ -47,7 +47,6 @@ using ECMCommander.UI.Exchange;
 
 using ECMCommander.Forms.CMD;
 using ECMCommander.Forms.ReconstructIndex;
-using Grapevine.Client;
 using System.Linq;
 using ECMCommander.Forms.AI;
 using ECMCommander.Forms.ELOIndexView;

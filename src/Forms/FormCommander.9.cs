@@ -27,7 +27,6 @@ using DevExpress.Data;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using DevExpress.XtraGrid;
-using Belveza.Runtime.XMLTransformation;
 using System.Security.Cryptography;
 
 using log4net;
@@ -50,7 +49,6 @@ using Newtonsoft.Json;
 using ECMCommander.Interfaces;
 using static ECMCommander.Interfaces.AppEngine;
 using ECMCommander.UC.Workflow;
-using Belveza.Runtime.XmlRpc;
 using Grapevine;
 using System.Security.Principal;
 using Belveza.ECM.PaperlessNGX;

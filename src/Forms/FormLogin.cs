@@ -4,8 +4,6 @@ using ECMCommander.Commands;
 using ECMCommander.Controls;
 using ECMCommander.Localization;
 using log4net;
-using Belveza.Data.Market;
-using Belveza.IO;
 using Belveza.Runtime;
 using Belveza.Runtime.Wrappers.ELO;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
