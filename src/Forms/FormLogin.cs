@@ -1,6 +1,5 @@
 #region using
 
-using ECMCommander.Commands;
 using ECMCommander.Controls;
 using ECMCommander.Localization;
 using log4net;
