@@ -7,7 +7,6 @@ using DevExpress.Pdf;
 using DevExpress.XtraEditors;
 using DevExpress.XtraBars;
 using ECMCommander.Configuration;
-using ECMCommander.Imaging;
 using Belveza.Imaging;
 using Belveza.Imaging.Barcode;
 using Belveza.Imaging.Barcode.UI;
