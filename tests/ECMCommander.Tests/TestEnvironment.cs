@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -26,6 +28,19 @@ namespace ECMCommander.Tests
         public static string NewRepositoryUrl()
         {
             return "http://localhost:9090/ix-T" + Guid.NewGuid().ToString("N").Substring(0, 8) + "/ix";
+        }
+
+        /// <summary>
+        /// Signs in to a new stand-in repository as its administrator, as the login window does
+        /// (the first login creates the repository), and makes it the program's connection.
+        /// </summary>
+        public static IELOIXWrapper LoginNewRepository(string user = "Administrator", string password = "geheim")
+        {
+            ELOIXConfig config = new ELOIXConfig { IndexServerURL = NewRepositoryUrl(), UserName = user, Password = password };
+            ELOIXWrapper wrapper = new ELOIXWrapper(config);
+            wrapper.Login();
+            Program.ELOIXWrapper = wrapper;
+            return wrapper;
         }
 
         public static void PumpUntil(Func<bool> condition, int timeoutMs = 20000)
