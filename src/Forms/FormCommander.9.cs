@@ -33,10 +33,7 @@ using log4net;
 
 using ECMCommander.UI.Preview;
 using ECMCommander.UI;
-using ECMCommander.Core;
-using ECMCommander.Core.Export;
 using ECMCommander.Configuration;
-using ECMCommander.Scripting.JavaClient;
 using Belveza.Runtime.Scripting;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
@@ -44,11 +41,9 @@ using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Sharepoint;
 using Belveza.Security;
 
-using ECMCommander.UI.Config;
 using Newtonsoft.Json;
 using ECMCommander.Interfaces;
 using static ECMCommander.Interfaces.AppEngine;
-using ECMCommander.UC.Workflow;
 using Grapevine;
 using System.Security.Principal;
 using Belveza.ECM.PaperlessNGX;
