@@ -77,6 +77,9 @@ namespace ECMCommander.Configuration
 
         public HeuristicMode HeuristicMode { get; set; } = HeuristicMode.Disabled;
 
+        /// <summary>Der Scanner: Ordner, dessen Bilddateien ein Scan liefert (Scanner-Stand-in).</summary>
+        public string ScanSourceFolder { get; set; }
+
         /// <summary>Anzahl der eingeschalteten Endpunkte mit URL.</summary>
         public int ValidAIEndPointsCount()
         {

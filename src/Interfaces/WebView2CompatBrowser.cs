@@ -7,8 +7,35 @@ namespace ECMCommander.Interfaces
     /// Browser-Steuerelement mit den Eigenschaften, die der Designer setzt, auf dem
     /// WebBrowser des Frameworks.
     /// </summary>
-    public class WebView2CompatBrowser : WebBrowser
+    public class WebView2CompatBrowser : WebBrowser, System.ComponentModel.ISupportInitialize
     {
+        /// <summary>Der Designer setzt die Eigenschaften zwischen BeginInit und EndInit.</summary>
+        public void BeginInit() { SuspendLayout(); }
+        public void EndInit() { ResumeLayout(); }
+
+        /// <summary>Die angezeigte Adresse; null laesst den Browser leer.</summary>
+        public new System.Uri Url
+        {
+            get { return base.Url; }
+            set { if (value != null) base.Navigate(value); }
+        }
+
+        /// <summary>
+        /// Laedt die Adresse; ohne Browser-Engine (Mono ohne Gecko) zeigt sie der Standardbrowser
+        /// des Systems.
+        /// </summary>
+        public new void Navigate(string url)
+        {
+            try
+            {
+                base.Navigate(url);
+            }
+            catch (System.NullReferenceException)
+            {
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(url) { UseShellExecute = true });
+            }
+        }
+
         /// <summary>Dateien duerfen in den Browser gezogen werden.</summary>
         public bool AllowExternalDrop
         {

@@ -1,9 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration;
+using DevExpress.XtraBars;
+using ECMCommander.ComServer;
+using ECMCommander.Configuration;
+using ECMCommander.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,6 +29,8 @@ namespace ECMCommander.Tests
         {
             Environment.SetEnvironmentVariable("ECMCOMMANDER_STUB_DATA", Path.Combine(Root, "stub"));
             Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
+            // the user's settings (ApplicationData: profiles, postbox, UI settings) in the test folder
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
         }
 
         /// <summary>A repository URL of its own for each caller.</summary>
@@ -41,6 +50,54 @@ namespace ECMCommander.Tests
             wrapper.Login();
             Program.ELOIXWrapper = wrapper;
             return wrapper;
+        }
+
+        /// <summary>
+        /// Opens the main window on Program.ELOIXWrapper as Program does after a good login
+        /// (settings and profiles loaded first) and waits until it is ready.
+        /// </summary>
+        public static FormCommander OpenMainWindow()
+        {
+            if (Program.Config == null)
+                Program.Config = ECMCommanderConfig.Load();
+            if (Program.ProfileManager == null)
+                Program.ProfileManager = ConnectionProfileManager.Load();
+            FormCommander form = new FormCommander(Program.ELOIXWrapper);
+            form.Show();
+            PumpUntil(() => form.IsHandleCreated && ELOComServerStack.IsReady);
+            Application.DoEvents();
+            return form;
+        }
+
+        /// <summary>A field of the form (control, ribbon item ...) by its name.</summary>
+        public static T Field<T>(object form, string fieldName)
+        {
+            return (T)form.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
+        }
+
+        /// <summary>
+        /// Clicks the ribbon/bar item held in the form's field fieldName as a user does: the
+        /// DevExpress stand-in's click (a check item toggles, then ItemClick is raised).
+        /// </summary>
+        public static void ClickItem(object form, string fieldName)
+        {
+            ClickItem(Field<BarItem>(form, fieldName));
+        }
+
+        public static void ClickItem(BarItem item)
+        {
+            BarItemLink link = ((List<BarItemLink>)typeof(BarItem).GetField("m_links", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item)).FirstOrDefault();
+            typeof(BarItem).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item, new object[] { link });
+            Application.DoEvents();
+        }
+
+        /// <summary>Clicks an item of the navigation bar at the bottom (nbiArchive, nbiPostbox, nbiSearch ...).</summary>
+        public static void ClickNavigation(object form, string fieldName)
+        {
+            ToolStripItem item = Field<ToolStripItem>(form, fieldName);
+            // as a mouse click does: the bar reports the clicked item
+            typeof(ToolStrip).GetMethod("OnItemClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item.Owner, new object[] { new ToolStripItemClickedEventArgs(item) });
+            Application.DoEvents();
         }
 
         public static void PumpUntil(Func<bool> condition, int timeoutMs = 20000)

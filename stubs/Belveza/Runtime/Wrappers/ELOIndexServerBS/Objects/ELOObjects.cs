@@ -353,6 +353,9 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public bool IncludeDocuments { get; set; } = true;
         public int MaxResults { get; set; } = 1000;
 
+        /// <summary>The index line conditions (name, value) set with SetKeyCriteria.</summary>
+        public IEnumerable<KeyValuePair<string, string>> KeyCriteria => m_keys;
+
         /// <summary>Adds a condition on an index line; an empty value adds none.</summary>
         public void SetKeyCriteria(string name, string value)
         {

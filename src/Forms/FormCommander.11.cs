@@ -1,0 +1,568 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Windows.Forms;
+using DevExpress.LookAndFeel;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Ribbon;
+using DevExpress.XtraEditors;
+using DevExpress.XtraLayout.Utils;
+using DevExpress.XtraNavBar;
+using ECMCommander.ComServer;
+using ECMCommander.Configuration;
+using ECMCommander.Controls;
+using ECMCommander.Interfaces;
+using ECMCommander.UI;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+
+namespace ECMCommander.Forms
+{
+    /// <summary>
+    /// Hauptfenster: Schnittstelle fuer Skripte und Erweiterungen (IMainForm, IActivator), Anzeige
+    /// des gewaehlten Eintrags und die Ereignisse von Archivbaum und Navigationsleiste.
+    /// </summary>
+    public partial class FormCommander
+    {
+        #region IActivator / IMainForm
+
+        /// <summary>Erzeugt das Objekt auf dem Thread der Oberflaeche (Dialoge der Skript-Schnittstelle).</summary>
+        public object CreateInstance(Type type)
+        {
+            return Activator.CreateInstance(type);
+        }
+
+        public void About()
+        {
+            using (FormAbout frm = new FormAbout())
+            {
+                frm.ShowDialog(this);
+            }
+        }
+
+        public ELORepositoryNode GetCurrentObject()
+        {
+            return m_currentObject;
+        }
+
+        /// <summary>Zeigt den Eintrag (ID oder GUID) im Archivbaum und waehlt ihn aus.</summary>
+        public void GotoId(string folderId)
+        {
+            nbMain.ActiveGroup = grpArchive;
+            if (arcTree.RowCount == 0)
+                arcTree.Expand();
+            if (!arcTree.SelectObject(folderId))
+                Status = "Eintrag " + folderId + " wurde im Archiv nicht gefunden.";
+        }
+
+        /// <summary>Zeigt den Eintrag eines Archivpfads; das erste Zeichen des Pfads ist sein Trennzeichen (z.B. "¶Akten¶2024").</summary>
+        public void GotoPath(string arcPath)
+        {
+            string objId = AppEngine.IXWrapperInterface.LookupRepositoryPath(arcPath, arcPath.Substring(0, 1));
+            if (string.IsNullOrEmpty(objId))
+                throw new ArgumentException("Archivpfad nicht gefunden: " + arcPath);
+            GotoId(objId);
+        }
+
+        /// <summary>
+        /// Skript-Schnittstelle (SelectView): 0 liefert nur die aktive Ansicht, 1 Archiv, 2 Klemmbrett,
+        /// 3 Suche, 4 Postbox, 5 Aufgaben aktiviert die Ansicht. Liefert die zuvor aktive Ansicht,
+        /// -1 bei einer anderen.
+        /// </summary>
+        public int SelectView(int view)
+        {
+            NavBarGroup[] views = { null, grpArchive, grpClipboard, grpSearch, grpPostbox, grpTasks };
+            int current = Array.IndexOf(views, nbMain.ActiveGroup);
+            if (view > 0 && view < views.Length)
+                nbMain.ActiveGroup = views[view];
+            return current > 0 ? current : -1;
+        }
+
+        /// <summary>Skript-Schnittstelle (LoadPostImg): zeigt eine Datei im Anzeigebereich.</summary>
+        public void RefreshViewFile(string fileName)
+        {
+            refreshViewerFile(fileName);
+        }
+
+        /// <summary>Skript-Schnittstelle (StartFlow): startet einen Workflow am Eintrag objectId.</summary>
+        public void StartFlow(int mode, int objectId)
+        {
+            StartWorkflow(AppEngine.IXWrapperInterface.ReadNode(objectId.ToString()));
+        }
+
+        public TaskListControl TaskListControl
+        {
+            get { return taskListControl1; }
+        }
+
+        public NavBarControl NavBar
+        {
+            get { return nbMain; }
+        }
+
+        public Control WebBrowser
+        {
+            get { return webBrowser1; }
+        }
+
+        /// <summary>Meldung in der Statusleiste; nach zehn Sekunden zeigt sie wieder den Verbindungsstand.</summary>
+        public string Status
+        {
+            get { return lblStatus.Caption; }
+            set
+            {
+                lblStatus.Caption = value ?? string.Empty;
+                timer1.Stop();
+                timer1.Interval = 10000;
+                timer1.Start();
+            }
+        }
+
+        private void timer1_Tick(object sender, EventArgs e)
+        {
+            timer1.Stop();
+            lblStatus.Caption = m_ixWrapper != null ? "Online" : "Offline";
+        }
+
+        public void RefreshViewerObject(object obj)
+        {
+            refreshViewerObject(obj);
+        }
+
+        /// <summary>Eine Ansicht einer Erweiterung wird eine eigene Gruppe der Navigationsleiste.</summary>
+        public void RegisterView(ClientView view)
+        {
+            NavBarGroupControlContainer cc = new NavBarGroupControlContainer();
+            view.ViewControl.Dock = DockStyle.Fill;
+            cc.Controls.Add(view.ViewControl);
+            NavBarGroup group = new NavBarGroup { Caption = view.Caption, ControlContainer = cc, GroupStyle = NavBarGroupStyle.ControlContainer, Tag = view };
+            nbMain.Controls.Add(cc);
+            nbMain.Groups.Add(group);
+        }
+
+        /// <summary>Die Ribbon-Seite mit diesem Namen (oder dieser Beschriftung); mit add wird sie angelegt, wenn es sie nicht gibt.</summary>
+        public RibbonPage GetRibbonTab(string tabId, string tabLabel, bool add)
+        {
+            RibbonPage page = ribbon.Pages.FirstOrDefault(p => string.Equals(p.Name, tabId, StringComparison.OrdinalIgnoreCase) || string.Equals(p.Text, tabId, StringComparison.OrdinalIgnoreCase));
+            if (page == null && add)
+            {
+                page = new RibbonPage(string.IsNullOrEmpty(tabLabel) ? tabId : tabLabel) { Name = tabId };
+                ribbon.Pages.Add(page);
+            }
+            return page;
+        }
+
+        public RibbonPageGroup GetRibbonGroup(RibbonPage page, string groupId, string groupLabel, bool add)
+        {
+            RibbonPageGroup group = page.Groups.FirstOrDefault(g => string.Equals(g.Name, groupId, StringComparison.OrdinalIgnoreCase) || string.Equals(g.Text, groupId, StringComparison.OrdinalIgnoreCase));
+            if (group == null && add)
+            {
+                group = new RibbonPageGroup(string.IsNullOrEmpty(groupLabel) ? groupId : groupLabel) { Name = groupId };
+                page.Groups.Add(group);
+            }
+            return group;
+        }
+
+        /// <summary>Ein Button, der das Skript scriptName startet (bbi_ItemClick); ein gleich beschrifteter wird wiederverwendet.</summary>
+        public void GetRibbonButton(RibbonPageGroup pageGroup, string btnLabel, string scriptName, string toolTip)
+        {
+            BarItemLink link = pageGroup.ItemLinks.FirstOrDefault(l => l.Item.Caption == btnLabel && l.Item.Tag is string);
+            BarItem button = link != null ? link.Item : null;
+            if (button == null)
+            {
+                button = new BarButtonItem { Caption = btnLabel };
+                button.ItemClick += bbi_ItemClick;
+                ribbon.Items.Add(button);
+                pageGroup.ItemLinks.Add(button);
+            }
+            button.Tag = scriptName;
+            button.Hint = toolTip;
+        }
+
+        #endregion
+
+        #region Fenster, Skin, Abmelden
+
+        /// <summary>Das Programmsymbol (SVG der Ressourcen) als Fenster- und Tray-Symbol.</summary>
+        private void ApplyApplicationSvgIcon()
+        {
+            DevExpress.Utils.Svg.SvgImage svg = ECMCommander.Properties.Resources.app_apps_applications_tiles_svgrepo_com;
+            Bitmap image = svg != null ? svg.Render(new Size(32, 32)) as Bitmap : null;
+            if (image == null)
+                return;
+            Icon = Icon.FromHandle(image.GetHicon());
+            notifyIcon1.Icon = Icon;
+        }
+
+        public void SetSkin(string skinName)
+        {
+            UserLookAndFeel.Default.SetSkinStyle(skinName);
+        }
+
+        /// <summary>Merkt den gewaehlten Skin in den Einstellungen (naechster Start).</summary>
+        private void SaveCurrentAppearance()
+        {
+            if (m_savingAppearance)
+                return;
+            m_savingAppearance = true;
+            try
+            {
+                Program.Config.SkinName = UserLookAndFeel.Default.SkinName;
+                Program.Config.Save();
+            }
+            finally
+            {
+                m_savingAppearance = false;
+            }
+        }
+
+        /// <summary>Meldet vom Repository ab und schliesst das Hauptfenster.</summary>
+        public void Logout()
+        {
+            ELOComServerStack.IsReady = false;
+            if (m_ixWrapper != null)
+                m_ixWrapper.Logout();
+            Close();
+        }
+
+        private void miAboutApp_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            About();
+        }
+
+        private void miExitApp_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            Close();
+        }
+
+        #endregion
+
+        #region Repository-Skripte
+
+        private void StartRepositoryScriptsFor(ConnectionProfile profile, IELOIXWrapper wrapper)
+        {
+            m_scriptRuntimeManager.Start(profile, wrapper);
+        }
+
+        private void updateScriptStatusItem()
+        {
+            ECMCommander.Scripting.RepositoryScriptStatus status = m_scriptRuntimeManager.Status;
+            m_scriptStatusItem.Caption = status.Caption;
+            m_scriptStatusItem.Hint = string.Join("\r\n", status.Messages);
+        }
+
+        private void showRepositoryScriptStatus()
+        {
+            ECMCommander.Scripting.RepositoryScriptStatus status = m_scriptRuntimeManager.Status;
+            StringBuilder text = new StringBuilder(status.Caption + "\r\n");
+            foreach (ECMCommander.Scripting.RepositoryScriptInfo script in status.Scripts)
+                text.AppendLine(script.ToString());
+            foreach (string message in status.Messages)
+                text.AppendLine(message);
+            XtraMessageBox.Show(text.ToString(), "Repository-Skripte", MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
+        #endregion
+
+        #region Anzeige des gewaehlten Eintrags
+
+        /// <summary>
+        /// Zeigt einen Repository-Eintrag: Notizen und Verschlagwortung, bei Ordnern die
+        /// Ordneransicht, bei Dokumenten die Datei (heruntergeladen in den Cache) mit ihrer Version.
+        /// </summary>
+        private void refreshViewObject(ELORepositoryNode repNode)
+        {
+            m_currentObject = repNode;
+            noteControl1.ObjectGUID = repNode != null ? repNode.GUID : null;
+            kwSummary.RepNode = repNode;
+            ((KeywordingSummaryControl)m_keywordingSummaryContainer.Controls[0]).RepNode = repNode;
+            if (repNode == null)
+                return;
+            rmiArcPaths.Caption = repNode.ShortName;
+
+            if (repNode.IsFolder)
+            {
+                m_lastSelectedEloFolderNode = repNode;
+                DisableVersionStatusForFolder();
+                if (m_formViewActive)
+                    showFormView();
+                else if (m_folderViewEnabled)
+                    activateFolderView(repNode);
+                refreshButtons(false);
+                return;
+            }
+
+            ELODocVersion version = repNode.DocVersion;
+            if (version == null)
+            {
+                DisableVersionStatusForFolder();
+                lblVersionInfo.Caption = "Kein Dokument";
+                refreshButtons(true);
+                return;
+            }
+            showVersionStatus(repNode, version);
+            if (m_formViewActive)
+            {
+                showFormView();
+                return;
+            }
+            string fileName = Program.GenerateCacheFileName();
+            downloadProgressControl1.VisualizedDownloadDocument(repNode.GUID, ref fileName);
+            if (!string.IsNullOrEmpty(fileName))
+                refreshViewerFile(fileName);
+        }
+
+        private void showVersionStatus(ELORepositoryNode repNode, ELODocVersion version)
+        {
+            miVersions.Visibility = BarItemVisibility.Always;
+            miVersions.Caption = "Version " + version.Version;
+            miVersions.Tag = repNode;
+            lblVersionInfo.Caption = version.CreateDate.ToString("dd.MM.yyyy HH:mm") + (version.IsWorkVersion ? " (Arbeitsversion)" : string.Empty);
+            lblSize.Caption = (version.Size / 1024 + 1) + " KB";
+            lblVersionComment.Caption = version.Comment ?? string.Empty;
+        }
+
+        /// <summary>Die Versionen des angezeigten Dokuments; ein Klick zeigt die Version an.</summary>
+        private void miVersions_Popup(object sender, EventArgs e)
+        {
+            foreach (BarItemLink link in miVersions.ItemLinks.ToArray())
+                link.Item.Dispose();
+            ELORepositoryNode node = miVersions.Tag as ELORepositoryNode;
+            if (node == null)
+                return;
+            foreach (ELODocVersion version in AppEngine.IXWrapperInterface.GetDocumentVersions(node.GUID).OrderByDescending(v => v.DocumentID))
+            {
+                string caption = version.Version + "  " + version.CreateDate.ToString("dd.MM.yyyy HH:mm") + (string.IsNullOrEmpty(version.Comment) ? string.Empty : "  " + version.Comment);
+                BarButtonItem item = new BarButtonItem(barManager1, caption) { Tag = version };
+                item.ItemClick += (s, args) =>
+                {
+                    ELODocVersion v = (ELODocVersion)args.Item.Tag;
+                    string fileName = Program.GenerateCacheFileName();
+                    downloadProgressControl1.VisualizedDownloadDocument("!" + v.DocumentID, ref fileName);
+                    if (string.IsNullOrEmpty(fileName))
+                        return;
+                    showVersionStatus(node, v);
+                    refreshViewerFile(fileName);
+                };
+                miVersions.AddItem(item);
+            }
+        }
+
+        /// <summary>Die Archivpfade des angezeigten Eintrags; ein Klick zeigt ihn unter diesem Pfad im Archiv.</summary>
+        private void rmiArcPaths_Popup(object sender, EventArgs e)
+        {
+            foreach (BarItemLink link in rmiArcPaths.ItemLinks.ToArray())
+                link.Item.Dispose();
+            EloixClient.IndexServer.Sord sord = m_currentObject;
+            if (sord == null || sord.refPaths == null)
+                return;
+            foreach (EloixClient.IndexServer.ArcPath path in sord.refPaths)
+            {
+                string fullPath = path.pathAsString + ELOIXWrapper.ELODelimiter + m_currentObject.ShortName;
+                BarButtonItem item = new BarButtonItem(barManager1, fullPath) { Tag = fullPath };
+                item.ItemClick += (s, args) => GotoPath((string)args.Item.Tag);
+                rmiArcPaths.AddItem(item);
+            }
+        }
+
+        /// <summary>Die Fortschrittsanzeige des Downloads bleibt mittig unter der Viewer-Leiste.</summary>
+        private void viewerBarDockCtl_Resize(object sender, EventArgs e)
+        {
+            int top = viewerBarDockCtl.Visible ? viewerBarDockCtl.Bottom : 0;
+            downloadProgressControl1.Location = new Point(Math.Max(0, (panelMain.ClientSize.Width - downloadProgressControl1.Width) / 2), top + 8);
+        }
+
+        /// <summary>Formularansicht: Maske, Kurzbezeichnung und Indexwerte des Eintrags als Seite im Anzeigebereich.</summary>
+        private void showFormView()
+        {
+            ELORepositoryNode node = m_currentObject;
+            if (node == null)
+                return;
+            StringBuilder html = new StringBuilder("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><style>body{font-family:sans-serif}td{border-bottom:1px solid #ccc;padding:3px 8px}</style></head><body>");
+            html.Append("<h3>" + WebUtility.HtmlEncode(node.ShortName) + "</h3><table>");
+            Action<string, string> row = (name, value) => html.Append("<tr><td><b>" + WebUtility.HtmlEncode(name) + "</b></td><td>" + WebUtility.HtmlEncode(value ?? string.Empty) + "</td></tr>");
+            row("Maske", node.MaskName);
+            row("Ablagedatum", node.InsertDate.ToString("dd.MM.yyyy HH:mm"));
+            row("Dokumentdatum", node.ExternalDate.ToString("dd.MM.yyyy"));
+            if (node.Keys != null)
+                foreach (ELOObjectKey key in node.Keys)
+                    row(key.Name, key.Value);
+            row("Zusatztext", node.Memo);
+            html.Append("</table></body></html>");
+            string file = Path.Combine(Program.TempPath, "Formular_" + node.ID + ".html");
+            File.WriteAllText(file, html.ToString(), new UTF8Encoding(false));
+            pvcWeb.FileName = file;
+            activateViewControl(pvcWeb);
+            m_formViewActive = true;
+            m_viewFormButton.Down = true;
+            m_viewDocButton.Down = false;
+        }
+
+        /// <summary>Zurueck aus Formular- oder Ordneransicht zur Datei des Eintrags.</summary>
+        private void showDocumentView()
+        {
+            m_formViewActive = false;
+            m_viewFormButton.Down = false;
+            if (m_currentObject != null && m_currentObject.IsDocument)
+                refreshViewObject(m_currentObject);
+            else if (!string.IsNullOrEmpty(m_activeFileName) && File.Exists(m_activeFileName))
+                refreshViewerFile(m_activeFileName);
+            m_viewDocButton.Down = true;
+        }
+
+        private void btnFolderViewToggle_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            m_folderViewEnabled = m_btnFolderViewToggle.Down;
+            m_commanderSettings.FolderViewEnabled = m_folderViewEnabled;
+            m_commanderSettings.Save();
+            if (m_folderViewEnabled && m_currentObject != null && m_currentObject.IsFolder)
+                activateFolderView(m_currentObject);
+            else if (!m_folderViewEnabled && m_folderView != null)
+                m_folderView.Visible = false;
+        }
+
+        /// <summary>Ordneransicht und Formularansicht; ihre Ereignisse zeigen Eintraege an.</summary>
+        private void initializeCommanderUiExtensions()
+        {
+            m_folderView = new FolderViewControl { Settings = m_commanderSettings, Visible = false };
+            m_folderView.NodeActivated += (s, node) =>
+            {
+                m_currentObject = node;
+                kwSummary.RepNode = node;
+                noteControl1.ObjectGUID = node.GUID;
+            };
+            m_folderView.NodeDoubleClick += (s, node) =>
+            {
+                if (node.IsFolder)
+                    GotoId(node.GUID);
+                else
+                    ShowDocumentFromFolderView(node);
+            };
+        }
+
+        #endregion
+
+        #region Browser (Workflow-Formulare)
+
+        private void ShowBrowser(string url)
+        {
+            itemBrowser.Visibility = LayoutVisibility.Always;
+            splitter3.Visibility = LayoutVisibility.Always;
+            webBrowser1.Navigate(url);
+        }
+
+        private void HideBrowser()
+        {
+            m_hasForm = false;
+            itemBrowser.Visibility = LayoutVisibility.Never;
+            splitter3.Visibility = LayoutVisibility.Never;
+        }
+
+        #endregion
+
+        #region Archivbaum und Navigationsleiste
+
+        private void arcTree_NodeSelected(object sender, ELORepositoryNode repNode)
+        {
+            if (Program.ConnectionProfile != null)
+                Program.ConnectionProfile.Settings.LastArcPath = AppEngine.IXWrapperInterface.GetShortDescription(repNode.GUID, true, true);
+            refreshViewObject(repNode);
+        }
+
+        /// <summary>Ein Profil-Knoten des Archivbaums: sein Repository wird das aktive und seine Wurzel bzw. seine NGX-Dokumente werden gezeigt.</summary>
+        private void ArcTree_RepositoryActivationRequested(object sender, ArchiveTreeNew.RepositoryActivationEventArgs e)
+        {
+            if (Program.ConnectionRegistry != null && !ReferenceEquals(Program.ConnectionRegistry.ActiveProfile, e.Profile))
+                Program.ConnectionRegistry.Connect(e.Profile, false, this);
+            if (e.Wrapper != null)
+                refreshViewObject(e.Wrapper.ReadNode(arcTree.RootObjectID));
+            else if (!OpenConnectionRegistry.IsEloProfile(e.Profile))
+                ShowNgxFolderView(new ArchiveTreeNew.NgxGroupSelectedEventArgs { Profile = e.Profile, Caption = OpenConnectionRegistry.GetDisplayName(e.Profile) });
+        }
+
+        /// <summary>Ein NGX-Dokument: die Originaldatei wird in den Cache geladen und angezeigt.</summary>
+        private async void ArcTree_NgxDocumentPreviewRequested(object sender, ArchiveTreeNew.NgxDocumentEventArgs e)
+        {
+            string cacheFile = Program.GenerateCacheFileName() + e.Document.GetExtension();
+            await e.Client.Download(e.Document.Id.Value.ToString(), Path.GetDirectoryName(cacheFile), Path.GetFileName(cacheFile), true);
+            m_currentObject = null;
+            kwSummary.RepNode = null;
+            DisableVersionStatusForFolder();
+            lblVersionInfo.Caption = e.Document.Title ?? e.Document.OriginalFileName;
+            refreshViewerFile(cacheFile);
+        }
+
+        private void ArcTree_NgxGroupSelected(object sender, ArchiveTreeNew.NgxGroupSelectedEventArgs e)
+        {
+            ShowNgxFolderView(e);
+        }
+
+        /// <summary>Die Dokumentliste eines NGX-Profils (gefiltert nach Dokumenttyp oder Tag) im Anzeigebereich.</summary>
+        private void ShowNgxFolderView(ArchiveTreeNew.NgxGroupSelectedEventArgs args)
+        {
+            m_currentNgxFolderArgs = args;
+            m_lastNgxFolderArgs = args;
+            m_lastEloFolderNode = null;
+            if (m_ngxFolderView != null)
+            {
+                panelMain.Controls.Remove(m_ngxFolderView);
+                m_ngxFolderView.Dispose();
+            }
+            NGXFolderViewControl view = new NGXFolderViewControl(args.Profile, args.Client)
+            {
+                InitialDocumentTypeId = args.DocumentTypeId,
+                InitialTagName = args.TagName,
+                Settings = m_commanderSettings,
+                Dock = DockStyle.Fill
+            };
+            view.DocumentOpenRequested += (s, doc) => ArcTree_NgxDocumentPreviewRequested(s, new ArchiveTreeNew.NgxDocumentEventArgs { Profile = args.Profile, Client = view.Client, Document = doc });
+            m_ngxFolderView = view;
+
+            if (m_formView != null) m_formView.Visible = false;
+            if (m_folderView != null) m_folderView.Visible = false;
+            foreach (Control control in getPreviewControls())
+                control.Visible = false;
+            panelMain.Controls.Add(view);
+            view.BringToFront();
+            viewerBarDockCtl.Visible = false;
+            m_activePreviewControl = null;
+            SetFolderToggle(true);
+            RefreshListViewCombo();
+            if (ActiveViewerControlChanged != null)
+                ActiveViewerControlChanged(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Zeigt bei Suche und Aufgaben deren Liste neben der Navigationsleiste (mit den gespeicherten
+        /// Suchen) und stellt die Ribbon-Buttons auf den Explorer der Gruppe ein.
+        /// </summary>
+        private void nbMain_ActiveGroupChanged(object sender, NavBarGroupEventArgs e)
+        {
+            Control list = e.Group == grpSearch ? searchResultsControl1 : e.Group == grpTasks ? (Control)taskListControl1 : null;
+            if (list != null)
+            {
+                if (list.Parent != panelList)
+                {
+                    list.Dock = DockStyle.Fill;
+                    panelList.Controls.Add(list);
+                }
+                searchResultsControl1.Visible = list == searchResultsControl1;
+                taskListControl1.Visible = list == taskListControl1;
+                if (m_savedSearchPanel.Parent != panelList)
+                    panelList.Controls.Add(m_savedSearchPanel);
+                m_savedSearchPanel.Visible = list == searchResultsControl1;
+                list.BringToFront();
+            }
+            itemList.Visibility = list != null ? LayoutVisibility.Always : LayoutVisibility.Never;
+            splitter2.Visibility = itemList.Visibility;
+            if (m_isInitialized)
+                refreshButtons(null);
+        }
+
+        #endregion
+    }
+}
