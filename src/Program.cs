@@ -149,7 +149,7 @@ namespace ECMCommander
             ClientPluginManager.LoadPlugins(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins"));
 
             // Als COM-Server die Klasse beim COM-System anmelden (nur unter Windows vorhanden).
-            if (embedding || !string.IsNullOrEmpty(clsId))
+            if ((embedding || !string.IsNullOrEmpty(clsId)) && Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
                 try
                 {
@@ -171,11 +171,11 @@ namespace ECMCommander
                 ELOComServerREST restServer = StartRestServer();
 
                 // ---- Hauptfenster ------------------------------------------------------------
-                // Hier laeuft das Hauptfenster, sobald FormCommander im Build ist:
-                //   FormCommander frm = new FormCommander(Program.ELOIXWrapper);
-                //   Application.Run(frm);
-                //   Config.MainWindowState = frm.WindowState;
-                //   if (frm.WindowState == FormWindowState.Normal) Config.MainWindowSize = frm.Size;
+                FormCommander frm = new FormCommander(Program.ELOIXWrapper);
+                Application.Run(frm);
+                Config.MainWindowState = frm.WindowState;
+                if (frm.WindowState == FormWindowState.Normal)
+                    Config.MainWindowSize = frm.Size;
                 // ------------------------------------------------------------------------------
 
                 if (restServer != null)

@@ -2352,7 +2352,7 @@ namespace ECMCommander.ComServer
 			if (ELOComServerStack.HasMainForm())
 			{
 				ThreadSafePropertySetter propSetter = new ThreadSafePropertySetter(ELOComServerStack.MainForm);
-				propSetter.CallMethod(ELOComServerStack.MainForm, "GotoPath", new object[] { arcPath,  false});
+				propSetter.CallMethod(ELOComServerStack.MainForm, "GotoPath", new object[] { arcPath });
 				result = 1;
 			}
 			return result;

@@ -200,7 +200,7 @@ namespace ECMCommander.Forms
                 // Mask buttons are recognised by their Tag and rbtnDoSearch is excluded
                 // explicitly; the remaining ribbon items in this group do not match this test and
                 // are kept.
-                if (link.Item is BarButtonItem btn && btn.Tag is string && btn != rbtnDoSearch)
+                if (link.Item is BarButtonItem btn && btn.Tag is int && btn != rbtnDoSearch)
                 {
                     grpSearchMain.ItemLinks.Remove(link);
                     // The item is removed from the ribbon's collection and disposed as well as
