@@ -59,8 +59,10 @@ namespace ECMCommander.Forms
 
         #region Initialize (aus PostInit)
 
+        /// <summary>Dokument-Ribbon: "Sperre entfernen" und das Hinzufuegen einer Dateianbindung.</summary>
         private void InitializeRemoveLockButton()
         {
+            miAddAttachment.ItemClick += miAddAttachment_ItemClick;
             m_removeLockButton = addRibbonButton(grpCheckoutCheckin, "Sperre entfernen", "Entfernt die Sperre des gewählten Eintrags.", (s, e) => removeLock());
             m_removeLockButton.Enabled = false;
         }
@@ -221,9 +223,13 @@ namespace ECMCommander.Forms
             m_btnMarkdownHtml.Visibility = BarItemVisibility.Never;
         }
 
-        /// <summary>"Extern öffnen": die Datei mit einem anderen Programm; der Button zeigt die Programme zur Wahl.</summary>
+        /// <summary>
+        /// "Extern öffnen": die Datei mit einem anderen Programm; der Button zeigt die Programme zur
+        /// Wahl. Dazu "Versenden als PDF" in derselben Gruppe.
+        /// </summary>
         private void InitializeExternalOpenButton()
         {
+            rbtnEmailPDF.ItemClick += rbtnEmail_ItemClick;
             m_externalOpenButton = addRibbonButton(grpStartSend, "Extern öffnen", "Die angezeigte Datei mit einem anderen Programm öffnen", (s, e) => m_externalOpenMenu.Show(Cursor.Position));
             m_externalOpenButton.Enabled = false;
             m_externalOpenMenu = new PopupMenu(components);

@@ -58,7 +58,8 @@ namespace ECMCommander.Forms
 
         /// <summary>
         /// "Dokument versenden": die angezeigte Datei als Anhang einer E-Mail; "Versenden als Link":
-        /// ein oeffentlicher Download-Link des gewaehlten Dokuments im Text der E-Mail.
+        /// ein oeffentlicher Download-Link des gewaehlten Dokuments im Text der E-Mail; "Versenden als PDF":
+        /// die Datei als PDF.
         /// </summary>
         private void rbtnEmail_ItemClick(object sender, ItemClickEventArgs e)
         {
@@ -82,12 +83,34 @@ namespace ECMCommander.Forms
                     return;
                 }
                 string subject = node != null && node.IsDocument ? node.ShortName : Path.GetFileNameWithoutExtension(file);
+                if (e.Item == rbtnEmailPDF && !string.Equals(Path.GetExtension(file), ".pdf", StringComparison.OrdinalIgnoreCase))
+                {
+                    // Bilder werden als PDF versendet (eine Seite je Bild)
+                    string pdf = Path.Combine(Program.TempPath, Utils.EscapeFileName(subject) + ".pdf");
+                    clipFiles(new[] { file }, pdf);
+                    file = pdf;
+                }
                 MAPISendMail.SendMail(subject, string.Empty, file, subject + Path.GetExtension(file));
             }
             catch (Exception ex)
             {
                 XtraMessageBox.Show("Fehler beim Versenden der E-Mail: " + ex.Message, "PROBLEM", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
+        }
+
+        /// <summary>Haengt eine Datei als Dateianbindung an das gewaehlte Dokument.</summary>
+        private void miAddAttachment_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            ELORepositoryNode node = selectedRepositoryNode;
+            if (node == null || !node.IsDocument)
+                return;
+            using (OpenFileDialog dlg = new OpenFileDialog())
+            {
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                    return;
+                AppEngine.IXWrapperInterface.AddAttachment(node.GUID, dlg.FileName, Path.GetFileName(dlg.FileName), null);
+            }
+            refreshViewObject(AppEngine.IXWrapperInterface.ReadNode(node.GUID));
         }
 
         private void rbtnPrint_ItemClick(object sender, ItemClickEventArgs e)
@@ -736,7 +759,7 @@ namespace ECMCommander.Forms
             }
             catch (Exception ex)
             {
-                XtraMessageBox.Show("Fehler beim Zugriff auf die Datenbank (ODBC-Datenquelle " + Program.ConnectionProfile.DBDSNName + "): " + ex.Message, "PROBLEM", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                XtraMessageBox.Show("Fehler beim Zugriff auf die Datenbank (ODBC-Datenquelle des Verbindungsprofils): " + ex.Message, "PROBLEM", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
@@ -753,7 +776,7 @@ namespace ECMCommander.Forms
             }
             catch (Exception ex)
             {
-                XtraMessageBox.Show("Fehler beim Zugriff auf die Datenbank (ODBC-Datenquelle " + Program.ConnectionProfile.DBDSNName + "): " + ex.Message, "PROBLEM", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                XtraMessageBox.Show("Fehler beim Zugriff auf die Datenbank (ODBC-Datenquelle des Verbindungsprofils): " + ex.Message, "PROBLEM", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
