@@ -16,7 +16,7 @@ namespace Microsoft.SharePoint.Client
         }
     }
 
-    /// <summary>A folder of a document library; the root folder of a library has no parent.</summary>
+    /// <summary>A folder of a site; the root folder of the site has no parent.</summary>
     public class Folder
     {
         public string Name { get; set; }

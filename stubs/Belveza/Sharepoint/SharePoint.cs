@@ -1,7 +1,8 @@
 // Stand-in for the maker's Belveza.Sharepoint client of a SharePoint site, as
 // SharePointFolderViewControl uses it. The site is a local folder, sharepoint/<url made safe>
-// under the stand-in data folder; its subfolders are the document libraries. Folder URLs are the
-// site URL followed by the library and folder path, e.g. https://host/sites/a/Dokumente/2024.
+// under the stand-in data folder; its subfolders are the document libraries, its own files lie in
+// the site's root folder, the parent of each library's root folder. Folder URLs are the site URL
+// followed by the library and folder path, e.g. https://host/sites/a/Dokumente/2024.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,16 +44,17 @@ namespace Belveza.Sharepoint
             return m_siteUrl + folder.ServerRelativeUrl;
         }
 
-        /// <summary>The folder at a full URL of this site; its parents reach up to the library's root folder.</summary>
+        /// <summary>The folder at a full URL of this site; its parents reach up to the site's root folder.</summary>
         public Folder GetFolder(string fullFolderUrl)
         {
-            if (!fullFolderUrl.StartsWith(m_siteUrl + "/", StringComparison.OrdinalIgnoreCase))
+            string url = fullFolderUrl.TrimEnd('/');
+            if (!url.Equals(m_siteUrl, StringComparison.OrdinalIgnoreCase) && !url.StartsWith(m_siteUrl + "/", StringComparison.OrdinalIgnoreCase))
                 throw new ArgumentException("Der Ordner gehört nicht zur Site " + m_siteUrl + ": " + fullFolderUrl);
-            string[] parts = fullFolderUrl.Substring(m_siteUrl.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-            if (parts.Length == 0 || !Directory.Exists(LocalPath(parts)))
+            string[] parts = url.Substring(m_siteUrl.Length).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            if (!Directory.Exists(LocalPath(parts)))
                 throw new DirectoryNotFoundException("Ordner nicht gefunden: " + fullFolderUrl);
 
-            Folder folder = null;
+            Folder folder = new Folder { Name = string.Empty, ServerRelativeUrl = string.Empty };
             for (int i = 0; i < parts.Length; i++)
                 folder = new Folder { Name = parts[i], ServerRelativeUrl = "/" + string.Join("/", parts, 0, i + 1), ParentFolder = folder };
             return folder;

@@ -2,12 +2,14 @@
 // ngx/<url made safe> under the stand-in data folder (store.json with the document types, tags,
 // custom fields and documents; files/<id><ext> with each document's original file). Unknown type,
 // tag and field names given when storing a document are created, as the keywording forms send
-// names as well as ids.
+// names as well as ids. Only an http or https address is served: at any other address the
+// server can't be reached, and each request fails as a client's would.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using Newtonsoft.Json;
 
 namespace Belveza.ECM.PaperlessNGX
@@ -23,24 +25,34 @@ namespace Belveza.ECM.PaperlessNGX
             [JsonProperty("documents")] public List<PaperlessDocument> Documents = new List<PaperlessDocument>();
         }
 
-        private readonly string m_folder;
+        private readonly string m_url;
+        private string m_folder;
 
         public NgxServer(string url)
         {
-            m_folder = StubData.GetServerFolder("ngx", url);
+            m_url = url;
         }
 
         private string StoreFile { get { return Path.Combine(m_folder, "store.json"); } }
 
+        /// <summary>The store folder of the server; throws when the address can't be reached.</summary>
+        private string Connect()
+        {
+            Uri uri;
+            if (!Uri.TryCreate(m_url, UriKind.Absolute, out uri) || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps))
+                throw new HttpRequestException("Der NGX-Server unter " + m_url + " ist nicht erreichbar.");
+            return m_folder ?? (m_folder = StubData.GetServerFolder("ngx", m_url));
+        }
+
         private T Read<T>(Func<Store, T> read)
         {
-            lock (string.Intern(m_folder))
+            lock (string.Intern(Connect()))
                 return read(Load());
         }
 
         private T Change<T>(Func<Store, T> change)
         {
-            lock (string.Intern(m_folder))
+            lock (string.Intern(Connect()))
             {
                 Store store = Load();
                 T result = change(store);
