@@ -176,5 +176,46 @@ namespace ECMCommander.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ObjectEditorShowsNgxDocumentTypesFieldsAndTags()
+        {
+            ConnectionProfile profile = NewNgxProfile();
+            var server = new PaperlessClient(profile.IndexServerURL, profile.Token);
+            string seed = NewFile(Path.Combine(TestEnvironment.Root, "seed"), "alt.txt", "alt");
+            server.StoreDocument(seed, null, "Alt", "Vertrag", new[] { "Wichtig" }, new Dictionary<string, object> { { "Laufzeit", "12" } }).Wait();
+            Program.ConnectionRegistry = new OpenConnectionRegistry(new[] { profile }, false);
+            try
+            {
+                using (var editor = new FormObjectEditor())
+                {
+                    editor.Show();
+                    var tree = Get<DevExpress.XtraTreeList.TreeList>(editor, "m_tree");
+                    var grid = Get<DevExpress.XtraGrid.GridControl>(editor, "m_grid");
+                    var view = (DevExpress.XtraGrid.Views.Grid.GridView)grid.MainView;
+                    Func<string, DevExpress.XtraTreeList.Nodes.TreeListNode, DevExpress.XtraTreeList.Nodes.TreeListNode> child = (text, parent) => parent.Nodes.Single(n => n.Text == text);
+                    var root = tree.Nodes.Single();
+                    Assert.Equal(new[] { "Global Objects", "Fields", "Tags" }, root.Nodes.Select(n => n.Text));
+
+                    tree.FocusedNode = child("Fields", root);
+                    TestEnvironment.PumpUntil(() => view.RowCount == 1);
+                    Assert.Equal("Laufzeit", view.GetRowCellValue(0, "Name"));
+                    tree.FocusedNode = child("Tags", root);
+                    TestEnvironment.PumpUntil(() => "Wichtig".Equals(view.GetRowCellValue(0, "Name")));
+
+                    child("Global Objects", root).Expand();
+                    var types = child("Document types", child("Global Objects", root));
+                    types.Expand();
+                    TestEnvironment.PumpUntil(() => types.Nodes.Count == 1 && types.Nodes[0].Text == "Vertrag");
+                    tree.FocusedNode = types.Nodes[0];
+                    Assert.Equal(Convert.ToString(server.DocumentTypes.LookupDocType("Vertrag", true).Id), view.GetRowCellValue(0, "Id"));
+                    Assert.Equal("NGX Document type: Vertrag", Get<LabelControl>(editor, "m_caption").Text);
+                }
+            }
+            finally
+            {
+                Program.ConnectionRegistry = null;
+            }
+        }
     }
 }
