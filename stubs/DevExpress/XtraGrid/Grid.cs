@@ -435,7 +435,8 @@ namespace DevExpress.XtraGrid.Views.Base
             {
                 if (Grid == null) return;
                 int r = value == GridControl.NewItemRowHandle ? NewRowIndex : value;
-                if (r < 0 || r >= Grid.Rows.Count) return;
+                // Focusing the focused row again changes nothing (DataGridView would reset the selection).
+                if (r < 0 || r >= Grid.Rows.Count || Grid.CurrentCell?.RowIndex == r) return;
                 var col = Grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).FirstOrDefault();
                 if (col == null) return;
                 Grid.CurrentCell = Grid.Rows[r].Cells[col.Index];
