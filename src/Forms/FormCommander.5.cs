@@ -16,41 +16,18 @@ using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using ECMCommander.UI;
 using ECMCommander.UI.Preview;
-using ECMCommander.Service;
-using ECMCommander.Classes.Menus;
-using ECMCommander.Forms.Options;
 using DevExpress.XtraBars.Helpers;
-using ECMCommander.Controls.Topbar;
-using ECMCommander.Controls.Ribbon;
-using ECMCommander.FileTools.ELOService.Tasks;
-using ECMCommander.FileTools.ELOService.Tasks.ELOService;
 using System.Windows.Forms.VisualStyles;
-using ECMCommander.Scripting.JavaClient;
-using ECMCommander.Classes;
 using Newtonsoft.Json;
 using DevExpress.XtraEditors.Repository;
 using Belveza.Runtime.Wrappers.ELO;
 
 using log4net;
 using ECMCommander.ComServer;
-using ECMCommander.Forms.Xpo;
-using ECMCommander.Forms.HR;
-using ECMCommander.FileTools.ExcelBridge;
-using ECMCommander.Forms.Inbox;
-using ECMCommander.Forms.HR.Applicants;
-using ECMCommander.Forms.Location;
-using ECMCommander.Forms.ELOCasetteCatalogerIn;
-using ECMCommander.Forms.ELOCasetteCatalogerOut;
 using Belveza.Forms;
 using Belveza.Imaging.DX;
-using ECMCommander.UI.Exchange;
 
-using ECMCommander.Forms.CMD;
-using ECMCommander.Forms.ReconstructIndex;
 using System.Linq;
-using ECMCommander.Forms.AI;
-using ECMCommander.Forms.ELOIndexView;
-using static ECMCommander.Forms.ReconstructIndex.FormReconstructIndexSuccessDialog;
 using System.Xml.XPath;
 using System.IO.Compression;
 
@@ -223,7 +200,7 @@ namespace ECMCommander.Forms
                 // Mask buttons are recognised by their Tag and rbtnDoSearch is excluded
                 // explicitly; the remaining ribbon items in this group do not match this test and
                 // are kept.
-                if (link.Item is BarButtonItem btn && btn.Tag is string && btn != rbtnDoSearch)
+                if (link.Item is BarButtonItem btn && btn.Tag is int && btn != rbtnDoSearch)
                 {
                     grpSearchMain.ItemLinks.Remove(link);
                     // The item is removed from the ribbon's collection and disposed as well as
