@@ -667,7 +667,7 @@ namespace ECMCommander.Controls
             if (string.IsNullOrWhiteSpace(value))
                 return DBNull.Value;
 
-            if (decimal.TryParse(value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out decimal parsed))
+            if (decimal.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out decimal parsed))
                 return parsed;
 
             // Treat the last '.' or ',' as the decimal separator and drop the other one

@@ -473,13 +473,16 @@ namespace ECMCommander.Forms
             refreshViewObject(repNode);
         }
 
-        /// <summary>Ein Profil-Knoten des Archivbaums: sein Repository wird das aktive und seine Wurzel bzw. seine NGX-Dokumente werden gezeigt.</summary>
+        /// <summary>Ein Profil-Knoten des Archivbaums: sein Repository wird das aktive und seine Wurzel, seine NGX-Dokumente bzw. seine SharePoint-Gruppe werden gezeigt.</summary>
         private void ArcTree_RepositoryActivationRequested(object sender, ArchiveTreeNew.RepositoryActivationEventArgs e)
         {
             if (Program.ConnectionRegistry != null && !ReferenceEquals(Program.ConnectionRegistry.ActiveProfile, e.Profile))
                 Program.ConnectionRegistry.Connect(e.Profile, false, this);
             if (e.Wrapper != null)
                 refreshViewObject(e.Wrapper.ReadNode(arcTree.RootObjectID));
+            else if (string.Equals(e.Profile.Type, "SharePoint", StringComparison.OrdinalIgnoreCase))
+                // die SharePoint-Ansicht des Profils ist eine Gruppe der Navigationsleiste
+                nbMain.ActiveGroup = nbMain.Groups.FirstOrDefault(g => g.Name == "grpSharePoint_" + e.Profile.Id.ToString()) ?? nbMain.ActiveGroup;
             else if (!OpenConnectionRegistry.IsEloProfile(e.Profile))
                 ShowNgxFolderView(new ArchiveTreeNew.NgxGroupSelectedEventArgs { Profile = e.Profile, Caption = OpenConnectionRegistry.GetDisplayName(e.Profile) });
         }

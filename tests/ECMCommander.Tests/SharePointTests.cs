@@ -5,9 +5,12 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraNavBar;
 using ECMCommander.Configuration;
 using ECMCommander.Controls;
+using ECMCommander.Forms;
 using Xunit;
+using static ECMCommander.Tests.TestEnvironment;
 
 namespace ECMCommander.Tests
 {
@@ -22,38 +25,44 @@ namespace ECMCommander.Tests
         [Fact]
         public void ListsLibrariesGoesUpAndUploadsDroppedFiles()
         {
-            string url = "https://sp.example/sites/t" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            string site = Path.Combine(TestEnvironment.Root, "stub", "sharepoint", url.Replace("://", "_").Replace("/", "_"));
+            var profile = new ConnectionProfile { ProfileName = "Intranet", Type = "SharePoint", IndexServerURL = "https://sp.example/sites/t" + Guid.NewGuid().ToString("N").Substring(0, 8) };
+            // the site's folder in the stand-in's store: its subfolders are the libraries
+            string site = Path.Combine(Root, "stub", "sharepoint", profile.IndexServerURL.Replace("://", "_").Replace("/", "_"));
             Directory.CreateDirectory(Path.Combine(site, "Dokumente"));
             Directory.CreateDirectory(Path.Combine(site, "Verträge"));
             File.WriteAllText(Path.Combine(site, "Dokumente", "Bericht.docx"), "b");
             File.WriteAllText(Path.Combine(site, "Startseite.aspx"), "s");
-            string upload = Path.Combine(TestEnvironment.Root, "Angebot.pdf");
+            Directory.CreateDirectory(Path.Combine(Root, "upload"));
+            string upload = Path.Combine(Root, "upload", "Angebot.pdf");
             File.WriteAllText(upload, "a");
-
-            var profile = new ConnectionProfile { ProfileName = "Intranet", Type = "SharePoint", IndexServerURL = url };
-            using (Form form = new Form())
+            try
             {
-                var view = new SharePointFolderViewControl(profile);
-                form.Controls.Add(view);
-                form.Show();
-                Application.DoEvents();
-                ListBox libraries = view.Controls.OfType<ListBox>().Single();
-                GridControl grid = view.Controls.OfType<GridControl>().Single();
-                Assert.Equal(new[] { "Dokumente", "Verträge" }, libraries.Items.Cast<object>().Select(o => o.ToString()));
-                Assert.Equal(new[] { "Bericht.docx" }, Names(grid));
+                using (FormCommander form = NgxTests.OpenMainWindowWith(profile))
+                {
+                    // The profile's node in the archive tree shows its group, which builds the view.
+                    TreeNode node = NgxTests.TreeNodeAt(form, "Intranet");
+                    node.TreeView.SelectedNode = node;
+                    NavBarGroup group = Field<NavBarControl>(form, "nbMain").ActiveGroup;
+                    Assert.Equal("Intranet", group.Caption);
+                    SharePointFolderViewControl view = group.ControlContainer.Controls[0].Controls[0].Controls.OfType<SharePointFolderViewControl>().Single();
+                    ListBox libraries = view.Controls.OfType<ListBox>().Single();
+                    GridControl grid = view.Controls.OfType<GridControl>().Single();
+                    Assert.Equal(new[] { "Dokumente", "Verträge" }, libraries.Items.Cast<object>().Select(o => o.ToString()));
+                    Assert.Equal(new[] { "Bericht.docx" }, Names(grid));
 
-                // The drop raises the grid's DragDrop as the shell does; the result box is answered.
-                var data = new DataObject(DataFormats.FileDrop, new[] { upload });
-                var seen = NgxTests.AnswerDialogs(() => grid.GetType().GetMethod("OnDragDrop", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .Invoke(grid, new object[] { new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) }));
-                Assert.Equal(new[] { "1 Datei(en) erfolgreich hochgeladen." }, seen);
-                Assert.Equal(new[] { "Angebot.pdf", "Bericht.docx" }, Names(grid));
-                Assert.True(File.Exists(Path.Combine(site, "Dokumente", "Angebot.pdf")));
+                    var seen = NgxTests.AnswerDialogs(() => NgxTests.Raise(grid, "OnDragDrop", NgxTests.FileDrop(upload)));
+                    Assert.Equal(new[] { "1 Datei(en) erfolgreich hochgeladen." }, seen);
+                    Assert.Equal(new[] { "Angebot.pdf", "Bericht.docx" }, Names(grid));
+                    Assert.True(File.Exists(Path.Combine(site, "Dokumente", "Angebot.pdf")));
 
-                SimpleButton up = view.Controls.OfType<Panel>().Single().Controls.OfType<SimpleButton>().Single(b => b.Text == "Eine Ebene hoch");
-                up.PerformClick();
-                Assert.Equal(new[] { "Startseite.aspx" }, Names(grid));
+                    SimpleButton up = view.Controls.OfType<Panel>().Single().Controls.OfType<SimpleButton>().Single(b => b.Text == "Eine Ebene hoch");
+                    up.PerformClick();
+                    Assert.Equal(new[] { "Startseite.aspx" }, Names(grid));
+                }
+            }
+            finally
+            {
+                NgxTests.ResetProfiles();
             }
         }
     }
