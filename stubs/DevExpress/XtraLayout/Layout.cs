@@ -74,7 +74,10 @@ namespace DevExpress.XtraLayout
             get => Bounds.Width > 0 ? Bounds.Width : m_size.Width;
             set
             {
-                int delta = value - Width;
+                // The shown width is the design width stretched to the control: the new width is
+                // taken back into design units, so that it never turns negative.
+                int shown = Width;
+                int delta = (shown > 0 ? (int)Math.Round(m_size.Width * (double)value / shown) : value) - m_size.Width;
                 if (delta == 0) return;
                 int right = m_location.X + m_size.Width;
                 m_size.Width += delta;
