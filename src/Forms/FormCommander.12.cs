@@ -362,7 +362,7 @@ namespace ECMCommander.Forms
 
         private void rbtnTasksForward_ItemClick(object sender, ItemClickEventArgs e)
         {
-            taskListControl1.WorkflowHandoff();
+            taskListControl1.WorkflowForward();
         }
 
         private void rbtnTasksTakeover_ItemClick(object sender, ItemClickEventArgs e)
@@ -372,21 +372,21 @@ namespace ECMCommander.Forms
 
         private void rchkTasksGroups_CheckedChanged(object sender, ItemClickEventArgs e)
         {
-            taskListControl1.IncludeGroupTasks = rchkTasksGroups.Checked || rchkTasksSubs.Checked;
+            taskListControl1.IncludeGroupTasks = rchkTasksGroups.Checked;
             taskListControl1.RefreshView();
         }
 
-        /// <summary>Vertretungsaufgaben: die Aufgaben, die der Benutzer ueber seine Gruppen vertritt.</summary>
+        /// <summary>Vertretungsaufgaben: die an den Benutzer delegierten Aufgaben.</summary>
         private void rchkTasksSubs_CheckedChanged(object sender, ItemClickEventArgs e)
         {
-            taskListControl1.IncludeGroupTasks = rchkTasksGroups.Checked || rchkTasksSubs.Checked;
+            taskListControl1.IncludeSubstituteTasks = rchkTasksSubs.Checked;
             taskListControl1.RefreshView();
         }
 
-        /// <summary>Eskalationen: auch die zurueckgestellten Aufgaben zeigen.</summary>
+        /// <summary>Eskalationen: die Aufgaben ueber ihrer Frist in den Workflows, die der Benutzer gestartet hat.</summary>
         private void rchkTasksEscalation_CheckedChanged(object sender, ItemClickEventArgs e)
         {
-            taskListControl1.ShowPostponed = rchkTasksEscalation.Checked;
+            taskListControl1.IncludeEscalations = rchkTasksEscalation.Checked;
             taskListControl1.RefreshView();
         }
 

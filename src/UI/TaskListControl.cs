@@ -15,8 +15,8 @@ namespace ECMCommander.UI
 {
     /// <summary>
     /// Die Aufgaben (aktiven Workflow-Knoten) des angemeldeten Benutzers. Die Auswahl zeigt das
-    /// Objekt der Aufgabe in der Vorschau; Weiterleiten, Delegieren, Zurueckstellen, Uebernehmen,
-    /// Workflow-Verlauf und Workflow-Uebersicht.
+    /// Objekt der Aufgabe in der Vorschau; Abgeben, Weiterleiten, Delegieren, Zurueckstellen,
+    /// Uebernehmen, Workflow-Verlauf und Workflow-Uebersicht.
     /// </summary>
     public class TaskListControl : XtraUserControl, IRepositoryExplorer
     {
@@ -48,7 +48,8 @@ namespace ECMCommander.UI
             m_list.SelectedIndexChanged += list_SelectedIndexChanged;
             m_list.DoubleClick += (s, e) => WorkflowHandoff();
             ContextMenuStrip menu = new ContextMenuStrip();
-            menu.Items.Add("Weiterleiten ...", null, (s, e) => WorkflowHandoff());
+            menu.Items.Add("Abgeben ...", null, (s, e) => WorkflowHandoff());
+            menu.Items.Add("Weiterleiten an ...", null, (s, e) => WorkflowForward());
             menu.Items.Add("Delegieren ...", null, (s, e) => WorkflowDelegate());
             menu.Items.Add("Übernehmen", null, (s, e) => WorkflowTakeover());
             menu.Items.Add("Zurückstellen ...", null, (s, e) => WorkflowPostpone());
@@ -61,12 +62,16 @@ namespace ECMCommander.UI
         }
 
         /// <summary>Auch die Aufgaben der Gruppen des Benutzers zeigen.</summary>
-        [DefaultValue(false)]
-        public bool IncludeGroupTasks { get; set; }
+        [DefaultValue(true)]
+        public bool IncludeGroupTasks { get; set; } = true;
 
-        /// <summary>Auch zurueckgestellte Aufgaben zeigen (sonst erst ab ihrem Datum).</summary>
-        [DefaultValue(false)]
-        public bool ShowPostponed { get; set; }
+        /// <summary>Auch die an den Benutzer delegierten Aufgaben zeigen (Vertretung).</summary>
+        [DefaultValue(true)]
+        public bool IncludeSubstituteTasks { get; set; } = true;
+
+        /// <summary>Auch die Aufgaben ueber ihrer Frist in den Workflows zeigen, die der Benutzer gestartet hat.</summary>
+        [DefaultValue(true)]
+        public bool IncludeEscalations { get; set; } = true;
 
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public UserTask SelectedTask
@@ -101,15 +106,15 @@ namespace ECMCommander.UI
             try
             {
                 m_list.Items.Clear();
-                foreach (WFCollectNode task in indexServer.findTasks(IncludeGroupTasks).OrderByDescending(t => t.activateDateIso))
+                foreach (WFCollectNode task in indexServer.findTasks(IncludeGroupTasks, IncludeSubstituteTasks, IncludeEscalations).OrderByDescending(t => t.activateDateIso))
                 {
                     UserTask userTask = new UserTask { Task = task };
-                    bool postponed = userTask.PostponeDate > DateTime.Now;
-                    if (postponed && !ShowPostponed)
+                    // Zurueckgestellte Aufgaben erscheinen erst ab ihrem Datum wieder.
+                    if (userTask.PostponeDate > DateTime.Now)
                         continue;
                     ListViewItem item = new ListViewItem(new[] { task.nodeName, task.objName, task.flowName, task.userName, userTask.ActivateDate == DateTime.MinValue ? string.Empty : userTask.ActivateDate.ToString("dd.MM.yyyy HH:mm"), task.prio.ToString() }) { Tag = userTask };
-                    if (postponed)
-                        item.ForeColor = SystemColors.GrayText;
+                    if (task.overTime)
+                        item.ForeColor = Color.Red;
                     m_list.Items.Add(item);
                     if (task.flowId == selFlow && task.nodeId == selNode)
                         item.Selected = true;
@@ -167,7 +172,7 @@ namespace ECMCommander.UI
             return false;
         }
 
-        /// <summary>Leitet die Aufgabe weiter: bei mehreren Folgeknoten waehlt der Benutzer, welche aktiv werden.</summary>
+        /// <summary>Gibt die erledigte Aufgabe ab: bei mehreren Folgeknoten waehlt der Benutzer, welche aktiv werden.</summary>
         public void WorkflowHandoff()
         {
             if (!hasTask())
@@ -196,6 +201,16 @@ namespace ECMCommander.UI
                 indexServer.endEditWorkFlowNode(m_selected.Task.flowId, m_selected.Task.nodeId, false, false, null, comment.Text, ids);
             }
             RemoveCurrentTask();
+        }
+
+        /// <summary>Leitet die Aufgabe an einen anderen Benutzer weiter, der sie als Verantwortlicher uebernimmt.</summary>
+        public void WorkflowForward()
+        {
+            string user = chooseUser("Weiterleiten an");
+            if (user == null)
+                return;
+            indexServer.assignWorkFlowNode(m_selected.Task.flowId, m_selected.Task.nodeId, user, false);
+            RefreshView();
         }
 
         /// <summary>Delegiert die Aufgabe an einen anderen Benutzer (der Verantwortliche bleibt).</summary>
@@ -324,7 +339,7 @@ namespace ECMCommander.UI
             {
                 if (m_selected == null)
                     return ExplorerActions.None;
-                ExplorerActions a = ExplorerActions.FinishAction | ExplorerActions.WorkflowDelegateAction | ExplorerActions.PostponeAction
+                ExplorerActions a = ExplorerActions.FinishAction | ExplorerActions.ResubmitAction | ExplorerActions.WorkflowDelegateAction | ExplorerActions.PostponeAction
                     | ExplorerActions.WorkflowShowLog | ExplorerActions.TakeoverResponsibleUserAction | ExplorerActions.DeleteAction;
                 if (m_selected.Node != null && m_selected.Node.IsDocument)
                     a |= ExplorerActions.PrintAction;

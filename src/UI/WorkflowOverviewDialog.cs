@@ -12,18 +12,26 @@ namespace ECMCommander.UI
 {
     /// <summary>
     /// Uebersicht der Workflows: links die Vorlagen oder die laufenden Workflows, rechts die
-    /// Knoten des gewaehlten Workflows mit Bearbeiter, Zeiten, Zustand und Kommentar.
+    /// Knoten des gewaehlten Workflows mit Bearbeiter, Zeiten, Zustand und Kommentar. Bei den
+    /// Vorlagen legt "Neue Vorlage" eine Vorlage an: eine Folge von Knoten mit Bearbeiter und Frist.
     /// </summary>
     public class WorkflowOverviewDialog : XtraForm
     {
         private readonly ListView m_flows;
         private readonly ListView m_nodes;
+        private readonly Panel m_bottom;
 
         /// <param name="templates">Vorlagen statt laufender Workflows zeigen.</param>
         public WorkflowOverviewDialog(bool templates) : this()
         {
             Text = templates ? "Workflow-Vorlagen" : "Laufende Workflows";
             Load += (s, e) => loadFlows(templates);
+            if (templates)
+            {
+                Button add = new Button { Text = "Neue Vorlage ...", Dock = DockStyle.Left, Width = 120 };
+                add.Click += (s, e) => newTemplate();
+                m_bottom.Controls.Add(add);
+            }
         }
 
         /// <summary>Zeigt den Verlauf eines einzelnen Workflows.</summary>
@@ -53,13 +61,13 @@ namespace ECMCommander.UI
             m_nodes.Columns.Add("Ende", 105);
             m_nodes.Columns.Add("Kommentar", 180);
             Button close = new Button { Text = "Schließen", DialogResult = DialogResult.Cancel, Dock = DockStyle.Right, Width = 100 };
-            Panel bottom = new Panel { Dock = DockStyle.Bottom, Height = 34, Padding = new Padding(4) };
-            bottom.Controls.Add(close);
+            m_bottom = new Panel { Dock = DockStyle.Bottom, Height = 34, Padding = new Padding(4) };
+            m_bottom.Controls.Add(close);
             CancelButton = close;
             Controls.Add(m_nodes);
             Controls.Add(new Splitter { Dock = DockStyle.Left });
             Controls.Add(m_flows);
-            Controls.Add(bottom);
+            Controls.Add(m_bottom);
         }
 
         private void loadFlows(bool templates)
@@ -70,10 +78,54 @@ namespace ECMCommander.UI
                 XtraMessageBox.Show("Workflows sind mit diesem Client nicht verfügbar.", "Workflow", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
+            m_flows.Items.Clear();
             foreach (WFDiagram flow in ix.IndexServer.checkoutWorkFlows(templates).OrderBy(f => f.name))
                 m_flows.Items.Add(flowItem(flow));
             if (m_flows.Items.Count > 0)
                 m_flows.Items[0].Selected = true;
+        }
+
+        /// <summary>
+        /// Legt eine Vorlage an: Start, die eingegebenen Knoten nacheinander (Bearbeiter ein Benutzer
+        /// oder eine Gruppe, Frist in Tagen bis zur Eskalation an den Starter) und Ende.
+        /// </summary>
+        private void newTemplate()
+        {
+            using (Form dlg = new Form { Text = "Neue Workflow-Vorlage", StartPosition = FormStartPosition.CenterParent, ClientSize = new Size(460, 320), MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            {
+                TextBox name = new TextBox { Dock = DockStyle.Top };
+                DataGridView steps = new DataGridView { Dock = DockStyle.Fill, RowHeadersVisible = false, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill };
+                steps.Columns.Add("Knoten", "Knoten");
+                DataGridViewComboBoxColumn user = new DataGridViewComboBoxColumn { HeaderText = "Benutzer / Gruppe" };
+                user.Items.AddRange(AppEngine.UserTable.Select(u => u.UserName).OrderBy(n => n).ToArray());
+                steps.Columns.Add(user);
+                steps.Columns.Add("Frist", "Frist (Tage)");
+                dlg.Controls.Add(steps);
+                dlg.Controls.Add(new Label { Dock = DockStyle.Top, Text = "Knoten in ihrer Reihenfolge:", Height = 20 });
+                dlg.Controls.Add(name);
+                dlg.Controls.Add(new Label { Dock = DockStyle.Top, Text = "Name:", Height = 20 });
+                dlg.Controls.Add(TaskListControl.dialogButtons(dlg));
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                    return;
+                WFDiagram flow = new WFDiagram { name = name.Text.Trim(), template = true };
+                flow.nodes.Add(new WFNode { id = 0, name = "Start", type = WFNodeC.TYPE_BEGINNODE });
+                foreach (DataGridViewRow row in steps.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow && !string.IsNullOrWhiteSpace(Convert.ToString(r.Cells[0].Value))))
+                {
+                    int days;
+                    int.TryParse(Convert.ToString(row.Cells[2].Value), out days);
+                    flow.nodes.Add(new WFNode { id = flow.nodes.Count, name = Convert.ToString(row.Cells[0].Value).Trim(), type = WFNodeC.TYPE_PERSONNODE, userName = Convert.ToString(row.Cells[1].Value), timeLimitDays = days });
+                    flow.matrix.Add(new WFNodeAssoc { nodeFrom = flow.nodes.Count - 2, nodeTo = flow.nodes.Count - 1 });
+                }
+                if (flow.name.Length == 0 || flow.nodes.Count == 1)
+                {
+                    XtraMessageBox.Show("Bitte geben Sie einen Namen und mindestens einen Knoten an.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    return;
+                }
+                flow.nodes.Add(new WFNode { id = flow.nodes.Count, name = "Ende", type = WFNodeC.TYPE_ENDNODE });
+                flow.matrix.Add(new WFNodeAssoc { nodeFrom = flow.nodes.Count - 2, nodeTo = flow.nodes.Count - 1 });
+                ((IELOHasIxInterface)AppEngine.IXWrapperInterface).IndexServer.checkinWorkFlow(flow);
+            }
+            loadFlows(true);
         }
 
         private static ListViewItem flowItem(WFDiagram flow)

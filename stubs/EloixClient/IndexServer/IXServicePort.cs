@@ -1092,27 +1092,35 @@ namespace EloixClient.IndexServer
             }
         }
 
-        /// <summary>The active nodes of this user, and with groups also those of the user's groups.</summary>
-        public WFCollectNode[] findTasks(bool inclGroups)
+        /// <summary>
+        /// The active nodes of this user; with groups also those of the user's groups, with
+        /// delegated those delegated to the user (as substitute), with overTime also the nodes past
+        /// their time limit in the flows the user started (escalations).
+        /// </summary>
+        public WFCollectNode[] findTasks(bool inclGroups, bool inclDelegated = true, bool inclOverTime = false)
         {
             lock (m_repo.Lock)
             {
-                var ids = new HashSet<int> { m_user.id };
+                var groups = new HashSet<int>();
                 if (inclGroups)
-                    foreach (UserInfo g in checkoutMemberGroups(m_user.id.ToString(), true)) ids.Add(g.id);
+                    foreach (UserInfo g in checkoutMemberGroups(m_user.id.ToString(), true)) groups.Add(g.id);
                 var ret = new List<WFCollectNode>();
                 foreach (WFDiagram f in m_repo.Data.Workflows.Where(w => !w.template && !w.done))
-                    foreach (WFNode n in f.nodes.Where(x => x.active && (ids.Contains(x.userId) || ids.Contains(x.delegateUserId))))
+                    foreach (WFNode n in f.nodes.Where(x => x.active))
                     {
+                        bool overTime = n.timeLimitDays > 0 && IsoDate.Parse(n.enterDateIso).AddDays(n.timeLimitDays) < DateTime.Now;
+                        if (!(n.userId == m_user.id || groups.Contains(n.userId) || (inclDelegated && n.delegateUserId == m_user.id)
+                            || (inclOverTime && overTime && f.ownerId == m_user.id)))
+                            continue;
                         Sord s = m_repo.FindSord(f.objId);
+                        int userId = n.delegateUserId >= 0 ? n.delegateUserId : n.userId;
                         ret.Add(new WFCollectNode
                         {
                             flowId = f.id, nodeId = n.id, flowName = f.name, nodeName = n.name,
                             objId = f.objId, objGuid = s?.guid, objName = s?.name,
-                            userId = n.delegateUserId >= 0 ? n.delegateUserId : n.userId,
-                            userName = m_repo.Data.Users.FirstOrDefault(u => u.id == (n.delegateUserId >= 0 ? n.delegateUserId : n.userId))?.name,
+                            userId = userId, userName = m_repo.Data.Users.FirstOrDefault(u => u.id == userId)?.name,
                             prio = f.prio, comment = n.comment, activateDateIso = n.enterDateIso, postponeDateIso = n.postponeDateIso,
-                            formSpec = n.formSpec
+                            formSpec = n.formSpec, overTime = overTime
                         });
                     }
                 return ret.ToArray();

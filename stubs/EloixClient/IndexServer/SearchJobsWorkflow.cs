@@ -165,6 +165,8 @@ namespace EloixClient.IndexServer
         public string yesNoCondition;
         /// <summary>The form of the node, "[formname(...)]"; empty when the node has none.</summary>
         public string formSpec;
+        /// <summary>Days the node may stay active; after that it escalates to the flow's owner (0: no limit).</summary>
+        public int timeLimitDays;
         public string enterDateIso;
         public string exitDateIso;
         public string postponeDateIso;
@@ -196,5 +198,7 @@ namespace EloixClient.IndexServer
         public string postponeDateIso;
         /// <summary>The form of the node (WFNode.formSpec).</summary>
         public string formSpec;
+        /// <summary>The node is past its time limit (WFNode.timeLimitDays).</summary>
+        public bool overTime;
     }
 }
