@@ -139,7 +139,7 @@ namespace ECMCommander.UI
             WFDiagram flow = m_flows.Selection().Length > 0 ? (WFDiagram)m_flows.Selection()[0].Tag : null;
             if (flow == null)
                 return;
-            foreach (WFNode n in flow.nodes.OrderBy(n => n.enterDateIso ?? "\uffff").ThenBy(n => n.id))
+            foreach (WFNode n in flow.nodes.OrderBy(n => n.enterDateIso ?? "\uffff", StringComparer.Ordinal).ThenBy(n => n.id))
             {
                 string state = n.active ? "aktiv" : n.done ? "erledigt" : "offen";
                 ListViewItem item = new ListViewItem(new[] { n.name, n.userName ?? string.Empty, state, date(n.enterDateIso), date(n.exitDateIso), n.comment ?? string.Empty });

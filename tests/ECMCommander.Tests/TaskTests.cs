@@ -62,6 +62,11 @@ namespace ECMCommander.Tests
             m_admin.IndexServer.checkinWorkFlow(flow);
         }
 
+        private int Start(string template, IELOIXWrapper by = null)
+        {
+            return (by ?? m_admin).StartWorkflow(m_doc, template, template);
+        }
+
         private ELOIXWrapper Login(string user, string password)
         {
             ELOIXWrapper w = new ELOIXWrapper(new ELOIXConfig { IndexServerURL = m_admin.Config.IndexServerURL, UserName = user, Password = password });
@@ -79,6 +84,15 @@ namespace ECMCommander.Tests
             m_windows.Add(form);
             TestEnvironment.ClickNavigation(form, "nbiTasks");
             TestEnvironment.PumpUntil(() => TaskList(form).Visible);
+            return form;
+        }
+
+        /// <summary>The main window of a user with the one task of the list selected.</summary>
+        private FormCommander OpenTask(IELOIXWrapper wrapper)
+        {
+            FormCommander form = OpenTasks(wrapper);
+            TestEnvironment.PumpUntil(() => TaskList(form).RowCount == 1);
+            SelectTask(form, 0);
             return form;
         }
 
@@ -237,6 +251,168 @@ namespace ECMCommander.Tests
             {
                 TestEnvironment.PumpUntil(() => TaskList(form).RowCount == 1);
                 Assert.Equal(new[] { "Prüfen|Rechnung|Rechnung|Meier" }, Rows(form));
+            }
+        }
+
+        [Fact]
+        public void TaskListFiltersRefreshesAndOpensTheTasksEntry()
+        {
+            Template("Eigen", "Prüfen/Meier");
+            Template("Gruppe", "Buchen/Buchhaltung");
+            Template("Vertretung", "Freigeben/Administrator");
+            Template("Frist", "Zahlen/Administrator/1");
+            Start("Eigen");
+            Start("Gruppe");
+            int delegated = Start("Vertretung");
+            m_admin.IndexServer.assignWorkFlowNode(delegated, 1, "Meier", true);
+            ELOIXWrapper meier = Login("Meier", "meier");
+            // started by Meier, two days ago: past its time limit it escalates to Meier
+            WFDiagram overdue = meier.IndexServer.checkoutWorkFlow(Start("Frist", meier));
+            overdue.nodes[1].enterDateIso = DateTime.Now.AddDays(-2).ToString("yyyyMMddHHmmss");
+            meier.IndexServer.checkinWorkFlow(overdue);
+
+            using (FormCommander form = OpenTasks(meier))
+            {
+                TestEnvironment.PumpUntil(() => TaskList(form).RowCount == 4);
+                Assert.Equal(new[] { "Buchen|Buchhaltung", "Freigeben|Meier", "Prüfen|Meier", "Zahlen|Administrator" }, Rows(form).Select(r => r.Split('|')[0] + "|" + r.Split('|')[3]).OrderBy(r => r));
+                TestEnvironment.ClickItem(form, "rchkTasksGroups");
+                Assert.DoesNotContain(Rows(form), r => r.StartsWith("Buchen|"));
+                TestEnvironment.ClickItem(form, "rchkTasksSubs");
+                Assert.DoesNotContain(Rows(form), r => r.StartsWith("Freigeben|"));
+                TestEnvironment.ClickItem(form, "rchkTasksEscalation");
+                Assert.Equal(new[] { "Prüfen|Rechnung|Eigen|Meier" }, Rows(form));
+
+                Start("Eigen");
+                TestEnvironment.ClickItem(form, "rbtnRefresh");
+                Assert.Equal(2, Rows(form).Length);
+
+                SelectTask(form, 0);
+                Assert.Equal(m_doc, form.GetCurrentObject().ID.ToString());
+                TestEnvironment.ClickItem(form, "rbtnGotoItem");
+                ArchiveTreeNew tree = TestEnvironment.Field<ArchiveTreeNew>(form, "arcTree");
+                TestEnvironment.PumpUntil(() => tree.Visible && tree.SelectedNode != null && tree.SelectedNode.ID.ToString() == m_doc);
+            }
+        }
+
+        [Fact]
+        public void ForwardGivesTheTaskToAnotherUser()
+        {
+            Template("Freigabe", "Prüfen/Administrator");
+            int flow = Start("Freigabe");
+            using (FormCommander form = OpenTask(m_admin))
+            {
+                Assert.True(TestEnvironment.Field<DevExpress.XtraBars.BarItem>(form, "rbtnTasksForward").Enabled);
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnTasksForward"), ChooseUser("Meier"));
+                Assert.Empty(Rows(form));
+            }
+            WFCollectNode task = Login("Meier", "meier").IndexServer.findTasks(false).Single();
+            Assert.Equal(flow, task.flowId);
+            Assert.Equal("Meier", task.userName);
+        }
+
+        [Fact]
+        public void ForwardWithoutSelectedTaskShowsMessage()
+        {
+            using (FormCommander form = OpenTasks(m_admin))
+            {
+                List<string> messages = WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnTasksForward"));
+                Assert.Equal(new[] { "Bitte wählen Sie eine Aufgabe aus." }, messages);
+            }
+        }
+
+        [Fact]
+        public void TakeoverMakesAGroupTaskTheUsersOwn()
+        {
+            Template("Buchung", "Buchen/Buchhaltung");
+            Start("Buchung");
+            using (FormCommander form = OpenTask(Login("Meier", "meier")))
+            {
+                Assert.Equal(new[] { "Buchen|Rechnung|Buchung|Buchhaltung" }, Rows(form));
+                TestEnvironment.ClickItem(form, "rbtnTasksTakeover");
+                Assert.Equal(new[] { "Buchen|Rechnung|Buchung|Meier" }, Rows(form));
+            }
+        }
+
+        [Fact]
+        public void HandoffFinishesTheTaskAndActivatesTheNextNode()
+        {
+            Template("Freigabe", "Prüfen/Administrator", "Freigeben/Meier");
+            int flow = Start("Freigabe");
+            using (FormCommander form = OpenTask(m_admin))
+            {
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnTasksHandoff"),
+                    Accept<Form>(f => AllControls(f).OfType<TextBox>().Single().Text = "geprüft"));
+                Assert.Empty(Rows(form));
+            }
+            WFDiagram diagram = m_admin.IndexServer.checkoutWorkFlow(flow);
+            Assert.Equal("geprüft", diagram.nodes[1].comment);
+            Assert.True(diagram.nodes[1].done);
+            Assert.Equal("Freigeben", Login("Meier", "meier").IndexServer.findTasks(false).Single().nodeName);
+        }
+
+        [Fact]
+        public void DelegateShowsTheTaskToTheSubstitute()
+        {
+            Template("Freigabe", "Prüfen/Administrator");
+            Start("Freigabe");
+            using (FormCommander form = OpenTask(m_admin))
+            {
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnWorkflowDelegate"), ChooseUser("Meier"));
+                Assert.Equal(new[] { "Prüfen|Rechnung|Freigabe|Meier" }, Rows(form));
+            }
+            IXConnIXServicePortIF_2 meier = Login("Meier", "meier").IndexServer;
+            Assert.Equal("Prüfen", meier.findTasks(false, true).Single().nodeName);
+            Assert.Empty(meier.findTasks(false, false));
+        }
+
+        [Fact]
+        public void PostponeHidesTheTaskUntilItsDate()
+        {
+            Template("Freigabe", "Prüfen/Administrator");
+            int flow = Start("Freigabe");
+            using (FormCommander form = OpenTask(m_admin))
+            {
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnTasksPostpone"), Accept<Form>());
+                Assert.Empty(Rows(form));
+            }
+            Assert.Equal(DateTime.Today.AddDays(1).ToString("yyyyMMdd"), m_admin.IndexServer.checkoutWorkFlow(flow).nodes[1].postponeDateIso.Substring(0, 8));
+        }
+
+        [Fact]
+        public void ShowWorkflowListsTheNodesOfTheTasksFlow()
+        {
+            Template("Freigabe", "Prüfen/Administrator");
+            Start("Freigabe");
+            using (FormCommander form = OpenTask(m_admin))
+            {
+                string[] nodes = null;
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnWorkflowShow"), f =>
+                {
+                    nodes = AllControls(f).OfType<ListView>().First().Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.SubItems[2].Text).ToArray();
+                    f.DialogResult = DialogResult.Cancel;
+                    return true;
+                });
+                Assert.Equal(new[] { "Start|erledigt", "Prüfen|aktiv", "Ende|offen" }, nodes);
+            }
+        }
+
+        [Fact]
+        public void WorkflowOverviewListsTheRunningFlows()
+        {
+            Template("Freigabe", "Prüfen/Administrator");
+            Template("Buchung", "Buchen/Buchhaltung");
+            Start("Freigabe");
+            Start("Buchung");
+            using (FormCommander form = OpenTasks(m_admin))
+            {
+                string[] flows = null;
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnWorkflowOverview"), f =>
+                {
+                    flows = AllControls(f).OfType<ListView>().Last().Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.SubItems[1].Text).ToArray();
+                    f.DialogResult = DialogResult.Cancel;
+                    return true;
+                });
+                Assert.Equal(new[] { "Buchung|Administrator", "Freigabe|Administrator" }, flows);
             }
         }
     }
