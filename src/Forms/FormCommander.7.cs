@@ -36,6 +36,9 @@ namespace ECMCommander.Forms {
                 dlg.DataSource = templates;
 
                 if (dlg.ShowDialog() == DialogResult.OK) {
+                    var node = GetCurrentObject();
+                    if (node != null && dlg.SelectedRow != null)
+                        AppEngine.IXWrapperInterface.StartWorkflow(node.GUID, Convert.ToString(dlg.SelectedRow["Name"]), node.ShortName);
                 }
             }
         }

@@ -211,15 +211,25 @@ namespace ECMCommander.Tests
                 Assert.Equal(new[] { "Start|", "Prüfen|Meier", "Buchen|Buchhaltung", "Ende|" }, nodes);
                 Assert.Equal(2, m_admin.IndexServer.checkoutWorkFlows(true).Single().nodes[1].timeLimitDays);
 
+                // the template is started on the entry selected in the archive
+                TestEnvironment.ClickNavigation(form, "nbiArchive");
+                ArchiveTreeNew tree = TestEnvironment.Field<ArchiveTreeNew>(form, "arcTree");
+                TestEnvironment.PumpUntil(() => tree.Visible && tree.RowCount > 1);
+                Assert.True(tree.SelectObject(m_doc));
                 string[] offered = null;
                 WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnStartWorkflow"),
                     f =>
                     {
                         offered = AllControls(f).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells[0].Value)).ToArray();
-                        f.DialogResult = DialogResult.Cancel;
+                        f.DialogResult = DialogResult.OK;
                         return true;
                     });
                 Assert.Equal(new[] { "Freigabe" }, offered);
+            }
+            using (FormCommander form = OpenTasks(Login("Meier", "meier")))
+            {
+                TestEnvironment.PumpUntil(() => TaskList(form).RowCount == 1);
+                Assert.Equal(new[] { "Prüfen|Rechnung|Rechnung|Meier" }, Rows(form));
             }
         }
 

@@ -35,6 +35,12 @@ namespace Belveza.Forms
                 m_grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = fieldNames[i], HeaderText = captions[i], Width = widths[i] });
         }
 
+        /// <summary>The row picked with OK (the current row of the list).</summary>
+        public System.Data.DataRow SelectedRow
+        {
+            get { return (m_grid.CurrentRow?.DataBoundItem as System.Data.DataRowView)?.Row; }
+        }
+
         public object DataSource
         {
             get { return m_grid.DataSource; }
