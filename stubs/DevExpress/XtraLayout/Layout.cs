@@ -79,9 +79,6 @@ namespace DevExpress.XtraLayout
                 int shown = Width;
                 int delta = (shown > 0 ? (int)Math.Round(m_size.Width * (double)value / shown) : value) - m_size.Width;
                 if (delta == 0) return;
-                // the shown width is the designed one stretched to the control: the change is made in designed units
-                if (Bounds.Width > 0) delta = (int)Math.Round(delta * (double)m_size.Width / Bounds.Width);
-                delta = Math.Max(delta, 1 - m_size.Width);
                 int right = m_location.X + m_size.Width;
                 m_size.Width += delta;
                 if (Parent != null)
