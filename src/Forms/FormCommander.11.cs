@@ -115,6 +115,12 @@ namespace ECMCommander.Forms
             get { return lblStatus.Caption; }
             set
             {
+                // Skripte der REST-Schnittstelle melden sich von ihrem eigenen Thread.
+                if (InvokeRequired)
+                {
+                    Invoke(new Action(() => Status = value));
+                    return;
+                }
                 lblStatus.Caption = value ?? string.Empty;
                 timer1.Stop();
                 timer1.Interval = 10000;
@@ -130,12 +136,22 @@ namespace ECMCommander.Forms
 
         public void RefreshViewerObject(object obj)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(() => refreshViewerObject(obj)));
+                return;
+            }
             refreshViewerObject(obj);
         }
 
         /// <summary>Eine Ansicht einer Erweiterung wird eine eigene Gruppe der Navigationsleiste.</summary>
         public void RegisterView(ClientView view)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(() => RegisterView(view)));
+                return;
+            }
             NavBarGroupControlContainer cc = new NavBarGroupControlContainer();
             view.ViewControl.Dock = DockStyle.Fill;
             cc.Controls.Add(view.ViewControl);
@@ -144,9 +160,14 @@ namespace ECMCommander.Forms
             nbMain.Groups.Add(group);
         }
 
-        /// <summary>Die Ribbon-Seite mit diesem Namen (oder dieser Beschriftung); mit add wird sie angelegt, wenn es sie nicht gibt.</summary>
+        /// <summary>
+        /// Die Ribbon-Seite mit diesem Namen (oder dieser Beschriftung); mit add wird sie angelegt,
+        /// wenn es sie nicht gibt. Wie die anderen Ribbon-Methoden auch vom Thread eines Skripts aus.
+        /// </summary>
         public RibbonPage GetRibbonTab(string tabId, string tabLabel, bool add)
         {
+            if (InvokeRequired)
+                return (RibbonPage)Invoke(new Func<RibbonPage>(() => GetRibbonTab(tabId, tabLabel, add)));
             RibbonPage page = ribbon.Pages.FirstOrDefault(p => string.Equals(p.Name, tabId, StringComparison.OrdinalIgnoreCase) || string.Equals(p.Text, tabId, StringComparison.OrdinalIgnoreCase));
             if (page == null && add)
             {
@@ -158,6 +179,8 @@ namespace ECMCommander.Forms
 
         public RibbonPageGroup GetRibbonGroup(RibbonPage page, string groupId, string groupLabel, bool add)
         {
+            if (InvokeRequired)
+                return (RibbonPageGroup)Invoke(new Func<RibbonPageGroup>(() => GetRibbonGroup(page, groupId, groupLabel, add)));
             RibbonPageGroup group = page.Groups.FirstOrDefault(g => string.Equals(g.Name, groupId, StringComparison.OrdinalIgnoreCase) || string.Equals(g.Text, groupId, StringComparison.OrdinalIgnoreCase));
             if (group == null && add)
             {
@@ -170,6 +193,11 @@ namespace ECMCommander.Forms
         /// <summary>Ein Button, der das Skript scriptName startet (bbi_ItemClick); ein gleich beschrifteter wird wiederverwendet.</summary>
         public void GetRibbonButton(RibbonPageGroup pageGroup, string btnLabel, string scriptName, string toolTip)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(() => GetRibbonButton(pageGroup, btnLabel, scriptName, toolTip)));
+                return;
+            }
             BarItemLink link = pageGroup.ItemLinks.FirstOrDefault(l => l.Item.Caption == btnLabel && l.Item.Tag is string);
             BarItem button = link != null ? link.Item : null;
             if (button == null)
