@@ -591,7 +591,7 @@ namespace ECMCommander.Forms
             itemList.Visibility = list != null ? LayoutVisibility.Always : LayoutVisibility.Never;
             splitter2.Visibility = itemList.Visibility;
             if (m_isInitialized)
-                refreshButtons(null);
+                refreshButtons(selectedRepositoryNode != null && selectedRepositoryNode.IsDocument);
         }
 
         #endregion

@@ -53,7 +53,7 @@ namespace ECMCommander.Forms
             explorer.Delete();
             if (explorer == postboxControl1)
                 postboxControl1.Refresh();
-            refreshButtons(null);
+            refreshButtons(selectedRepositoryNode != null && selectedRepositoryNode.IsDocument);
         }
 
         /// <summary>
