@@ -1,0 +1,254 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using ECMCommander.Forms;
+using Xunit;
+
+namespace ECMCommander.Tests
+{
+    public class AdministrationTests
+    {
+        private const string AdminGuid = "(E10E1000-E100-E100-E100-E10E10E10E00)";
+
+        private static T Get<T>(object obj, string name)
+        {
+            for (Type t = obj.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null) return (T)f.GetValue(obj);
+            }
+            throw new MissingFieldException(obj.GetType().Name, name);
+        }
+
+        private static object Call(object obj, string name, params object[] args)
+        {
+            return obj.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(obj, args);
+        }
+
+        /// <summary>
+        /// Clicks a bar or ribbon item where it is shown (it must be enabled there); an item of a
+        /// sub menu after opening that menu.
+        /// </summary>
+        private static void Click(DevExpress.XtraBars.BarItem item, DevExpress.XtraBars.BarSubItem menu = null)
+        {
+            if (menu != null)
+                ((ToolStripDropDownItem)Get<List<ToolStripItem>>(menu, "m_views").First()).ShowDropDown();
+            ToolStripItem view = Get<List<ToolStripItem>>(item, "m_views").First();
+            Assert.True(view.Enabled, item.Caption + " ist gesperrt");
+            view.PerformClick();
+        }
+
+        private static string NewFolder()
+        {
+            string dir = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        private static string StoreText(IELOIXWrapper wrapper, string parentId, string name, string ext, string text)
+        {
+            string file = Path.Combine(NewFolder(), name + ext);
+            File.WriteAllText(file, text);
+            return wrapper.StoreDocument(file, null, name, string.Empty, DateTime.Now, DateTime.Now, string.Empty,
+                new string[0], new string[0], parentId, string.Empty);
+        }
+
+        /// <summary>
+        /// Answers the modal dialogs that open while an action runs: each one is handed to
+        /// answer, which closes it, or else confirmed with its accept button; the texts of the
+        /// dialogs are collected.
+        /// </summary>
+        private static List<string> WithDialogs(Action action, Func<Form, bool> answer = null)
+        {
+            List<string> seen = new List<string>();
+            HashSet<Form> handled = new HashSet<Form>();
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (!f.Modal || !f.Visible || handled.Contains(f)) continue;
+                    seen.Add(DialogText(f));
+                    if (answer == null || !answer(f))
+                    {
+                        if (f.AcceptButton != null) f.AcceptButton.PerformClick();
+                        else f.DialogResult = DialogResult.OK;
+                    }
+                    handled.Add(f);
+                }
+            };
+            timer.Start();
+            try { action(); }
+            finally { timer.Stop(); timer.Dispose(); }
+            return seen;
+        }
+
+        /// <summary>Answers a file dialog with a path and its Save/Open button.</summary>
+        private static Func<Form, bool> FileAnswer(string path)
+        {
+            return f =>
+            {
+                ComboBox name = AllControls(f).OfType<ComboBox>().FirstOrDefault(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name == null) return false;
+                name.Text = path;
+                ((Button)f.AcceptButton).PerformClick();
+                return true;
+            };
+        }
+
+        private static IEnumerable<Control> AllControls(Control root)
+        {
+            foreach (Control c in root.Controls)
+            {
+                yield return c;
+                foreach (Control d in AllControls(c)) yield return d;
+            }
+        }
+
+        private static string DialogText(Form f)
+        {
+            FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (text != null) return (string)text.GetValue(f);
+            return string.Join(" ", new[] { f.Text }.Concat(AllControls(f).OfType<Label>().Select(l => l.Text)));
+        }
+
+        [Fact]
+        public void ScriptEditorOpensEditsSavesAndRunsAScript()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string guid = StoreText(wrapper, AdminGuid, "Anlegen", ".js", "Elo.CreateStructure('¶Aus Skript¶Unterordner', 0);");
+
+            using (FormScriptEditor editor = new FormScriptEditor())
+            {
+                editor.Show();
+                Application.DoEvents();
+                var tree = Get<ECMCommander.UI.ArchiveTreeNew>(editor, "tvScripts");
+                Assert.True(tree.SelectObject(guid));
+                var tabs = Get<DevExpress.XtraTab.XtraTabControl>(editor, "m_scriptTabs");
+                Assert.Single(tabs.TabPages);
+                Control box = tabs.SelectedTabPage.Controls[0];
+                Assert.Contains("CreateStructure", box.Text);
+
+                var seen = WithDialogs(() => Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnRunScript")));
+                Assert.Empty(seen);
+                Assert.NotEqual("", wrapper.LookupRepositoryPath("¶Aus Skript¶Unterordner", "¶") ?? "");
+
+                // edit and save: a new version of the script document
+                box.Text = "Elo.CreateStructure('¶Zweiter Lauf', 0);";
+                Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnSave"));
+                Assert.False(tabs.SelectedTabPage.Text.EndsWith("*"));
+                Assert.Equal(2, wrapper.GetDocumentVersions(guid).Length);
+                string copy = Path.Combine(NewFolder(), "copy.js");
+                wrapper.DownloadDocument(guid, ref copy);
+                Assert.Equal(box.Text, File.ReadAllText(copy));
+
+                // export all scripts to a zip file
+                string zip = Path.Combine(NewFolder(), "Scripts.zip");
+                seen = WithDialogs(() => Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "miExportScripts"), Get<DevExpress.XtraBars.BarSubItem>(editor, "miTools")), FileAnswer(zip));
+                Assert.Contains(seen, t => t.Contains("Scripte erfolgreich exportiert!"));
+                using (var archive = System.IO.Compression.ZipFile.OpenRead(zip))
+                    Assert.Equal("Anlegen.js", archive.Entries.Single().FullName);
+            }
+        }
+
+        private static string ReadDocument(IELOIXWrapper wrapper, string guid)
+        {
+            string copy = Path.Combine(NewFolder(), "copy");
+            wrapper.DownloadDocument(guid, ref copy);
+            return File.ReadAllText(copy);
+        }
+
+        private static DevExpress.XtraTreeList.Nodes.TreeListNode FindNode(DevExpress.XtraTreeList.Nodes.TreeListNode parent, string caption)
+        {
+            parent.Expand(false);
+            return parent.Nodes.First(n => n.Text == caption);
+        }
+
+        private static string RunGitTransfer(FormGitExportImport form, bool export, bool import, bool preview)
+        {
+            Get<DevExpress.XtraEditors.CheckEdit>(form, "chkExport").Checked = export;
+            Get<DevExpress.XtraEditors.CheckEdit>(form, "chkImport").Checked = import;
+            Get<DevExpress.XtraEditors.CheckEdit>(form, "chkPreview").Checked = preview;
+            Get<DevExpress.XtraEditors.SimpleButton>(form, "cmdStart").PerformClick();
+            return Get<DevExpress.XtraEditors.MemoEdit>(form, "memoLog").Text;
+        }
+
+        [Fact]
+        public void GitTransferExportsPreviewsAndImportsAFolder()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string folder = wrapper.CreateRepositoryPath("¶Administration¶Skripte", "¶");
+            string guid = StoreText(wrapper, folder, "a", ".js", "eins");
+            string dir = NewFolder();
+
+            using (FormGitExportImport form = new FormGitExportImport(ECMCommander.Interfaces.AppEngine.IXWrapperInterface))
+            {
+                form.Show();
+                Get<DevExpress.XtraEditors.ButtonEdit>(form, "txtExportDir").Text = dir;
+                var tree = Get<DevExpress.XtraTreeList.TreeList>(form, "treeList");
+                FindNode(tree.Nodes[0], "Skripte").CheckState = CheckState.Checked;
+
+                RunGitTransfer(form, true, false, false);
+                Assert.Equal("eins", File.ReadAllText(Path.Combine(dir, "Skripte", "a.js")));
+                Assert.True(File.Exists(Path.Combine(dir, ".elo")));
+
+                File.WriteAllText(Path.Combine(dir, "Skripte", "a.js"), "zwei");
+                File.WriteAllText(Path.Combine(dir, "Skripte", "b.js"), "neu");
+                string log = RunGitTransfer(form, false, true, true);
+                Assert.Contains("[Vorschau] AKTUALISIEREN Dokument: a.js", log);
+                Assert.Contains("[Vorschau] ANLEGEN Dokument: b.js", log);
+                Assert.Equal("eins", ReadDocument(wrapper, guid));
+
+                RunGitTransfer(form, false, true, false);
+                Assert.Equal("zwei", ReadDocument(wrapper, guid));
+                Assert.Equal("neu", ReadDocument(wrapper, wrapper.LookupRepositoryPath("¶Administration¶Skripte¶b", "¶")));
+            }
+        }
+
+        [Fact]
+        public void GitSyncCarriesEachSidesChangeAndAsksOnAConflict()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string folder = wrapper.CreateRepositoryPath("¶Administration¶Skripte", "¶");
+            string guid = StoreText(wrapper, folder, "a", ".js", "eins");
+            string dir = NewFolder(), file = Path.Combine(dir, "Skripte", "a.js");
+
+            using (FormGitExportImport form = new FormGitExportImport(ECMCommander.Interfaces.AppEngine.IXWrapperInterface, folder))
+            {
+                form.Show();
+                Get<DevExpress.XtraEditors.ButtonEdit>(form, "txtExportDir").Text = dir;
+                Get<DevExpress.XtraTreeList.TreeList>(form, "treeList").Nodes[0].CheckState = CheckState.Checked;
+                Assert.Contains("UNVERÄNDERT Dokument: a.js", RunGitTransfer(form, true, true, false));
+                Assert.Equal("eins", File.ReadAllText(file));
+
+                File.WriteAllText(file, "Datei");
+                RunGitTransfer(form, true, true, false);
+                Assert.Equal("Datei", ReadDocument(wrapper, guid));
+
+                StoreVersion(wrapper, guid, "Repository");
+                RunGitTransfer(form, true, true, false);
+                Assert.Equal("Repository", File.ReadAllText(file));
+
+                File.WriteAllText(file, "beide: Datei");
+                StoreVersion(wrapper, guid, "beide: Repository");
+                List<string> seen = WithDialogs(() => RunGitTransfer(form, true, true, false),
+                    f => { f.DialogResult = DialogResult.Yes; return true; });
+                Assert.Contains(seen, t => t.Contains("sowohl im Dateisystem als auch in ELO"));
+                Assert.Equal("beide: Datei", ReadDocument(wrapper, guid));
+                Assert.Equal("beide: Datei", File.ReadAllText(file));
+            }
+        }
+
+        private static void StoreVersion(IELOIXWrapper wrapper, string guid, string text)
+        {
+            string file = Path.Combine(NewFolder(), "a.js");
+            File.WriteAllText(file, text);
+            wrapper.StoreDocumentVersion(guid, file, null);
+        }
+    }
+}
