@@ -250,5 +250,175 @@ namespace ECMCommander.Tests
             File.WriteAllText(file, text);
             wrapper.StoreDocumentVersion(guid, file, null);
         }
+
+        [Fact]
+        public void ObjectEditorShowsSchemaObjectsAndSavesMaskAndAspectLines()
+        {
+            ELOIXWrapper wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
+            var ix = wrapper.IndexServer;
+            ix.checkinDocMask(new EloixClient.IndexServer.DocMask { name = "Rechnung", lines = new[] { new EloixClient.IndexServer.DocMaskLine { key = "BETRAG", name = "Betrag" } } },
+                EloixClient.IndexServer.DocMaskC.mbAll, EloixClient.IndexServer.LockC.NO);
+            ix.checkinKeywords(new[] { new EloixClient.IndexServer.Keyword { id = "Farben", children = new[] { new EloixClient.IndexServer.Keyword { id = "Farben.1", text = "rot" } } } });
+            var aspect = new EloixClient.IndexServer.Aspect { name = "Adresse", packageName = "(L1)" };
+            aspect.lines["ORT"] = new EloixClient.IndexServer.AspectLine { key = "ORT", displayName = "Ort" };
+            string aspectGuid = ix.checkinAspect(aspect, null, EloixClient.IndexServer.LockC.NO);
+            var repository = EloixClient.Server.IXRepository.Open(wrapper.Config.IndexServerURL, false);
+            repository.Data.Packages.Add(new EloixClient.IndexServer.Package { guid = "(P1)", name = "Kunden",
+                levels = { new EloixClient.IndexServer.PackageLevelData { guid = "(L1)", name = "Basis", level = 1 } } });
+            repository.Save();
+
+            var registry = Program.ConnectionRegistry;
+            var profiles = Program.ProfileManager;
+            Program.ConnectionRegistry = null;
+            Program.ProfileManager = null;
+            try
+            {
+                using (FormObjectEditor form = new FormObjectEditor())
+                {
+                    form.Show();
+                    var tree = Get<DevExpress.XtraTreeList.TreeList>(form, "m_tree");
+                    var grid = Get<DevExpress.XtraGrid.Views.Grid.GridView>(form, "m_gridView");
+                    var global = FindNode(tree.Nodes[0], "Global Objects");
+                    Assert.Equal("rot", FindNode(FindNode(FindNode(global, "Keyword Lists"), "Farben"), "rot").Text);
+
+                    tree.FocusedNode = FindNode(FindNode(global, "Document types"), "Rechnung");
+                    Assert.Equal("Betrag", grid.GetRowCellValue(0, "Caption"));
+                    grid.SetRowCellValue(0, "Caption", "Rechnungsbetrag");
+                    List<string> seen = WithDialogs(() => Get<DevExpress.XtraEditors.SimpleButton>(form, "m_saveButton").PerformClick());
+                    Assert.Contains(seen, t => t.Contains("Maske wurde gespeichert."));
+                    Assert.Equal("Rechnungsbetrag", ix.checkoutDocMask("Rechnung", null, EloixClient.IndexServer.LockC.NO).lines[0].name);
+
+                    var level = FindNode(FindNode(FindNode(tree.Nodes[0], "Packages"), "Kunden"), "1 - Basis");
+                    tree.FocusedNode = FindNode(FindNode(level, "Aspects"), "Adresse");
+                    grid.SetRowCellValue(0, "DisplayName", "Wohnort");
+                    seen = WithDialogs(() => Get<DevExpress.XtraEditors.SimpleButton>(form, "m_saveButton").PerformClick());
+                    Assert.Contains(seen, t => t.Contains("Aspect wurde gespeichert."));
+                    Assert.Equal("Wohnort", ix.checkoutAspect(aspectGuid, null, EloixClient.IndexServer.LockC.NO).lines["ORT"].displayName);
+                }
+            }
+            finally
+            {
+                Program.ConnectionRegistry = registry;
+                Program.ProfileManager = profiles;
+            }
+        }
+
+        [Fact]
+        public void LocalizationFilesFromDiskAndRepositoryAreEditedSideBySide()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string dir = NewFolder();
+            File.WriteAllText(Path.Combine(dir, "texte_de.properties"), "gruss=Hallo\nende=Tsch\\u00fcss\n");
+            File.WriteAllText(Path.Combine(dir, "texte_en.properties"), "gruss=Hello\n");
+
+            List<string> paths;
+            using (FormLocalizationSourceDialog source = new FormLocalizationSourceDialog(null))
+            {
+                source.Show();
+                source.PrefillFolderPath(dir);
+                var files = Get<DevExpress.XtraEditors.CheckedListBoxControl>(source, "m_clbFiles");
+                Assert.Equal(2, files.ItemCount);
+                files.SetItemChecked(0, false);
+                files.SetItemChecked(1, false);
+                List<string> seen = WithDialogs(() => Get<DevExpress.XtraEditors.SimpleButton>(source, "m_btnOk").PerformClick());
+                Assert.Contains(seen, t => t.Contains("Bitte mindestens eine Sprachdatei auswählen."));
+                files.SetItemChecked(0, true);
+                files.SetItemChecked(1, true);
+                Get<DevExpress.XtraEditors.SimpleButton>(source, "m_btnOk").PerformClick();
+                Assert.Equal(DialogResult.OK, source.DialogResult);
+                Assert.False(source.IsEloMode);
+                paths = source.SelectedFolderPaths;
+            }
+
+            using (FormLocalizationEditor editor = new FormLocalizationEditor(dir, paths))
+            {
+                editor.Show();
+                var view = Get<DevExpress.XtraGrid.Views.Grid.GridView>(editor, "m_view");
+                Assert.Equal("Tschüss", view.GetRowCellValue(1, "Lang_0"));
+                Assert.Equal("", view.GetRowCellValue(1, "Lang_1"));
+                view.SetRowCellValue(1, "Lang_1", "Goodbye");
+                var save = Get<DevExpress.XtraBars.BarButtonItem>(editor, "m_btnSave");
+                Assert.Equal("Speichern *", save.Caption);
+                Click(save);
+                Assert.Equal("Speichern", save.Caption);
+            }
+            Assert.Equal("gruss=Hello\nende=Goodbye\n", File.ReadAllText(Path.Combine(dir, "texte_en.properties")));
+
+            string folder = wrapper.CreateRepositoryPath("¶Sprachen", "¶");
+            StoreText(wrapper, folder, "app_de.properties", "", "a=b");
+            using (FormLocalizationSourceDialog source = new FormLocalizationSourceDialog(wrapper.ReadNode(folder)))
+            {
+                source.Show();
+                Get<DevExpress.XtraEditors.RadioGroup>(source, "m_rgSource").SelectedIndex = 1;
+                Get<DevExpress.XtraEditors.SimpleButton>(source, "m_btnOk").PerformClick();
+                Assert.True(source.IsEloMode);
+                Assert.Equal("app_de.properties", source.SelectedEloNodes.Single().ShortName);
+            }
+        }
+
+        [Fact]
+        public void BusinessSolutionsReportIsBuiltAndSavedAsHtml()
+        {
+            ELOIXWrapper wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
+            ELODocMask mask = new ELODocMask { Name = "ELO Business Solution" };
+            mask.Lines.Add(new ELODocMaskLine("BS_VERSION_NO", "Version"));
+            wrapper.WriteMask(mask);
+            string parent = wrapper.CreateRepositoryPath("¶Administration¶Business Solutions", "¶");
+            ELORepositoryNode solution = wrapper.ReadNode(wrapper.CreateFolder(parent, "Rechnungswesen", "ELO Business Solution"));
+            solution.Keys.SetValue("BS_VERSION_NO", "1.02");
+            wrapper.WriteNode(solution);
+            string eloinst = wrapper.CreateFolder(solution.GUID, ".eloinst", null);
+            StoreText(wrapper, eloinst, "build", ".json", "{ \"setupName\": \"rewe-setup\", \"workflowTemplates\": [\"Freigabe\"] }");
+
+            using (FormExportBusinessSolutions form = new FormExportBusinessSolutions())
+            {
+                form.Show();
+                var save = Get<DevExpress.XtraEditors.SimpleButton>(form, "m_btnSave");
+                Get<DevExpress.XtraEditors.SimpleButton>(form, "m_btnRun").PerformClick();
+                TestEnvironment.PumpUntil(() => save.Enabled);
+                string log = Get<DevExpress.XtraEditors.MemoEdit>(form, "m_log").Text;
+                Assert.Contains("BS: Rechnungswesen", log);
+                Assert.Contains("Version: 1.02", log);
+                Assert.Contains("1 Business Solutions gesammelt.", log);
+
+                string html = Path.Combine(NewFolder(), "bericht.html");
+                // After saving, the file is opened through the shell; without a program for .html
+                // files that start fails.
+                WithDialogs(() => { try { save.PerformClick(); } catch (System.ComponentModel.Win32Exception) { } }, FileAnswer(html));
+                string text = File.ReadAllText(html);
+                Assert.Contains("Rechnungswesen", text);
+                Assert.Contains("rewe-setup", text);
+                Assert.Contains("Freigabe", text);
+            }
+        }
+
+        [Fact]
+        public void FlowsReportEndsAtPowerShell()
+        {
+            TestEnvironment.LoginNewRepository();
+            string scripts = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts", "FlowsReport");
+            using (FormFlowsReport form = new FormFlowsReport())
+            {
+                form.Show();
+                var log = Get<DevExpress.XtraEditors.MemoEdit>(form, "m_log");
+                Assert.Contains("ELOFlowsReport.psm1 wurde nicht gefunden", log.Text);
+                List<string> seen = WithDialogs(() => Get<DevExpress.XtraEditors.SimpleButton>(form, "m_btnRun").PerformClick());
+                Assert.Contains(seen, t => t.Contains("Bitte mindestens ein Paket auswählen."));
+
+                // With the report scripts in place the package list is asked of PowerShell,
+                // which this machine lacks.
+                Directory.CreateDirectory(scripts);
+                File.WriteAllText(Path.Combine(scripts, "ELOFlowsReport.psm1"), "");
+                try
+                {
+                    Get<DevExpress.XtraEditors.SimpleButton>(form, "m_btnLoadPackages").PerformClick();
+                    TestEnvironment.PumpUntil(() => log.Text.Contains("Fehler beim Laden der Pakete"));
+                }
+                finally
+                {
+                    Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts"), true);
+                }
+            }
+        }
     }
 }
