@@ -72,7 +72,7 @@ namespace ECMCommander.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    if (!f.Modal || !f.Visible || handled.Contains(f)) continue;
+                    if (!f.Modal || !f.Visible || handled.Contains(f) || f is ECMCommander.UI.ProgressDialog) continue;
                     seen.Add(DialogText(f));
                     if (answer == null || !answer(f))
                     {
@@ -418,6 +418,101 @@ namespace ECMCommander.Tests
                 {
                     Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts"), true);
                 }
+            }
+        }
+
+        /// <summary>Checks the nodes of these names in the tree of a dialog and confirms it.</summary>
+        private static Func<Form, bool> CheckInTree(params string[] names)
+        {
+            return f =>
+            {
+                TreeView tree = AllControls(f).OfType<TreeView>().First();
+                foreach (TreeNode node in tree.Nodes)
+                    foreach (TreeNode child in node.Nodes)
+                        if (names.Contains(child.Text)) child.Checked = true;
+                f.AcceptButton.PerformClick();
+                return true;
+            };
+        }
+
+        [Fact]
+        public void BulkResetGivesTheChosenUsersNewPasswordsAndWritesThemToTheFile()
+        {
+            ELOIXWrapper wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
+            wrapper.WriteUser(new ELOUserInfo { UserName = "anna" });
+            wrapper.WriteUser(new ELOUserInfo { UserName = "bert" });
+            string file = Path.Combine(NewFolder(), "UserPasswords.txt");
+
+            using (FormBulkReset form = new FormBulkReset())
+            {
+                form.Show();
+                WithDialogs(() => Get<Button>(form, "cmdSelect").PerformClick(), CheckInTree("anna"));
+                Assert.Equal("anna", Get<TextBox>(form, "txtSelectedUsers").Text);
+
+                PasswordResetThread thread = new PasswordResetThread(form.SelectionList, form.TrackPasswords ? file : "", form.StoreKeyFiles, "<default-password>");
+                using (ECMCommander.UI.ProgressDialog progress = new ECMCommander.UI.ProgressDialog(thread))
+                    Assert.Empty(WithDialogs(() => progress.ShowDialog()));
+                string line = File.ReadAllLines(file).Single();
+                Assert.StartsWith("anna;", line);
+                string password = line.Substring("anna;".Length);
+                Assert.Equal("<default-password>".Length, password.Length);
+                var config = new Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConfig
+                    { IndexServerURL = wrapper.Config.IndexServerURL, UserName = "anna", Password = password };
+                new ELOIXWrapper(config).Login();
+
+                // The key files need the classic client's COM server, which this machine lacks:
+                // the run stops before any password is set.
+                form.StoreKeyFiles = true;
+                thread = new PasswordResetThread(form.SelectionList, "", form.StoreKeyFiles, "<default-password>");
+                using (ECMCommander.UI.ProgressDialog progress = new ECMCommander.UI.ProgressDialog(thread))
+                    Assert.StartsWith("Fehler: ", WithDialogs(() => progress.ShowDialog()).Single());
+                new ELOIXWrapper(config).Login();
+            }
+        }
+
+        [Fact]
+        public void CheckPermissionsShowsTheRightsOfEachUserThroughTheirGroups()
+        {
+            ELOIXWrapper wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
+            ELOUserInfo group = new ELOUserInfo { UserName = "Buchhaltung", IsGroup = true };
+            wrapper.WriteUser(group);
+            wrapper.WriteUser(new ELOUserInfo { UserName = "anna", GroupList = new[] { group.ID } });
+            wrapper.WriteUser(new ELOUserInfo { UserName = "bert" });
+            ELORepositoryNode folder = wrapper.ReadNode(wrapper.CreateRepositoryPath("¶Rechnungen", "¶"));
+            folder.ACL = "RWL" + group.ID;
+            wrapper.WriteNode(folder);
+
+            using (FormCheckPermissions form = new FormCheckPermissions(wrapper, folder.ID, folder.ShortName))
+            {
+                form.Show();
+                var check = Get<DevExpress.XtraEditors.SimpleButton>(form, "cmdCheck");
+                Assert.Contains(WithDialogs(() => check.PerformClick()), t => t.Contains("Bitte mindestens einen Benutzer oder eine Gruppe eingeben."));
+
+                Get<DevExpress.XtraEditors.MemoEdit>(form, "memUsers").Text = "anna\r\nbert";
+                check.PerformClick();
+                var table = (System.Data.DataTable)Get<DevExpress.XtraGrid.GridControl>(form, "gridResults").DataSource;
+                Assert.Equal(new object[] { "Lesen", "Ja", "Nein" }, table.Rows[0].ItemArray);
+                Assert.Equal(new object[] { "Schreiben", "Ja", "Nein" }, table.Rows[1].ItemArray);
+                Assert.Equal(new object[] { "Löschen", "Nein", "Nein" }, table.Rows[3].ItemArray);
+            }
+        }
+
+        [Fact]
+        public void ConnectionListShowsTheOpenSessions()
+        {
+            ELOIXWrapper wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
+            wrapper.WriteUser(new ELOUserInfo { UserName = "anna" });
+            wrapper.SetUserPassword("anna", "a");
+            new ELOIXWrapper(new Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConfig
+                { IndexServerURL = wrapper.Config.IndexServerURL, UserName = "anna", Password = "a" }).Login();
+
+            using (FormConnectionList form = new FormConnectionList(wrapper))
+            {
+                form.Show();
+                var table = (System.Data.DataTable)Get<BindingSource>(form, "bsConnectionList").DataSource;
+                Assert.Equal(new[] { "Administrator (0)", "anna (" + wrapper.GetUserInfo("anna").ID + ")" },
+                    table.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["User"]).OrderBy(u => u));
+                Assert.Equal("2 aktive Verbindungen.", Get<ToolStripStatusLabel>(form, "sbLblStatus").Text);
             }
         }
     }
