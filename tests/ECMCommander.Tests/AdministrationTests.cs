@@ -515,5 +515,110 @@ namespace ECMCommander.Tests
                 Assert.Equal("2 aktive Verbindungen.", Get<ToolStripStatusLabel>(form, "sbLblStatus").Text);
             }
         }
+
+        [Fact]
+        public void MoveDocumentsCarriesAFoldersDocumentsToAnotherStoragePath()
+        {
+            ELOIXWrapper wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
+            int archive = wrapper.IndexServer.checkinStorage(new EloixClient.IndexServer.StoreInfo { name = "Langzeit" });
+            string folder = wrapper.CreateRepositoryPath("¶Akten", "¶");
+            string guid = StoreText(wrapper, folder, "Vertrag", ".txt", "Inhalt");
+
+            FormCountEntries form = new FormCountEntries(wrapper, wrapper.ReadNode(folder).ID, "Akten", 2);
+            try
+            {
+                form.Show();
+                var start = Get<DevExpress.XtraEditors.SimpleButton>(form, "cmdCancel");
+                Assert.Contains(WithDialogs(() => start.PerformClick()), t => t.Contains("Ziel-Archivpfad darf nicht mit dem Quell-Archivpfad übereinstimmen."));
+                Get<DevExpress.XtraEditors.ComboBoxEdit>(form, "cboTargetStoragePath").SelectedIndex = 1;
+                Assert.Empty(WithDialogs(() => start.PerformClick()));
+                Assert.Equal(archive, wrapper.IndexServer.checkoutSord(guid, EloixClient.IndexServer.EditInfoC.mbSord, EloixClient.IndexServer.LockC.NO).sord.path);
+                Assert.Equal("Inhalt", ReadDocument(wrapper, guid));
+            }
+            finally
+            {
+                form.Close();
+                form.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Starts the program as a user does and cancels its login window: from then on the test
+        /// process has the program as its entry assembly, where the program's code looks for its
+        /// embedded files (Utils.GetResourceStream).
+        /// </summary>
+        private static void StartProgram()
+        {
+            if (Assembly.GetEntryAssembly() != null) return;
+            WithDialogs(() => AppDomain.CurrentDomain.ExecuteAssembly(typeof(Program).Assembly.Location, new string[0]),
+                f => { f.DialogResult = DialogResult.Cancel; return true; });
+        }
+
+        private static object Sql(string database, string sql, params object[] values)
+        {
+            using (var connection = new System.Data.Odbc.OdbcConnection("DSN=ECMCommanderTest;UID=ecm;PWD=x;DATABASE=" + database))
+            using (var command = connection.CreateCommand())
+            {
+                connection.Open();
+                command.CommandText = sql;
+                foreach (object v in values) command.Parameters.AddWithValue("p" + command.Parameters.Count, v);
+                return command.ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void LicenceKeyAndDatabaseTasksWorkOnTheRepositoryDatabases()
+        {
+            // The PostgreSQL server that .ci/run starts; the DSN, databases and tables are made here.
+            string host = Environment.GetEnvironmentVariable("ECMCOMMANDER_TEST_PGHOST");
+            Assert.False(string.IsNullOrEmpty(host), "ECMCOMMANDER_TEST_PGHOST fehlt: der PostgreSQL-Server aus .ci/run läuft nicht");
+            string ini = Path.Combine(NewFolder(), "odbc.ini");
+            File.WriteAllText(ini, "[ECMCommanderTest]\nDriver=PostgreSQL Unicode\nServername=" + host + "\nPort=5432\n");
+            Environment.SetEnvironmentVariable("ODBCINI", ini);
+            string am = "am" + Guid.NewGuid().ToString("N").Substring(0, 8), dm = "dm" + am.Substring(2);
+            Sql("postgres", "CREATE DATABASE " + am);
+            Sql("postgres", "CREATE DATABASE " + dm);
+            Sql(am, "CREATE TABLE amoptions (optid integer, remark varchar(80), optval varchar(200))");
+            Sql(dm, "CREATE TABLE objekte (objid integer, objtype integer, objstatus integer, objchildcount integer, objdoc integer)");
+            Sql(dm, "CREATE TABLE relation (parentid integer, objectid integer, relstatus integer)");
+            Sql(dm, "CREATE TABLE elodmdocs (docid integer, ext varchar(10))");
+            // folder 1 claims five children and has two (a third is deleted); documents 3 (PDF) and 4 (unknown type)
+            foreach (int[] o in new[] { new[] { 1, 1, 5, 0 }, new[] { 2, 2, 0, 0 }, new[] { 3, 254, 0, 30 }, new[] { 4, 254, 0, 40 } })
+                Sql(dm, "INSERT INTO objekte VALUES (?, ?, 0, ?, ?)", o[0], o[1], o[2], o[3]);
+            foreach (int[] r in new[] { new[] { 2, 0 }, new[] { 3, 0 }, new[] { 4, 1 } })
+                Sql(dm, "INSERT INTO relation VALUES (1, ?, ?)", r[0], r[1]);
+            Sql(dm, "INSERT INTO elodmdocs VALUES (30, ?), (40, ?)", "PDF", "xyz");
+
+            var profile = Program.ConnectionProfile;
+            Program.ConnectionProfile = new ECMCommander.Configuration.ConnectionProfile
+                { DBDSNName = "ECMCommanderTest", DBUserName = "ecm", DBPassword = "x", AccessManagerDBName = am, DocumentManagerDBName = dm };
+            try
+            {
+                ELODirectConnection db = new ELODirectConnection();
+                using (FormLicenseKey form = new FormLicenseKey())
+                {
+                    form.AMLicenseKey = db.GetAMLicenseKey();
+                    form.Show();
+                    Assert.Equal("", form.AMLicenseKey);
+                    Get<TextBox>(form, "txtAMLicenseKey").Text = "Testwert 1";
+                    db.SetAMLicenseKey(form.AMLicenseKey);
+                    db.SetAMLicenseKey("Testwert 2");
+                }
+                Assert.Equal("Testwert 2", new ELODirectConnection().GetAMLicenseKey());
+                Assert.Equal(1L, Sql(am, "SELECT COUNT(*) FROM amoptions"));
+
+                StartProgram();
+                var tasks = new ELODirectConnection(new[] { ELODirectConnection.TASK_CORRECTCHILDCOUNT, ELODirectConnection.TASK_REMAPDOCUMENTTYPES });
+                using (ECMCommander.UI.ProgressDialog progress = new ECMCommander.UI.ProgressDialog(tasks))
+                    Assert.Empty(WithDialogs(() => progress.ShowDialog()));
+                Assert.Equal(2, Sql(dm, "SELECT objchildcount FROM objekte WHERE objid = ?", 1));
+                Assert.Equal(255, Sql(dm, "SELECT objtype FROM objekte WHERE objid = ?", 3));
+                Assert.Equal(254, Sql(dm, "SELECT objtype FROM objekte WHERE objid = ?", 4));
+            }
+            finally
+            {
+                Program.ConnectionProfile = profile;
+            }
+        }
     }
 }
