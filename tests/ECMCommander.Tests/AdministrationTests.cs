@@ -118,41 +118,47 @@ namespace ECMCommander.Tests
         }
 
         [Fact]
-        public void ScriptEditorOpensEditsSavesAndRunsAScript()
+        public void ScriptEditorOpensRunsSavesAndExportsScripts()
         {
             IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
             string guid = StoreText(wrapper, AdminGuid, "Anlegen", ".js", "Elo.CreateStructure('¶Aus Skript¶Unterordner', 0);");
+            string faulty = StoreText(wrapper, AdminGuid, "Fehler", ".js", "var a = 1;\nElo.Unbekannt();");
 
             using (FormScriptEditor editor = new FormScriptEditor())
             {
                 editor.Show();
-                Application.DoEvents();
                 var tree = Get<ECMCommander.UI.ArchiveTreeNew>(editor, "tvScripts");
-                Assert.True(tree.SelectObject(guid));
                 var tabs = Get<DevExpress.XtraTab.XtraTabControl>(editor, "m_scriptTabs");
-                Assert.Single(tabs.TabPages);
+                var run = Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnRunScript");
+                Assert.True(tree.SelectObject(guid));
                 Control box = tabs.SelectedTabPage.Controls[0];
                 Assert.Contains("CreateStructure", box.Text);
 
-                var seen = WithDialogs(() => Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnRunScript")));
-                Assert.Empty(seen);
-                Assert.NotEqual("", wrapper.LookupRepositoryPath("¶Aus Skript¶Unterordner", "¶") ?? "");
+                // the script's call on the automation object reaches the repository
+                Assert.Empty(WithDialogs(() => Click(run)));
+                Assert.NotEqual("", wrapper.LookupRepositoryPath("¶Aus Skript¶Unterordner", "¶"));
 
-                // edit and save: a new version of the script document
-                box.Text = "Elo.CreateStructure('¶Zweiter Lauf', 0);";
+                Assert.True(tree.SelectObject(faulty));
+                Assert.Equal(2, tabs.TabPages.Count);
+                Assert.Contains(WithDialogs(() => Click(run)), t => t.Contains("Zeile: 2"));
+
+                // edited scripts are saved as new versions
+                Control faultyBox = tabs.SelectedTabPage.Controls[0];
+                faultyBox.Text = "var a = 2;";
                 Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnSave"));
                 Assert.False(tabs.SelectedTabPage.Text.EndsWith("*"));
-                Assert.Equal(2, wrapper.GetDocumentVersions(guid).Length);
-                string copy = Path.Combine(NewFolder(), "copy.js");
-                wrapper.DownloadDocument(guid, ref copy);
-                Assert.Equal(box.Text, File.ReadAllText(copy));
+                box.Text = "Elo.CreateStructure('¶Zweiter Lauf', 0);";
+                faultyBox.Text = "var a = 3;";
+                Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnSaveAll"));
+                Assert.Equal(box.Text, ReadDocument(wrapper, guid));
+                Assert.Equal("var a = 3;", ReadDocument(wrapper, faulty));
+                Assert.Equal(3, wrapper.GetDocumentVersions(faulty).Length);
 
-                // export all scripts to a zip file
                 string zip = Path.Combine(NewFolder(), "Scripts.zip");
-                seen = WithDialogs(() => Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "miExportScripts"), Get<DevExpress.XtraBars.BarSubItem>(editor, "miTools")), FileAnswer(zip));
+                List<string> seen = WithDialogs(() => Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "miExportScripts"), Get<DevExpress.XtraBars.BarSubItem>(editor, "miTools")), FileAnswer(zip));
                 Assert.Contains(seen, t => t.Contains("Scripte erfolgreich exportiert!"));
                 using (var archive = System.IO.Compression.ZipFile.OpenRead(zip))
-                    Assert.Equal("Anlegen.js", archive.Entries.Single().FullName);
+                    Assert.Equal(new[] { "Anlegen.js", "Fehler.js" }, archive.Entries.Select(e => e.FullName).OrderBy(n => n));
             }
         }
 
