@@ -176,8 +176,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
         public int ObjectID { get; set; }
         public int DocumentID { get; set; }
 
-        /// <summary>Document id and object id.</summary>
-        public int[] ToIntArray() => new[] { DocumentID, ObjectID };
+        /// <summary>Object id and document id (GetHistObj reads index 0, GetHistDoc index 1).</summary>
+        public int[] ToIntArray() => new[] { ObjectID, DocumentID };
     }
 
     // ---------------------------------------------------------------- notes, reminders, colours

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Belveza.Runtime.Scripting;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using ECMCommander.ComServer;
+using EloixClient.IndexServer;
+using Xunit;
+
+namespace ECMCommander.Tests
+{
+    /// <summary>
+    /// The automation API (ELOComServer): over the REST route and through repository scripts,
+    /// signed in to a stand-in repository.
+    /// </summary>
+    public class AutomationApiTests : IDisposable
+    {
+        private const string AdministrationGuid = "(E10E1000-E100-E100-E100-E10E10E10E00)";
+        private readonly ELOIXWrapper m_wrapper;
+
+        public AutomationApiTests()
+        {
+            m_wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
+            ELOComServerStack.IsReady = true;
+        }
+
+        public void Dispose()
+        {
+            ELOComServerStack.IsReady = false;
+            ELOComServerStack.Cookies.Clear();
+            ELOComServerStack.VirtualPostboxEntries.Clear();
+            ELOComServerStack.SelectedObjectId = null;
+            ELOComServerStack.SelectedFlowId = null;
+            ELOComServerStack.SelectedNodeId = null;
+            ELOComServerStack.SelectedViewIndex = null;
+            ELOComServerStack.CallbackPort = null;
+            ELOComServerStack.ActivePostFile = string.Empty;
+            ELOComServerStack.RepNode = null;
+            ELOComServerStack.UserInfo = null;
+            ELOComServerStack.Reminder = null;
+            ELOComServerStack.Note = null;
+            ELOComServerStack.WorkflowNode = null;
+            ELOComServerStack.GlobalSettings.Clear();
+        }
+
+        private static string NewFile(string name, string text)
+        {
+            string dir = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, name);
+            File.WriteAllText(file, text);
+            return file;
+        }
+
+        /// <summary>Stores a .js script in Administration, as a user files one, and returns its name.</summary>
+        private string StoreScript(string source)
+        {
+            string name = "Skript" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            m_wrapper.StoreDocument(NewFile(name + ".js", source), null, name, null, DateTime.Now, DateTime.Now, null, null, null, AdministrationGuid, null);
+            return name;
+        }
+
+        /// <summary>Runs a repository script as the program does (RunEloScript); the script's results are its cookies.</summary>
+        private string RunScript(string source)
+        {
+            string name = StoreScript("var r = [];\n" + source + "\nElo.SetCookie('r', r.join('\\n'));");
+            var errors = new List<string>();
+            ScriptErrorOccuredEventHandler handler = (s, e) => errors.Add(e.Message + " (Zeile " + e.LineIndex + ")");
+            ScriptErrorManager.GetInstance().ScriptErrorOccured += handler;
+            try
+            {
+                Assert.Equal(0, new ELOComServer().RunEloScript(name));
+            }
+            finally
+            {
+                ScriptErrorManager.GetInstance().ScriptErrorOccured -= handler;
+            }
+            Assert.Empty(errors);
+            return ELOComServerStack.Cookies["r"];
+        }
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        private static string Call(string prefix, string pathAndQuery, string body = null)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(prefix.TrimEnd('/') + pathAndQuery);
+            request.Method = body == null ? "GET" : "POST";
+            if (body != null)
+            {
+                byte[] data = Encoding.UTF8.GetBytes(body);
+                request.ContentLength = data.Length;
+                using (Stream s = request.GetRequestStream())
+                    s.Write(data, 0, data.Length);
+            }
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException ex) when (ex.Response != null)
+            {
+                response = (HttpWebResponse)ex.Response;
+            }
+            using (response)
+            using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                return (int)response.StatusCode + " " + reader.ReadToEnd();
+        }
+
+        [Fact]
+        public void RestRoutesAnswerAsTheRouteSays()
+        {
+            string script = StoreScript("Elo.SetCookie('lauf', Elo.GetCookie('lauf') + 'x'); Elo.ReadUser(Elo.ActiveUserId);");
+            int port = FreePort();
+            using (var server = new ELOComServerREST(port.ToString()))
+            {
+                string prefix = server.ListenerPrefix;
+                Assert.Equal("http://127.0.0.1:" + port + "/", prefix);
+
+                Assert.Equal("200 Ready", Call(prefix, "/status"));
+                Assert.Equal("200 {}", Call(prefix, "/user"));
+                Assert.Equal("200 Cookie lauf has been set", Call(prefix, "/cookie?name=lauf&value=a"));
+                Assert.StartsWith("400 ", Call(prefix, "/cookie?value=a"));
+
+                Assert.Equal("200 0", Call(prefix, "/runscript?scriptname=" + script + "&sync=1"));
+                Assert.Equal("ax", ELOComServerStack.Cookies["lauf"]);
+                Assert.Contains("\"Administrator\"", Call(prefix, "/user"));
+                Assert.Equal("200 1", Call(prefix, "/runscript?scriptname=" + script));
+                TestEnvironment.PumpUntil(() => ELOComServerStack.Cookies["lauf"] == "axx");
+                Assert.Equal("400 Parameter script name must not be empty", Call(prefix, "/runscript"));
+
+                Assert.Equal("200 Setting object id to 12\r\nSetting flow id to 7",
+                    Call(prefix, "/selection?objectid=12&flowid=7", "Brief|/tmp/brief.pdf|1\nRechnung|/tmp/rechnung.pdf|0\n"));
+                Assert.Equal(12, ELOComServerStack.SelectedObjectId);
+                Assert.Equal(new[] { "Brief:/tmp/brief.pdf:True", "Rechnung:/tmp/rechnung.pdf:False" },
+                    ELOComServerStack.VirtualPostboxEntries.Select(e => e.Name + ":" + e.FileName + ":" + e.Selected));
+                Assert.Equal("200 Selection variables have been cleared", Call(prefix, "/selection"));
+                Assert.Null(ELOComServerStack.SelectedObjectId);
+                Assert.Empty(ELOComServerStack.VirtualPostboxEntries);
+
+                // Without a main window there is nothing to shut down.
+                Assert.StartsWith("500 ", Call(prefix, "/shutdown"));
+                ELOComServerStack.IsReady = false;
+                Assert.StartsWith("500 ", Call(prefix, "/status"));
+            }
+        }
+
+        [Fact]
+        public void ScriptBuildsAndChangesObjectsOnTheStack()
+        {
+            string result = RunScript(@"
+r.push(Elo.PrepareObject(0, 3, 0));
+Elo.ObjShort = 'Akte Meier';
+Elo.ObjMemo = 'Kunde seit 2019';
+Elo.ObjXDate = '24.12.2020';
+Elo.SetKey('KDNR', '4711');
+Elo.ObjAcl = 'RWDEL0';
+r.push(Elo.UpdateObject());
+var id = Elo.GetObjFromGuid(Elo.ObjGuid);
+r.push(Elo.PrepareObject(id, 0, 0), Elo.ObjShort, Elo.GetKey('KDNR'), Elo.GetObjAttribKey(0), Elo.ObjXDate, Elo.ObjMName, Elo.ObjAcl, Elo.ObjType);
+Elo.ObjShort = 'Akte Meier GmbH';
+r.push(Elo.UpdateObject());
+Elo.PrepareObject(0, 4, 0);
+Elo.ObjShort = 'Entwurf';
+r.push(Elo.UpdateObject(), Elo.ObjType);
+var draft = Elo.GetObjFromGuid(Elo.ObjGuid);
+r.push(Elo.DeleteObj(draft));
+r.push(id, draft);");
+            string[] r = result.Split('\n');
+            Assert.Equal(new[] { "1", "1", "2", "Akte Meier", "4711", "KDNR", "24.12.2020", "Freie Eingabe", "RWDEL0", "3", "3", "1", "4", "1" }, r.Take(14));
+            ELORepositoryNode folder = m_wrapper.ReadNode(r[14]);
+            Assert.Equal("Akte Meier GmbH", folder.ShortName);
+            Assert.Equal("Kunde seit 2019", folder.Memo);
+            Assert.Equal("4711", folder.Keys.GetValue("KDNR"));
+            Assert.True(m_wrapper.ReadNode(r[15]).IsDeleted);
+        }
+
+        [Fact]
+        public void ScriptFilesDocumentsAndTheirVersions()
+        {
+            m_wrapper.CreateRepositoryPath("Verträge", ELOIXWrapper.ELODelimiter);
+            ELOComServerStack.ActivePostFile = NewFile("vertrag.txt", "erste Fassung");
+            ELOComServerStack.TextParam = NewFile("vertrag2.txt", "zweite, längere Fassung");
+            string result = RunScript(@"
+Elo.PrepareObject(0, 4, 0);
+Elo.ObjShort = 'Mietvertrag';
+r.push(Elo.MoveToArchiveEx('¶Verträge', '1.0', 'Original'));
+var id = Elo.GetObjFromGuid(Elo.ObjGuid);
+var first = Elo.GetDocFromObj(id, 0);
+r.push(Elo.UpdateDocumentEx(id, 0, Elo.TextParam, '2.0', 'Nachtrag'));
+var second = Elo.GetDocFromObj(id, 0);
+r.push(second > first, Elo.GetDocRefComment(id, -1), Elo.GetDocRefComment(id, first), Elo.GetDocExt(first, 0), Elo.GetDocumentSize(first));
+r.push(Elo.GetDocumentPath(id, 0));
+r.push(Elo.LookupHistMD5(Elo.GetMD5Hash(Elo.TextParam)), Elo.GetHistObj(0) == id, Elo.GetHistDoc(0) == second);
+r.push(Elo.GetLastDocId() == second, Elo.InsertDocAttachmentEx(id, Elo.TextParam, 'Anlage', '1'));
+r.push(Elo.GetArcPath(id), id);");
+            string[] r = result.Split('\n');
+            Assert.Equal(new[] { "1", "1", "true", "2.0|Nachtrag", "1.0|Original", ".txt", "13" }, r.Take(7));
+            Assert.Equal("zweite, längere Fassung", File.ReadAllText(r[7]));
+            Assert.Equal(new[] { "1", "true", "true", "true", "1", "¶Verträge" }, r.Skip(8).Take(6));
+            ELORepositoryNode doc = m_wrapper.ReadNode(r[14]);
+            Assert.Equal("Mietvertrag", doc.ShortName);
+            Assert.True(doc.HasAttachment);
+            Assert.Equal(2, m_wrapper.GetDocumentVersions(r[14]).Length);
+        }
+
+        [Fact]
+        public void ScriptNavigatesLinksAndReferences()
+        {
+            string result = RunScript(@"
+var path = Elo.CreateStructure('¶Kunden¶Meier¶Rechnungen', 0);
+r.push(path);
+var ids = path.split('¶');
+var kunden = Elo.LookupIndex('¶Kunden'), rechnungen = Elo.LookupIndex('¶Kunden¶Meier¶Rechnungen');
+r.push(kunden == ids[0], rechnungen == ids[2], Elo.LookupIndex('#' + ids[1]) == ids[1]);
+r.push(Elo.CollectChildList(ids[0]) == ids[1] + ':', Elo.GetEntryName(ids[2]), Elo.GetArcPath(ids[2]));
+Elo.PrepareObject(0, 3, 0);
+Elo.ObjShort = 'Lieferanten';
+Elo.UpdateObject();
+var lief = Elo.GetObjFromGuid(Elo.ObjGuid);
+r.push(Elo.AddLink(lief, ids[1]), Elo.CollectLinks(lief, 0) == ids[1]);
+r.push(Elo.InsertRef(ids[2], -1, lief, 0), Elo.CollectChildList(lief) == ids[2] + ':');
+r.push(Elo.InsertRef(ids[2], lief, kunden, 0), Elo.CollectChildList(lief));");
+            Assert.Matches(@"^\d+¶\d+¶\d+\ntrue\ntrue\ntrue\ntrue\nRechnungen\n¶Kunden¶Meier\n1\ntrue\n1\ntrue\n1\n$", result);
+        }
+    }
+}
