@@ -234,5 +234,130 @@ r.push(Elo.InsertRef(ids[2], -1, lief, 0), Elo.CollectChildList(lief) == ids[2] 
 r.push(Elo.InsertRef(ids[2], lief, kunden, 0), Elo.CollectChildList(lief));");
             Assert.Matches(@"^\d+¶\d+¶\d+\ntrue\ntrue\ntrue\ntrue\nRechnungen\n¶Kunden¶Meier\n1\ntrue\n1\ntrue\n1\n$", result);
         }
+
+        [Fact]
+        public void ScriptFilesSelectedPostboxLinesAndPassesOthersOn()
+        {
+            m_wrapper.CreateRepositoryPath("Eingang", ELOIXWrapper.ELODelimiter);
+            string brief = NewFile("Brief.txt", "Sehr geehrte Damen und Herren");
+            string rechnung = NewFile("Rechnung.txt", "Betrag: 100 EUR");
+            ELOComServerStack.VirtualPostboxEntries.Add(new VirtualPostboxEntry { Name = "Brief", FileName = brief, Selected = true });
+            ELOComServerStack.VirtualPostboxEntries.Add(new VirtualPostboxEntry { Name = "Rechnung", FileName = rechnung, Selected = false });
+            string result = RunScript(@"
+for (var line = 0; ; line++) {
+  var state = Elo.PrepareObject(-1, line, 0);
+  r.push(state);
+  if (state == 3) {
+    var file = Elo.ActivePostFile;
+    Elo.PrepareObject(0, 4, 0);
+    Elo.ObjShort = Elo.SplitFileName(file, 2);
+    r.push(Elo.MoveToArchive('¶Eingang'));
+  } else if (state == 4) {
+    r.push(Elo.MovePostboxFile(Elo.ActivePostFile, Elo.ActiveUserId, 1));
+  } else break;
+}");
+            Assert.Equal("3\n1\n4\n1\n-6", result);
+            ELORepositoryNode filed = m_wrapper.CollectChildList(m_wrapper.LookupRepositoryPath("¶Eingang", "¶"), null, true, true).Single();
+            Assert.Equal("Brief.txt", filed.ShortName);
+            string copy = Path.Combine(TestEnvironment.Root, "kopie.txt");
+            m_wrapper.DownloadDocument(m_wrapper.LookupRepositoryPath("¶Administration¶Postbox¶Administrator¶Rechnung", "¶"), ref copy);
+            Assert.Equal("Betrag: 100 EUR", File.ReadAllText(copy));
+            Assert.True(File.Exists(rechnung));
+        }
+
+        [Fact]
+        public void ScriptStartsAndReadsWorkflows()
+        {
+            string doc = m_wrapper.StoreDocument(NewFile("Antrag.txt", "Urlaub"), null, "Urlaubsantrag", null, DateTime.Now, DateTime.Now, null, null, null, "1", null);
+            var template = new WFDiagram { name = "Freigabe", template = true };
+            template.nodes.Add(new WFNode { id = 0, name = "Start", type = WFNodeC.TYPE_BEGINNODE });
+            template.nodes.Add(new WFNode { id = 1, name = "Prüfen", type = WFNodeC.TYPE_PERSONNODE, userName = "Administrator", comment = "Bitte prüfen" });
+            template.nodes.Add(new WFNode { id = 2, name = "Ende", type = WFNodeC.TYPE_ENDNODE });
+            template.matrix.Add(new WFNodeAssoc { nodeFrom = 0, nodeTo = 1 });
+            template.matrix.Add(new WFNodeAssoc { nodeFrom = 1, nodeTo = 2 });
+            m_wrapper.IndexServer.checkinWorkFlow(template);
+            ELOComServerStack.TextParam = doc;
+            string result = RunScript(@"
+var tpl = Elo.FindFlowTemplate('Freigabe');
+var flow = Elo.ActivateFlow(tpl, Elo.TextParam, -1, 'Urlaub Meier');
+r.push(tpl > 0, flow > 0, Elo.FindFlowTemplate('Unbekannt'));
+r.push(Elo.ReadWFNode(flow, 1, 0, 0), Elo.NodeName, Elo.NodeComment, Elo.NodeFlowName, Elo.NodeUser == Elo.ActiveUserId, Elo.NodeObjectId == Elo.TextParam, Elo.GetNodeList(0));
+Elo.SelectNode(2);
+r.push(Elo.NodeName, Elo.NodeType, flow);");
+            string[] r = result.Split('\n');
+            Assert.Equal(new[] { "true", "true", "-3", "1", "Prüfen", "Bitte prüfen", "Urlaub Meier", "true", "true", "3", "Ende", "2" }, r.Take(12));
+            WFCollectNode task = m_wrapper.IndexServer.findTasks(false).Single();
+            Assert.Equal(int.Parse(r[12]), task.flowId);
+            Assert.Equal("Prüfen", task.nodeName);
+        }
+
+        [Fact]
+        public void ScriptWritesAndReadsReminders()
+        {
+            ELOComServerStack.TextParam = m_wrapper.CreateRepositoryPath("Projekte", ELOIXWrapper.ELODelimiter);
+            string result = RunScript(@"
+r.push(Elo.ReadWv(0));
+Elo.WvShort = 'Angebot nachfassen';
+Elo.WvDesc = 'Kunde anrufen';
+Elo.WvParent = Elo.TextParam;
+Elo.WvDate = '01.03.2030';
+Elo.WvPrio = 2;
+Elo.WvActionCode = 3;
+r.push(Elo.WriteWv(0), Elo.WvNew);
+var id = Elo.WvIdent;
+r.push(Elo.ReadWv(id), Elo.WvShort, Elo.WvDate, Elo.WvPrio, Elo.WvActionCode, Elo.WvParent == Elo.TextParam, Elo.WvUserOwner == Elo.ActiveUserId);
+Elo.WvShort = 'Angebot nachgefasst';
+r.push(Elo.WriteWv(id), Elo.WvNew, Elo.ReadWv(id + 100), id);");
+            string[] r = result.Split('\n');
+            Assert.Equal(new[] { "1", "1", "1", "1", "Angebot nachfassen", "01.03.2030", "2", "3", "true", "true", "1", "0", "-2" }, r.Take(13));
+            ELOReminder stored = m_wrapper.ReadReminder(int.Parse(r[13]), false);
+            Assert.Equal("Angebot nachgefasst", stored.ShortName);
+            Assert.Equal(new DateTime(2030, 3, 1), stored.PromptDate.Date);
+        }
+
+        [Fact]
+        public void ScriptAddsAndWalksNotes()
+        {
+            ELOComServerStack.TextParam = m_wrapper.CreateRepositoryPath("Notizen", ELOIXWrapper.ELODelimiter);
+            string result = RunScript(@"
+var obj = Elo.TextParam;
+r.push(Elo.AddNote(obj, 1, 'Erste Notiz') > 0, Elo.AddNoteEx2(obj, 2, 'Zweite Notiz', 1, 10, 20, 255) > 0);
+r.push(Elo.PrepareObject(obj, 0, 0), Elo.FindFirstNote(), Elo.NoteText, Elo.NoteType, Elo.NoteOwner == Elo.ActiveUserId);
+r.push(Elo.FindNextNote(), Elo.NoteText, Elo.NoteType, Elo.FindNextNote());");
+            Assert.Equal("true\ntrue\n2\n1\nErste Notiz\n1\ntrue\n1\nZweite Notiz\n2\n0", result);
+            ELONote second = m_wrapper.ReadNotes(ELOComServerStack.TextParam)[1];
+            Assert.Equal(255, second.Color);
+            Assert.Equal(1, second.PageIndex);
+        }
+
+        [Fact]
+        public void ScriptCreatesAndChangesUsers()
+        {
+            string result = RunScript(@"
+r.push(Elo.ReadUser(-1));
+Elo.UserName = 'Meier';
+r.push(Elo.WriteUser());
+var id = Elo.LookupUserName('Meier');
+r.push(id > 0, Elo.ReadUser(id), Elo.UserName, Elo.UserGroup, Elo.LoadUserName(id), Elo.FindUser('Niemand'));
+r.push(Elo.WriteUserProperty(1005, 'Hans Meier'), Elo.ReadUserProperty(5), Elo.WriteUserProperty(1001, 'x'));
+r.push(Elo.ReadUser(Elo.ActiveUserId), Elo.UserName);");
+            Assert.Equal("1\n1\ntrue\n2\nMeier\n0\nMeier\n-1\n1\nHans Meier\n-3\n2\nAdministrator", result);
+            Assert.Equal("Hans Meier", m_wrapper.GetUserInfo("Meier").Properties[4]);
+        }
+
+        [Fact]
+        public void ScriptReadsSettingsAndCounters()
+        {
+            string folder = m_wrapper.CreateRepositoryPath("¶Administration¶GlobalSettings", ELOIXWrapper.ELODelimiter);
+            string json = "{\"Pfad\":\"/scan\",\"Passwort\":\"" + Belveza.Security.Utils.EncryptPassword("geheim") + "\"}";
+            m_wrapper.StoreDocument(NewFile("Scanner.json", json), null, "Scanner", null, DateTime.Now, DateTime.Now, null, null, null, folder, null);
+            string result = RunScript(@"
+r.push(Elo.GetSetting('Scanner', 'Pfad¶Passwort¶Fehlt'), Elo.GetSetting('Unbekannt', 'Pfad'));
+r.push(Elo.GetCounter('Rechnung', 1), Elo.GetCounter('Rechnung', 1), Elo.GetCounter('Rechnung', 0), Elo.GetCounterList());
+r.push(Elo.SetScriptEvent('sEafterSearch', 'NachSuche', 0), Elo.SetScriptEvent('sEafterSearch', 'Anders', 0), Elo.GetScriptEvent('sEafterSearch', 0), Elo.GetScriptEvent('sEonTimer', 0));
+r.push(Elo.SetCookie('Lauf', '7'), Elo.GetCookie('Lauf'));");
+            Assert.Equal("/scan¶geheim¶\n\n1\n2\n2\n¶Rechnung¶\n8\n-3\nNachSuche\n0\n1\n7", result);
+            Assert.Equal("NachSuche", m_wrapper.IndexServer.checkoutUserProfile(m_wrapper.ActiveUserId)["Client.1169.1.9.Options.EventScript."]);
+        }
     }
 }
