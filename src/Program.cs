@@ -149,7 +149,7 @@ namespace ECMCommander
             ClientPluginManager.LoadPlugins(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins"));
 
             // Als COM-Server die Klasse beim COM-System anmelden (nur unter Windows vorhanden).
-            if (embedding || !string.IsNullOrEmpty(clsId))
+            if ((embedding || !string.IsNullOrEmpty(clsId)) && Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
                 try
                 {
