@@ -171,19 +171,21 @@ var id = Elo.GetObjFromGuid(Elo.ObjGuid);
 r.push(Elo.PrepareObject(id, 0, 0), Elo.ObjShort, Elo.GetKey('KDNR'), Elo.GetObjAttribKey(0), Elo.ObjXDate, Elo.ObjMName, Elo.ObjAcl, Elo.ObjType);
 Elo.ObjShort = 'Akte Meier GmbH';
 r.push(Elo.UpdateObject());
+Elo.SaveObject(1);
 Elo.PrepareObject(0, 4, 0);
 Elo.ObjShort = 'Entwurf';
 r.push(Elo.UpdateObject(), Elo.ObjType);
 var draft = Elo.GetObjFromGuid(Elo.ObjGuid);
 r.push(Elo.DeleteObj(draft));
-r.push(id, draft);");
+Elo.SaveObject(2);
+r.push(Elo.ObjShort, id, draft);");
             string[] r = result.Split('\n');
-            Assert.Equal(new[] { "1", "1", "2", "Akte Meier", "4711", "KDNR", "24.12.2020", "Freie Eingabe", "RWDEL0", "3", "3", "1", "4", "1" }, r.Take(14));
-            ELORepositoryNode folder = m_wrapper.ReadNode(r[14]);
+            Assert.Equal(new[] { "1", "1", "2", "Akte Meier", "4711", "KDNR", "24.12.2020", "Freie Eingabe", "RWDEL0", "3", "3", "1", "4", "1", "Akte Meier GmbH" }, r.Take(15));
+            ELORepositoryNode folder = m_wrapper.ReadNode(r[15]);
             Assert.Equal("Akte Meier GmbH", folder.ShortName);
             Assert.Equal("Kunde seit 2019", folder.Memo);
             Assert.Equal("4711", folder.Keys.GetValue("KDNR"));
-            Assert.True(m_wrapper.ReadNode(r[15]).IsDeleted);
+            Assert.True(m_wrapper.ReadNode(r[16]).IsDeleted);
         }
 
         [Fact]
@@ -351,12 +353,16 @@ r.push(Elo.ReadUser(Elo.ActiveUserId), Elo.UserName);");
             string folder = m_wrapper.CreateRepositoryPath("¶Administration¶GlobalSettings", ELOIXWrapper.ELODelimiter);
             string json = "{\"Pfad\":\"/scan\",\"Passwort\":\"" + Belveza.Security.Utils.EncryptPassword("geheim") + "\"}";
             m_wrapper.StoreDocument(NewFile("Scanner.json", json), null, "Scanner", null, DateTime.Now, DateTime.Now, null, null, null, folder, null);
+            string config = m_wrapper.CreateRepositoryPath("¶Administration¶Config¶CONFIG_USER_APPLICATION", ELOIXWrapper.ELODelimiter);
+            m_wrapper.StoreDocument(NewFile("client.ini", "[Ansicht]\nVorschau=1"), null, "client.ini", null, DateTime.Now, DateTime.Now, null, null, null, config, null);
+            ELOComServerStack.TextParam = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N"), "client.ini");
             string result = RunScript(@"
-r.push(Elo.GetSetting('Scanner', 'Pfad¶Passwort¶Fehlt'), Elo.GetSetting('Unbekannt', 'Pfad'));
+r.push(Elo.GetSetting('Scanner', 'Pfad¶Passwort¶Fehlt'), Elo.GetSetting('Unbekannt', 'Pfad'), Elo.DownloadConfigFile('client.ini', Elo.TextParam));
 r.push(Elo.GetCounter('Rechnung', 1), Elo.GetCounter('Rechnung', 1), Elo.GetCounter('Rechnung', 0), Elo.GetCounterList());
 r.push(Elo.SetScriptEvent('sEafterSearch', 'NachSuche', 0), Elo.SetScriptEvent('sEafterSearch', 'Anders', 0), Elo.GetScriptEvent('sEafterSearch', 0), Elo.GetScriptEvent('sEonTimer', 0));
 r.push(Elo.SetCookie('Lauf', '7'), Elo.GetCookie('Lauf'));");
-            Assert.Equal("/scan¶geheim¶\n\n1\n2\n2\n¶Rechnung¶\n8\n-3\nNachSuche\n0\n1\n7", result);
+            Assert.Equal("/scan¶geheim¶\n\ntrue\n1\n2\n2\n¶Rechnung¶\n8\n-3\nNachSuche\n0\n1\n7", result);
+            Assert.Equal("[Ansicht]\nVorschau=1", File.ReadAllText(ELOComServerStack.TextParam));
             Assert.Equal("NachSuche", m_wrapper.IndexServer.checkoutUserProfile(m_wrapper.ActiveUserId)["Client.1169.1.9.Options.EventScript."]);
         }
     }
