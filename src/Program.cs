@@ -171,11 +171,11 @@ namespace ECMCommander
                 ELOComServerREST restServer = StartRestServer();
 
                 // ---- Hauptfenster ------------------------------------------------------------
-                // Hier laeuft das Hauptfenster, sobald FormCommander im Build ist:
-                //   FormCommander frm = new FormCommander(Program.ELOIXWrapper);
-                //   Application.Run(frm);
-                //   Config.MainWindowState = frm.WindowState;
-                //   if (frm.WindowState == FormWindowState.Normal) Config.MainWindowSize = frm.Size;
+                FormCommander frm = new FormCommander(Program.ELOIXWrapper);
+                Application.Run(frm);
+                Config.MainWindowState = frm.WindowState;
+                if (frm.WindowState == FormWindowState.Normal)
+                    Config.MainWindowSize = frm.Size;
                 // ------------------------------------------------------------------------------
 
                 if (restServer != null)
