@@ -9,6 +9,8 @@ using Belveza.Runtime.Scripting;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using ECMCommander.ComServer;
+using ECMCommander.Forms;
+using System.Windows.Forms;
 using EloixClient.IndexServer;
 using Xunit;
 
@@ -26,11 +28,13 @@ namespace ECMCommander.Tests
         public AutomationApiTests()
         {
             m_wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
+            ELOComServerStack.MainForm = null;
             ELOComServerStack.IsReady = true;
         }
 
         public void Dispose()
         {
+            ELOComServerStack.MainForm = null;
             ELOComServerStack.IsReady = false;
             ELOComServerStack.Cookies.Clear();
             ELOComServerStack.VirtualPostboxEntries.Clear();
@@ -364,6 +368,41 @@ r.push(Elo.SetCookie('Lauf', '7'), Elo.GetCookie('Lauf'));");
             Assert.Equal("/scan¶geheim¶\n\ntrue\n1\n2\n2\n¶Rechnung¶\n8\n-3\nNachSuche\n0\n1\n7", result);
             Assert.Equal("[Ansicht]\nVorschau=1", File.ReadAllText(ELOComServerStack.TextParam));
             Assert.Equal("NachSuche", m_wrapper.IndexServer.checkoutUserProfile(m_wrapper.ActiveUserId)["Client.1169.1.9.Options.EventScript."]);
+        }
+
+        /// <summary>Calls the REST route from another thread, as an outside program does, while the window's messages are pumped.</summary>
+        private static string CallWhilePumping(string prefix, string pathAndQuery)
+        {
+            var call = System.Threading.Tasks.Task.Run(() => Call(prefix, pathAndQuery));
+            TestEnvironment.PumpUntil(() => call.IsCompleted);
+            return call.Result;
+        }
+
+        [Fact]
+        public void RestScriptDrivesTheMainWindowAndShutsItDown()
+        {
+            string meier = m_wrapper.CreateRepositoryPath("¶Kunden¶Meier", ELOIXWrapper.ELODelimiter);
+            string script = StoreScript(@"
+var r = [], kunden = Elo.LookupIndex('¶Kunden');
+r.push(Elo.GotoPath('¶Kunden¶Meier'), Elo.GetEntryId(-1));
+r.push(Elo.GotoId(kunden), Elo.GetEntryId(-1) == kunden);
+Elo.PrepareObject(0, 3, 0);
+Elo.ObjShort = 'Meier';
+r.push(Elo.DoInvisibleSearch(), Elo.GetEntryId(268435456), Elo.GetEntryId(-2));
+r.push(Elo.SelectView(4), Elo.SelectView(0), Elo.Status('Skript fertig'), Elo.GetPostDir() != '');
+Elo.SetCookie('r', r.join('\n'));");
+            ELOComServerStack.IsReady = false;
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            using (var server = new ELOComServerREST(FreePort().ToString()))
+            {
+                Assert.Equal("200 0", CallWhilePumping(server.ListenerPrefix, "/runscript?sync=1&scriptname=" + script));
+                Assert.Equal("1\n" + meier + "\n1\ntrue\n1\n" + meier + "\n-1\n1\n4\n1\ntrue", ELOComServerStack.Cookies["r"]);
+                Assert.Equal(m_wrapper.GetParentID(meier, false), form.GetCurrentObject().ID.ToString());
+                Assert.Equal("Skript fertig", form.Status);
+
+                Assert.Equal("200 Shutdown", CallWhilePumping(server.ListenerPrefix, "/shutdown"));
+                TestEnvironment.PumpUntil(() => !form.Visible);
+            }
         }
     }
 }
