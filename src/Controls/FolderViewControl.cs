@@ -294,9 +294,10 @@ namespace ECMCommander.Controls
             {
                 foreach (ELOObjectKey key in node.Keys)
                 {
-                    // Only keys whose name matches a column added from the mask are filled; other
-                    // keys are dropped.
-                    if (table.Columns.Contains(key.Name)) row[key.Name] = key.Value;
+                    // Only keys whose caption (or name, when the caption is empty) matches a column
+                    // added from the mask are filled; other keys are dropped.
+                    string column = String.IsNullOrEmpty(key.Caption) ? key.Name : key.Caption;
+                    if (table.Columns.Contains(column)) row[column] = key.Value;
                 }
             }
             table.Rows.Add(row);

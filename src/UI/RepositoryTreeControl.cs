@@ -511,7 +511,10 @@ namespace ECMCommander.UI
             TreeNode node = m_tree.SelectedNode;
             ELORepositoryNode repNode = node != null ? node.Tag as ELORepositoryNode : null;
             if (repNode == null)
+            {
+                Belveza.Forms.DialogTools.ShowAlertBox("Kein Objekt selektiert!", "PROBLEM", false);
                 return;
+            }
             if (XtraMessageBox.Show("Soll der Eintrag \"" + repNode.ShortName + "\" gelöscht werden?", "Löschen", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
                 return;
             GetWrapper(node).DeleteObject(repNode.GUID, false);
@@ -526,8 +529,13 @@ namespace ECMCommander.UI
             if (parent == null || !parent.IsFolder)
                 return;
             string name = Utils.PromptText("Name des neuen Ordners:", "Neuer Ordner", string.Empty);
-            if (string.IsNullOrWhiteSpace(name))
+            if (name == null)
                 return;
+            if (name.Trim().Length == 0)
+            {
+                XtraMessageBox.Show("Bitte geben Sie einen Namen für den neuen Ordner ein.", "Neuer Ordner", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
             IELOIXWrapper wrapper = GetWrapper(node);
             ELORepositoryNode folder = wrapper.CreateNode(parent.ID.ToString());
             folder.ShortName = name.Trim();

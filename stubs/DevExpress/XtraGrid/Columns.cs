@@ -46,6 +46,8 @@ namespace DevExpress.XtraGrid.Columns
 
         public string Name { get; set; }
         internal ColumnView View { get; set; }
+        /// <summary>Made by PopulateColumns from the fields of the data source.</summary>
+        internal bool AutoCreated { get; set; }
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
 

@@ -320,7 +320,10 @@ namespace DevExpress.XtraGrid.Views.Base
             m_binding = true;
             try
             {
-                if (Columns.Count == 0 && GridControl.DataSource != null) PopulateColumns();
+                // columns made from an earlier source follow a source of other fields
+                if (GridControl.DataSource != null && (Columns.Count == 0 || Columns.All(c => c.AutoCreated)
+                    && !SourceProperties().Cast<PropertyDescriptor>().Where(p => p.IsBrowsable).Select(p => p.Name).SequenceEqual(Columns.Select(c => c.FieldName))))
+                    PopulateColumns();
                 GridControl.SetBoundSource(null);
                 SyncColumns();
                 GridControl.SetBoundSource(GridControl.DataSource);
@@ -336,7 +339,7 @@ namespace DevExpress.XtraGrid.Views.Base
             var props = SourceProperties().Cast<PropertyDescriptor>().Where(p => p.IsBrowsable).ToList();
             Columns.Clear();
             int i = 0;
-            var cols = props.Select(p => new GridColumn { FieldName = p.Name, Caption = p.DisplayName != p.Name ? p.DisplayName : null, VisibleIndex = i++ }).ToArray();
+            var cols = props.Select(p => new GridColumn { FieldName = p.Name, Caption = p.DisplayName != p.Name ? p.DisplayName : null, VisibleIndex = i++, AutoCreated = true }).ToArray();
             Columns.AddRange(cols);
         }
 
