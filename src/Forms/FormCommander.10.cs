@@ -110,6 +110,8 @@ namespace ECMCommander.Forms
             m_savedSearchPanel.Controls.Add(m_savedSearchList);
             m_savedSearchPanel.Controls.Add(new LabelControl { Text = "Gespeicherte Suchen (Doppelklick startet, Entf löscht)", Dock = DockStyle.Top });
             fillSavedSearchList();
+            // Treffer einer Suche (Ribbon, Suchmasken-Buttons, gespeicherte Suche) zeigt die Gruppe "Suche".
+            searchResultsControl1.ResultShown += (s, e) => nbMain.ActiveGroup = grpSearch;
 
             m_skinDropDownButton = new SkinDropDownButtonItem { Caption = "Skin" };
             foreach (SkinContainer skin in SkinManager.Default.Skins)

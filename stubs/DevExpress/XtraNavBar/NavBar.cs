@@ -1,6 +1,8 @@
 // Stand-in for DevExpress.XtraNavBar: NavBarControl as a panel of group header buttons with the
 // active group's control container between them (headers of the groups up to the active one
-// above it, the others below), NavBarGroup, NavBarGroupControlContainer, hit test and events.
+// above it, the others below; with hidden captions the other groups as a strip of small buttons
+// at the bottom), NavBarGroup, NavBarGroupControlContainer, hit test and events. Drags over a
+// header reach the bar's drag events, as over the group in the real control.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -93,6 +95,7 @@ namespace DevExpress.XtraNavBar
     public class NavBarControl : Panel, ISupportInitialize
     {
         const int HeaderHeight = 26;
+        const int StripHeight = 22;
         readonly Dictionary<NavBarGroup, Button> m_headers = new Dictionary<NavBarGroup, Button>();
         NavBarGroup m_active;
         bool m_hideCaptions;
@@ -161,6 +164,11 @@ namespace DevExpress.XtraNavBar
                 b.BackColor = SystemColors.ControlLight;
                 var group = g;
                 b.Click += (s, e) => ActiveGroup = group;
+                b.AllowDrop = true;
+                b.DragEnter += (s, e) => OnDragEnter(e);
+                b.DragOver += (s, e) => OnDragOver(e);
+                b.DragDrop += (s, e) => OnDragDrop(e);
+                b.DragLeave += (s, e) => OnDragLeave(e);
                 m_headers[g] = b;
                 Controls.Add(b);
                 UpdateHeader(g);
@@ -175,6 +183,7 @@ namespace DevExpress.XtraNavBar
             b.Text = g.Caption;
             int idx = g.ImageOptions.SmallImageIndex;
             b.Image = g.ImageOptions.GetSmall() ?? (SmallImages is ImageList il && idx >= 0 && idx < il.Images.Count ? il.Images[idx] : null);
+            if (m_hideCaptions) PerformLayout();
         }
 
         internal void OnGroupVisibilityChanged(NavBarGroup g)
@@ -203,7 +212,26 @@ namespace DevExpress.XtraNavBar
                 bottom -= HeaderHeight;
                 m_headers[visible[i]].SetBounds(client.Left, bottom, client.Width, HeaderHeight);
             }
-            foreach (var kv in m_headers) kv.Value.Visible = !m_hideCaptions && kv.Key.Visible;
+            if (m_hideCaptions)
+            {
+                // the groups other than the shown one, in rows from the bottom
+                var rows = new List<List<Button>>();
+                int x = 0;
+                foreach (var h in visible.Where(g => g != shown).Select(g => m_headers[g]))
+                {
+                    h.Width = Math.Min(client.Width, TextRenderer.MeasureText(h.Text, h.Font).Width + (h.Image != null ? h.Image.Width + 4 : 0) + 12);
+                    if (rows.Count == 0 || x + h.Width > client.Width) { rows.Add(new List<Button>()); x = 0; }
+                    rows[rows.Count - 1].Add(h);
+                    x += h.Width;
+                }
+                for (int r = rows.Count - 1; r >= 0; r--)
+                {
+                    bottom -= StripHeight;
+                    int left = client.Left;
+                    foreach (var h in rows[r]) { h.SetBounds(left, bottom, h.Width, StripHeight); left += h.Width; }
+                }
+            }
+            foreach (var kv in m_headers) kv.Value.Visible = kv.Key.Visible && (!m_hideCaptions || kv.Key != shown);
             foreach (var g in Groups)
             {
                 var c = g.ControlContainer;

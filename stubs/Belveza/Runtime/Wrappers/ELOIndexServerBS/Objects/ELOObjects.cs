@@ -318,9 +318,14 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             set => m_values[key] = value;
         }
 
-        /// <summary>The masks offered as search buttons (value "SearchMasks", comma separated ids).</summary>
+        /// <summary>
+        /// The masks offered as search buttons (value "SearchMasks", comma separated ids); without
+        /// that value the document masks marked for search.
+        /// </summary>
         public int[] GetSearchMasks()
         {
+            if (string.IsNullOrEmpty(this["SearchMasks"]))
+                return m_wrapper.GetKeywordingFormNames2().Where(m => m.DocumentMask && m.SearchMask).Select(m => m.ID).ToArray();
             var ret = new List<int>();
             foreach (string p in this["SearchMasks"].Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
