@@ -1,7 +1,7 @@
 // Stand-in for DevExpress.XtraLayout: LayoutControl (a panel) places the controls of its root
 // group's items by the items' designed bounds, stretched to the panel's size: the space of hidden
 // items goes to their neighbours, splitters and size-limited items keep their size, and a
-// splitter can be dragged to widen the item before it. Also LayoutControlGroup,
+// splitter can be dragged to widen the item before it (and narrow the one after it). Also LayoutControlGroup,
 // LayoutControlItem, SplitterItem and DevExpress.XtraLayout.Utils.
 using System;
 using System.Collections.Generic;
@@ -68,22 +68,31 @@ namespace DevExpress.XtraLayout
 
         internal bool IsVisible => m_visibility != LayoutVisibility.Never;
 
-        /// <summary>The width shown; setting it resizes the item and moves the items right of it.</summary>
+        /// <summary>The least width an item is given.</summary>
+        const int MinWidth = 20;
+
+        /// <summary>
+        /// The width shown (at least MinWidth); setting it resizes the item and the next shown item right of it by
+        /// as much (the layout keeps its width), so a width read and set again stays the same.
+        /// </summary>
         public int Width
         {
             get => Bounds.Width > 0 ? Bounds.Width : m_size.Width;
             set
             {
-                int delta = value - Width;
-                if (delta == 0) return;
+                Owner?.ArrangeNow();
                 int right = m_location.X + m_size.Width;
+                var next = Parent?.Items.Where(i => i != this && i.IsVisible && !(i is SplitterItem) && i.Location.X >= right).OrderBy(i => i.Location.X).FirstOrDefault();
+                if (next == null) return;
+                // shown pixels to designed units of the item
+                double scale = Bounds.Width > 0 && m_size.Width > 0 ? Bounds.Width / (double)m_size.Width : 1;
+                int delta = (int)Math.Round((Math.Max(MinWidth, value) - Width) / scale);
+                delta = Math.Max(1 - m_size.Width, Math.Min(delta, next.m_size.Width - 1));
+                if (delta == 0) return;
                 m_size.Width += delta;
-                if (Parent != null)
-                {
-                    foreach (var i in Parent.Items.Where(i => i != this && i.Location.X >= right)) i.Location = new Point(i.Location.X + delta, i.Location.Y);
-                    var root = Parent;
-                    root.Size = new Size(root.Size.Width + delta, root.Size.Height);
-                }
+                foreach (var i in Parent.Items.Where(i => i != this && i.Location.X >= right && i.Location.X <= next.Location.X))
+                    i.m_location.X += delta;
+                next.m_size.Width -= delta;
                 Relayout();
             }
         }
@@ -160,9 +169,10 @@ namespace DevExpress.XtraLayout
 
         public OptionsCustomizationForm OptionsCustomizationForm { get; } = new OptionsCustomizationForm();
 
-        /// <summary>Raised after a layout pass that changed the bounds of an item.</summary>
+        /// <summary>Raised after layout passes that changed the bounds of an item (once for the passes of one step).</summary>
         public event EventHandler LayoutUpdate;
         string m_lastBounds;
+        bool m_updatePending;
 
         public void BeginInit() => m_init++;
         public void EndInit() { if (m_init > 0) m_init--; PerformLayout(); }
@@ -175,7 +185,17 @@ namespace DevExpress.XtraLayout
             string bounds = string.Join(";", m_root.Items.Select(i => i.IsVisible ? i.Bounds.ToString() : "-"));
             if (bounds == m_lastBounds) return;
             m_lastBounds = bounds;
-            LayoutUpdate?.Invoke(this, EventArgs.Empty);
+            if (!IsHandleCreated) { LayoutUpdate?.Invoke(this, EventArgs.Empty); return; }
+            // once after the changes of one step (e.g. an item and its splitter shown)
+            if (m_updatePending) return;
+            m_updatePending = true;
+            BeginInvoke((Action)(() => { m_updatePending = false; LayoutUpdate?.Invoke(this, EventArgs.Empty); }));
+        }
+
+        /// <summary>Places the items now, also while layout is suspended (the shown widths are read next).</summary>
+        internal void ArrangeNow()
+        {
+            if (m_init == 0 && m_root != null) Arrange();
         }
 
         void Arrange()
