@@ -24,7 +24,7 @@ namespace ECMCommander.Tests
     public class SearchTests
     {
         private IELOIXWrapper m_wrapper;
-        private string m_mueller, m_schmidt, m_vertrag, m_folder;
+        private string m_mueller, m_folder;
 
         /// <summary>
         /// Three documents of two types below ¶Akten; "Rechnung Schmidt" is stored by the user
@@ -40,10 +40,10 @@ namespace ECMCommander.Tests
             admin.SetUserPassword("Meier", "pw");
             m_folder = admin.CreateRepositoryPath("¶Akten", "¶");
             m_mueller = store(admin, "Rechnung Müller", "Rechnung", "KUNDE", "Müller", new DateTime(2024, 1, 5));
-            m_vertrag = store(admin, "Vertrag Müller", "Vertrag", "PARTNER", "Müller", new DateTime(2023, 6, 1));
+            store(admin, "Vertrag Müller", "Vertrag", "PARTNER", "Müller", new DateTime(2023, 6, 1));
             ELOIXWrapper meier = new ELOIXWrapper(new ELOIXConfig { IndexServerURL = admin.Config.IndexServerURL, UserName = "Meier", Password = "pw" });
             meier.Login();
-            m_schmidt = store(meier, "Rechnung Schmidt", "Rechnung", "KUNDE", "Schmidt", new DateTime(2024, 3, 5));
+            store(meier, "Rechnung Schmidt", "Rechnung", "KUNDE", "Schmidt", new DateTime(2024, 3, 5));
         }
 
         private static ELODocMask mask(string name, params string[] lines)
@@ -187,6 +187,144 @@ namespace ECMCommander.Tests
                 // the general search: all masks, by short name
                 withDialogs(() => TestEnvironment.ClickItem(form, "rbtnDoSearch"), searchFor("Vertrag"));
                 Assert.Equal(new[] { "Vertrag Müller" }, hits(form));
+            }
+        }
+
+        /// <summary>Sets the range of the date filter dialog and confirms it.</summary>
+        private static Action<Form> dates(DateTime from, DateTime to)
+        {
+            return f =>
+            {
+                DateTimePicker[] pickers = allControls(f).OfType<DateTimePicker>().OrderBy(p => p.Value).ToArray();
+                pickers[0].Value = from;
+                pickers[1].Value = to;
+                f.AcceptButton.PerformClick();
+            };
+        }
+
+        /// <summary>Answers the list dialog with field and then the prompt for its value with value.</summary>
+        private static Action<Form> indexField(string field, string value)
+        {
+            return f =>
+            {
+                if (f is Belveza.Forms.SearchListDialog)
+                    pick(field)(f);
+                else
+                {
+                    allControls(f).OfType<TextBox>().First().Text = value;
+                    f.AcceptButton.PerformClick();
+                }
+            };
+        }
+
+        [Fact]
+        public void FiltersNarrowTheHitsOfTheSearch()
+        {
+            newRepository();
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                withDialogs(() => TestEnvironment.ClickItem(form, "rbtnDoSearch"), searchFor("Rechnung"));
+                withDialogs(() => TestEnvironment.ClickItem(form, "rbtnDoSearch"), searchFor(null));
+                Assert.Equal(new[] { "Administration", "Akten", "Rechnung Müller", "Rechnung Schmidt", "Vertrag Müller" }, hits(form));
+
+                withDialogs(() => TestEnvironment.ClickItem(form, "rbtnFilterMask"), pick("Vertrag"));
+                Assert.Equal(new[] { "Vertrag Müller" }, hits(form));
+                // each filter starts again from all hits of the search
+                withDialogs(() => TestEnvironment.ClickItem(form, "rbtnFilterType"), pick("Ordner"));
+                Assert.Equal(new[] { "Administration", "Akten" }, hits(form));
+                withDialogs(() => TestEnvironment.ClickItem(form, "rbtnFilterCreatedBy"), pick("Meier"));
+                Assert.Equal(new[] { "Rechnung Schmidt" }, hits(form));
+                withDialogs(() => TestEnvironment.ClickItem(form, "rbtnFilterIndex"), indexField("KUNDE", "mül"));
+                Assert.Equal(new[] { "Rechnung Müller" }, hits(form));
+                withDialogs(() => TestEnvironment.ClickItem(form, "rbtnFilterDate"), dates(new DateTime(2023, 1, 1), new DateTime(2024, 2, 1)));
+                Assert.Equal(new[] { "Rechnung Müller", "Vertrag Müller" }, hits(form));
+            }
+        }
+
+        [Fact]
+        public void HitsExportToExcelAndHtml()
+        {
+            newRepository();
+            string dir = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                withDialogs(() => TestEnvironment.ClickItem(maskButton(form, "Rechnung")), searchFor(null));
+                string xlsx = Path.Combine(dir, "Treffer.xlsx"), html = Path.Combine(dir, "Treffer.html");
+                withDialogs(() => TestEnvironment.ClickItem(form, "rbtnExportSearchExcel"), saveAs(xlsx));
+                withDialogs(() => TestEnvironment.ClickItem(form, "rbtnExportSearchHtml"), saveAs(html));
+
+                // the workbook: one sheet, a header row and a row per hit with the index values
+                using (ZipArchive zip = ZipFile.OpenRead(xlsx))
+                {
+                    Assert.NotNull(zip.GetEntry("[Content_Types].xml"));
+                    XNamespace ns = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
+                    XDocument sheet = XDocument.Load(zip.GetEntry("xl/worksheets/sheet1.xml").Open());
+                    string[][] rows = sheet.Descendants(ns + "row").Select(r => r.Elements(ns + "c").Select(c => c.Value).ToArray()).ToArray();
+                    Assert.Equal(new[] { "Kurzname", "Maske", "Datum", "ID", "KUNDE" }, rows[0]);
+                    Assert.Equal(new[] { "Rechnung Müller", "Rechnung Schmidt" }, rows.Skip(1).Select(r => r[0]).OrderBy(t => t));
+                    Assert.Contains(rows, r => r[0] == "Rechnung Schmidt" && r[2] == "05.03.2024" && r[4] == "Schmidt");
+                }
+                string page = System.Net.WebUtility.HtmlDecode(File.ReadAllText(html));
+                Assert.Contains("<th>KUNDE</th>", page);
+                Assert.Contains("<td>Rechnung Müller</td><td>Rechnung</td><td>05.01.2024</td>", page);
+            }
+        }
+
+        [Fact]
+        public void SavedSearchesAreListedAndRunAgain()
+        {
+            newRepository();
+            string name = "Kunde Schmidt " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                // "Suche speichern": the search mask, then the name; the search runs
+                List<string> dialogs = withDialogs(() => TestEnvironment.ClickItem(Get<BarItem>(form, "m_saveSearchButton")), f =>
+                {
+                    if (f is FormMask)
+                    {
+                        Get<ComboBoxEdit>(f, "m_cmbMask").SelectedIndex = Get<ComboBoxEdit>(f, "m_cmbMask").Properties.Items.Cast<object>().ToList().FindIndex(i => i.ToString() == "Rechnung");
+                        searchFor(null, "KUNDE", "Schmidt")(f);
+                    }
+                    else
+                    {
+                        allControls(f).OfType<TextBox>().First().Text = name;
+                        f.AcceptButton.PerformClick();
+                    }
+                });
+                Assert.Equal(2, dialogs.Count);
+                Assert.Equal(new[] { "Rechnung Schmidt" }, hits(form));
+                Assert.Contains(name, File.ReadAllText(ECMCommander.Configuration.CommanderUiSettings.SettingsFile));
+            }
+            // listed in a new session, beside the hits and in the ribbon menu, and run again from there
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                ListBoxControl list = Get<ListBoxControl>(form, "m_savedSearchList");
+                Assert.Contains(name, list.Items.Cast<object>().Select(i => ((ECMCommander.Configuration.SavedSearchSettings)i).Name));
+                BarSubItem menu = Get<BarSubItem>(form, "m_savedSearchesMenu");
+                ((ToolStripDropDownItem)Get<List<ToolStripItem>>(menu, "m_views").First()).ShowDropDown();
+                BarItem entry = menu.ItemLinks.Select(l => l.Item).Single(i => i.Caption == name);
+                Get<List<ToolStripItem>>(entry, "m_views").First().PerformClick();
+                Assert.Equal(new[] { "Rechnung Schmidt" }, hits(form));
+                NavBarShows(form, "grpSearch");
+            }
+        }
+
+        [Fact]
+        public void SearchWithoutCriterionFindsAllAndOneWithoutHitsLeavesNothingToFilterOrExport()
+        {
+            newRepository();
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                // no criterion: all entries of the repository (folders and documents) except the root
+                withDialogs(() => TestEnvironment.ClickItem(form, "rbtnDoSearch"), searchFor(null));
+                Assert.Equal(5, hits(form).Length);
+                // no hits: the count says so, filter and export report that there is nothing
+                withDialogs(() => TestEnvironment.ClickItem(maskButton(form, "Vertrag")), searchFor(null, "PARTNER", "Schmidt"));
+                Assert.Empty(hits(form));
+                Assert.Contains("0 Treffer", allControls(Get<SearchResultsControl>(form, "searchResultsControl1")).OfType<Label>().Single().Text);
+                Assert.Equal(new[] { "Filter: Es gibt keine Treffer zum Filtern. Bitte zuerst suchen." }, withDialogs(() => TestEnvironment.ClickItem(form, "rbtnFilterMask")));
+                Assert.Equal(new[] { "Export: Es gibt keine Treffer zum Exportieren." }, withDialogs(() => TestEnvironment.ClickItem(form, "rbtnExportSearchExcel")));
             }
         }
 
