@@ -14,7 +14,7 @@ namespace ECMCommander.FileTools
     /// </summary>
     public static class MarkdownToHtmlConverter
     {
-        private static readonly Regex m_heading = new Regex(@"^(#{1,6})\s+(.*?)\s*#*\s*$");
+        private static readonly Regex m_heading = new Regex(@"^(#{1,6})\s+(.*?)(?:\s+#+)?\s*$");
         private static readonly Regex m_unordered = new Regex(@"^\s*[-*+]\s+(.*)$");
         private static readonly Regex m_ordered = new Regex(@"^\s*\d+[.)]\s+(.*)$");
         private static readonly Regex m_rule = new Regex(@"^\s*([-*_])(\s*\1){2,}\s*$");

@@ -62,7 +62,7 @@ namespace ECMCommander.FileTools
                         start++;
                     value = line.Substring(start);
                 }
-                pairs.Add(new KeyValuePair<string, string>(unescape(key.TrimEnd()), unescape(value)));
+                pairs.Add(new KeyValuePair<string, string>(unescape(key), unescape(value)));
             }
             return pairs;
         }

@@ -48,16 +48,18 @@ namespace ECMCommander.GitTransfer
         }
 
         /// <summary>
-        /// Sucht unter den Kandidaten den Eintrag, dessen bereinigter Name (und Endung) dem Namen auf
-        /// der Platte entspricht, ohne Gross-/Kleinschreibung. Passen mehrere, gewinnt der eine,
-        /// dessen Name unbereinigt gleich ist; sonst ist das Ergebnis mehrdeutig.
+        /// Sucht unter den Kandidaten den Eintrag, dessen Dateiname (bereinigter Name und Endung)
+        /// dem Namen auf der Platte entspricht, ohne Gross-/Kleinschreibung; verglichen wird der
+        /// ganze Dateiname, da ein Name mit Punkt ohne Endung auf der Platte anders geteilt wird.
+        /// Passen mehrere, gewinnt der eine, dessen Name unbereinigt gleich ist; sonst ist das
+        /// Ergebnis mehrdeutig.
         /// </summary>
         public static ReverseMatch<T> ResolveExisting<T>(string diskName, string diskExtension, IEnumerable<T> candidates, Func<T, string> nameOf, Func<T, string> extensionOf) where T : class
         {
             string ext = (diskExtension ?? string.Empty).TrimStart('.');
+            string diskFileName = ext.Length == 0 ? diskName : diskName + "." + ext;
             List<T> matches = candidates.Where(c =>
-                string.Equals(Sanitize(nameOf(c)), diskName, StringComparison.OrdinalIgnoreCase)
-                && string.Equals((extensionOf(c) ?? string.Empty).TrimStart('.'), ext, StringComparison.OrdinalIgnoreCase)).ToList();
+                string.Equals(DocumentFileName(nameOf(c), extensionOf(c)), diskFileName, StringComparison.OrdinalIgnoreCase)).ToList();
             if (matches.Count > 1)
             {
                 List<T> exact = matches.Where(c => string.Equals(nameOf(c), diskName, StringComparison.Ordinal)).ToList();
