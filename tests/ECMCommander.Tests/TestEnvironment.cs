@@ -63,6 +63,14 @@ namespace ECMCommander.Tests
             if (Program.ProfileManager == null)
                 Program.ProfileManager = ConnectionProfileManager.Load();
             FormCommander form = new FormCommander(Program.ELOIXWrapper);
+            // the program has one main window; a test's closed window leaves the static job list
+            // and the automation stack as the program's end does
+            form.Disposed += (s, e) =>
+            {
+                ECMCommander.ELOJobManager.JobList.ListChanged -=
+                    (System.ComponentModel.ListChangedEventHandler)Delegate.CreateDelegate(typeof(System.ComponentModel.ListChangedEventHandler), form, "JobList_ListChanged");
+                ELOComServerStack.MainForm = null;
+            };
             form.Show();
             PumpUntil(() => form.IsHandleCreated && ELOComServerStack.IsReady);
             Application.DoEvents();
