@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Windows.Forms;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using ECMCommander.Forms;
 using ECMCommander.UI;
@@ -24,6 +25,23 @@ namespace ECMCommander.Tests
                 Assert.Equal(1, tree.SelectedNode.ID);
                 Assert.Same(tree.SelectedNode, form.GetCurrentObject());
                 Assert.True(tree.SelectObject(wrapper.LookupRepositoryPath("¶Administration", "¶")));
+            }
+        }
+
+        [Fact]
+        public void TilesShowTheTopFoldersAndATileGoesToItsFolder()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string akten = wrapper.CreateRepositoryPath("¶Akten", "¶");
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                TestEnvironment.ClickNavigation(form, "nbiTiles");
+                Control tiles = TestEnvironment.Field<Control>(form, "nbgContainerTiles").Controls.OfType<RenderTileControl>().Single().Controls[0];
+                TestEnvironment.PumpUntil(() => tiles.Controls.Count > 0);
+                Assert.Equal(new[] { "Administration", "Akten" }, tiles.Controls.Cast<Control>().Select(c => c.Text));
+                ((Button)tiles.Controls[1]).PerformClick();
+                Application.DoEvents();
+                Assert.Equal(akten, form.GetCurrentObject().ID.ToString());
             }
         }
     }
