@@ -75,7 +75,12 @@ namespace ECMCommander.Tests
                 Assert.IsType<PreviewCodeControl>(Shown(form, tree, code, out texts));
                 Assert.Contains("var antwort = 42;", texts);
                 Assert.Equal(1, Assert.IsType<PreviewImageControl>(Shown(form, tree, image, out texts)).PageCount);
-                Assert.Equal(2, Assert.IsType<PreviewPDFControl>(Shown(form, tree, pdfDoc, out texts)).PageCount);
+                PreviewPDFControl pages = Assert.IsType<PreviewPDFControl>(Shown(form, tree, pdfDoc, out texts));
+                Assert.Equal(2, pages.PageCount);
+                // the viewer bar pages through it
+                var viewerBar = TestEnvironment.Field<DevExpress.XtraBars.Bar>(form, "barViewer");
+                TestEnvironment.ClickItem(viewerBar.ItemLinks.Select(l => l.Item).Single(i => i.Name == "bbiViewerNextPage"));
+                Assert.Equal(1, pages.PageIndex);
                 Assert.IsType<PreviewWebControl>(Shown(form, tree, web, out texts));
                 Assert.IsType<PreviewEmailControl>(Shown(form, tree, mail, out texts));
                 Assert.Contains("Angebot Mai", texts);
