@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
@@ -196,8 +195,10 @@ namespace ECMCommander.Tests
                     ClickItem(form, "rbtnClip");
                     ClickItem(form, "rbtnUnclip");
                     ClickItem(form, "miPostboxMove");
+                    ClickItem(form, "rbtnFilingAuto");
                 });
-                Assert.Equal(new[] { "Bitte wählen Sie mindestens zwei Einträge der Postbox aus.", "Bitte wählen Sie einen Eintrag der Postbox aus." }, seen);
+                // the send stores nothing; the filing shows its status window without actions
+                Assert.Equal(new[] { "Bitte wählen Sie mindestens zwei Einträge der Postbox aus.", "Bitte wählen Sie einen Eintrag der Postbox aus.", "Status" }, seen);
                 Assert.StartsWith("0 Eintrag/Einträge in ", form.Status);
                 Assert.Empty(Children("1").Where(n => n.IsDocument));
             }
