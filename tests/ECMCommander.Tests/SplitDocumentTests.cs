@@ -190,5 +190,90 @@ namespace ECMCommander.Tests
                 Assert.Equal("471" + i, node.Keys.Single(k => k.Name == "RNR").Values[0]);
             }
         }
+
+        /// <summary>A base URL on a free local port.</summary>
+        private static string FreeUrl()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return "http://localhost:" + port;
+        }
+
+        [Fact]
+        public void AIScenariosSplitAtTheBarcodePagesAndLearnFromTheSplit()
+        {
+            LoginNewRepository();
+            ECMCommanderConfig oldConfig = Program.Config;
+            using (var ai = new AIInference.InferenceServer(FreeUrl()))
+            {
+                Program.Config = new ECMCommanderConfig { InferenceBaseUrl = ai.BaseUrl };
+                try
+                {
+                    foreach (string scenario in new[] { "Belege", "Lebenslauf", "Fahrzeugdokumente" })
+                    {
+                        string file = NewScan("Rechnungsnummer: 4711", "Rechnungsnummer: 4712");
+                        Split(file, split =>
+                        {
+                            Field<ComboBoxEdit>(split, "m_cmbAIScenario").EditValue = scenario;
+                            // a start set by hand on page 2: the AI's documents replace it
+                            Field<FlowLayoutPanel>(split, "m_flow").Controls[1].Controls.OfType<CheckEdit>().Single(c => c.Text == "Neues Dokument hier").Checked = true;
+                            Click(split, "m_btnDetect");
+                            Assert.Equal("SB- - L- SB- -", Cards(split));
+                            Assert.Equal("KI: 2 Dokument(e) erkannt", Field<Label>(split, "m_lblAIStatus").Text);
+                            Click(split, "m_btnSplit");
+                        });
+                        Assert.True(File.Exists(Path.ChangeExtension(file, null) + "_Teil2.pdf"));
+                        Assert.False(File.Exists(Path.ChangeExtension(file, null) + "_Teil3.pdf"));
+                        Newtonsoft.Json.Linq.JObject learned = ai.Training.Last();
+                        Assert.Equal(new[] { "0,1", "3,4" }, learned["groups"].Select(g => string.Join(",", g["page_ids"])));
+                        Assert.Equal(2, learned["groups"][1]["learning_ids"].Count());
+                    }
+                    Assert.Equal(new[] { "belege", "cv", "vehicle" }, ai.Training.Select(t => (string)t["scenario"]));
+                }
+                finally
+                {
+                    Program.Config = oldConfig;
+                }
+            }
+        }
+
+        [Fact]
+        public void ErrorsOfTheSplitAreReported()
+        {
+            LoginNewRepository();
+            // no PDF chosen in the postbox: a message, no dialog
+            Assert.Equal(new[] { "Es ist kein PDF-Dokument zur Anzeige ausgewählt." }, Split(null, null));
+
+            ECMCommanderConfig oldConfig = Program.Config;
+            using (var ai = new AIInference.InferenceServer(FreeUrl()))
+            {
+                try
+                {
+                    List<string> seen = Split(NewScan("A", "B"), split =>
+                    {
+                        Field<ComboBoxEdit>(split, "m_cmbAIScenario").EditValue = "Belege";
+                        // the AI server not reachable, then one that does not know the endpoint
+                        Program.Config = new ECMCommanderConfig { InferenceBaseUrl = FreeUrl() };
+                        Click(split, "m_btnDetect");
+                        Program.Config = new ECMCommanderConfig { InferenceBaseUrl = ai.BaseUrl + "/v2" };
+                        Click(split, "m_btnDetect");
+                        // every page empty: nothing to split
+                        foreach (Control card in Field<FlowLayoutPanel>(split, "m_flow").Controls)
+                            card.Controls.OfType<CheckEdit>().Single(c => c.Text == "Leer").Checked = true;
+                        Click(split, "m_btnSplit");
+                    });
+                    Assert.Equal(6, seen.Count);
+                    Assert.StartsWith("KI-Erkennung fehlgeschlagen.", seen[1]);
+                    Assert.Contains("Unbekannter Endpunkt: POST /v2/split/belege", seen[3]);
+                    Assert.Equal("Es wurden keine Seiten zum Aufteilen gefunden.", seen[5]);
+                }
+                finally
+                {
+                    Program.Config = oldConfig;
+                }
+            }
+        }
     }
 }
