@@ -66,7 +66,6 @@ namespace ECMCommander.Tests
             {
                 ClickNavigation(form, "nbiPostbox");
                 PostboxControl postbox = Field<PostboxControl>(form, "postboxControl1");
-                postbox.Refresh();
                 if (file != null)
                     postbox.SelectLine(postbox.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().ToList()
                         .FindIndex(i => ((Interfaces.IPostboxEntry)i.Tag).FileName == file), false);
@@ -126,6 +125,10 @@ namespace ECMCommander.Tests
                 Assert.Equal(new Size(909, 1286), printed.Size);
                 Assert.Equal(Color.DimGray.ToArgb(), printed.GetPixel(300, 300).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), empty.GetPixel(300, 300).ToArgb());
+                // the lens shows the page large, at 180 dpi
+                NgxTests.Raise(cards[1].Controls.OfType<PictureBox>().Single(p => p.Width == 22), "OnClick", EventArgs.Empty);
+                Assert.True(Field<Panel>(split, "m_previewPanel").Visible);
+                Assert.Equal(new Size(1488, 2105), Field<PictureBox>(split, "m_largePreview").Image.Size);
             });
         }
 
