@@ -209,9 +209,17 @@ namespace ECMCommander.Tests
         {
             LoginNewRepository();
             ECMCommanderConfig oldConfig = Program.Config;
+            // an NGX profile active: its document types and fields are asked of the AI
+            var ngx = new ConnectionProfile { ProfileName = "Belege", Type = "NGX", IndexServerURL = "http://ngx-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ":8000", Token = "t" };
+            string seed = Path.Combine(Root, "seed" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(seed);
+            File.WriteAllText(Path.Combine(seed, "alt.txt"), "alt");
+            new Belveza.ECM.PaperlessNGX.PaperlessClient(ngx.IndexServerURL, ngx.Token).StoreDocument(Path.Combine(seed, "alt.txt"), null, "Alt", "Rechnung", null,
+                new Dictionary<string, object> { { "Rechnungsnummer", "1" } }).Wait();
             using (var ai = new AIInference.InferenceServer(FreeUrl()))
             {
                 Program.Config = new ECMCommanderConfig { InferenceBaseUrl = ai.BaseUrl };
+                Program.ConnectionProfile = ngx;
                 try
                 {
                     foreach (string scenario in new[] { "Belege", "Lebenslauf", "Fahrzeugdokumente" })
@@ -232,12 +240,15 @@ namespace ECMCommander.Tests
                         Newtonsoft.Json.Linq.JObject learned = ai.Training.Last();
                         Assert.Equal(new[] { "0,1", "3,4" }, learned["groups"].Select(g => string.Join(",", g["page_ids"])));
                         Assert.Equal(2, learned["groups"][1]["learning_ids"].Count());
+                        Assert.Equal("Rechnung", (string)learned["groups"][1]["doctype"]);
+                        Assert.Equal("4712", (string)learned["groups"][1]["corrected_fields"]["Rechnungsnummer"]);
                     }
                     Assert.Equal(new[] { "belege", "cv", "vehicle" }, ai.Training.Select(t => (string)t["scenario"]));
                 }
                 finally
                 {
                     Program.Config = oldConfig;
+                    Program.ConnectionProfile = null;
                 }
             }
         }
