@@ -1334,6 +1334,17 @@ namespace ECMCommander.Forms
         private void SetGroupDocTypeByName(int firstPageId, string maskName)
         {
             if (string.IsNullOrEmpty(maskName)) return;
+            // the type list holds "<id> - <name>" (PopulateDocTypes)
+            foreach (object item in m_cmbDocType.Properties.Items)
+            {
+                string txt = Convert.ToString(item);
+                int id = ParseMaskIdFromComboItem(item);
+                if (id >= 0 && string.Equals(txt.Substring(txt.IndexOf(" - ", StringComparison.Ordinal) + 3), maskName, StringComparison.OrdinalIgnoreCase))
+                {
+                    m_groupMeta[firstPageId].MaskId = id;
+                    return;
+                }
+            }
         }
 
         /// <summary>

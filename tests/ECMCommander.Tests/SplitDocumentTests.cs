@@ -207,7 +207,8 @@ namespace ECMCommander.Tests
         [Fact]
         public void AIScenariosSplitAtTheBarcodePagesAndLearnFromTheSplit()
         {
-            LoginNewRepository();
+            IELOIXWrapper wrapper = LoginNewRepository();
+            wrapper.WriteMask(new ELODocMask { Name = "Rechnung" });
             ECMCommanderConfig oldConfig = Program.Config;
             // an NGX profile active: its document types and fields are asked of the AI
             var ngx = new ConnectionProfile { ProfileName = "Belege", Type = "NGX", IndexServerURL = "http://ngx-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ":8000", Token = "t" };
@@ -237,6 +238,8 @@ namespace ECMCommander.Tests
                         });
                         Assert.True(File.Exists(Path.ChangeExtension(file, null) + "_Teil2.pdf"));
                         Assert.False(File.Exists(Path.ChangeExtension(file, null) + "_Teil3.pdf"));
+                        // the type that the AI names is the part's document type
+                        Assert.Equal("Rechnung", new ELOESWSerializer(wrapper).Load(Path.ChangeExtension(file, null) + "_Teil2.es8").MaskName);
                         Newtonsoft.Json.Linq.JObject learned = ai.Training.Last();
                         Assert.Equal(new[] { "0,1", "3,4" }, learned["groups"].Select(g => string.Join(",", g["page_ids"])));
                         Assert.Equal(2, learned["groups"][1]["learning_ids"].Count());
