@@ -1,0 +1,331 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS;
+using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
+using DevExpress.XtraBars;
+using ECMCommander.Configuration;
+using ECMCommander.Forms;
+using ECMCommander.UI;
+using Xunit;
+
+namespace ECMCommander.Tests
+{
+    /// <summary>
+    /// More repository jobs of the main window (browse extras, full text, counting, links, report,
+    /// print, e-mail, font colours), each started from its ribbon item.
+    /// </summary>
+    public class RepositoryJobsTests
+    {
+        private static T Get<T>(object obj, string name)
+        {
+            for (Type t = obj.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                    return (T)f.GetValue(obj);
+            }
+            throw new MissingFieldException(obj.GetType().Name, name);
+        }
+
+        private static IEnumerable<Control> Controls(Control root)
+        {
+            return root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
+        }
+
+        private static string Store(IELOIXWrapper wrapper, string parentId, string name, string ext, string text)
+        {
+            string file = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N"), name + ext);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, text);
+            return wrapper.StoreDocument(file, null, name, string.Empty, DateTime.Now, DateTime.Now, string.Empty, new string[0], new string[0], parentId, string.Empty);
+        }
+
+        /// <summary>The main window on the archive with the entry objId selected in the tree.</summary>
+        private static FormCommander OpenAt(string objId, out ArchiveTreeNew tree)
+        {
+            FormCommander form = TestEnvironment.OpenMainWindow();
+            TestEnvironment.ClickNavigation(form, "nbiArchive");
+            ArchiveTreeNew t = tree = TestEnvironment.Field<ArchiveTreeNew>(form, "arcTree");
+            TestEnvironment.PumpUntil(() => t.Visible && t.RowCount > 1);
+            Assert.True(tree.SelectObject(objId));
+            Application.DoEvents();
+            return form;
+        }
+
+        private static FormCommander OpenAt(string objId)
+        {
+            ArchiveTreeNew tree;
+            return OpenAt(objId, out tree);
+        }
+
+        private static Form OpenForm(string title)
+        {
+            return Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Text == title);
+        }
+
+        [Fact]
+        public void LastArchivePathIsRestoredAtTheNextStart()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string folder = wrapper.CreateRepositoryPath("¶Akten¶2024", "¶");
+            Program.ProfileManager = new ConnectionProfileManager { FileName = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N") + ".json") };
+            Program.ConnectionProfile = new ConnectionProfile { ProfileName = "Archiv", IndexServerURL = "http://x/ix" };
+            Program.ProfileManager.Profiles.Add(Program.ConnectionProfile);
+            try
+            {
+                using (OpenAt(folder))
+                    Program.ProfileManager.Save();
+                Program.ProfileManager = ConnectionProfileManager.Load(Program.ProfileManager.FileName);
+                Program.ConnectionProfile = Program.ProfileManager.Profiles[0];
+                using (FormCommander form = TestEnvironment.OpenMainWindow())
+                    Assert.Equal(folder, TestEnvironment.Field<ArchiveTreeNew>(form, "arcTree").SelectedNode.ID.ToString());
+            }
+            finally
+            {
+                NgxTests.ResetProfiles();
+            }
+        }
+
+        [Fact]
+        public void RefreshShowsEntriesStoredMeanwhile()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string folder = wrapper.CreateRepositoryPath("¶Akten", "¶");
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenAt(folder, out tree))
+            {
+                string doc = Store(wrapper, folder, "Neu", ".txt", "neu");
+                TestEnvironment.ClickItem(form, "rbtnRefresh");
+                Assert.True(tree.SelectObject(doc));
+            }
+        }
+
+        [Fact]
+        public void FulltextIsAddedShownAndRemoved()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string doc = Store(wrapper, "1", "Brief", ".txt", "Sehr geehrte Damen");
+            using (FormCommander form = OpenAt(doc))
+            {
+                List<string> seen = NgxTests.AnswerDialogs(() => TestEnvironment.ClickItem(form, "rbtnShowFulltext"));
+                Assert.Equal(new[] { "Kein Volltext hinterlegt" }, seen);
+
+                TestEnvironment.ClickItem(form, "rbtnAddFulltext");
+                Assert.Equal("Sehr geehrte Damen", wrapper.GetFulltextContent(doc, null));
+                Timer jobTimer = TestEnvironment.Field<Timer>(form, "tmrJobRefresh");
+                TestEnvironment.PumpUntil(() => !jobTimer.Enabled);
+                // the text goes to a .txt file handed to the desktop's file opener (this machine has none)
+                DateTime start = DateTime.Now.AddSeconds(-1);
+                try { TestEnvironment.ClickItem(form, "rbtnShowFulltext"); }
+                catch (TargetInvocationException e) when (e.InnerException is System.ComponentModel.Win32Exception) { }
+                Assert.Contains(new DirectoryInfo(Path.GetTempPath()).GetFiles("*.txt").Where(f => f.LastWriteTime >= start), f => File.ReadAllText(f.FullName) == "Sehr geehrte Damen");
+
+                TestEnvironment.ClickItem(form, "rbtnRemoveFulltext");
+                Assert.Equal(string.Empty, wrapper.GetFulltextContent(doc, null));
+            }
+        }
+
+        [Fact]
+        public void CountEntriesCountsTheTreeAndWritesTheDetailedReport()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string folder = wrapper.CreateRepositoryPath("¶Akten¶Alt", "¶");
+            Store(wrapper, folder, "Eins", ".txt", "12345");
+            Store(wrapper, folder, "Zwei", ".txt", "123");
+            using (FormCommander form = OpenAt(wrapper.LookupRepositoryPath("¶Akten", "¶")))
+            {
+                TestEnvironment.ClickItem(form, "rbtnCountEntries");
+                FormCountEntries count = (FormCountEntries)OpenForm("Einträge zählen");
+                Get<DevExpress.XtraEditors.SimpleButton>(count, "cmdCancel").PerformClick();
+                var rows = Get<List<FormCountEntries.CountResultEntry>>(count, "m_entries");
+                TestEnvironment.PumpUntil(() => rows.Count == 2);
+                Assert.Equal(new[] { "Ordner 2 0", "Dokumente 2 8" }, rows.Select(r => r.Type + " " + r.Count + " " + r.BytesCount));
+                count.Close();
+
+                TestEnvironment.ClickItem(form, "rbtnCountEntries");
+                count = (FormCountEntries)OpenForm("Einträge zählen");
+                Get<DevExpress.XtraEditors.CheckEdit>(count, "chkDetailedReport").Checked = true;
+                string dir = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N"));
+                Get<DevExpress.XtraEditors.TextEdit>(count, "txtReportDir").Text = dir;
+                List<string> seen = NgxTests.AnswerDialogs(() =>
+                {
+                    Get<DevExpress.XtraEditors.SimpleButton>(count, "cmdCancel").PerformClick();
+                    TestEnvironment.PumpUntil(() => Directory.Exists(dir) && Directory.GetFiles(dir, "*.html", SearchOption.AllDirectories).Length > 0 && Get<List<FormCountEntries.CountResultEntry>>(count, "m_entries").Count == 3);
+                }, f => { f.DialogResult = DialogResult.No; return true; });
+                Assert.StartsWith("Detaillierter Bericht erstellt", seen.Single());
+                string report = File.ReadAllText(Directory.GetFiles(dir, "*_p1.html").Single());
+                Assert.Contains("<strong>Akten</strong>", report);
+                Assert.Equal(2, report.Split(new[] { "<td>¶Akten¶Alt</td><td>Dokument</td>" }, StringSplitOptions.None).Length - 1);
+                count.Close();
+            }
+        }
+
+        [Fact]
+        public void CountEntriesOfAStoragePathAndMoveThemToAnother()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            ELOIXWrapper ix = (ELOIXWrapper)wrapper;
+            int second = ix.IndexServer.checkinStorage(new EloixClient.IndexServer.StoreInfo { name = "Zweiter" });
+            string doc = Store(wrapper, "1", "Eins", ".txt", "12345");
+            using (FormCommander form = OpenAt("1"))
+            {
+                TestEnvironment.ClickItem(form, "rbtnCountEntries");
+                FormCountEntries count = (FormCountEntries)OpenForm("Einträge zählen");
+                Get<DevExpress.XtraEditors.RadioGroup>(count, "rgCountMode").SelectedIndex = 1;
+                Get<DevExpress.XtraEditors.SimpleButton>(count, "cmdCancel").PerformClick();
+                var rows = Get<List<FormCountEntries.CountResultEntry>>(count, "m_entries");
+                TestEnvironment.PumpUntil(() => rows.Count == 1);
+                Assert.Equal("Dokumente 1 5", rows[0].Type + " " + rows[0].Count + " " + rows[0].BytesCount);
+                count.Close();
+
+                TestEnvironment.ClickItem(form, "rbtnCountEntries");
+                count = (FormCountEntries)OpenForm("Einträge zählen");
+                Get<DevExpress.XtraEditors.RadioGroup>(count, "rgCountMode").SelectedIndex = 2;
+                Get<DevExpress.XtraEditors.ComboBoxEdit>(count, "cboTargetStoragePath").SelectedItem = "Zweiter";
+                Get<DevExpress.XtraEditors.SimpleButton>(count, "cmdCancel").PerformClick();
+                Assert.Equal(second, ((EloixClient.IndexServer.Sord)wrapper.ReadNode(doc)).path);
+                string file = null;
+                wrapper.DownloadDocument(doc, ref file);
+                Assert.Equal("12345", File.ReadAllText(file));
+                count.Close();
+            }
+        }
+
+        [Fact]
+        public void LinksAreAddedListedAndFollowed()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string invoice = Store(wrapper, "1", "Rechnung", ".txt", "R");
+            string order = Store(wrapper, "1", "Bestellung", ".txt", "B");
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenAt(invoice, out tree))
+            {
+                TestEnvironment.ClickItem(form, "rbtnLinks");
+                Form dialog = OpenForm("Links");
+                LinkControl links = Controls(dialog).OfType<LinkControl>().Single();
+                NgxTests.AnswerDialogs(() => Controls(links).OfType<Button>().Single(b => b.Text == "Verknüpfen ...").PerformClick(), f =>
+                {
+                    ArchiveTreeNew browser = Controls(f).OfType<ArchiveTreeNew>().Single();
+                    browser.Expand();
+                    browser.SelectObject(order);
+                    f.BeginInvoke((Action)(() => f.AcceptButton.PerformClick()));
+                    return true;
+                });
+                Assert.Equal(new[] { order }, wrapper.CollectLinks(invoice, false).Select(id => wrapper.ReadNode(id).ID.ToString()));
+                ListView list = Controls(links).OfType<ListView>().Single();
+                Assert.Equal("Bestellung", list.Items.Cast<ListViewItem>().Single().Text);
+                list.Items[0].Selected = true;
+                Controls(links).OfType<Button>().Single(b => b.Text == "Gehe zu").PerformClick();
+                Assert.Equal(order, tree.SelectedNode.ID.ToString());
+                dialog.Close();
+            }
+        }
+
+        [Fact]
+        public void PublicLinksAreCreatedListedAndDeleted()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string doc = Store(wrapper, "1", "Angebot", ".txt", "A");
+            using (FormCommander form = OpenAt(doc))
+            {
+                List<string> seen = NgxTests.AnswerDialogs(() => TestEnvironment.ClickItem(form, "rbtnCreateExternalLinks"), f =>
+                {
+                    if (f.Text != "Externer Link")
+                        return false;
+                    f.BeginInvoke((Action)(() => f.AcceptButton.PerformClick()));
+                    return true;
+                });
+                string url = wrapper.GetPublicDownloads().Single().Url;
+                Assert.Contains(seen, s => s.Contains(url));
+
+                TestEnvironment.ClickItem(form, "rbtnShowExternalLinks");
+                Form overview = OpenForm("Externe Links");
+                var view = Controls(overview).OfType<DevExpress.XtraGrid.GridControl>().Single();
+                Assert.Equal("Angebot", ((DevExpress.XtraGrid.Views.Grid.GridView)view.MainView).GetRowCellValue(0, "ShortName"));
+                NgxTests.AnswerDialogs(() => Controls(overview).OfType<Button>().Single(b => b.Text == "Löschen").PerformClick(), f =>
+                {
+                    f.DialogResult = DialogResult.Yes;
+                    return true;
+                });
+                Assert.Empty(wrapper.GetPublicDownloads());
+                overview.Close();
+            }
+        }
+
+        [Fact]
+        public void ReportListsTheEntriesOfTheFolder()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string folder = wrapper.CreateRepositoryPath("¶Akten", "¶");
+            string doc = Store(wrapper, folder, "Vertrag <A>", ".txt", "V");
+            using (FormCommander form = OpenAt(doc))
+            {
+                TestEnvironment.ClickItem(form, "rbtnReport");
+                string shown = TestEnvironment.Field<string>(form, "m_activeFileName");
+                string html = File.ReadAllText(shown);
+                Assert.Contains("<h2>¶Akten</h2>", html);
+                Assert.Contains("0 Ordner, 1 Dokumente", html);
+                Assert.Contains("<td>Vertrag &lt;A&gt;</td>", html);
+            }
+        }
+
+        [Fact]
+        public void PrintShowsThePagesOfTheDocument()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string doc = Store(wrapper, "1", "Brief", ".txt", "Zeile 1\r\nZeile 2");
+            using (FormCommander form = OpenAt(doc))
+            {
+                TestEnvironment.PumpUntil(() => TestEnvironment.Field<string>(form, "m_activeFileName") != null);
+                int pages = -1;
+                List<string> seen = NgxTests.AnswerDialogs(() => TestEnvironment.ClickItem(form, "rbtnPrint"), f =>
+                {
+                    pages = Controls(f).OfType<PictureBox>().Count();
+                    f.Close();
+                    return true;
+                });
+                Assert.Single(seen);
+                Assert.Equal(1, pages);
+            }
+        }
+
+        [Fact]
+        public void EmailHandsTheDocumentTheLinkAndThePdfToTheMailProgram()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(40, 30))
+                bitmap.Save(Path.Combine(TestEnvironment.Root, "bild.png"));
+            string doc = wrapper.StoreDocument(Path.Combine(TestEnvironment.Root, "bild.png"), null, "Bild", string.Empty, DateTime.Now, DateTime.Now, string.Empty, new string[0], new string[0], "1", string.Empty);
+            using (FormCommander form = OpenAt(doc))
+            {
+                TestEnvironment.PumpUntil(() => TestEnvironment.Field<string>(form, "m_activeFileName") != null);
+                foreach (string item in new[] { "rbtnEmail", "rbtnEmailLink", "rbtnEmailPDF" })
+                {
+                    DateTime start = DateTime.Now.AddSeconds(-1);
+                    List<string> seen = NgxTests.AnswerDialogs(() => TestEnvironment.ClickItem(form, item));
+                    Assert.StartsWith("Fehler beim Versenden der E-Mail", seen.Single());
+                    string xml = File.ReadAllText(new DirectoryInfo(Path.GetTempPath()).GetFiles("*.xml").Where(f => f.LastWriteTime >= start).OrderBy(f => f.LastWriteTime).Last().FullName);
+                    Assert.Contains("<subject>Bild</subject>", xml);
+                }
+            }
+        }
+
+        [Fact]
+        public void FontColourOfTheSelectedEntryIsStored()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string doc = Store(wrapper, "1", "Brief", ".txt", "B");
+            using (FormCommander form = OpenAt(doc))
+            {
+                BarEditItem colours = TestEnvironment.Field<BarEditItem>(form, "miFontColors");
+                ELOColor red = wrapper.GetColorList().Cast<ELOColor>().First(c => c.ID != 0);
+                colours.EditValue = TestEnvironment.Field<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>(form, "cmbFontColors").Items.Cast<ELOColor>().Single(c => c.ID == red.ID);
+                Assert.Equal(red.ID, wrapper.ReadNode(doc).ColorID);
+            }
+        }
+    }
+}
