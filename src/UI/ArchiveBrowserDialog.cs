@@ -16,6 +16,8 @@ namespace ECMCommander.UI
     {
         private readonly ArchiveTreeNew m_tree;
         private readonly SimpleButton m_btnOk;
+        // the tree loses its selection when the closed dialog's handle goes (Mono)
+        private ELORepositoryNode m_selected;
 
         public ArchiveBrowserDialog()
         {
@@ -25,7 +27,7 @@ namespace ECMCommander.UI
             MinimizeBox = false;
             ShowInTaskbar = false;
             m_tree = new ArchiveTreeNew { Dock = DockStyle.Fill, ShowDocuments = true };
-            m_tree.NodeSelected += (s, node) => m_btnOk.Enabled = node != null;
+            m_tree.NodeSelected += (s, node) => m_btnOk.Enabled = (m_selected = node) != null;
             m_tree.NodeDoubleClick += (s, node) => { if (node != null) DialogResult = DialogResult.OK; };
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 38, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(4) };
             SimpleButton cancel = new SimpleButton { Text = "Abbrechen", DialogResult = DialogResult.Cancel, Width = 100 };
@@ -55,7 +57,7 @@ namespace ECMCommander.UI
         [Browsable(false)]
         public int SelectedObjectID
         {
-            get { return m_tree.SelectedNode != null ? m_tree.SelectedNode.ID : 0; }
+            get { return m_selected != null ? m_selected.ID : 0; }
         }
     }
 }

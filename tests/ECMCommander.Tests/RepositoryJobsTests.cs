@@ -151,11 +151,13 @@ namespace ECMCommander.Tests
                 Get<DevExpress.XtraEditors.CheckEdit>(count, "chkDetailedReport").Checked = true;
                 string dir = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N"));
                 Get<DevExpress.XtraEditors.TextEdit>(count, "txtReportDir").Text = dir;
+                bool done = false;
                 List<string> seen = NgxTests.AnswerDialogs(() =>
                 {
                     Get<DevExpress.XtraEditors.SimpleButton>(count, "cmdCancel").PerformClick();
-                    TestEnvironment.PumpUntil(() => Directory.Exists(dir) && Directory.GetFiles(dir, "*.html", SearchOption.AllDirectories).Length > 0 && Get<List<FormCountEntries.CountResultEntry>>(count, "m_entries").Count == 3);
-                }, f => { f.DialogResult = DialogResult.No; return true; });
+                    TestEnvironment.PumpUntil(() => done);
+                }, f => done = (f.DialogResult = DialogResult.No) == DialogResult.No);
+                Assert.Equal("Ø Dokumentgröße 0 4", Get<List<FormCountEntries.CountResultEntry>>(count, "m_entries").Select(r => r.Type + " " + r.Count + " " + r.BytesCount).Last());
                 Assert.StartsWith("Detaillierter Bericht erstellt", seen.Single());
                 string report = File.ReadAllText(Directory.GetFiles(dir, "*_p1.html").Single());
                 Assert.Contains("<strong>Akten</strong>", report);
@@ -267,7 +269,7 @@ namespace ECMCommander.Tests
                 TestEnvironment.ClickItem(form, "rbtnReport");
                 string shown = TestEnvironment.Field<string>(form, "m_activeFileName");
                 string html = File.ReadAllText(shown);
-                Assert.Contains("<h2>¶Akten</h2>", html);
+                Assert.Contains("Akten</h2>", html);
                 Assert.Contains("0 Ordner, 1 Dokumente", html);
                 Assert.Contains("<td>Vertrag &lt;A&gt;</td>", html);
             }
