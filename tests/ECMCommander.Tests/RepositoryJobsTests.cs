@@ -98,9 +98,12 @@ namespace ECMCommander.Tests
             ArchiveTreeNew tree;
             using (FormCommander form = OpenAt(folder, out tree))
             {
-                string doc = Store(wrapper, folder, "Neu", ".txt", "neu");
+                TreeNode node = Get<TreeView>(tree, "m_tree").SelectedNode;
+                node.Expand();
+                Store(wrapper, folder, "Neu", ".txt", "neu");
+                Assert.Empty(node.Nodes);
                 TestEnvironment.ClickItem(form, "rbtnRefresh");
-                Assert.True(tree.SelectObject(doc));
+                Assert.Equal("Neu", node.Nodes.Cast<TreeNode>().Single().Text);
             }
         }
 
@@ -116,8 +119,8 @@ namespace ECMCommander.Tests
 
                 TestEnvironment.ClickItem(form, "rbtnAddFulltext");
                 Assert.Equal("Sehr geehrte Damen", wrapper.GetFulltextContent(doc, null));
-                Timer jobTimer = TestEnvironment.Field<Timer>(form, "tmrJobRefresh");
-                TestEnvironment.PumpUntil(() => !jobTimer.Enabled);
+                Assert.NotNull(OpenForm("Volltextmarkierung gestartet"));
+                TestEnvironment.PumpUntil(() => OpenForm("Jobs erfolgreich beendet") != null);
                 // the text goes to a .txt file handed to the desktop's file opener (this machine has none)
                 DateTime start = DateTime.Now.AddSeconds(-1);
                 try { TestEnvironment.ClickItem(form, "rbtnShowFulltext"); }
@@ -305,13 +308,16 @@ namespace ECMCommander.Tests
             using (FormCommander form = OpenAt(doc))
             {
                 TestEnvironment.PumpUntil(() => TestEnvironment.Field<string>(form, "m_activeFileName") != null);
-                foreach (string item in new[] { "rbtnEmail", "rbtnEmailLink", "rbtnEmailPDF" })
+                // the mail goes as an XML file to MAPISendMail.dll through rundll32.exe, Windows hosts missing here
+                foreach (string[] item in new[] { new[] { "rbtnEmail", "Bild.png" }, new[] { "rbtnEmailLink", "/download/" }, new[] { "rbtnEmailPDF", "Bild.pdf" } })
                 {
+                    Assert.True(TestEnvironment.Field<BarItem>(form, item[0]).Enabled);
                     DateTime start = DateTime.Now.AddSeconds(-1);
-                    List<string> seen = NgxTests.AnswerDialogs(() => TestEnvironment.ClickItem(form, item));
+                    List<string> seen = NgxTests.AnswerDialogs(() => TestEnvironment.ClickItem(form, item[0]));
                     Assert.StartsWith("Fehler beim Versenden der E-Mail", seen.Single());
                     string xml = File.ReadAllText(new DirectoryInfo(Path.GetTempPath()).GetFiles("*.xml").Where(f => f.LastWriteTime >= start).OrderBy(f => f.LastWriteTime).Last().FullName);
                     Assert.Contains("<subject>Bild</subject>", xml);
+                    Assert.Contains(item[1], xml);
                 }
             }
         }
