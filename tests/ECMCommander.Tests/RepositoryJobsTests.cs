@@ -187,9 +187,8 @@ namespace ECMCommander.Tests
                 Assert.Equal("Dokumente 1 5", rows[0].Type + " " + rows[0].Count + " " + rows[0].BytesCount);
                 count.Close();
 
-                TestEnvironment.ClickItem(form, "rbtnCountEntries");
-                count = (FormCountEntries)OpenForm("Einträge zählen");
-                Get<DevExpress.XtraEditors.RadioGroup>(count, "rgCountMode").SelectedIndex = 2;
+                TestEnvironment.ClickItem(form, "m_moveDocumentsButton");
+                count = (FormCountEntries)OpenForm("Dokumente verschieben");
                 Get<DevExpress.XtraEditors.ComboBoxEdit>(count, "cboTargetStoragePath").SelectedItem = "Zweiter";
                 Get<DevExpress.XtraEditors.SimpleButton>(count, "cmdCancel").PerformClick();
                 Assert.Equal(second, ((EloixClient.IndexServer.Sord)wrapper.ReadNode(doc)).path);
