@@ -16,7 +16,7 @@ namespace ECMCommander.UI
     {
         private readonly ArchiveTreeNew m_tree;
         private readonly SimpleButton m_btnOk;
-        // the tree loses its selection when the closed dialog's handle goes (Mono)
+        // the entry last selected: the tree has lost its selection once the dialog is closed
         private ELORepositoryNode m_selected;
 
         public ArchiveBrowserDialog()
