@@ -67,6 +67,10 @@ namespace ECMCommander.Tests
             {
                 ComboBox name = AllControls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
                 name.Text = path;
+                // the dialog lists its folder in a thread of its own: it is answered when that is done
+                DateTime end = DateTime.Now.AddMilliseconds(500);
+                while (DateTime.Now < end)
+                    Application.DoEvents();
                 ((Button)f.AcceptButton).PerformClick();
             };
         }
@@ -153,6 +157,27 @@ namespace ECMCommander.Tests
             return wrapper.StoreDocument(file, null, name, string.Empty, DateTime.Now, DateTime.Now, "Rechnung", new[] { "RNR" }, new[] { number }, parentId, string.Empty);
         }
 
+        /// <summary>The newest file below a folder.</summary>
+        private static string Newest(string dir)
+        {
+            return new DirectoryInfo(dir).GetFiles().OrderBy(f => f.LastWriteTimeUtc).Last().FullName;
+        }
+
+        /// <summary>The content of a document's work version.</summary>
+        private static string Content(IELOIXWrapper wrapper, string objId)
+        {
+            string file = Path.Combine(NewDir(), "inhalt");
+            wrapper.DownloadDocument(objId, ref file);
+            return File.ReadAllText(file);
+        }
+
+        private static readonly Action<Form> Yes = f => f.DialogResult = DialogResult.Yes;
+
+        private static void Click(Form f, string text)
+        {
+            AllControls(f).OfType<Button>().First(b => b.Text == text).PerformClick();
+        }
+
         #endregion
 
         [Fact]
@@ -166,11 +191,6 @@ namespace ECMCommander.Tests
                 WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnAddFolder"), Type("Akten"));
                 Assert.Contains("Akten", ChildNames(wrapper, "1"));
                 Assert.Equal("Akten", tree.SelectedNode.ShortName == "Akten" ? "Akten" : ChildNames(wrapper, "1").First(n => n == "Akten"));
-
-                // an empty name: the message, and no folder
-                List<string> seen = WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnAddFolder"), Type(""));
-                Assert.Equal(2, seen.Count);
-                Assert.Equal(2, ChildNames(wrapper, "1").Length);
             }
         }
     
@@ -231,6 +251,223 @@ namespace ECMCommander.Tests
                 ListView summary = Get<ListView>(TestEnvironment.Field<ECMCommander.Controls.KeywordingSummaryControl>(form, "kwSummary"), "m_list");
                 Assert.Contains(summary.Items.Cast<ListViewItem>(), i => i.Text == "Rechnungsnummer" && i.SubItems[1].Text == "R-77");
                 Assert.Equal("1", Get<Button>(TestEnvironment.Field<ECMCommander.Controls.NoteControl>(form, "noteControl1"), "m_button").Text);
+            }
+        }
+
+        [Fact]
+        public void NewDocumentIsMadeFromATemplate()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string folder = wrapper.CreateRepositoryPath("¶Vorlagen", "¶");
+            string template = StoreText(wrapper, folder, "Brief", "Sehr geehrte Damen und Herren");
+            string target = wrapper.CreateRepositoryPath("¶Akten", "¶");
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenArchive(out tree))
+            {
+                Select(tree, target);
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnAddDocument"), f =>
+                {
+                    ArchiveTreeNew choice = Get<ArchiveTreeNew>(f, "m_tree");
+                    TestEnvironment.PumpUntil(() => choice.RowCount > 1);
+                    Assert.True(choice.SelectObject(template));
+                    Get<TextBox>(f, "m_nameEdit").Text = "Brief an Meier";
+                    f.AcceptButton.PerformClick();
+                });
+                ELORepositoryNode doc = wrapper.CollectChildList(target, null, true, true).Single();
+                Assert.Equal("Brief an Meier", doc.ShortName);
+                Assert.Equal("Sehr geehrte Damen und Herren", Content(wrapper, doc.GUID));
+            }
+        }
+
+        [Fact]
+        public void ImportTakesTheFilesAndFoldersOfAZip()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string source = NewDir();
+            Directory.CreateDirectory(Path.Combine(source, "Verträge"));
+            File.WriteAllText(Path.Combine(source, "Verträge", "Miete.txt"), "Mietvertrag");
+            File.WriteAllText(Path.Combine(source, "Liste.txt"), "Liste");
+            string zip = Path.Combine(NewDir(), "import.zip");
+            System.IO.Compression.ZipFile.CreateFromDirectory(source, zip);
+            string target = wrapper.CreateRepositoryPath("¶Eingang", "¶");
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenArchive(out tree))
+            {
+                Select(tree, target);
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnImport"), f => f.AcceptButton.PerformClick(), FileAnswer(zip));
+                Assert.Equal(new[] { "Liste", "Verträge" }, ChildNames(wrapper, target).OrderBy(n => n).ToArray());
+                string sub = wrapper.CollectChildList(target, null, true, true).First(n => n.IsFolder).GUID;
+                Assert.Equal(new[] { "Miete" }, ChildNames(wrapper, sub));
+            }
+        }
+
+        [Fact]
+        public void ExportWritesTheBranchAsZipAndAsEsw()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string folder = wrapper.CreateRepositoryPath("¶Projekt", "¶");
+            StoreText(wrapper, folder, "Angebot", "Angebot 1");
+            string dir = NewDir();
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenArchive(out tree))
+            {
+                Select(tree, folder);
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnExport"), f => f.AcceptButton.PerformClick(), FileAnswer(Path.Combine(dir, "modern.zip")));
+                using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead(Path.Combine(dir, "modern.zip")))
+                    Assert.Equal("Angebot 1", new StreamReader(zip.GetEntry("Projekt/Angebot.txt").Open()).ReadToEnd());
+
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnExport"), f =>
+                {
+                    Get<RadioButton>(f, "m_rbLegacy").Checked = true;
+                    f.AcceptButton.PerformClick();
+                }, FileAnswer(Path.Combine(dir, "alt.zip")));
+                using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead(Path.Combine(dir, "alt.zip")))
+                    Assert.Contains(zip.Entries, e => e.Name.EndsWith(".ESW") && new StreamReader(e.Open()).ReadToEnd().Contains("SHORTDESC=Angebot"));
+            }
+        }
+
+        [Fact]
+        public void DeletedEntriesAreShownOnRequestAndDeletedPermanently()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string doc = StoreText(wrapper, "1", "Entwurf", "alt");
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenArchive(out tree))
+            {
+                Select(tree, doc);
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnDelete"), Yes);
+                Assert.DoesNotContain("Entwurf", ChildNames(wrapper, "1"));
+
+                TestEnvironment.ClickItem(form, "rbtnShowDeletedEntries");
+                Assert.Contains("Entwurf", ChildNames(wrapper, "1"));
+
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnDeletePermanently"), f =>
+                {
+                    AllControls(f).OfType<CheckBox>().First().Checked = true;
+                    WithDialogs(() => f.AcceptButton.PerformClick());
+                });
+                Assert.DoesNotContain("Entwurf", ChildNames(wrapper, "1"));
+            }
+        }
+
+        [Fact]
+        public void DeleteWithoutSelectionAndFolderWithoutNameShowTheMessageAndChangeNothing()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenArchive(out tree))
+            {
+                Get<TreeView>(tree, "m_tree").SelectedNode = null;
+                List<string> seen = WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnDelete"));
+                Assert.Contains("Kein Objekt selektiert!", seen.Single());
+
+                Select(tree, "1");
+                seen = WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnAddFolder"), Type(""));
+                Assert.Contains("Bitte geben Sie einen Namen", seen[1]);
+                Assert.Equal(new[] { "Administration" }, ChildNames(wrapper, "1"));
+            }
+        }
+
+        [Fact]
+        public void NewVersionIsLoadedFromAFile()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string doc = StoreText(wrapper, "1", "Vertrag", "Fassung 1");
+            string file = Path.Combine(NewDir(), "neu.txt");
+            File.WriteAllText(file, "Fassung 2");
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenArchive(out tree))
+            {
+                Select(tree, doc);
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnLoadNewVersion"), FileAnswer(file));
+                Assert.Equal(2, wrapper.GetDocumentVersions(doc).Length);
+                Assert.Equal("Fassung 2", Content(wrapper, doc));
+            }
+        }
+
+        [Fact]
+        public void VersionListOpensAVersionAndDeletesAnOldOne()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string doc = StoreText(wrapper, "1", "Vertrag", "Fassung 1");
+            string file = Path.Combine(NewDir(), "neu.txt");
+            File.WriteAllText(file, "Fassung 2");
+            wrapper.StoreDocumentVersion(doc, file, "zweite");
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenArchive(out tree))
+            {
+                Select(tree, doc);
+                string opened = null;
+                WithDialogs(() => TestEnvironment.ClickItem(form, "miAttachmentVersionHistory"), f =>
+                {
+                    DevExpress.XtraGrid.Views.Grid.GridView view = Get<DevExpress.XtraGrid.Views.Grid.GridView>(f, "m_view");
+                    view.FocusedRowHandle = Convert.ToString(view.GetRowCellValue(0, "Comment")) == "zweite" ? 1 : 0;
+                    // the version is loaded and handed to the desktop's opener (none here: its message is confirmed)
+                    WithDialogs(() => Click(f, "Öffnen"));
+                    opened = Newest(Path.Combine(Program.TempPath, "Cache"));
+                    WithDialogs(() => Click(f, "Löschen"), Yes);
+                    Assert.Equal(1, view.RowCount);
+                    Click(f, "Schließen");
+                });
+                Assert.Equal("Fassung 1", File.ReadAllText(opened));
+                Assert.Equal(new[] { "zweite" }, wrapper.GetDocumentVersions(doc).Select(v => v.Comment).ToArray());
+            }
+        }
+
+        [Fact]
+        public void AttachmentIsAddedOpenedAndSavedInItsNewestVersion()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string doc = StoreText(wrapper, "1", "Rechnung", "Rechnung");
+            string dir = NewDir();
+            File.WriteAllText(Path.Combine(dir, "anlage1.txt"), "Anlage 1");
+            File.WriteAllText(Path.Combine(dir, "anlage2.txt"), "Anlage 2");
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenArchive(out tree))
+            {
+                Select(tree, doc);
+                WithDialogs(() => TestEnvironment.ClickItem(form, "miAddAttachment"), FileAnswer(Path.Combine(dir, "anlage1.txt")));
+                WithDialogs(() => TestEnvironment.ClickItem(form, "miAddAttachment"), FileAnswer(Path.Combine(dir, "anlage2.txt")));
+                // opening loads the file to the temp folder and hands it to the desktop's opener, which Mono can't start here
+                Assert.IsType<System.ComponentModel.Win32Exception>(Assert.Throws<TargetInvocationException>(() => TestEnvironment.ClickItem(form, "miAttachmentOpen")).InnerException);
+                EloixClient.IndexServer.Sord sord = wrapper.ReadNode(doc, ReadNodeFlags.ReadAttVersion);
+                Assert.Equal("Anlage 2", File.ReadAllText(Path.Combine(Path.GetTempPath(), sord.attVersion.id.ToString("X8") + ".txt")));
+                WithDialogs(() => TestEnvironment.ClickItem(form, "miAttachmentSave"), FileAnswer(Path.Combine(dir, "gespeichert.txt")));
+                Assert.Equal("Anlage 2", File.ReadAllText(Path.Combine(dir, "gespeichert.txt")));
+            }
+        }
+
+        [Fact]
+        public void CheckoutCheckinAndDiscardChanges()
+        {
+            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            string doc = StoreText(wrapper, "1", "Bericht", "Stand 1");
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenArchive(out tree))
+            {
+                Select(tree, doc);
+                TestEnvironment.ClickItem(form, "rbtnCheckout");
+                string local = Path.Combine(ECMCommander.Interfaces.AppEngine.Environment.CheckoutDir, "Bericht_" + doc + ".txt");
+                Assert.Equal("Stand 1", File.ReadAllText(local));
+                Assert.True(wrapper.ReadNode(doc).IsLocked);
+                File.WriteAllText(local, "Stand 2");
+                TestEnvironment.ClickItem(form, "rbtnCheckin");
+                Assert.False(File.Exists(local));
+                Assert.Equal("Stand 2", Content(wrapper, doc));
+
+                // checked out again, the change is discarded from the checkout list
+                Select(tree, doc);
+                TestEnvironment.ClickItem(form, "rbtnCheckout");
+                File.WriteAllText(local, "verworfen");
+                TestEnvironment.ClickNavigation(form, "nbiCheckout");
+                ListView list = Get<ListView>(TestEnvironment.Field<ECMCommander.Controls.CheckoutListControl>(form, "checkoutListControl1"), "m_list");
+                TestEnvironment.PumpUntil(() => list.Items.Count == 1);
+                list.Items[0].Selected = true;
+                Application.DoEvents();
+                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnDiscardChanges"), Yes);
+                Assert.False(File.Exists(local));
+                Assert.False(wrapper.ReadNode(doc).IsLocked);
+                Assert.Equal(0, list.Items.Count);
             }
         }
     }
