@@ -454,6 +454,7 @@ namespace ECMCommander.Tests
                 TestEnvironment.ClickItem(form, "rbtnCheckin");
                 Assert.False(File.Exists(local));
                 Assert.Equal("Stand 2", Content(wrapper, doc));
+                Assert.False(wrapper.ReadNode(doc).IsLocked);
 
                 // checked out again, the change is discarded from the checkout list
                 Select(tree, doc);

@@ -335,6 +335,8 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS
             try
             {
                 DocVersion v = m_ix.checkinDocVersion(options.ObjectID, content, Path.GetExtension(options.FileName ?? string.Empty), options.Version, options.Comment, false);
+                // the checked-in version ends the user's own checkout (its lock), as the server's checkin does
+                if (m_ix.checkoutSord(v.objId.ToString(), EditInfoC.mbSord, LockC.NO).sord.lockId == ActiveUserId) m_ix.lockSord(v.objId.ToString(), false);
                 if (status != null) status.BytesTransferred = v.size;
                 return v.objId.ToString();
             }
