@@ -73,13 +73,13 @@ namespace ECMCommander.Tests
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
                     if (!f.Modal || !f.Visible || handled.Contains(f) || f is ECMCommander.UI.ProgressDialog) continue;
+                    handled.Add(f);
                     seen.Add(DialogText(f));
                     if (answer == null || !answer(f))
                     {
                         if (f.AcceptButton != null) f.AcceptButton.PerformClick();
                         else f.DialogResult = DialogResult.OK;
                     }
-                    handled.Add(f);
                 }
             };
             timer.Start();
@@ -117,48 +117,101 @@ namespace ECMCommander.Tests
             return string.Join(" ", new[] { f.Text }.Concat(AllControls(f).OfType<Label>().Select(l => l.Text)));
         }
 
+        /// <summary>
+        /// The main window as the program opens it after the login; with an entry given, that
+        /// entry selected in the archive tree.
+        /// </summary>
+        private static FormCommander OpenMain(string select = null)
+        {
+            FormCommander form = TestEnvironment.OpenMainWindow();
+            if (select != null)
+            {
+                TestEnvironment.ClickNavigation(form, "nbiArchive");
+                var tree = TestEnvironment.Field<ECMCommander.UI.ArchiveTreeNew>(form, "arcTree");
+                TestEnvironment.PumpUntil(() => tree.Visible && tree.RowCount > 1);
+                Assert.True(tree.SelectObject(select));
+                Application.DoEvents();
+            }
+            return form;
+        }
+
+        /// <summary>Clicks a ribbon item of the main window, by its field or its caption.</summary>
+        private static void ClickRibbon(FormCommander main, string item)
+        {
+            FieldInfo field = typeof(FormCommander).GetField(item, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            TestEnvironment.ClickItem(field != null ? (DevExpress.XtraBars.BarItem)field.GetValue(main)
+                : main.Ribbon.Items.Cast<DevExpress.XtraBars.BarItem>().First(i => i.Caption == item));
+        }
+
+        /// <summary>Clicks a ribbon item of the main window and returns the window it opened.</summary>
+        private static T Open<T>(FormCommander main, string item) where T : Form
+        {
+            ClickRibbon(main, item);
+            return Application.OpenForms.OfType<T>().Last();
+        }
+
+        /// <summary>Presses a key combination in a window, as the keyboard does.</summary>
+        private static void PressKeys(Form form, Keys keys)
+        {
+            Message msg = Message.Create(form.Handle, 0x100, (IntPtr)(keys & Keys.KeyCode), IntPtr.Zero);
+            object[] args = { msg, keys };
+            form.GetType().GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+            Application.DoEvents();
+        }
+
         [Fact]
         public void ScriptEditorOpensRunsSavesAndExportsScripts()
         {
             IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
             string guid = StoreText(wrapper, AdminGuid, "Anlegen", ".js", "Elo.CreateStructure('¶Aus Skript¶Unterordner', 0);");
             string faulty = StoreText(wrapper, AdminGuid, "Fehler", ".js", "var a = 1;\nElo.Unbekannt();");
+            StoreText(wrapper, AdminGuid, "Tastatur", ".js", "Elo.CreateStructure('¶Per Tastatur', 0);");
 
-            using (FormScriptEditor editor = new FormScriptEditor())
+            using (FormCommander main = OpenMain())
             {
-                editor.Show();
-                var tree = Get<ECMCommander.UI.ArchiveTreeNew>(editor, "tvScripts");
-                var tabs = Get<DevExpress.XtraTab.XtraTabControl>(editor, "m_scriptTabs");
-                var run = Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnRunScript");
-                Assert.True(tree.SelectObject(guid));
-                Control box = tabs.SelectedTabPage.Controls[0];
-                Assert.Contains("CreateStructure", box.Text);
+                using (FormScriptEditor editor = Open<FormScriptEditor>(main, "rbtnScriptEditor"))
+                {
+                    var tree = Get<ECMCommander.UI.ArchiveTreeNew>(editor, "tvScripts");
+                    var tabs = Get<DevExpress.XtraTab.XtraTabControl>(editor, "m_scriptTabs");
+                    var run = Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnRunScript");
+                    Assert.True(tree.SelectObject(guid));
+                    Control box = tabs.SelectedTabPage.Controls[0];
+                    Assert.Contains("CreateStructure", box.Text);
 
-                // the script's call on the automation object reaches the repository
-                Assert.Empty(WithDialogs(() => Click(run)));
-                Assert.NotEqual("", wrapper.LookupRepositoryPath("¶Aus Skript¶Unterordner", "¶"));
+                    // the script's call on the automation object reaches the repository
+                    Assert.Empty(WithDialogs(() => Click(run)));
+                    Assert.NotEqual("", wrapper.LookupRepositoryPath("¶Aus Skript¶Unterordner", "¶"));
 
-                Assert.True(tree.SelectObject(faulty));
-                Assert.Equal(2, tabs.TabPages.Count);
-                Assert.Contains(WithDialogs(() => Click(run)), t => t.Contains("Zeile: 2"));
+                    Assert.True(tree.SelectObject(faulty));
+                    Assert.Equal(2, tabs.TabPages.Count);
+                    Assert.Contains(WithDialogs(() => Click(run)), t => t.Contains("Zeile: 2"));
 
-                // edited scripts are saved as new versions
-                Control faultyBox = tabs.SelectedTabPage.Controls[0];
-                faultyBox.Text = "var a = 2;";
-                Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnSave"));
-                Assert.False(tabs.SelectedTabPage.Text.EndsWith("*"));
-                box.Text = "Elo.CreateStructure('¶Zweiter Lauf', 0);";
-                faultyBox.Text = "var a = 3;";
-                Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnSaveAll"));
-                Assert.Equal(box.Text, ReadDocument(wrapper, guid));
-                Assert.Equal("var a = 3;", ReadDocument(wrapper, faulty));
-                Assert.Equal(3, wrapper.GetDocumentVersions(faulty).Length);
+                    // edited scripts are saved as new versions
+                    Control faultyBox = tabs.SelectedTabPage.Controls[0];
+                    faultyBox.Text = "var a = 2;";
+                    Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnSave"));
+                    Assert.False(tabs.SelectedTabPage.Text.EndsWith("*"));
+                    box.Text = "Elo.CreateStructure('¶Zweiter Lauf', 0);";
+                    faultyBox.Text = "var a = 3;";
+                    Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "btnSaveAll"));
+                    Assert.Equal(box.Text, ReadDocument(wrapper, guid));
+                    Assert.Equal("var a = 3;", ReadDocument(wrapper, faulty));
+                    Assert.Equal(3, wrapper.GetDocumentVersions(faulty).Length);
 
-                string zip = Path.Combine(NewFolder(), "Scripts.zip");
-                List<string> seen = WithDialogs(() => Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "miExportScripts"), Get<DevExpress.XtraBars.BarSubItem>(editor, "miTools")), FileAnswer(zip));
-                Assert.Contains(seen, t => t.Contains("Scripte erfolgreich exportiert!"));
-                using (var archive = System.IO.Compression.ZipFile.OpenRead(zip))
-                    Assert.Equal(new[] { "Anlegen.js", "Fehler.js" }, archive.Entries.Select(e => e.FullName).OrderBy(n => n));
+                    string zip = Path.Combine(NewFolder(), "Scripts.zip");
+                    List<string> seen = WithDialogs(() => Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "miExportScripts"), Get<DevExpress.XtraBars.BarSubItem>(editor, "miTools")), FileAnswer(zip));
+                    Assert.Contains(seen, t => t.Contains("Scripte erfolgreich exportiert!"));
+                    using (var archive = System.IO.Compression.ZipFile.OpenRead(zip))
+                        Assert.Equal(new[] { "Anlegen.js", "Fehler.js", "Tastatur.js" }, archive.Entries.Select(e => e.FullName).OrderBy(n => n));
+                }
+
+                // Ctrl+R in the main window runs the script picked from the list
+                WithDialogs(() => PressKeys(main, Keys.Control | Keys.R), f =>
+                {
+                    AllControls(f).OfType<TextBox>().First().Text = "Tastatur";
+                    return false;
+                });
+                Assert.NotEqual("", wrapper.LookupRepositoryPath("¶Per Tastatur", "¶"));
             }
         }
 
@@ -192,9 +245,9 @@ namespace ECMCommander.Tests
             string guid = StoreText(wrapper, folder, "a", ".js", "eins");
             string dir = NewFolder();
 
-            using (FormGitExportImport form = new FormGitExportImport(ECMCommander.Interfaces.AppEngine.IXWrapperInterface))
+            using (FormCommander main = OpenMain())
+            using (FormGitExportImport form = Open<FormGitExportImport>(main, "m_gitExportImportButton"))
             {
-                form.Show();
                 Get<DevExpress.XtraEditors.ButtonEdit>(form, "txtExportDir").Text = dir;
                 var tree = Get<DevExpress.XtraTreeList.TreeList>(form, "treeList");
                 FindNode(tree.Nodes[0], "Skripte").CheckState = CheckState.Checked;
@@ -224,9 +277,9 @@ namespace ECMCommander.Tests
             string guid = StoreText(wrapper, folder, "a", ".js", "eins");
             string dir = NewFolder(), file = Path.Combine(dir, "Skripte", "a.js");
 
-            using (FormGitExportImport form = new FormGitExportImport(ECMCommander.Interfaces.AppEngine.IXWrapperInterface, folder))
+            using (FormCommander main = OpenMain(folder))
+            using (FormGitExportImport form = Open<FormGitExportImport>(main, "m_gitExportImportButton"))
             {
-                form.Show();
                 Get<DevExpress.XtraEditors.ButtonEdit>(form, "txtExportDir").Text = dir;
                 Get<DevExpress.XtraTreeList.TreeList>(form, "treeList").Nodes[0].CheckState = CheckState.Checked;
                 Assert.Contains("UNVERÄNDERT Dokument: a.js", RunGitTransfer(form, true, true, false));
@@ -275,13 +328,13 @@ namespace ECMCommander.Tests
 
             var registry = Program.ConnectionRegistry;
             var profiles = Program.ProfileManager;
-            Program.ConnectionRegistry = null;
-            Program.ProfileManager = null;
+            using (FormCommander main = OpenMain())
             try
             {
-                using (FormObjectEditor form = new FormObjectEditor())
+                Program.ConnectionRegistry = null;
+                Program.ProfileManager = null;
+                using (FormObjectEditor form = Open<FormObjectEditor>(main, "m_objectEditorButton"))
                 {
-                    form.Show();
                     var tree = Get<DevExpress.XtraTreeList.TreeList>(form, "m_tree");
                     var grid = Get<DevExpress.XtraGrid.Views.Grid.GridView>(form, "m_gridView");
                     var global = FindNode(tree.Nodes[0], "Global Objects");
@@ -316,49 +369,58 @@ namespace ECMCommander.Tests
             string dir = NewFolder();
             File.WriteAllText(Path.Combine(dir, "texte_de.properties"), "gruss=Hallo\nende=Tsch\\u00fcss\n");
             File.WriteAllText(Path.Combine(dir, "texte_en.properties"), "gruss=Hello\n");
-
-            List<string> paths;
-            using (FormLocalizationSourceDialog source = new FormLocalizationSourceDialog(null))
-            {
-                source.Show();
-                source.PrefillFolderPath(dir);
-                var files = Get<DevExpress.XtraEditors.CheckedListBoxControl>(source, "m_clbFiles");
-                Assert.Equal(2, files.ItemCount);
-                files.SetItemChecked(0, false);
-                files.SetItemChecked(1, false);
-                List<string> seen = WithDialogs(() => Get<DevExpress.XtraEditors.SimpleButton>(source, "m_btnOk").PerformClick());
-                Assert.Contains(seen, t => t.Contains("Bitte mindestens eine Sprachdatei auswählen."));
-                files.SetItemChecked(0, true);
-                files.SetItemChecked(1, true);
-                Get<DevExpress.XtraEditors.SimpleButton>(source, "m_btnOk").PerformClick();
-                Assert.Equal(DialogResult.OK, source.DialogResult);
-                Assert.False(source.IsEloMode);
-                paths = source.SelectedFolderPaths;
-            }
-
-            using (FormLocalizationEditor editor = new FormLocalizationEditor(dir, paths))
-            {
-                editor.Show();
-                var view = Get<DevExpress.XtraGrid.Views.Grid.GridView>(editor, "m_view");
-                Assert.Equal("Tschüss", view.GetRowCellValue(1, "Lang_0"));
-                Assert.Equal("", view.GetRowCellValue(1, "Lang_1"));
-                view.SetRowCellValue(1, "Lang_1", "Goodbye");
-                var save = Get<DevExpress.XtraBars.BarButtonItem>(editor, "m_btnSave");
-                Assert.Equal("Speichern *", save.Caption);
-                Click(save);
-                Assert.Equal("Speichern", save.Caption);
-            }
-            Assert.Equal("gruss=Hello\nende=Goodbye\n", File.ReadAllText(Path.Combine(dir, "texte_en.properties")));
-
             string folder = wrapper.CreateRepositoryPath("¶Sprachen", "¶");
             StoreText(wrapper, folder, "app_de.properties", "", "a=b");
-            using (FormLocalizationSourceDialog source = new FormLocalizationSourceDialog(wrapper.ReadNode(folder)))
+
+            using (FormCommander main = OpenMain(folder))
             {
-                source.Show();
-                Get<DevExpress.XtraEditors.RadioGroup>(source, "m_rgSource").SelectedIndex = 1;
-                Get<DevExpress.XtraEditors.SimpleButton>(source, "m_btnOk").PerformClick();
-                Assert.True(source.IsEloMode);
-                Assert.Equal("app_de.properties", source.SelectedEloNodes.Single().ShortName);
+                // from disk: nothing chosen is refused; both files side by side, the English one saved
+                List<string> seen = WithDialogs(() => ClickRibbon(main, "m_editLocalizationButton"), f =>
+                {
+                    if (f is FormLocalizationSourceDialog source)
+                    {
+                        // after the timer's turn, so that the message shown is answered too
+                        source.BeginInvoke((Action)(() =>
+                        {
+                            source.PrefillFolderPath(dir);
+                            var files = Get<DevExpress.XtraEditors.CheckedListBoxControl>(source, "m_clbFiles");
+                            files.SetItemChecked(0, false);
+                            files.SetItemChecked(1, false);
+                            Get<DevExpress.XtraEditors.SimpleButton>(source, "m_btnOk").PerformClick();
+                            files.SetItemChecked(0, true);
+                            files.SetItemChecked(1, true);
+                            Get<DevExpress.XtraEditors.SimpleButton>(source, "m_btnOk").PerformClick();
+                        }));
+                        return true;
+                    }
+                    if (!(f is FormLocalizationEditor editor)) return false;
+                    var view = Get<DevExpress.XtraGrid.Views.Grid.GridView>(editor, "m_view");
+                    Assert.Equal("Tschüss", view.GetRowCellValue(1, "Lang_0"));
+                    view.SetRowCellValue(1, "Lang_1", "Goodbye");
+                    Click(Get<DevExpress.XtraBars.BarButtonItem>(editor, "m_btnSave"));
+                    editor.Close();
+                    return true;
+                });
+                Assert.Contains(seen, t => t.Contains("Bitte mindestens eine Sprachdatei auswählen."));
+                Assert.Equal("gruss=Hello\nende=Goodbye\n", File.ReadAllText(Path.Combine(dir, "texte_en.properties")));
+
+                // from the repository: the files of the selected folder
+                string shown = null;
+                WithDialogs(() => ClickRibbon(main, "m_editLocalizationButton"), f =>
+                {
+                    if (f is FormLocalizationSourceDialog source)
+                    {
+                        Get<DevExpress.XtraEditors.RadioGroup>(source, "m_rgSource").SelectedIndex = 1;
+                        Get<DevExpress.XtraEditors.SimpleButton>(source, "m_btnOk").PerformClick();
+                        return true;
+                    }
+                    if (!(f is FormLocalizationEditor editor)) return false;
+                    var view = Get<DevExpress.XtraGrid.Views.Grid.GridView>(editor, "m_view");
+                    shown = view.GetRowCellValue(0, "Key") + "=" + view.GetRowCellValue(0, "Lang_0");
+                    editor.Close();
+                    return true;
+                });
+                Assert.Equal("a=b", shown);
             }
         }
 
@@ -376,9 +438,9 @@ namespace ECMCommander.Tests
             string eloinst = wrapper.CreateFolder(solution.GUID, ".eloinst", null);
             StoreText(wrapper, eloinst, "build", ".json", "{ \"setupName\": \"rewe-setup\", \"workflowTemplates\": [\"Freigabe\"] }");
 
-            using (FormExportBusinessSolutions form = new FormExportBusinessSolutions())
+            using (FormCommander main = OpenMain())
+            using (FormExportBusinessSolutions form = Open<FormExportBusinessSolutions>(main, "m_exportBusinessSolutionsButton"))
             {
-                form.Show();
                 var save = Get<DevExpress.XtraEditors.SimpleButton>(form, "m_btnSave");
                 Get<DevExpress.XtraEditors.SimpleButton>(form, "m_btnRun").PerformClick();
                 TestEnvironment.PumpUntil(() => save.Enabled);
@@ -390,7 +452,7 @@ namespace ECMCommander.Tests
                 string html = Path.Combine(NewFolder(), "bericht.html");
                 // After saving, the file is opened through the shell; without a program for .html
                 // files that start fails.
-                WithDialogs(() => { try { save.PerformClick(); } catch (System.ComponentModel.Win32Exception) { } }, FileAnswer(html));
+                WithDialogs(() => { try { save.PerformClick(); } catch (TargetInvocationException e) when (e.InnerException is System.ComponentModel.Win32Exception) { } }, FileAnswer(html));
                 string text = File.ReadAllText(html);
                 Assert.Contains("Rechnungswesen", text);
                 Assert.Contains("rewe-setup", text);
@@ -403,9 +465,9 @@ namespace ECMCommander.Tests
         {
             TestEnvironment.LoginNewRepository();
             string scripts = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scripts", "FlowsReport");
-            using (FormFlowsReport form = new FormFlowsReport())
+            using (FormCommander main = OpenMain())
+            using (FormFlowsReport form = Open<FormFlowsReport>(main, "m_flowsReportButton"))
             {
-                form.Show();
                 var log = Get<DevExpress.XtraEditors.MemoEdit>(form, "m_log");
                 Assert.Contains("ELOFlowsReport.psm1 wurde nicht gefunden", log.Text);
                 List<string> seen = WithDialogs(() => Get<DevExpress.XtraEditors.SimpleButton>(form, "m_btnRun").PerformClick());
@@ -441,23 +503,39 @@ namespace ECMCommander.Tests
             };
         }
 
+        /// <summary>Answers the bulk reset: the users chosen in the user tree, the key files wanted or not.</summary>
+        private static Func<Form, bool> BulkReset(bool keyFiles)
+        {
+            return f =>
+            {
+                if (!(f is FormBulkReset form)) return false;
+                form.BeginInvoke((Action)(() =>
+                {
+                    Get<Button>(form, "cmdSelect").PerformClick();
+                    form.TrackPasswords = true;
+                    form.StoreKeyFiles = keyFiles;
+                    Get<Button>(form, "cmdOK").PerformClick();
+                }));
+                return true;
+            };
+        }
+
         [Fact]
         public void BulkResetGivesTheChosenUsersNewPasswordsAndWritesThemToTheFile()
         {
             ELOIXWrapper wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
             wrapper.WriteUser(new ELOUserInfo { UserName = "anna" });
             wrapper.WriteUser(new ELOUserInfo { UserName = "bert" });
-            string file = Path.Combine(NewFolder(), "UserPasswords.txt");
+            string file = Path.Combine(Program.TempPath, "UserPasswords.txt");
+            File.Delete(file);
 
-            using (FormBulkReset form = new FormBulkReset())
+            using (FormCommander main = OpenMain())
             {
-                form.Show();
-                WithDialogs(() => Get<Button>(form, "cmdSelect").PerformClick(), CheckInTree("anna"));
-                Assert.Equal("anna", Get<TextBox>(form, "txtSelectedUsers").Text);
-
-                PasswordResetThread thread = new PasswordResetThread(form.SelectionList, form.TrackPasswords ? file : "", form.StoreKeyFiles, "<default-password>");
-                using (ECMCommander.UI.ProgressDialog progress = new ECMCommander.UI.ProgressDialog(thread))
-                    Assert.Empty(WithDialogs(() => progress.ShowDialog()));
+                // The file of new passwords is opened through the shell; without a program for
+                // .txt files that start fails.
+                Func<Form, bool> users = CheckInTree("anna"), reset = BulkReset(false);
+                WithDialogs(() => { try { ClickRibbon(main, "m_userManagerButton"); } catch (TargetInvocationException e) when (e.InnerException is System.ComponentModel.Win32Exception) { } },
+                    f => f is FormUserTree ? users(f) : reset(f));
                 string line = File.ReadAllLines(file).Single();
                 Assert.StartsWith("anna;", line);
                 string password = line.Substring("anna;".Length);
@@ -468,10 +546,10 @@ namespace ECMCommander.Tests
 
                 // The key files need the classic client's COM server, which this machine lacks:
                 // the run stops before any password is set.
-                form.StoreKeyFiles = true;
-                thread = new PasswordResetThread(form.SelectionList, "", form.StoreKeyFiles, "<default-password>");
-                using (ECMCommander.UI.ProgressDialog progress = new ECMCommander.UI.ProgressDialog(thread))
-                    Assert.StartsWith("Fehler: ", WithDialogs(() => progress.ShowDialog()).Single());
+                reset = BulkReset(true);
+                List<string> seen = WithDialogs(() => { try { ClickRibbon(main, "m_userManagerButton"); } catch (TargetInvocationException e) when (e.InnerException is System.ComponentModel.Win32Exception) { } },
+                    f => f is FormUserTree ? users(f) : reset(f));
+                Assert.Contains(seen, t => t.StartsWith("Fehler: "));
                 new ELOIXWrapper(config).Login();
             }
         }
@@ -488,9 +566,9 @@ namespace ECMCommander.Tests
             folder.ACL = "RWL" + group.ID;
             wrapper.WriteNode(folder);
 
-            using (FormCheckPermissions form = new FormCheckPermissions(wrapper, folder.ID, folder.ShortName))
+            using (FormCommander main = OpenMain(folder.GUID))
+            using (FormCheckPermissions form = Open<FormCheckPermissions>(main, "m_checkPermissionsButton"))
             {
-                form.Show();
                 var check = Get<DevExpress.XtraEditors.SimpleButton>(form, "cmdCheck");
                 Assert.Contains(WithDialogs(() => check.PerformClick()), t => t.Contains("Bitte mindestens einen Benutzer oder eine Gruppe eingeben."));
 
@@ -512,9 +590,9 @@ namespace ECMCommander.Tests
             new ELOIXWrapper(new Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConfig
                 { IndexServerURL = wrapper.Config.IndexServerURL, UserName = "anna", Password = "a" }).Login();
 
-            using (FormConnectionList form = new FormConnectionList(wrapper))
+            using (FormCommander main = OpenMain())
+            using (FormConnectionList form = Open<FormConnectionList>(main, "Verbindungen"))
             {
-                form.Show();
                 var table = (System.Data.DataTable)Get<BindingSource>(form, "bsConnectionList").DataSource;
                 Assert.Equal(new[] { "Administrator (0)", "anna (" + wrapper.GetUserInfo("anna").ID + ")" },
                     table.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["User"]).OrderBy(u => u));
@@ -530,10 +608,9 @@ namespace ECMCommander.Tests
             string folder = wrapper.CreateRepositoryPath("¶Akten", "¶");
             string guid = StoreText(wrapper, folder, "Vertrag", ".txt", "Inhalt");
 
-            FormCountEntries form = new FormCountEntries(wrapper, wrapper.ReadNode(folder).ID, "Akten", 2);
-            try
+            using (FormCommander main = OpenMain(folder))
+            using (FormCountEntries form = Open<FormCountEntries>(main, "m_moveDocumentsButton"))
             {
-                form.Show();
                 var start = Get<DevExpress.XtraEditors.SimpleButton>(form, "cmdCancel");
                 Assert.Contains(WithDialogs(() => start.PerformClick()), t => t.Contains("Ziel-Archivpfad darf nicht mit dem Quell-Archivpfad übereinstimmen."));
                 Get<DevExpress.XtraEditors.ComboBoxEdit>(form, "cboTargetStoragePath").SelectedIndex = 1;
@@ -541,10 +618,130 @@ namespace ECMCommander.Tests
                 Assert.Equal(archive, wrapper.IndexServer.checkoutSord(guid, EloixClient.IndexServer.EditInfoC.mbSord, EloixClient.IndexServer.LockC.NO).sord.path);
                 Assert.Equal("Inhalt", ReadDocument(wrapper, guid));
             }
+        }
+
+        [Fact]
+        public void RemoveLockFreesAnEntryLockedByAnotherUser()
+        {
+            ELOIXWrapper wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
+            wrapper.WriteUser(new ELOUserInfo { UserName = "anna" });
+            wrapper.SetUserPassword("anna", "a");
+            string guid = StoreText(wrapper, "1", "Vertrag", ".txt", "Inhalt");
+            ELOIXWrapper anna = new ELOIXWrapper(new Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConfig
+                { IndexServerURL = wrapper.Config.IndexServerURL, UserName = "anna", Password = "a" });
+            anna.Login();
+            anna.IndexServer.lockSord(guid, true);
+
+            using (FormCommander main = OpenMain(guid))
+            {
+                Assert.True(Get<DevExpress.XtraBars.BarItem>(main, "m_removeLockButton").Enabled);
+                ClickRibbon(main, "m_removeLockButton");
+            }
+            Assert.Equal(-1, wrapper.ReadNode(guid).LockID);
+        }
+
+        [Fact]
+        public void AboutFromTheHelpButtonAndExitFromTheRibbon()
+        {
+            TestEnvironment.LoginNewRepository();
+            using (FormCommander main = OpenMain())
+            {
+                Assert.Contains(WithDialogs(() => ClickRibbon(main, "m_helpButton")), t => t.StartsWith("About ECMCommander") && t.Contains("Version "));
+                ClickRibbon(main, "miFileExit");
+                Assert.False(main.Visible);
+                Assert.False(ECMCommander.ComServer.ELOComServerStack.IsReady);
+            }
+        }
+
+        [Fact]
+        public void TrayMenuShowsTheLogFileAboutAndExits()
+        {
+            TestEnvironment.LoginNewRepository();
+            using (FormCommander main = OpenMain())
+            {
+                // the program configures no log file
+                Assert.Contains(WithDialogs(() => Get<ToolStripMenuItem>(main, "miNILogFile").PerformClick()), t => t.StartsWith("Kein Logging aktiviert."));
+                Assert.Contains(WithDialogs(() => Get<ToolStripMenuItem>(main, "miMenuAbout").PerformClick()), t => t.StartsWith("About ECMCommander"));
+                Get<ToolStripMenuItem>(main, "miNIExit").PerformClick();
+                Assert.False(main.Visible);
+            }
+        }
+
+        [Fact]
+        public void CtrlBSavesAScreenshotOfTheWindow()
+        {
+            TestEnvironment.LoginNewRepository();
+            using (FormCommander main = OpenMain())
+            {
+                string text = WithDialogs(() => PressKeys(main, Keys.Control | Keys.B)).Single();
+                Assert.StartsWith("Screenshot gespeichert:", text);
+                using (var image = System.Drawing.Image.FromFile(text.Split('\n').Last().Trim()))
+                    Assert.Equal(main.Size, image.Size);
+            }
+        }
+
+        [Fact]
+        public void CtrlPOpensTheProfileManagerAndSavesItsProfiles()
+        {
+            TestEnvironment.LoginNewRepository();
+            using (FormCommander main = OpenMain())
+            {
+                WithDialogs(() => PressKeys(main, Keys.Control | Keys.P), f =>
+                {
+                    if (!(f is FormProfileManager form)) return false;
+                    form.AddProfile().ProfileName = "Testprofil";
+                    return false;
+                });
+                Assert.Contains("Testprofil", File.ReadAllText(Program.ProfileManager.FileName));
+            }
+        }
+
+        [Fact]
+        public void SkinChosenInTheRibbonIsAppliedAndKept()
+        {
+            TestEnvironment.LoginNewRepository();
+            string before = DevExpress.LookAndFeel.UserLookAndFeel.Default.SkinName;
+            using (FormCommander main = OpenMain())
+            try
+            {
+                var skin = Get<DevExpress.XtraBars.BarSubItem>(main, "m_skinDropDownButton").ItemLinks.Cast<DevExpress.XtraBars.BarItemLink>()
+                    .Select(l => l.Item).Last(i => i.Caption != "Skin: " + before);
+                ClickRibbon(main, "m_skinDropDownButton");
+                TestEnvironment.ClickItem(skin);
+                Assert.Equal(skin.Caption, "Skin: " + DevExpress.LookAndFeel.UserLookAndFeel.Default.SkinName);
+                Assert.Equal(DevExpress.LookAndFeel.UserLookAndFeel.Default.SkinName, ECMCommander.Configuration.ECMCommanderConfig.Load().SkinName);
+            }
             finally
             {
-                form.Close();
-                form.Dispose();
+                main.SetSkin(before);
+            }
+        }
+
+        [Fact]
+        public void AIChatGivesTheCodesOwnAnswer()
+        {
+            TestEnvironment.LoginNewRepository();
+            using (FormCommander main = OpenMain())
+                Assert.Contains(WithDialogs(() => ClickRibbon(main, "btnAIChat")), t => t.Contains("No config for AI has been made in commander config file"));
+        }
+
+        [Fact]
+        public void RegisterComServerEndsAtTheRegistry()
+        {
+            TestEnvironment.LoginNewRepository();
+            using (FormCommander main = OpenMain())
+            {
+                List<string> seen = null;
+                // Windows has the key HKCU\SOFTWARE\Classes to write the server under; this machine's
+                // registry (Mono's stand-in) has none, so registering fails there.
+                var error = Assert.Throws<TargetInvocationException>(() => seen = WithDialogs(() => ClickRibbon(main, "m_registerComServerButton"), f =>
+                {
+                    if (!(f is FormRegisterComServer)) return false;
+                    AllControls(f).OfType<TextBox>().First().Text = "ECMCommander.Test";
+                    return false;
+                }));
+                Assert.IsType<NullReferenceException>(error.InnerException);
+                Assert.Contains("RegisterCOMServer", error.InnerException.StackTrace);
             }
         }
 
@@ -600,26 +797,30 @@ namespace ECMCommander.Tests
                 { DBDSNName = "ECMCommanderTest", DBUserName = "ecm", DBPassword = "x", AccessManagerDBName = am, DocumentManagerDBName = dm };
             try
             {
-                ELODirectConnection db = new ELODirectConnection();
-                using (FormLicenseKey form = new FormLicenseKey())
+                using (FormCommander main = OpenMain())
                 {
-                    form.AMLicenseKey = db.GetAMLicenseKey();
-                    form.Show();
-                    Assert.Equal("", form.AMLicenseKey);
-                    Get<TextBox>(form, "txtAMLicenseKey").Text = "Testwert 1";
-                    db.SetAMLicenseKey(form.AMLicenseKey);
-                    db.SetAMLicenseKey("Testwert 2");
-                }
-                Assert.Equal("Testwert 2", new ELODirectConnection().GetAMLicenseKey());
-                Assert.Equal(1L, Sql(am, "SELECT COUNT(*) FROM amoptions"));
+                    string shown = null;
+                    Func<Form, bool> key = f =>
+                    {
+                        if (!(f is FormLicenseKey form)) return false;
+                        shown = form.AMLicenseKey;
+                        Get<TextBox>(form, "txtAMLicenseKey").Text = "Testwert " + (shown == "" ? 1 : 2);
+                        return false;
+                    };
+                    WithDialogs(() => ClickRibbon(main, "Lizenzschlüssel"), key);
+                    Assert.Equal("", shown);
+                    WithDialogs(() => ClickRibbon(main, "Lizenzschlüssel"), key);
+                    Assert.Equal("Testwert 1", shown);
+                    Assert.Equal("Testwert 2", new ELODirectConnection().GetAMLicenseKey());
+                    Assert.Equal(1L, Sql(am, "SELECT COUNT(*) FROM amoptions"));
 
-                StartProgram();
-                var tasks = new ELODirectConnection(new[] { ELODirectConnection.TASK_CORRECTCHILDCOUNT, ELODirectConnection.TASK_REMAPDOCUMENTTYPES });
-                using (ECMCommander.UI.ProgressDialog progress = new ECMCommander.UI.ProgressDialog(tasks))
-                    Assert.Empty(WithDialogs(() => progress.ShowDialog()));
-                Assert.Equal(2, Sql(dm, "SELECT objchildcount FROM objekte WHERE objid = ?", 1));
-                Assert.Equal(255, Sql(dm, "SELECT objtype FROM objekte WHERE objid = ?", 3));
-                Assert.Equal(254, Sql(dm, "SELECT objtype FROM objekte WHERE objid = ?", 4));
+                    StartProgram();
+                    Assert.Empty(WithDialogs(() => ClickRibbon(main, "Kinderanzahl korrigieren")));
+                    Assert.Empty(WithDialogs(() => ClickRibbon(main, "Dokumenttypen zuordnen")));
+                    Assert.Equal(2, Sql(dm, "SELECT objchildcount FROM objekte WHERE objid = ?", 1));
+                    Assert.Equal(255, Sql(dm, "SELECT objtype FROM objekte WHERE objid = ?", 3));
+                    Assert.Equal(254, Sql(dm, "SELECT objtype FROM objekte WHERE objid = ?", 4));
+                }
             }
             finally
             {

@@ -16,10 +16,13 @@ namespace Belveza.Forms
             if (control == null)
                 throw new ArgumentException("Kein Fenster dieses Programms: " + handle, nameof(handle));
             Rectangle bounds = control.Parent == null ? control.Bounds : control.RectangleToScreen(control.ClientRectangle);
+            // only the part on the screen can be copied; the rest of the image stays empty
+            Rectangle shown = Rectangle.Intersect(bounds, SystemInformation.VirtualScreen);
             using (var bitmap = new Bitmap(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height)))
             {
                 using (Graphics g = Graphics.FromImage(bitmap))
-                    g.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size);
+                    if (!shown.IsEmpty)
+                        g.CopyFromScreen(shown.Location, new Point(shown.X - bounds.X, shown.Y - bounds.Y), shown.Size);
                 bitmap.Save(fileName, format);
             }
         }

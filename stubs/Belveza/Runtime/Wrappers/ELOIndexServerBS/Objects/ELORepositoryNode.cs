@@ -64,12 +64,13 @@ namespace Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects
             set => m_sord.XDateIso = EloixClient.Server.IsoDate.From(value);
         }
 
-        /// <summary>The colour of the node; a stored node is saved at once.</summary>
+        /// <summary>The colour of the node; a stored node is saved at once when it changes.</summary>
         public int ColorID
         {
             get => m_sord.kind;
             set
             {
+                if (m_sord.kind == value) return;
                 m_sord.kind = value;
                 if (m_wrapper != null && m_sord.id > 0)
                     m_wrapper.WriteColor(this);
