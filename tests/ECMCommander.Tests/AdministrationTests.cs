@@ -452,7 +452,7 @@ namespace ECMCommander.Tests
                 string html = Path.Combine(NewFolder(), "bericht.html");
                 // After saving, the file is opened through the shell; without a program for .html
                 // files that start fails.
-                WithDialogs(() => { try { save.PerformClick(); } catch (TargetInvocationException e) when (e.InnerException is System.ComponentModel.Win32Exception) { } }, FileAnswer(html));
+                WithDialogs(() => { try { save.PerformClick(); } catch (System.ComponentModel.Win32Exception) { } }, FileAnswer(html));
                 string text = File.ReadAllText(html);
                 Assert.Contains("Rechnungswesen", text);
                 Assert.Contains("rewe-setup", text);

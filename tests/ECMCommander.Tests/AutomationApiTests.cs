@@ -272,7 +272,7 @@ for (var line = 0; ; line++) {
         }
 
         [Fact]
-        public void ScriptStartsAndReadsWorkflows()
+        public void ScriptStartsAWorkflowAndReadsTheTaskSelectedInTheTaskList()
         {
             string doc = m_wrapper.StoreDocument(NewFile("Antrag.txt", "Urlaub"), null, "Urlaubsantrag", null, DateTime.Now, DateTime.Now, null, null, null, "1", null);
             var template = new WFDiagram { name = "Freigabe", template = true };
@@ -283,18 +283,25 @@ for (var line = 0; ; line++) {
             template.matrix.Add(new WFNodeAssoc { nodeFrom = 1, nodeTo = 2 });
             m_wrapper.IndexServer.checkinWorkFlow(template);
             ELOComServerStack.TextParam = doc;
-            string result = RunScript(@"
+            Assert.Equal("true\ntrue\n-3", RunScript(@"
 var tpl = Elo.FindFlowTemplate('Freigabe');
-var flow = Elo.ActivateFlow(tpl, Elo.TextParam, -1, 'Urlaub Meier');
-r.push(tpl > 0, flow > 0, Elo.FindFlowTemplate('Unbekannt'));
-r.push(Elo.ReadWFNode(flow, 1, 0, 0), Elo.NodeName, Elo.NodeComment, Elo.NodeFlowName, Elo.NodeUser == Elo.ActiveUserId, Elo.NodeObjectId == Elo.TextParam, Elo.GetNodeList(0));
+r.push(tpl > 0, Elo.ActivateFlow(tpl, Elo.TextParam, -1, 'Urlaub Meier') > 0, Elo.FindFlowTemplate('Unbekannt'));"));
+
+            ELOComServerStack.IsReady = false;
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                TestEnvironment.ClickNavigation(form, "nbiTasks");
+                var tasks = TestEnvironment.Field<ECMCommander.UI.TaskListControl>(form, "taskListControl1");
+                TestEnvironment.PumpUntil(() => tasks.Visible && tasks.RowCount == 1);
+                TestEnvironment.Field<ListView>(tasks, "m_list").Items[0].Selected = true;
+                TestEnvironment.PumpUntil(() => tasks.SelectedNode != null);
+                // -2: the task selected in the task list
+                string result = RunScript(@"
+r.push(Elo.IsWFLine, Elo.ReadWFNode(-2, 0, 0, 0), Elo.NodeName, Elo.NodeComment, Elo.NodeFlowName, Elo.NodeUser == Elo.ActiveUserId, Elo.NodeObjectId == Elo.TextParam, Elo.GetNodeList(0));
 Elo.SelectNode(2);
-r.push(Elo.NodeName, Elo.NodeType, flow);");
-            string[] r = result.Split('\n');
-            Assert.Equal(new[] { "true", "true", "-3", "1", "Prüfen", "Bitte prüfen", "Urlaub Meier", "true", "true", "3", "Ende", "2" }, r.Take(12));
-            WFCollectNode task = m_wrapper.IndexServer.findTasks(false).Single();
-            Assert.Equal(int.Parse(r[12]), task.flowId);
-            Assert.Equal("Prüfen", task.nodeName);
+r.push(Elo.NodeName, Elo.NodeType);");
+                Assert.Equal("1\n1\nPrüfen\nBitte prüfen\nUrlaub Meier\ntrue\ntrue\n3\nEnde\n2", result);
+            }
         }
 
         [Fact]
@@ -402,6 +409,127 @@ Elo.SetCookie('r', r.join('\n'));");
 
                 Assert.Equal("200 Shutdown", CallWhilePumping(server.ListenerPrefix, "/shutdown"));
                 TestEnvironment.PumpUntil(() => !form.Visible);
+            }
+        }
+
+        /// <summary>
+        /// Runs an action that opens modal dialogs; each is handed to the next answer, in order
+        /// (which closes it), or else confirmed. Returns the texts of the message boxes.
+        /// </summary>
+        private static List<string> WithDialogs(Action action, params Action<Form>[] answers)
+        {
+            var seen = new List<string>();
+            var handled = new HashSet<Form>();
+            var queue = new Queue<Action<Form>>(answers);
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && handled.Add(f)).ToList())
+                {
+                    var text = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                    if (text != null)
+                        seen.Add((string)text.GetValue(f));
+                    if (text == null && queue.Count > 0)
+                        queue.Dequeue()(f);
+                    else if (f.AcceptButton != null)
+                        f.AcceptButton.PerformClick();
+                    else
+                        f.DialogResult = DialogResult.OK;
+                }
+            };
+            timer.Start();
+            try { action(); }
+            finally { timer.Stop(); timer.Dispose(); }
+            Assert.Empty(queue);
+            return seen;
+        }
+
+        private static IEnumerable<Control> AllControls(Control c)
+        {
+            return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(AllControls(x)));
+        }
+
+        [Fact]
+        public void ScriptAsksTheUserThroughAutoDlg()
+        {
+            ELOComServerStack.IsReady = false;
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                string result = null, title = null;
+                WithDialogs(() => result = RunScript(@"
+r.push(Elo.CreateAutoDlg('Angaben'), Elo.AddAutoDlgControl(20, 30, 'Name:', 'Meier'), Elo.AddAutoDlgControl(60, 20, 'Eilig', '0'));
+r.push(Elo.ShowAutoDlg(), Elo.GetAutoDlgValue(1), Elo.GetAutoDlgValue(2));"),
+                    f =>
+                    {
+                        title = f.Text;
+                        AllControls(f).OfType<TextBox>().First().Text = "Schulze";
+                        AllControls(f).OfType<CheckBox>().First().Checked = true;
+                        f.AcceptButton.PerformClick();
+                    });
+                Assert.Equal("Angaben", title);
+                Assert.Equal("1\n1\n1\n1\nSchulze\n1", result);
+            }
+        }
+
+        [Fact]
+        public void ScriptAddsARibbonButtonThatRunsAScript()
+        {
+            string target = StoreScript("Elo.SetCookie('geklickt', 'ja');");
+            ELOComServerStack.IsReady = false;
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                Assert.Equal("1\n1\n1\n0", RunScript("r.push(Elo.AddRibbonTab('tabSkripte', 'Skripte', 0), Elo.AddRibbonGroup('tabSkripte', 'grpMeine', 'Meine Skripte', 0), " +
+                    "Elo.AddRibbonButton('tabSkripte', 'grpMeine', '" + target + "', 'Startet das Skript', 0), Elo.AddRibbonGroup('tabFehlt', 'x', 'x', 0));"));
+                DevExpress.XtraBars.Ribbon.RibbonPageGroup group = form.Ribbon.Pages.Single(p => p.Text == "Skripte").Groups.Single();
+                Assert.Equal("Meine Skripte", group.Text);
+                TestEnvironment.ClickItem(group.ItemLinks.Single().Item);
+                TestEnvironment.PumpUntil(() => ELOComServerStack.Cookies["geklickt"] == "ja");
+            }
+        }
+
+        [Fact]
+        public void DoExecuteEndsAtTheWindowsShell()
+        {
+            string name = StoreScript("Elo.DoExecute('" + NewFile("Notiz.txt", "x") + "');");
+            var errors = new List<string>();
+            ScriptErrorOccuredEventHandler handler = (s, e) => errors.Add(e.Message);
+            ScriptErrorManager.GetInstance().ScriptErrorOccured += handler;
+            try
+            {
+                new ELOComServer().RunEloScript(name);
+            }
+            finally
+            {
+                ScriptErrorManager.GetInstance().ScriptErrorOccured -= handler;
+            }
+            // ShellExecute of Windows' shell32, which this machine lacks
+            Assert.Contains("shell32", errors.Single());
+        }
+
+        [Fact]
+        public void ClientApplicationAndItsRibbonForwardToTheMainWindow()
+        {
+            string meier = m_wrapper.CreateRepositoryPath("¶Kunden¶Meier", ELOIXWrapper.ELODelimiter);
+            ELOComServerStack.IsReady = false;
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                ELOClientApplication app = ELOClientApplication.GetInstance();
+                Assert.Same(m_wrapper, app.IXWrapper);
+                app.GotoPath("¶Kunden¶Meier");
+                Assert.Equal(meier, app.GetCurrentObject().ID.ToString());
+
+                ECMCommander.Interfaces.IRibbonTab tab = app.Ribbon.AddTab();
+                tab.Caption = "Plugin";
+                ECMCommander.Interfaces.IRibbonGroup group = tab.AddGroup();
+                group.Caption = "Werkzeuge";
+                ECMCommander.Interfaces.IRibbonButton button = group.AddButton();
+                button.Caption = "Prüfen";
+                object clicked = null;
+                button.HookButtonClicked((s, e) => clicked = s);
+                DevExpress.XtraBars.Ribbon.RibbonPage page = form.Ribbon.Pages.Last();
+                Assert.Equal("Plugin|Werkzeuge|Prüfen", page.Text + "|" + page.Groups[0].Text + "|" + page.Groups[0].ItemLinks[0].Item.Caption);
+                TestEnvironment.ClickItem(page.Groups[0].ItemLinks[0].Item);
+                Assert.Same(button, clicked);
             }
         }
     }
