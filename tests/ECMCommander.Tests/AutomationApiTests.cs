@@ -496,7 +496,8 @@ r.push(Elo.ShowAutoDlg(), Elo.GetAutoDlgValue(1), Elo.GetAutoDlgValue(2));"),
             ScriptErrorManager.GetInstance().ScriptErrorOccured += handler;
             try
             {
-                new ELOComServer().RunEloScript(name);
+                // a main window still listening shows the error too
+                WithDialogs(() => new ELOComServer().RunEloScript(name));
             }
             finally
             {
