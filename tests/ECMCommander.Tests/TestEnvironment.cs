@@ -63,12 +63,14 @@ namespace ECMCommander.Tests
             if (Program.ProfileManager == null)
                 Program.ProfileManager = ConnectionProfileManager.Load();
             FormCommander form = new FormCommander(Program.ELOIXWrapper);
-            // the program has one main window; a test's closed window leaves the static job list
-            // and the automation stack as the program's end does
+            // the program has one main window; a test's closed window leaves the static job list,
+            // the script errors and the automation stack, as the program's end does
             form.Disposed += (s, e) =>
             {
                 ECMCommander.ELOJobManager.JobList.ListChanged -=
                     (System.ComponentModel.ListChangedEventHandler)Delegate.CreateDelegate(typeof(System.ComponentModel.ListChangedEventHandler), form, "JobList_ListChanged");
+                Belveza.Runtime.Scripting.ScriptErrorManager.GetInstance().ScriptErrorOccured -=
+                    (Belveza.Runtime.Scripting.ScriptErrorOccuredEventHandler)Delegate.CreateDelegate(typeof(Belveza.Runtime.Scripting.ScriptErrorOccuredEventHandler), form, "FormCommander_ScriptErrorOccured");
                 ELOComServerStack.MainForm = null;
             };
             form.Show();
