@@ -8,22 +8,13 @@ using Belveza.Runtime.Wrappers.ELOIndexServerBS;
 using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using ECMCommander.Forms;
 using Xunit;
+using static ECMCommander.Tests.TestEnvironment;
 
 namespace ECMCommander.Tests
 {
     public class AdministrationTests
     {
         private const string AdminGuid = "(E10E1000-E100-E100-E100-E10E10E10E00)";
-
-        private static T Get<T>(object obj, string name)
-        {
-            for (Type t = obj.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null) return (T)f.GetValue(obj);
-            }
-            throw new MissingFieldException(obj.GetType().Name, name);
-        }
 
         private static object Call(object obj, string name, params object[] args)
         {
@@ -99,15 +90,6 @@ namespace ECMCommander.Tests
                 ((Button)f.AcceptButton).PerformClick();
                 return true;
             };
-        }
-
-        private static IEnumerable<Control> AllControls(Control root)
-        {
-            foreach (Control c in root.Controls)
-            {
-                yield return c;
-                foreach (Control d in AllControls(c)) yield return d;
-            }
         }
 
         private static string DialogText(Form f)

@@ -13,6 +13,7 @@ using ECMCommander.Forms;
 using System.Windows.Forms;
 using EloixClient.IndexServer;
 using Xunit;
+using static ECMCommander.Tests.TestEnvironment;
 
 namespace ECMCommander.Tests
 {
@@ -442,11 +443,6 @@ Elo.SetCookie('r', r.join('\n'));");
             finally { timer.Stop(); timer.Dispose(); }
             Assert.Empty(queue);
             return seen;
-        }
-
-        private static IEnumerable<Control> AllControls(Control c)
-        {
-            return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(AllControls(x)));
         }
 
         [Fact]

@@ -82,11 +82,6 @@ namespace ECMCommander.Tests
             return Program.ELOIXWrapper.CollectChildList(parentId, null, true, true).ToArray();
         }
 
-        private static IEnumerable<Control> AllControls(Control root)
-        {
-            return root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
-        }
-
         /// <summary>Answers the folder dialog as a user does: opens the folders down to folder, selects it, OK.</summary>
         private static bool ChooseFolder(Form dialog, string folder)
         {

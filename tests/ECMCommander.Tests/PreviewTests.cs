@@ -9,22 +9,13 @@ using ECMCommander.Forms;
 using ECMCommander.UI;
 using ECMCommander.UI.Preview;
 using Xunit;
+using static ECMCommander.Tests.TestEnvironment;
 
 namespace ECMCommander.Tests
 {
     /// <summary>The preview of the main window: each kind of file in its own viewer.</summary>
     public class PreviewTests
     {
-        private static IEnumerable<Control> AllControls(Control root)
-        {
-            foreach (Control c in root.Controls)
-            {
-                yield return c;
-                foreach (Control d in AllControls(c))
-                    yield return d;
-            }
-        }
-
         /// <summary>The viewer that the main window shows after the document is selected, and its texts.</summary>
         private static Control Shown(FormCommander form, ArchiveTreeNew tree, string objId, out string texts)
         {

@@ -11,6 +11,7 @@ using ECMCommander.Configuration;
 using ECMCommander.Forms;
 using ECMCommander.UI;
 using Xunit;
+using static ECMCommander.Tests.TestEnvironment;
 
 namespace ECMCommander.Tests
 {
@@ -20,22 +21,6 @@ namespace ECMCommander.Tests
     /// </summary>
     public class RepositoryJobsTests
     {
-        private static T Get<T>(object obj, string name)
-        {
-            for (Type t = obj.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null)
-                    return (T)f.GetValue(obj);
-            }
-            throw new MissingFieldException(obj.GetType().Name, name);
-        }
-
-        private static IEnumerable<Control> Controls(Control root)
-        {
-            return root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
-        }
-
         private static string Store(IELOIXWrapper wrapper, string parentId, string name, string ext, string text)
         {
             string file = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N"), name + ext);
@@ -210,20 +195,20 @@ namespace ECMCommander.Tests
             {
                 TestEnvironment.ClickItem(form, "rbtnLinks");
                 Form dialog = OpenForm("Links");
-                LinkControl links = Controls(dialog).OfType<LinkControl>().Single();
-                NgxTests.AnswerDialogs(() => Controls(links).OfType<Button>().Single(b => b.Text == "Verknüpfen ...").PerformClick(), f =>
+                LinkControl links = AllControls(dialog).OfType<LinkControl>().Single();
+                NgxTests.AnswerDialogs(() => AllControls(links).OfType<Button>().Single(b => b.Text == "Verknüpfen ...").PerformClick(), f =>
                 {
-                    ArchiveTreeNew browser = Controls(f).OfType<ArchiveTreeNew>().Single();
+                    ArchiveTreeNew browser = AllControls(f).OfType<ArchiveTreeNew>().Single();
                     browser.Expand();
                     browser.SelectObject(order);
                     f.BeginInvoke((Action)(() => f.AcceptButton.PerformClick()));
                     return true;
                 });
                 Assert.Equal(new[] { order }, wrapper.CollectLinks(invoice, false).Select(id => wrapper.ReadNode(id).ID.ToString()));
-                ListView list = Controls(links).OfType<ListView>().Single();
+                ListView list = AllControls(links).OfType<ListView>().Single();
                 Assert.Equal("Bestellung", list.Items.Cast<ListViewItem>().Single().Text);
                 list.Items[0].Selected = true;
-                Controls(links).OfType<Button>().Single(b => b.Text == "Gehe zu").PerformClick();
+                AllControls(links).OfType<Button>().Single(b => b.Text == "Gehe zu").PerformClick();
                 Assert.Equal(order, tree.SelectedNode.ID.ToString());
                 dialog.Close();
             }
@@ -248,9 +233,9 @@ namespace ECMCommander.Tests
 
                 TestEnvironment.ClickItem(form, "rbtnShowExternalLinks");
                 Form overview = OpenForm("Externe Links");
-                var view = Controls(overview).OfType<DevExpress.XtraGrid.GridControl>().Single();
+                var view = AllControls(overview).OfType<DevExpress.XtraGrid.GridControl>().Single();
                 Assert.Equal("Angebot", ((DevExpress.XtraGrid.Views.Grid.GridView)view.MainView).GetRowCellValue(0, "ShortName"));
-                NgxTests.AnswerDialogs(() => Controls(overview).OfType<Button>().Single(b => b.Text == "Löschen").PerformClick(), f =>
+                NgxTests.AnswerDialogs(() => AllControls(overview).OfType<Button>().Single(b => b.Text == "Löschen").PerformClick(), f =>
                 {
                     f.DialogResult = DialogResult.Yes;
                     return true;
@@ -288,7 +273,7 @@ namespace ECMCommander.Tests
                 int pages = -1;
                 List<string> seen = NgxTests.AnswerDialogs(() => TestEnvironment.ClickItem(form, "rbtnPrint"), f =>
                 {
-                    pages = Controls(f).OfType<PictureBox>().Count();
+                    pages = AllControls(f).OfType<PictureBox>().Count();
                     f.Close();
                     return true;
                 });

@@ -9,6 +9,7 @@ using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 using ECMCommander.Forms;
 using ECMCommander.UI;
 using Xunit;
+using static ECMCommander.Tests.TestEnvironment;
 
 namespace ECMCommander.Tests
 {
@@ -77,16 +78,6 @@ namespace ECMCommander.Tests
 
         private static readonly Action<Form> Cancel = f => f.DialogResult = DialogResult.Cancel;
 
-        private static IEnumerable<Control> AllControls(Control root)
-        {
-            foreach (Control c in root.Controls)
-            {
-                yield return c;
-                foreach (Control d in AllControls(c))
-                    yield return d;
-            }
-        }
-
         private static string DialogText(Form f)
         {
             FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -129,17 +120,6 @@ namespace ECMCommander.Tests
         private static string[] ChildNames(IELOIXWrapper wrapper, string parentId)
         {
             return wrapper.CollectChildList(parentId, null, true, true).Select(n => n.ShortName).ToArray();
-        }
-
-        private static T Get<T>(object obj, string name)
-        {
-            for (Type t = obj.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null)
-                    return (T)f.GetValue(obj);
-            }
-            throw new MissingFieldException(obj.GetType().Name, name);
         }
 
         /// <summary>A mask "Rechnung" with the line RNR (caption Rechnungsnummer).</summary>

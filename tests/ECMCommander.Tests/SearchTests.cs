@@ -14,6 +14,7 @@ using DevExpress.XtraEditors;
 using ECMCommander.Forms;
 using ECMCommander.UI;
 using Xunit;
+using static ECMCommander.Tests.TestEnvironment;
 
 namespace ECMCommander.Tests
 {
@@ -60,27 +61,6 @@ namespace ECMCommander.Tests
             Directory.CreateDirectory(TestEnvironment.Root);
             File.WriteAllText(file, name);
             return w.StoreDocument(file, null, name, string.Empty, DateTime.Now, date, mask, new[] { key }, new[] { value }, m_folder, null);
-        }
-
-        private static T Get<T>(object obj, string name)
-        {
-            for (Type t = obj.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null)
-                    return (T)f.GetValue(obj);
-            }
-            throw new MissingFieldException(obj.GetType().Name, name);
-        }
-
-        private static IEnumerable<Control> allControls(Control root)
-        {
-            foreach (Control c in root.Controls)
-            {
-                yield return c;
-                foreach (Control d in allControls(c))
-                    yield return d;
-            }
         }
 
         /// <summary>
@@ -139,7 +119,7 @@ namespace ECMCommander.Tests
         {
             return f =>
             {
-                allControls(f).OfType<TextBox>().First().Text = value;
+                AllControls(f).OfType<TextBox>().First().Text = value;
                 f.AcceptButton.PerformClick();
             };
         }
@@ -149,7 +129,7 @@ namespace ECMCommander.Tests
         {
             return f =>
             {
-                allControls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                AllControls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
                 ((Button)f.AcceptButton).PerformClick();
             };
         }
@@ -182,7 +162,7 @@ namespace ECMCommander.Tests
                 Assert.Equal(new[] { "Rechnung Müller" }, hits(form));
                 // the hits show in the group "Suche"; a hit selected is displayed
                 NavBarShows(form, "grpSearch");
-                Assert.Contains("1 Treffer", allControls(Get<SearchResultsControl>(form, "searchResultsControl1")).OfType<Label>().Single().Text);
+                Assert.Contains("1 Treffer", AllControls(Get<SearchResultsControl>(form, "searchResultsControl1")).OfType<Label>().Single().Text);
 
                 // the general search: all masks, by short name
                 withDialogs(() => TestEnvironment.ClickItem(form, "rbtnDoSearch"), searchFor("Vertrag"));
@@ -195,7 +175,7 @@ namespace ECMCommander.Tests
         {
             return f =>
             {
-                DateTimePicker[] pickers = allControls(f).OfType<DateTimePicker>().OrderBy(p => p.Value).ToArray();
+                DateTimePicker[] pickers = AllControls(f).OfType<DateTimePicker>().OrderBy(p => p.Value).ToArray();
                 pickers[0].Value = from;
                 pickers[1].Value = to;
                 f.AcceptButton.PerformClick();
@@ -211,7 +191,7 @@ namespace ECMCommander.Tests
                     pick(field)(f);
                 else
                 {
-                    allControls(f).OfType<TextBox>().First().Text = value;
+                    AllControls(f).OfType<TextBox>().First().Text = value;
                     f.AcceptButton.PerformClick();
                 }
             };
@@ -288,7 +268,7 @@ namespace ECMCommander.Tests
                     }
                     else
                     {
-                        allControls(f).OfType<TextBox>().First().Text = name;
+                        AllControls(f).OfType<TextBox>().First().Text = name;
                         f.AcceptButton.PerformClick();
                     }
                 });
@@ -322,7 +302,7 @@ namespace ECMCommander.Tests
                 // no hits: the count says so, filter and export report that there is nothing
                 withDialogs(() => TestEnvironment.ClickItem(maskButton(form, "Vertrag")), searchFor(null, "PARTNER", "Schmidt"));
                 Assert.Empty(hits(form));
-                Assert.Contains("0 Treffer", allControls(Get<SearchResultsControl>(form, "searchResultsControl1")).OfType<Label>().Single().Text);
+                Assert.Contains("0 Treffer", AllControls(Get<SearchResultsControl>(form, "searchResultsControl1")).OfType<Label>().Single().Text);
                 Assert.Equal(new[] { "Filter: Es gibt keine Treffer zum Filtern. Bitte zuerst suchen." }, withDialogs(() => TestEnvironment.ClickItem(form, "rbtnFilterMask")));
                 Assert.Equal(new[] { "Export: Es gibt keine Treffer zum Exportieren." }, withDialogs(() => TestEnvironment.ClickItem(form, "rbtnExportSearchExcel")));
             }

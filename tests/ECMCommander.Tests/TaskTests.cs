@@ -14,6 +14,7 @@ using ECMCommander.Forms;
 using ECMCommander.UI;
 using EloixClient.IndexServer;
 using Xunit;
+using static ECMCommander.Tests.TestEnvironment;
 
 namespace ECMCommander.Tests
 {
@@ -112,11 +113,6 @@ namespace ECMCommander.Tests
         {
             TestEnvironment.Field<ListView>(TaskList(form), "m_list").Items[index].Selected = true;
             TestEnvironment.PumpUntil(() => TaskList(form).SelectedNode != null);
-        }
-
-        private static IEnumerable<Control> AllControls(Control c)
-        {
-            return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(AllControls(x)));
         }
 
         /// <summary>

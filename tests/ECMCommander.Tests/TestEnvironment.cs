@@ -85,6 +85,24 @@ namespace ECMCommander.Tests
             return (T)form.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
         }
 
+        /// <summary>A field of the object or of one of its base classes, by its name.</summary>
+        public static T Get<T>(object obj, string name)
+        {
+            for (Type t = obj.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                    return (T)f.GetValue(obj);
+            }
+            throw new MissingFieldException(obj.GetType().Name, name);
+        }
+
+        /// <summary>All controls below root, at every depth.</summary>
+        public static IEnumerable<Control> AllControls(Control root)
+        {
+            return root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+        }
+
         /// <summary>
         /// Clicks the ribbon/bar item held in the form's field fieldName as a user does: the
         /// DevExpress stand-in's click (a check item toggles, then ItemClick is raised).
