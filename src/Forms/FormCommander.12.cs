@@ -24,7 +24,10 @@ using PdfSharp.Pdf.IO;
 
 namespace ECMCommander.Forms
 {
-    /// <summary>Hauptfenster: die Ribbon- und Menue-Befehle.</summary>
+    /// <summary>
+    /// Hauptfenster: die Ribbon- und Menue-Befehle. Der Scanner ist hier ein Stand-in (kein TWAIN):
+    /// ein Scan liefert die Bilddateien des Ordners ScanSourceFolder (siehe README).
+    /// </summary>
     public partial class FormCommander
     {
         #region Start: Neu, Versenden, Loeschen, Drucken

@@ -468,6 +468,31 @@ r.push(Elo.ShowAutoDlg(), Elo.GetAutoDlgValue(1), Elo.GetAutoDlgValue(2));"),
         }
 
         [Fact]
+        public void ScriptAsksForAFileThroughTheOpenSaveDialog()
+        {
+            string dir = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "Export.txt");
+            ELOComServerStack.IsReady = false;
+            using (FormCommander form = TestEnvironment.OpenMainWindow())
+            {
+                string result = null, title = null;
+                WithDialogs(() => result = RunScript("Elo.OpenSave[9] = 'Ziel wählen'; Elo.OpenSave[7] = '" + dir.Replace("\\", "\\\\") + "'; r.push(Elo.OpenSaveDialog(2), Elo.OpenSave[3]);"),
+                    f =>
+                    {
+                        title = f.Text;
+                        AllControls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                        // the dialog lists its folder in a thread of its own: it is answered when that is done
+                        for (DateTime end = DateTime.Now.AddMilliseconds(500); DateTime.Now < end; )
+                            Application.DoEvents();
+                        ((Button)f.AcceptButton).PerformClick();
+                    });
+                Assert.Equal("Ziel wählen", title);
+                Assert.Equal("1\n" + file, result);
+            }
+        }
+
+        [Fact]
         public void ScriptAddsARibbonButtonThatRunsAScript()
         {
             string target = StoreScript("Elo.SetCookie('geklickt', 'ja');");
