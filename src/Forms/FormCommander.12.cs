@@ -358,28 +358,7 @@ namespace ECMCommander.Forms
         /// <summary>Legt die Datei eines Postbox-Eintrags mit Kurzbezeichnung, Maske und Indexwerten seiner Verschlagwortung im Ordner ab.</summary>
         private static void storePostboxEntry(PostboxControl.PostboxEntryWrapper entry, ELORepositoryNode folder)
         {
-            KeywordingPropertyBag bag = entry.GetKeywordingPropertyBag();
-            string maskName = null;
-            List<string> keyNames = new List<string>();
-            List<string> keyValues = new List<string>();
-            if (bag != null)
-            {
-                foreach (KeywordingProperty p in bag.Properties)
-                {
-                    if (string.IsNullOrEmpty(p.Name) || p.Name.StartsWith("__"))
-                        continue;
-                    if (string.Equals(p.Name, "MaskName", StringComparison.OrdinalIgnoreCase))
-                        maskName = Convert.ToString(p.Value);
-                    else
-                    {
-                        keyNames.Add(p.Name);
-                        keyValues.Add(Convert.ToString(p.Value));
-                    }
-                }
-            }
-            string shortName = bag != null && !string.IsNullOrEmpty(bag.ShortName) ? bag.ShortName : entry.Caption;
-            AppEngine.IXWrapperInterface.StoreDocument(entry.FileName, null, shortName, string.Empty, DateTime.Now, DateTime.Now, maskName,
-                keyNames.ToArray(), keyValues.ToArray(), folder.ID.ToString(), null);
+            RepositoryTreeControl.StoreWithKeywording(AppEngine.IXWrapperInterface, entry.FileName, entry.Caption, entry.GetKeywordingPropertyBag(), folder);
         }
 
         #endregion

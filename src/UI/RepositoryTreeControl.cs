@@ -436,33 +436,43 @@ namespace ECMCommander.UI
             }
             try
             {
-                string shortName = bag != null && !string.IsNullOrEmpty(bag.ShortName) ? bag.ShortName : Path.GetFileNameWithoutExtension(fileName);
-                string maskName = null;
-                List<string> keyNames = new List<string>();
-                List<string> keyValues = new List<string>();
-                if (bag != null)
-                {
-                    foreach (KeywordingProperty p in bag.Properties)
-                    {
-                        if (string.IsNullOrEmpty(p.Name) || p.Name.StartsWith("__"))
-                            continue;
-                        if (string.Equals(p.Name, "MaskName", StringComparison.OrdinalIgnoreCase))
-                        {
-                            maskName = Convert.ToString(p.Value);
-                            continue;
-                        }
-                        keyNames.Add(p.Name);
-                        keyValues.Add(Convert.ToString(p.Value));
-                    }
-                }
-                return wrapper.StoreDocument(file, null, shortName, string.Empty, DateTime.Now, DateTime.Now, maskName,
-                    keyNames.ToArray(), keyValues.ToArray(), folder.ID.ToString(), null);
+                return StoreWithKeywording(wrapper, file, Path.GetFileNameWithoutExtension(fileName), bag, folder);
             }
             finally
             {
                 if (temp != null && File.Exists(temp))
                     File.Delete(temp);
             }
+        }
+
+        /// <summary>
+        /// Legt eine Datei im Ordner ab: Kurzbezeichnung, Maske und Indexwerte aus der
+        /// Verschlagwortung (ohne Kurzbezeichnung dort: shortName). Liefert die ID des neuen Dokuments.
+        /// </summary>
+        internal static string StoreWithKeywording(IELOIXWrapper wrapper, string file, string shortName, KeywordingPropertyBag bag, ELORepositoryNode folder)
+        {
+            if (bag != null && !string.IsNullOrEmpty(bag.ShortName))
+                shortName = bag.ShortName;
+            string maskName = null;
+            List<string> keyNames = new List<string>();
+            List<string> keyValues = new List<string>();
+            if (bag != null)
+            {
+                foreach (KeywordingProperty p in bag.Properties)
+                {
+                    if (string.IsNullOrEmpty(p.Name) || p.Name.StartsWith("__"))
+                        continue;
+                    if (string.Equals(p.Name, "MaskName", StringComparison.OrdinalIgnoreCase))
+                    {
+                        maskName = Convert.ToString(p.Value);
+                        continue;
+                    }
+                    keyNames.Add(p.Name);
+                    keyValues.Add(Convert.ToString(p.Value));
+                }
+            }
+            return wrapper.StoreDocument(file, null, shortName, string.Empty, DateTime.Now, DateTime.Now, maskName,
+                keyNames.ToArray(), keyValues.ToArray(), folder.ID.ToString(), null);
         }
 
         #endregion

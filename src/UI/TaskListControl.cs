@@ -321,16 +321,7 @@ namespace ECMCommander.UI
         /// <summary>Aufgaben haben keine Ordner: legt den Ordner unter dem Objekt der Aufgabe an, wenn es ein Ordner ist.</summary>
         public void NewFolder()
         {
-            ELORepositoryNode parent = SelectedNode;
-            if (parent == null || !parent.IsFolder)
-                return;
-            string name = Utils.PromptText("Name des neuen Ordners:", "Neuer Ordner", string.Empty);
-            if (string.IsNullOrWhiteSpace(name))
-                return;
-            ELORepositoryNode folder = AppEngine.IXWrapperInterface.CreateNode(parent.ID.ToString());
-            folder.ShortName = name.Trim();
-            folder.Type = Math.Min(253, parent.Type + 1);
-            AppEngine.IXWrapperInterface.WriteNode(folder);
+            SearchResultsControl.NewFolderBelow(SelectedNode);
         }
 
         public ExplorerActions SupportedActions
