@@ -32,6 +32,9 @@ namespace ECMCommander
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
+        /// <summary>The switches of the command line (an absolute path under Mono also starts with "/").</summary>
+        private static readonly string[] m_switches = { "clsid", "progid", "embedding", "hidden", "multi", "scriptindirect", "scanclient" };
+
         /// <summary>Die Verbindung zum Indexserver; gesetzt von der Anmeldung.</summary>
         public static IELOIXWrapper ELOIXWrapper { get; set; }
 
@@ -131,7 +134,7 @@ namespace ECMCommander
                     case "scriptindirect": ScriptIndirectMode = true; break;
                     case "scanclient":
                         ScanClientMode = true;
-                        if (next != null && !next.StartsWith("/") && !next.StartsWith("-"))
+                        if (next != null && !((next.StartsWith("/") || next.StartsWith("-")) && m_switches.Contains(next.TrimStart('/', '-').ToLowerInvariant())))
                         {
                             scanClientFile = next;
                             i++;

@@ -88,10 +88,35 @@ namespace ECMCommander.Forms
             refreshViewerFile(fileName);
         }
 
-        /// <summary>Skript-Schnittstelle (StartFlow): startet einen Workflow am Eintrag objectId.</summary>
+        /// <summary>
+        /// Script interface (StartFlow): 0 and 1 start a workflow at the entry objectId, 2 and 3 show
+        /// the entry's workflow, 4 only goes to the entry, 5 shows the started workflows.
+        /// </summary>
         public void StartFlow(int mode, int objectId)
         {
-            StartWorkflow(AppEngine.IXWrapperInterface.ReadNode(objectId.ToString()));
+            switch (mode)
+            {
+                case 2:
+                case 3:
+                    EloixClient.IndexServer.WFDiagram flow = ((IELOHasIxInterface)AppEngine.IXWrapperInterface).IndexServer.checkoutWorkFlows(false).LastOrDefault(f => f.objId == objectId);
+                    if (flow == null)
+                    {
+                        Status = "Am Eintrag " + objectId + " läuft kein Workflow.";
+                        break;
+                    }
+                    using (WorkflowOverviewDialog dlg = new WorkflowOverviewDialog(flow))
+                        dlg.ShowDialog(this);
+                    break;
+                case 4:
+                    GotoId(objectId.ToString());
+                    break;
+                case 5:
+                    taskListControl1.WorkflowOverview(false);
+                    break;
+                default:
+                    StartWorkflow(AppEngine.IXWrapperInterface.ReadNode(objectId.ToString()));
+                    break;
+            }
         }
 
         public TaskListControl TaskListControl

@@ -299,6 +299,8 @@ namespace ECMCommander.Forms {
 			if(isConnected) {
 				ELOColorList colorList = AppEngine.IXWrapperInterface.GetColorList();
 				translateColorList(colorList);
+				m_colorList = colorList;
+				arcTree.ColorList = m_colorList;
 				object[] colors = colorList.ToArray();
 				cmbFontColors.Items.AddRange(colors);
 				cmbFontColors.DrawItem += cmbFontColors_DrawItem;

@@ -679,7 +679,6 @@ namespace ECMCommander.Forms
                 m_viewerToolbarHandler.EnableViewerCommands(hasButtonEditorEnabledPreview);
             }
 
-            viewerBarDockCtl.Visible = isExecutableDoc;
             if (requiredControl.Equals(pvcImage))
             {
                 Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELONoteCollection notes =
@@ -691,6 +690,7 @@ namespace ECMCommander.Forms
 
             // unloading newly created viewer cache files to avoid spontaneously jammed files in viewers cache
             this.unloadFilesFromViewers(cacheFileName, false);
+            viewerBarDockCtl.Visible = isExecutableDoc;
 
             // schreibschutz bei immer aktiv wenn nicht im "checkout" ordner
             if (requiredControl is ECMCommander.UI.Preview.IEditControl)

@@ -39,6 +39,7 @@ namespace ECMCommander.Forms {
                     var node = GetCurrentObject();
                     if (node != null && dlg.SelectedRow != null)
                         AppEngine.IXWrapperInterface.StartWorkflow(node.GUID, Convert.ToString(dlg.SelectedRow["Name"]), node.ShortName);
+                    taskListControl1.RefreshView();
                 }
             }
         }

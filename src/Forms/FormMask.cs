@@ -68,7 +68,7 @@ namespace ECMCommander.Forms
             m_lines.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 150));
             m_lines.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
 
-            Panel bottom = new Panel { Dock = DockStyle.Bottom, Height = 46 };
+            Panel bottom = new Panel { Dock = DockStyle.Bottom, Height = 46, Width = ClientSize.Width };
             m_btnCancel = new SimpleButton { Text = "Abbrechen", DialogResult = DialogResult.Cancel, Size = new Size(100, 28), Anchor = AnchorStyles.Right | AnchorStyles.Top };
             m_btnOk = new SimpleButton { Text = "OK", Size = new Size(100, 28), Anchor = AnchorStyles.Right | AnchorStyles.Top };
             m_btnCancel.Location = new Point(ClientSize.Width - 110, 9);

@@ -302,6 +302,11 @@ r.push(Elo.IsWFLine, Elo.ReadWFNode(-2, 0, 0, 0), Elo.NodeName, Elo.NodeComment,
 Elo.SelectNode(2);
 r.push(Elo.NodeName, Elo.NodeType);");
                 Assert.Equal("1\n1\nPrüfen\nBitte prüfen\nUrlaub Meier\ntrue\ntrue\n3\nEnde\n2", result);
+
+                // StartFlow: 3 shows the entry's workflow, 5 the started workflows, 4 goes to the entry, 0 offers the templates
+                List<string> dialogs = NgxTests.AnswerDialogs(() => RunScript("var id = parseInt(Elo.TextParam); Elo.StartFlow(3, id); Elo.StartFlow(5, 0); Elo.StartFlow(4, id); Elo.StartFlow(0, id);"));
+                Assert.Equal(new[] { "Workflow-Verlauf: Urlaub Meier", "Laufende Workflows", "Workflow starten: Urlaubsantrag" }, dialogs);
+                Assert.Equal(doc, form.GetCurrentObject().ID.ToString());
             }
         }
 

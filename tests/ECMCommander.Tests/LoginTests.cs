@@ -1,4 +1,10 @@
+using System.Drawing;
+using System.Linq;
+using System.IO;
 using System.Threading;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using ECMCommander.Configuration;
 using ECMCommander.Forms;
 using Xunit;
 
@@ -32,6 +38,38 @@ namespace ECMCommander.Tests
             var first = Program.ELOIXWrapper;
             Assert.False(Login(url, "Administrator", "falsch"));
             Assert.Same(first, Program.ELOIXWrapper);
+        }
+
+        [Fact]
+        public void MultipleLoginDrawsTheProfilesToCheck()
+        {
+            Program.ProfileManager = new ConnectionProfileManager { FileName = Path.Combine(TestEnvironment.Root, "config", "profiles.json") };
+            Program.ProfileManager.Profiles.Add(new ConnectionProfile { ProfileName = "Archiv", IndexServerURL = TestEnvironment.NewRepositoryUrl(), Type = "ELO" });
+            try
+            {
+                using (FormLogin form = new FormLogin())
+                {
+                    form.Show();
+                    TestEnvironment.Field<CheckEdit>(form, "radioMultiProfile").Checked = true;
+                    Application.DoEvents();
+                    CheckedListBoxControl list = TestEnvironment.Field<CheckedListBoxControl>(form, "chkListProfiles");
+                    Assert.Contains(list.CheckedItems.Cast<object>(), p => p.ToString() == "Archiv");
+                    // the profile's line is drawn: dark text on the list
+                    using (Bitmap shot = new Bitmap(list.Width, list.Height))
+                    {
+                        list.DrawToBitmap(shot, new Rectangle(Point.Empty, list.Size));
+                        int dark = 0;
+                        for (int y = 2; y < 20; y++)
+                            for (int x = 2; x < list.Width - 2; x++)
+                                dark += shot.GetPixel(x, y).GetBrightness() < 0.4 ? 1 : 0;
+                        Assert.True(dark > 10);
+                    }
+                }
+            }
+            finally
+            {
+                NgxTests.ResetProfiles();
+            }
         }
     }
 }

@@ -287,10 +287,13 @@ namespace ECMCommander.Tests
             string postbox = EmptyPostbox();
             Page(postbox, "brief.png", "Brief");
             string target = Path.Combine(Root, "ablage" + Guid.NewGuid().ToString("N"));
-            SetProgram("ScanClientMode", true);
-            SetProgram("ScanClientConfig", new ScanClientConfig { FileName = Path.Combine(Root, "ScanClient.json"), Targets = new[] { new StorageTarget { Caption = "Buchhaltung", Location = target } } });
+            string targets = Path.Combine(Root, Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(targets, Newtonsoft.Json.JsonConvert.SerializeObject(new ScanClientConfig { Targets = new[] { new StorageTarget { Caption = "Buchhaltung", Location = target } } }));
             try
             {
+                // the program's start with the targets' absolute path; its login window is cancelled
+                NgxTests.AnswerDialogs(() => Program.Main(new[] { "/scanclient", targets }));
+                Assert.Equal(targets, Program.ScanClientConfig.FileName);
                 LoginNewRepository();
                 using (FormCommander form = OpenMainWindow())
                 {

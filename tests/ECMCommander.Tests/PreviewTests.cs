@@ -68,11 +68,13 @@ namespace ECMCommander.Tests
                 Assert.Equal(1, Assert.IsType<PreviewImageControl>(Shown(form, tree, image, out texts)).PageCount);
                 PreviewPDFControl pages = Assert.IsType<PreviewPDFControl>(Shown(form, tree, pdfDoc, out texts));
                 Assert.Equal(2, pages.PageCount);
-                // the viewer bar pages through it
+                // the viewer bar shows after an image and pages through it
+                Assert.True(TestEnvironment.Field<Control>(form, "viewerBarDockCtl").Visible);
                 var viewerBar = TestEnvironment.Field<DevExpress.XtraBars.Bar>(form, "barViewer");
                 TestEnvironment.ClickItem(viewerBar.ItemLinks.Select(l => l.Item).Single(i => i.Name == "bbiViewerNextPage"));
                 Assert.Equal(1, pages.PageIndex);
                 Assert.IsType<PreviewWebControl>(Shown(form, tree, web, out texts));
+                Assert.False(TestEnvironment.Field<Control>(form, "viewerBarDockCtl").Visible);
                 Assert.IsType<PreviewEmailControl>(Shown(form, tree, mail, out texts));
                 Assert.Contains("Angebot Mai", texts);
                 Assert.Contains("Anbei das Angebot.", texts);

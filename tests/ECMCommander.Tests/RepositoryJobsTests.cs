@@ -311,12 +311,16 @@ namespace ECMCommander.Tests
         {
             IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
             string doc = Store(wrapper, "1", "Brief", ".txt", "B");
-            using (FormCommander form = OpenAt(doc))
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenAt(doc, out tree))
             {
                 BarEditItem colours = TestEnvironment.Field<BarEditItem>(form, "miFontColors");
                 ELOColor red = wrapper.GetColorList().Cast<ELOColor>().First(c => c.ID != 0);
                 colours.EditValue = TestEnvironment.Field<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>(form, "cmbFontColors").Items.Cast<ELOColor>().Single(c => c.ID == red.ID);
                 Assert.Equal(red.ID, wrapper.ReadNode(doc).ColorID);
+                // the archive tree paints the entry in its colour
+                TestEnvironment.ClickItem(form, "rbtnRefresh");
+                Assert.Equal(Utils.ConvertRGBColor(red.RGB), Get<TreeView>(tree, "m_tree").SelectedNode.ForeColor);
             }
         }
     }

@@ -107,6 +107,9 @@ namespace ECMCommander.Tests
             {
                 FormMask mask = (FormMask)f;
                 Assert.True(mask.SearchMode);
+                // both buttons lie inside the dialog, at its bottom right
+                foreach (Control button in new[] { (Control)mask.AcceptButton, (Control)mask.CancelButton })
+                    Assert.True(mask.ClientRectangle.Contains(mask.RectangleToClient(button.RectangleToScreen(button.ClientRectangle))) && button.Visible);
                 Get<TextEdit>(mask, "m_txtShortName").Text = shortName ?? string.Empty;
                 if (key != null)
                     Get<List<KeyValuePair<ELODocMaskLine, TextEdit>>>(mask, "m_lineEdits").Single(p => p.Key.Name == key).Value.Text = value;

@@ -207,26 +207,34 @@ namespace ECMCommander.Tests
                 Assert.Equal(new[] { "Start|", "Prüfen|Meier", "Buchen|Buchhaltung", "Ende|" }, nodes);
                 Assert.Equal(2, m_admin.IndexServer.checkoutWorkFlows(true).Single().nodes[1].timeLimitDays);
 
-                // the template is started on the entry selected in the archive
-                TestEnvironment.ClickNavigation(form, "nbiArchive");
-                ArchiveTreeNew tree = TestEnvironment.Field<ArchiveTreeNew>(form, "arcTree");
-                TestEnvironment.PumpUntil(() => tree.Visible && tree.RowCount > 1);
-                Assert.True(tree.SelectObject(m_doc));
-                string[] offered = null;
-                WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnStartWorkflow"),
-                    f =>
-                    {
-                        offered = AllControls(f).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells[0].Value)).ToArray();
-                        f.DialogResult = DialogResult.OK;
-                        return true;
-                    });
-                Assert.Equal(new[] { "Freigabe" }, offered);
+                Assert.Equal(new[] { "Freigabe" }, StartFromRibbon(form));
             }
             using (FormCommander form = OpenTasks(Login("Meier", "meier")))
             {
                 TestEnvironment.PumpUntil(() => TaskList(form).RowCount == 1);
                 Assert.Equal(new[] { "Prüfen|Rechnung|Rechnung|Meier" }, Rows(form));
+                // a start from the ribbon shows the new task at once
+                StartFromRibbon(form);
+                Assert.Equal(2, TaskList(form).RowCount);
             }
+        }
+
+        /// <summary>Starts the first template offered on the document selected in the archive, from the ribbon; returns the templates offered.</summary>
+        private string[] StartFromRibbon(FormCommander form)
+        {
+            TestEnvironment.ClickNavigation(form, "nbiArchive");
+            ArchiveTreeNew tree = TestEnvironment.Field<ArchiveTreeNew>(form, "arcTree");
+            TestEnvironment.PumpUntil(() => tree.Visible && tree.RowCount > 1);
+            Assert.True(tree.SelectObject(m_doc));
+            string[] offered = null;
+            WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnStartWorkflow"),
+                f =>
+                {
+                    offered = AllControls(f).OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells[0].Value)).ToArray();
+                    f.DialogResult = DialogResult.OK;
+                    return true;
+                });
+            return offered;
         }
 
         [Fact]

@@ -45,8 +45,8 @@ namespace DevExpress.XtraEditors
 
         public int ItemCount => base.Items.Count;
 
-        public void BeginInit() => BeginUpdate();
-        public void EndInit() => EndUpdate();
+        public void BeginInit() { }
+        public void EndInit() { }
 
         public object GetItemValue(int index) => ((CheckedListBoxItem)base.Items[index]).Value;
 

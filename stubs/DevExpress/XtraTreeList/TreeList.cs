@@ -209,8 +209,8 @@ namespace DevExpress.XtraTreeList
         }
 
         public void ForceInitialize() => Refresh();
-        public void BeginInit() => BeginUpdate();
-        public void EndInit() => EndUpdate();
+        public void BeginInit() { }
+        public void EndInit() { }
 
         protected override void OnBeforeExpand(TreeViewCancelEventArgs e)
         {
