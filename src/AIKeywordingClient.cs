@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 namespace ECMCommander
 {
     /// <summary>
-    /// Vorschlaege der KI fuer die Verschlagwortung: Feldname und Wert.
+    /// The AI's suggestions for the keywording: field name and value.
     /// </summary>
     public class AIKeywordingResult
     {
@@ -19,9 +19,9 @@ namespace ECMCommander
     }
 
     /// <summary>
-    /// Fragt einen Inferenz-Server nach Feldwerten fuer den Text eines Dokuments.
-    /// POST {URL}/keywording mit {"text", "pageSeparator", "documentType", "documentTypes", "fields"};
-    /// Antwort {"fields": {"Name": "Wert", ...}}.
+    /// Asks an inference server for field values for the text of a document.
+    /// POST {URL}/keywording with {"text", "pageSeparator", "documentType", "documentTypes", "fields"};
+    /// answer {"fields": {"Name": "Wert", ...}}.
     /// </summary>
     public class AIKeywordingClient
     {
@@ -37,14 +37,14 @@ namespace ECMCommander
             m_endpoint = endpoint;
         }
 
-        /// <summary>Basis-URL des Inferenz-Servers aus den Einstellungen.</summary>
+        /// <summary>Base URL of the inference server from the settings.</summary>
         public static string GetInferenceBaseUrl()
         {
             ECMCommanderConfig config = Program.Config;
             return config != null && !string.IsNullOrWhiteSpace(config.InferenceBaseUrl) ? config.InferenceBaseUrl : new ECMCommanderConfig().InferenceBaseUrl;
         }
 
-        /// <summary>Pfad des Aufteilen-Endpunkts fuer ein Szenario (Lebenslauf, Fahrzeugdokumente, sonst Belege).</summary>
+        /// <summary>Path of the split endpoint for a scenario (Lebenslauf, Fahrzeugdokumente, else receipts).</summary>
         public static string ResolveScenarioEndpointLocal(string scenario)
         {
             switch (scenario)
@@ -55,7 +55,7 @@ namespace ECMCommander
             }
         }
 
-        /// <summary>Der gewaehlte Dokumenttyp (leer = die KI waehlt).</summary>
+        /// <summary>The chosen document type (empty = the AI chooses).</summary>
         public void SetDocumentType(string documentType)
         {
             m_documentType = documentType ?? string.Empty;
@@ -66,7 +66,7 @@ namespace ECMCommander
             m_documentTypes = documentTypes.Where(t => !string.IsNullOrEmpty(t)).ToList();
         }
 
-        /// <summary>Die Felder, fuer die Werte gesucht werden.</summary>
+        /// <summary>The fields to find values for.</summary>
         public void SetFields(IEnumerable<string> fields)
         {
             m_fields = fields.Where(f => !string.IsNullOrEmpty(f)).ToList();

@@ -8,8 +8,8 @@ using log4net;
 namespace ECMCommander
 {
     /// <summary>
-    /// Die Client-Plugins: jede oeffentliche Klasse mit IClientExtensibility und parameterlosem
-    /// Konstruktor aus den DLLs des Plugin-Ordners, unter ihrem vollen Typnamen.
+    /// The client plugins: every public class with IClientExtensibility and a parameterless
+    /// constructor from the DLLs of the plugin folder, under its full type name.
     /// </summary>
     public static class ClientPluginManager
     {
@@ -18,8 +18,8 @@ namespace ECMCommander
         public static Dictionary<string, IClientExtensibility> Plugins { get; } = new Dictionary<string, IClientExtensibility>();
 
         /// <summary>
-        /// Laedt die Plugins des Ordners; ein fehlender Ordner bedeutet keine Plugins, eine
-        /// fehlerhafte DLL wird protokolliert und uebersprungen.
+        /// Loads the plugins of the folder; a missing folder means no plugins, a
+        /// faulty DLL is logged and skipped.
         /// </summary>
         public static void LoadPlugins(string directory)
         {

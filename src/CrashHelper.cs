@@ -4,8 +4,8 @@ using System.IO;
 namespace ECMCommander
 {
     /// <summary>
-    /// Schreibt Fehler, die den Start der Anwendung stoeren, in
-    /// %APPDATA%\ECMCommander\Logs\crash_&lt;Zeit&gt;.log.
+    /// Writes errors that disturb the start of the application to
+    /// %APPDATA%\ECMCommander\Logs\crash_&lt;time&gt;.log.
     /// </summary>
     public static class CrashHelper
     {
@@ -15,8 +15,8 @@ namespace ECMCommander
         }
 
         /// <summary>
-        /// Protokolliert einen Fehler bei der Initialisierung des Hauptfensters; liefert die Datei.
-        /// Ein Fehler beim Schreiben wird ignoriert, damit die Fehlermeldung noch angezeigt wird.
+        /// Logs an error during the initialisation of the main window; returns the file.
+        /// An error while writing is ignored, so that the error message is still shown.
         /// </summary>
         public static string LogMainInitializationException(Exception ex)
         {

@@ -5,7 +5,7 @@ using System.Linq;
 namespace ECMCommander
 {
     /// <summary>
-    /// Ein Eintrag der Ablage (Klemmbrett): ein Repository-Objekt ueber seine ID oder GUID.
+    /// An entry of the clipboard: a repository object by its ID or GUID.
     /// </summary>
     public class ELOClipboardEntry
     {
@@ -23,7 +23,7 @@ namespace ECMCommander
     }
 
     /// <summary>
-    /// Die Ablage der Sitzung: Repository-Objekte, die der Benutzer dort gesammelt hat.
+    /// The clipboard of the session: repository objects the user has collected there.
     /// </summary>
     public class ELOClipboardManager : BindingList<ELOClipboardEntry>
     {

@@ -4,19 +4,19 @@ using EloixClient.IndexServer;
 namespace ECMCommander
 {
     /// <summary>
-    /// Ein auf dem Indexserver gestarteter Job und sein zuletzt abgefragter Zustand.
+    /// A job started on the Index Server and its last queried state.
     /// </summary>
     public class ELOJobStateHolder
     {
         public JobState State { get; set; }
 
-        /// <summary>Ein Aufraeum-Job; sein Zustand kommt aus cleanupState statt queryJobState.</summary>
+        /// <summary>A cleanup job; its state comes from cleanupState instead of queryJobState.</summary>
         public bool IsCleanup { get; set; }
     }
 
     /// <summary>
-    /// Die in dieser Sitzung gestarteten Server-Jobs; das Hauptfenster fragt ihren Zustand ab,
-    /// solange einer laeuft.
+    /// The server jobs started in this session; the main window queries their state
+    /// while one is running.
     /// </summary>
     public static class ELOJobManager
     {

@@ -10,15 +10,15 @@ using Belveza.Imaging.PdfIum;
 namespace ECMCommander
 {
     /// <summary>
-    /// Druckt eine Datei seitenweise: PDF-Seiten, Bilder (jeder TIFF-Rahmen eine Seite) und Text
-    /// (auf A4-Seiten gesetzt). Ist kein Drucker installiert, zeigt ein Vorschaufenster die Seiten.
+    /// Prints a file page by page: PDF pages, images (each TIFF frame a page) and text
+    /// (set on A4 pages). When no printer is installed, a preview window shows the pages.
     /// </summary>
     public static class PrintDocumentHelper
     {
         private static readonly string[] m_imageExtensions = { ".bmp", ".png", ".jpg", ".jpeg", ".gif", ".tif", ".tiff" };
         private const int Dpi = 150;
 
-        /// <param name="preview">true: Druckvorschau zeigen (dort wird gedruckt); false: direkt auf den Standarddrucker.</param>
+        /// <param name="preview">true: show the print preview (printing happens there); false: straight to the default printer.</param>
         public static void PrintDocument(string fileName, bool preview)
         {
             if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
@@ -91,7 +91,7 @@ namespace ECMCommander
             return pages;
         }
 
-        /// <summary>Setzt Textzeilen auf A4-Seiten (Rand 2 cm, 9 pt Festbreitenschrift).</summary>
+        /// <summary>Sets text lines on A4 pages (2 cm margin, 9 pt fixed-width font).</summary>
         private static IEnumerable<Image> renderText(string[] lines)
         {
             Size a4 = new Size(827 * Dpi / 100, 1169 * Dpi / 100);
@@ -116,7 +116,7 @@ namespace ECMCommander
             }
         }
 
-        /// <summary>Vorschau ohne Drucker: die Seiten untereinander in einem Fenster.</summary>
+        /// <summary>Preview without a printer: the pages one below the other in a window.</summary>
         private static void showPages(string title, List<Image> pages)
         {
             using (Form form = new Form { Text = title, Width = 800, Height = 900, StartPosition = FormStartPosition.CenterScreen })

@@ -16,31 +16,31 @@ using log4net;
 namespace ECMCommander
 {
     /// <summary>
-    /// Start des Programms: Schalter lesen, Einstellungen und Verbindungsprofile laden,
-    /// anmelden, Hauptfenster.
+    /// Program start: read switches, load settings and connection profiles,
+    /// log in, main window.
     /// </summary>
     /// <remarks>
-    /// Schalter (mit / oder -):
-    /// /clsid {guid} /progid name  COM-Server unter dieser Kennung (so traegt RegisterCOMServer den Start ein)
-    /// /embedding                  vom COM-System gestartet (COM-Server, verborgen)
-    /// /hidden                     verborgen (Anmeldung und Hauptfenster unsichtbar, nur Tray-Symbol)
-    /// /multi                      Anmeldedialog in der Mehrfachanmeldung oeffnen
-    /// /scanclient [datei]         Scan-Client-Modus mit den Ablagezielen der Datei
-    /// /scriptindirect             Skripte ueber den externen Skript-Host starten
+    /// Switches (with / or -):
+    /// /clsid {guid} /progid name  COM server under this id (this is how RegisterCOMServer registers the start)
+    /// /embedding                  started by the COM system (COM server, hidden)
+    /// /hidden                     hidden (login and main window invisible, only the tray icon)
+    /// /multi                      opens the login dialog in multi-login mode
+    /// /scanclient [file]          scan client mode with the filing targets of the file
+    /// /scriptindirect             starts scripts through the external script host
     /// </remarks>
     public static class Program
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        /// <summary>Die Verbindung zum Indexserver; gesetzt von der Anmeldung.</summary>
+        /// <summary>The connection to the index server; set by the login.</summary>
         public static IELOIXWrapper ELOIXWrapper { get; set; }
 
         public static ConnectionProfileManager ProfileManager { get; set; }
 
-        /// <summary>Die offenen Profile der Mehrfachanmeldung; null bei Einzelanmeldung.</summary>
+        /// <summary>The open profiles of the multi-login; null for a single login.</summary>
         public static OpenConnectionRegistry ConnectionRegistry { get; set; }
 
-        /// <summary>Das Profil der Anmeldung (bei Mehrfachanmeldung das erste verbundene).</summary>
+        /// <summary>The login profile (with multi-login the first connected one).</summary>
         public static ConnectionProfile ConnectionProfile { get; set; }
 
         public static ECMCommanderConfig Config { get; set; }
@@ -56,20 +56,20 @@ namespace ECMCommander
 
         public static ScanClientConfig ScanClientConfig { get; private set; }
 
-        /// <summary>Der Anmeldedialog oeffnet in der Mehrfachanmeldung.</summary>
+        /// <summary>The login dialog opens in multi-login mode.</summary>
         public static bool MultiMode { get; set; }
 
         public static bool ScriptIndirectMode { get; private set; }
 
         public static string SkinName { get; private set; }
 
-        /// <summary>Ordner der Postbox (%APPDATA%\ECMCommander\Postbox).</summary>
+        /// <summary>Folder of the postbox (%APPDATA%\ECMCommander\Postbox).</summary>
         public static string PostboxPath
         {
             get { return ensureDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ECMCommander", "Postbox")); }
         }
 
-        /// <summary>Temporaerer Ordner des Programms.</summary>
+        /// <summary>Temporary folder of the program.</summary>
         public static string TempPath
         {
             get { return ensureDirectory(Path.Combine(Path.GetTempPath(), "ECMCommander")); }
@@ -82,7 +82,7 @@ namespace ECMCommander
         }
 
         /// <summary>
-        /// Version fuer Titel und Anmeldung: die Produktversion des Programms, sonst die Assembly-Version.
+        /// Version for title and login: the product version of the program, else the assembly version.
         /// </summary>
         public static string GetDisplayVersion()
         {
@@ -92,8 +92,8 @@ namespace ECMCommander
         }
 
         /// <summary>
-        /// Ein neuer, noch nicht vorhandener Dateiname im Cache-Ordner (ohne Endung; der Download
-        /// haengt sie an).
+        /// A new file name in the cache folder that does not exist yet (without extension; the download
+        /// appends it).
         /// </summary>
         public static string GenerateCacheFileName()
         {
@@ -101,7 +101,7 @@ namespace ECMCommander
         }
 
         /// <summary>
-        /// Baut den Skript-Cache der Verbindung neu auf (die Skripte des Repositorys).
+        /// Rebuilds the script cache of the connection (the scripts of the repository).
         /// </summary>
         public static void AttachIXWrapperScriptMods(ELOIXWrapper wrapper)
         {
@@ -148,7 +148,7 @@ namespace ECMCommander
                 ScanClientConfig = ScanClientConfig.Load(scanClientFile);
             ClientPluginManager.LoadPlugins(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins"));
 
-            // Als COM-Server die Klasse beim COM-System anmelden (nur unter Windows vorhanden).
+            // As a COM server, register the class with the COM system (only present on Windows).
             if ((embedding || !string.IsNullOrEmpty(clsId)) && Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
                 try
@@ -170,7 +170,7 @@ namespace ECMCommander
                 ELOComServerStack.IsReady = ELOIXWrapper != null;
                 ELOComServerREST restServer = StartRestServer();
 
-                // ---- Hauptfenster ------------------------------------------------------------
+                // ---- Main window -------------------------------------------------------------
                 FormCommander frm = new FormCommander(Program.ELOIXWrapper);
                 Application.Run(frm);
                 Config.MainWindowState = frm.WindowState;
@@ -190,10 +190,10 @@ namespace ECMCommander
         }
 
         /// <summary>
-        /// Zeigt den Anmeldedialog und uebernimmt sein Ergebnis: bei Einzelanmeldung Profil,
-        /// Benutzer und (falls gewuenscht) Passwort, bei Mehrfachanmeldung die gewaehlten Profile.
+        /// Shows the login dialog and takes over its result: for a single login profile,
+        /// user and (if wanted) password, for multi-login the selected profiles.
         /// </summary>
-        /// <returns>false, wenn der Dialog abgebrochen wurde.</returns>
+        /// <returns>false if the dialog was cancelled.</returns>
         public static bool Login()
         {
             using (FormLogin dlg = new FormLogin())
@@ -214,7 +214,7 @@ namespace ECMCommander
                     : Convert.ToString(selection);
                 if (profile == null)
                     profile = ProfileManager.Profiles.LookupConnectionProfile(url);
-                // Eine frei eingegebene Adresse wird als Profil gemerkt.
+                // An address entered freely is remembered as a profile.
                 if (profile == null && !string.IsNullOrWhiteSpace(url))
                 {
                     profile = new ConnectionProfile { ProfileName = url, IndexServerURL = url, Type = "ELO" };
@@ -238,7 +238,7 @@ namespace ECMCommander
 
         private static bool LoginMulti(FormLogin dlg)
         {
-            // Die Auswahl wird mit den Schluesseln des Anmeldedialogs gemerkt (ELOIXProfile: URL).
+            // The selection is remembered with the keys of the login dialog (ELOIXProfile: URL).
             List<ConnectionProfile> profiles = new List<ConnectionProfile>();
             List<string> selectedKeys = new List<string>();
             foreach (object item in dlg.CheckedProfiles)
@@ -262,7 +262,7 @@ namespace ECMCommander
             settings.Save();
 
             ConnectionRegistry = new OpenConnectionRegistry(profiles, dlg.MultiRememberCredentials);
-            // Das erste ELO-Profil, das sich anmelden laesst, wird aktiv; ohne ELO-Profil das erste.
+            // The first ELO profile that can log in becomes active; without an ELO profile the first one.
             foreach (ConnectionProfile profile in profiles.Where(OpenConnectionRegistry.IsEloProfile))
             {
                 if (ConnectionRegistry.Connect(profile, true, null) != null)
@@ -282,7 +282,7 @@ namespace ECMCommander
         }
 
         /// <summary>
-        /// Startet die REST-Schnittstelle auf 127.0.0.1 und schreibt ihre Adresse in
+        /// Starts the REST interface on 127.0.0.1 and writes its address to
         /// %TEMP%\ECMCommander\ECMCommander.port.
         /// </summary>
         private static ELOComServerREST StartRestServer()

@@ -4,20 +4,20 @@ using System.Threading;
 namespace ECMCommander
 {
     /// <summary>
-    /// Eine Arbeit auf eigenem Thread mit Fortschritt in zwei Ebenen: Schritte (z.B. Aufgaben)
-    /// und Elemente je Schritt (z.B. Datensaetze). Die Ableitung schreibt ThreadProc, meldet den
-    /// Fortschritt mit SetStep.../SetItem..., prueft TerminateFlag und ruft am Ende FireFinished.
-    /// Ein Fortschrittsdialog beobachtet ProgressChanged und Finished und bricht mit Terminate ab.
+    /// A job on its own thread with progress on two levels: steps (e.g. tasks)
+    /// and items per step (e.g. records). The subclass writes ThreadProc, reports the
+    /// progress with SetStep.../SetItem..., checks TerminateFlag and calls FireFinished at the end.
+    /// A progress dialog watches ProgressChanged and Finished and cancels with Terminate.
     /// </summary>
     public abstract class WorkerThread
     {
         private Thread m_thread = null;
         private volatile bool m_terminateFlag = false;
 
-        /// <summary>Der Fortschritt hat sich geaendert (auf dem Arbeits-Thread gemeldet).</summary>
+        /// <summary>The progress has changed (reported on the worker thread).</summary>
         public event EventHandler ProgressChanged;
 
-        /// <summary>Die Arbeit ist beendet, auch nach Abbruch oder Fehler (siehe Error).</summary>
+        /// <summary>The job has ended, also after cancellation or an error (see Error).</summary>
         public event EventHandler Finished;
 
         public int StepCount { get; private set; }
@@ -27,7 +27,7 @@ namespace ECMCommander
         public int ItemValue { get; private set; }
         public string ItemText { get; private set; }
 
-        /// <summary>Der Fehler, mit dem ThreadProc abbrach; null, wenn keiner auftrat.</summary>
+        /// <summary>The error ThreadProc stopped with; null when none occurred.</summary>
         public Exception Error { get; private set; }
 
         public bool IsRunning
@@ -35,13 +35,13 @@ namespace ECMCommander
             get { return m_thread != null && m_thread.IsAlive; }
         }
 
-        /// <summary>Ein Abbruch wurde angefordert; ThreadProc beendet sich dann selbst.</summary>
+        /// <summary>A cancellation was requested; ThreadProc then ends itself.</summary>
         public bool TerminateFlag
         {
             get { return m_terminateFlag; }
         }
 
-        /// <summary>Startet ThreadProc auf einem eigenen STA-Thread im Hintergrund.</summary>
+        /// <summary>Starts ThreadProc on its own STA thread in the background.</summary>
         public void Start()
         {
             m_terminateFlag = false;
@@ -51,13 +51,13 @@ namespace ECMCommander
             m_thread.Start();
         }
 
-        /// <summary>Fordert den Abbruch an.</summary>
+        /// <summary>Requests the cancellation.</summary>
         public void Terminate()
         {
             OnTerminate();
         }
 
-        /// <summary>Wartet auf das Ende der Arbeit; false nach Ablauf der Zeit.</summary>
+        /// <summary>Waits for the job to end; false when the time runs out.</summary>
         public bool Join(int millisecondsTimeout)
         {
             return m_thread == null || m_thread.Join(millisecondsTimeout);
@@ -78,7 +78,7 @@ namespace ECMCommander
 
         protected abstract void ThreadProc();
 
-        /// <summary>Setzt TerminateFlag; Ableitungen ergaenzen eigene Aufraeumarbeit.</summary>
+        /// <summary>Sets TerminateFlag; subclasses add their own cleanup.</summary>
         protected virtual void OnTerminate()
         {
             m_terminateFlag = true;

@@ -7,17 +7,17 @@ using Newtonsoft.Json;
 namespace ECMCommander.Configuration
 {
     /// <summary>
-    /// Einstellungen, die der Client je Profil merkt.
+    /// Settings the client remembers per profile.
     /// </summary>
     public class ConnectionProfileSettings
     {
-        /// <summary>Zuletzt geoeffneter Archivpfad; leer, wenn keiner gemerkt ist.</summary>
+        /// <summary>Last opened repository path; empty when none is remembered.</summary>
         public string LastArcPath { get; set; } = string.Empty;
     }
 
     /// <summary>
-    /// Ein gespeichertes Verbindungsprofil: ein ELO-Indexserver, ein Paperless-NGX-Server oder
-    /// eine SharePoint-Site. Das Passwort wird verschluesselt gespeichert (Belveza.Security).
+    /// A saved connection profile: an ELO Index Server, a Paperless NGX server or
+    /// a SharePoint site. The password is stored encrypted (Belveza.Security).
     /// </summary>
     public class ConnectionProfile
     {
@@ -27,23 +27,23 @@ namespace ECMCommander.Configuration
         [Category("Allgemein")]
         public string ProfileName { get; set; }
 
-        /// <summary>"ELO", "NGX" oder "SharePoint"; leer gilt als ELO (aeltere Profile).</summary>
+        /// <summary>"ELO", "NGX" or "SharePoint"; empty counts as ELO (older profiles).</summary>
         [Category("Allgemein"), TypeConverter(typeof(ProfileTypeConverter))]
         public string Type { get; set; } = "ELO";
 
-        /// <summary>Adresse des Servers (Indexserver-URL, NGX-URL oder SharePoint-Site).</summary>
+        /// <summary>Address of the server (Index Server URL, NGX URL or SharePoint site).</summary>
         [Category("Allgemein")]
         public string IndexServerURL { get; set; }
 
         [Category("Anmeldung")]
         public string UserName { get; set; }
 
-        /// <summary>Das gespeicherte, verschluesselte Passwort; leer, wenn keines gemerkt ist.</summary>
+        /// <summary>The saved, encrypted password; empty when none is remembered.</summary>
         [Browsable(false)]
         public string Password { get; set; }
 
         /// <summary>
-        /// Das Passwort im Klartext. Setzen verschluesselt es in Password; ein leerer Wert loescht es.
+        /// The password in plain text. Setting it encrypts it into Password; an empty value deletes it.
         /// </summary>
         [JsonIgnore, Category("Anmeldung"), DisplayName("Password"), PasswordPropertyText(true)]
         public string PasswordDecrypted
@@ -60,21 +60,21 @@ namespace ECMCommander.Configuration
             }
         }
 
-        /// <summary>Gespeichertes Token (ELO-Ticket oder NGX-API-Token); hat Vorrang vor dem Passwort.</summary>
+        /// <summary>Saved token (ELO ticket or NGX API token); takes precedence over the password.</summary>
         [Category("Anmeldung")]
         public string Token { get; set; }
 
         [Category("Anmeldung")]
         public bool UseMFA { get; set; }
 
-        /// <summary>Anmeldeseite der Mehrfaktor-Anmeldung; leer = aus der Indexserver-URL gebildet.</summary>
+        /// <summary>Login page of the multi-factor login; empty = built from the Index Server URL.</summary>
         [Category("Anmeldung")]
         public string MFAUrl { get; set; }
 
         [Category("Allgemein")]
         public string LicenseeName { get; set; }
 
-        // SharePoint: App-Anmeldung
+        // SharePoint: app login
         [Category("SharePoint")]
         public string ClientId { get; set; }
         [Category("SharePoint"), PasswordPropertyText(true)]
@@ -86,7 +86,7 @@ namespace ECMCommander.Configuration
         [Category("SharePoint"), PasswordPropertyText(true)]
         public string CertificatePassword { get; set; }
 
-        // Direkter Datenbankzugriff (ELODirectConnection)
+        // Direct database access (ELODirectConnection)
         [Category("Datenbank")]
         public string DBDSNName { get; set; }
         [Category("Datenbank")]
@@ -101,7 +101,7 @@ namespace ECMCommander.Configuration
         [Browsable(false)]
         public ConnectionProfileSettings Settings { get; set; } = new ConnectionProfileSettings();
 
-        /// <summary>Anzeige in Auswahllisten: der Profilname, sonst die URL.</summary>
+        /// <summary>Shown in selection lists: the profile name, else the URL.</summary>
         public override string ToString()
         {
             return string.IsNullOrEmpty(ProfileName) ? IndexServerURL : ProfileName;
@@ -109,7 +109,7 @@ namespace ECMCommander.Configuration
     }
 
     /// <summary>
-    /// Bietet im Eigenschaftenfenster die Profiltypen zur Auswahl an.
+    /// Offers the profile types for selection in the property grid.
     /// </summary>
     public class ProfileTypeConverter : StringConverter
     {
@@ -122,13 +122,13 @@ namespace ECMCommander.Configuration
     }
 
     /// <summary>
-    /// Die gespeicherten Profile.
+    /// The saved profiles.
     /// </summary>
     public class ConnectionProfileCollection : List<ConnectionProfile>
     {
         /// <summary>
-        /// Das erste Profil mit dieser Server-URL (ohne Gross-/Kleinschreibung und
-        /// abschliessenden Schraegstrich); null, wenn keines passt.
+        /// The first profile with this server URL (ignoring case and a
+        /// trailing slash); null when none matches.
         /// </summary>
         public ConnectionProfile LookupConnectionProfile(string indexServerUrl)
         {

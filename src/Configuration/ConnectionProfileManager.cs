@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace ECMCommander.Configuration
 {
     /// <summary>
-    /// Die gespeicherten Verbindungsprofile und der zuletzt benutzte Server, als JSON in
+    /// The saved connection profiles and the last used server, as JSON in
     /// %APPDATA%\ECMCommander\ConnectionProfiles.json.
     /// </summary>
     public class ConnectionProfileManager
@@ -18,13 +18,13 @@ namespace ECMCommander.Configuration
         [JsonIgnore]
         public string FileName { get; set; }
 
-        /// <summary>URL des Servers der letzten erfolgreichen Anmeldung.</summary>
+        /// <summary>URL of the server of the last successful login.</summary>
         public string LastServerURL { get; set; }
 
         public ConnectionProfileCollection Profiles { get; set; } = new ConnectionProfileCollection();
 
         /// <summary>
-        /// Liest die Profile aus der Datei; fehlt sie, ist die Liste leer.
+        /// Reads the profiles from the file; when it is missing, the list is empty.
         /// </summary>
         public static ConnectionProfileManager Load(string fileName = null)
         {

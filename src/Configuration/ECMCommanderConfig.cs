@@ -9,16 +9,16 @@ using Newtonsoft.Json;
 namespace ECMCommander.Configuration
 {
     /// <summary>
-    /// Art eines KI-Endpunkts.
+    /// Kind of an AI endpoint.
     /// </summary>
     public enum AIEndpointType
     {
-        /// <summary>Ein Inferenz-Server (Verschlagwortung, Aufteilen, Lernen).</summary>
+        /// <summary>An inference server (keywording, splitting, learning).</summary>
         Local
     }
 
     /// <summary>
-    /// Ein konfigurierter KI-Endpunkt.
+    /// A configured AI endpoint.
     /// </summary>
     public class AIEndpoint
     {
@@ -29,18 +29,18 @@ namespace ECMCommander.Configuration
     }
 
     /// <summary>
-    /// Ob beim Aufteilen die Schritte des Benutzers als Heuristik gespeichert werden.
+    /// Whether the user's steps are saved as a heuristic when splitting.
     /// </summary>
     public enum HeuristicMode
     {
         Disabled,
-        /// <summary>Nur auf Entwicklungsrechnern (siehe DevComputerChecker).</summary>
+        /// <summary>Only on development machines (see DevComputerChecker).</summary>
         DevComputerOnly,
         Enabled
     }
 
     /// <summary>
-    /// Die Einstellungen des Programms, als JSON in %APPDATA%\ECMCommander\ECMCommanderConfig.json.
+    /// The program's settings, as JSON in %APPDATA%\ECMCommander\ECMCommanderConfig.json.
     /// </summary>
     public class ECMCommanderConfig
     {
@@ -52,10 +52,10 @@ namespace ECMCommander.Configuration
         [JsonIgnore]
         public string FileName { get; set; }
 
-        /// <summary>Sprache der Oberflaeche (de/en/fr/cs/es/sk).</summary>
+        /// <summary>Language of the user interface (de/en/fr/cs/es/sk).</summary>
         public string Language { get; set; } = "de";
 
-        /// <summary>Zuletzt gewaehlte Mehrfachanmeldung.</summary>
+        /// <summary>Last chosen multiple login.</summary>
         public bool MultiMode { get; set; }
 
         public string SkinName { get; set; }
@@ -64,30 +64,30 @@ namespace ECMCommander.Configuration
 
         public FormWindowState MainWindowState { get; set; } = FormWindowState.Normal;
 
-        /// <summary>Breite der linken Leiste; -1 = Vorgabe des Fensters.</summary>
+        /// <summary>Width of the left bar; -1 = the window's default.</summary>
         public int MainSplitterPosition { get; set; } = -1;
 
-        /// <summary>Port der REST-Schnittstelle auf 127.0.0.1; 0 = Vorgabe.</summary>
+        /// <summary>Port of the REST interface on 127.0.0.1; 0 = default.</summary>
         public int RestPort { get; set; }
 
-        /// <summary>Basis-URL des Inferenz-Servers (KI-Verschlagwortung, Aufteilen).</summary>
+        /// <summary>Base URL of the inference server (AI keywording, splitting).</summary>
         public string InferenceBaseUrl { get; set; } = "http://127.0.0.1:8765";
 
         public List<AIEndpoint> AIEndPoints { get; set; } = new List<AIEndpoint>();
 
         public HeuristicMode HeuristicMode { get; set; } = HeuristicMode.Disabled;
 
-        /// <summary>Der Scanner: Ordner, dessen Bilddateien ein Scan liefert (Scanner-Stand-in).</summary>
+        /// <summary>The scanner: folder whose image files a scan delivers (scanner stand-in).</summary>
         public string ScanSourceFolder { get; set; }
 
-        /// <summary>Anzahl der eingeschalteten Endpunkte mit URL.</summary>
+        /// <summary>Number of enabled endpoints with a URL.</summary>
         public int ValidAIEndPointsCount()
         {
             return AIEndPoints == null ? 0 : AIEndPoints.Count(e => e != null && e.Enabled && !string.IsNullOrWhiteSpace(e.AIEndpointURL));
         }
 
         /// <summary>
-        /// Liest die Einstellungen; fehlt die Datei, gelten die Vorgaben.
+        /// Reads the settings; when the file is missing, the defaults apply.
         /// </summary>
         public static ECMCommanderConfig Load(string fileName = null)
         {
@@ -110,7 +110,7 @@ namespace ECMCommander.Configuration
     }
 
     /// <summary>
-    /// Erkennt Entwicklungsrechner: die Umgebungsvariable ECMCOMMANDER_DEVCOMPUTER ist "1".
+    /// Detects development machines: the environment variable ECMCOMMANDER_DEVCOMPUTER is "1".
     /// </summary>
     public static class DevComputerChecker
     {
@@ -120,7 +120,7 @@ namespace ECMCommander.Configuration
         }
 
         /// <summary>
-        /// Der wirksame Heuristik-Modus: DevComputerOnly gilt nur auf Entwicklungsrechnern.
+        /// The effective heuristic mode: DevComputerOnly applies only on development machines.
         /// </summary>
         public static HeuristicMode EffectiveHeuristicMode(HeuristicMode configured)
         {

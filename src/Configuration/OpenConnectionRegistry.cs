@@ -11,8 +11,8 @@ using log4net;
 namespace ECMCommander.Configuration
 {
     /// <summary>
-    /// Die Profile, die in der Mehrfachanmeldung geoeffnet sind, ihre Verbindungen und das
-    /// aktive Profil.
+    /// The profiles opened in the multiple login, their connections and the
+    /// active profile.
     /// </summary>
     public class OpenConnectionRegistry
     {
@@ -23,14 +23,14 @@ namespace ECMCommander.Configuration
         private readonly bool m_rememberCredentials;
         private ConnectionProfile m_activeProfile = null;
 
-        /// <param name="rememberCredentials">Im Anmeldedialog eingegebene Benutzer/Passwoerter im Profil merken.</param>
+        /// <param name="rememberCredentials">Remember users/passwords entered in the login dialog in the profile.</param>
         public OpenConnectionRegistry(IEnumerable<ConnectionProfile> profiles, bool rememberCredentials)
         {
             m_profiles = profiles.Where(p => p != null).ToList();
             m_rememberCredentials = rememberCredentials;
         }
 
-        /// <summary>Das aktive Profil hat gewechselt.</summary>
+        /// <summary>The active profile has changed.</summary>
         public event EventHandler ActiveProfileChanged;
 
         public IEnumerable<ConnectionProfile> Profiles
@@ -38,14 +38,14 @@ namespace ECMCommander.Configuration
             get { return m_profiles; }
         }
 
-        /// <summary>Das Profil, mit dem zuletzt verbunden wurde; null vor der ersten Verbindung.</summary>
+        /// <summary>The profile connected last; null before the first connection.</summary>
         public ConnectionProfile ActiveProfile
         {
             get { return m_activeProfile; }
         }
 
         /// <summary>
-        /// Gleiche Schluessel fuer gleichen Typ, Server und Benutzer, ueber Programmstarts hinweg.
+        /// Same keys for the same type, server and user, across program starts.
         /// </summary>
         public static string GetProfileKey(ConnectionProfile profile)
         {
@@ -55,7 +55,7 @@ namespace ECMCommander.Configuration
             return (type + "|" + (profile.IndexServerURL ?? string.Empty).TrimEnd('/') + "|" + (profile.UserName ?? string.Empty)).ToLowerInvariant();
         }
 
-        /// <summary>Anzeigename eines Profils: sein Name, sonst die Server-URL.</summary>
+        /// <summary>Display name of a profile: its name, else the server URL.</summary>
         public static string GetDisplayName(ConnectionProfile profile)
         {
             if (profile == null)
@@ -63,7 +63,7 @@ namespace ECMCommander.Configuration
             return string.IsNullOrWhiteSpace(profile.ProfileName) ? profile.IndexServerURL ?? string.Empty : profile.ProfileName;
         }
 
-        /// <summary>Ein Profil ohne Typ gilt als ELO (aeltere Profile).</summary>
+        /// <summary>A profile without a type counts as ELO (older profiles).</summary>
         public static bool IsEloProfile(ConnectionProfile profile)
         {
             return profile == null
@@ -71,17 +71,17 @@ namespace ECMCommander.Configuration
                 || string.Equals(profile.Type, "ELO", StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>Das offene Profil mit diesem Anzeigenamen; null, wenn keines passt.</summary>
+        /// <summary>The open profile with this display name; null when none matches.</summary>
         public ConnectionProfile FindProfile(string displayName)
         {
             return m_profiles.FirstOrDefault(p => string.Equals(GetDisplayName(p), displayName, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
-        /// Verbindet das Profil (eine bestehende Verbindung wird wiederverwendet) und macht es zum
-        /// aktiven Profil. ELO-Profile melden sich mit den gespeicherten Zugangsdaten an, sonst, wenn
-        /// withLogin gesetzt ist, ueber den Anmeldedialog. Liefert die Indexserver-Verbindung; null
-        /// bei anderen Profiltypen oder wenn die Anmeldung scheitert (das aktive Profil bleibt dann).
+        /// Connects the profile (an existing connection is reused) and makes it the
+        /// active profile. ELO profiles log in with the saved credentials, else, when
+        /// withLogin is set, through the login dialog. Returns the Index Server connection; null
+        /// for other profile types or when the login fails (the active profile then stays).
         /// </summary>
         public IELOIXWrapper Connect(ConnectionProfile profile, bool withLogin, IWin32Window owner)
         {
@@ -101,7 +101,7 @@ namespace ECMCommander.Configuration
                         return null;
                     m_connections[key] = wrapper;
                 }
-                // Die Skript-Schnittstelle arbeitet mit der aktiven Verbindung.
+                // The script interface works with the active connection.
                 Program.ELOIXWrapper = wrapper;
             }
 
@@ -141,13 +141,13 @@ namespace ECMCommander.Configuration
         }
 
         /// <summary>
-        /// Zeigt den Anmeldedialog (Einzelanmeldung) mit dem Profil vorbelegt.
+        /// Shows the login dialog (single login) with the profile preset.
         /// </summary>
         private IELOIXWrapper LoginWithDialog(ConnectionProfile profile, IWin32Window owner)
         {
             IELOIXWrapper before = Program.ELOIXWrapper;
             bool multiMode = Program.MultiMode;
-            // Der Dialog oeffnet in der Einzelanmeldung, auch wenn das Programm mehrfach angemeldet ist.
+            // The dialog opens in single login, even when the program is logged in multiple times.
             Program.MultiMode = false;
             try
             {
@@ -157,7 +157,7 @@ namespace ECMCommander.Configuration
                     dlg.IndexServerURL = stored ? (object)profile : profile.IndexServerURL;
                     if (!string.IsNullOrEmpty(profile.UserName))
                         dlg.ELOUserName = profile.UserName;
-                    // FormLogin setzt Program.ELOIXWrapper erst nach erfolgreicher Anmeldung.
+                    // FormLogin sets Program.ELOIXWrapper only after a successful login.
                     if (dlg.ShowDialog(owner) != DialogResult.OK || Program.ELOIXWrapper == null || ReferenceEquals(Program.ELOIXWrapper, before))
                         return null;
 

@@ -5,21 +5,21 @@ using Newtonsoft.Json;
 namespace ECMCommander.Configuration
 {
     /// <summary>
-    /// Ein Ablageziel des Scan-Clients: ein Ordner, in den Postbox-Eintraege verschoben werden.
+    /// A filing target of the scan client: a folder that postbox entries are moved to.
     /// </summary>
     public class StorageTarget
     {
         public string Caption { get; set; }
 
-        /// <summary>Bilddatei des Buttons, relativ zum Ordner der Konfigurationsdatei.</summary>
+        /// <summary>Image file of the button, relative to the folder of the configuration file.</summary>
         public string Icon { get; set; }
 
-        /// <summary>Zielordner.</summary>
+        /// <summary>Target folder.</summary>
         public string Location { get; set; }
     }
 
     /// <summary>
-    /// Die Konfiguration des Scan-Client-Modus (/scanclient), als JSON, Vorgabe
+    /// The configuration of the scan client mode (/scanclient), as JSON, by default
     /// %APPDATA%\ECMCommander\ScanClient.json.
     /// </summary>
     public class ScanClientConfig
@@ -35,7 +35,7 @@ namespace ECMCommander.Configuration
         public StorageTarget[] Targets { get; set; } = new StorageTarget[0];
 
         /// <summary>
-        /// Liest die Konfiguration; fehlt die Datei, gibt es keine Ablageziele.
+        /// Reads the configuration; when the file is missing, there are no filing targets.
         /// </summary>
         public static ScanClientConfig Load(string fileName = null)
         {

@@ -9,8 +9,8 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.Controls
 {
     /// <summary>
-    /// Kurzuebersicht der Verschlagwortung eines Eintrags: Kurzname, Maske, Daten, Sperre und die
-    /// gefuellten Indexzeilen mit ihren Beschriftungen aus der Maske.
+    /// Short overview of an entry's keywording: short name, mask, dates, lock and the
+    /// filled index lines with their captions from the mask.
     /// </summary>
     public class KeywordingSummaryControl : XtraUserControl
     {
@@ -26,7 +26,7 @@ namespace ECMCommander.Controls
             Controls.Add(m_list);
         }
 
-        /// <summary>Der gezeigte Eintrag; null leert die Anzeige.</summary>
+        /// <summary>The entry shown; null clears the display.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ELORepositoryNode RepNode
         {

@@ -11,8 +11,8 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.Controls
 {
     /// <summary>
-    /// Die Notizen eines Eintrags: eine schmale Leiste mit der Zahl der Notizen (Text als
-    /// Tooltip); ein Klick oeffnet die Liste, in der Notizen angelegt und geaendert werden.
+    /// The notes of an entry: a narrow bar with the number of notes (text as
+    /// tooltip); a click opens the list where notes are created and edited.
     /// </summary>
     public class NoteControl : XtraUserControl
     {
@@ -30,7 +30,7 @@ namespace ECMCommander.Controls
             updateButton();
         }
 
-        /// <summary>GUID des Eintrags; Setzen liest seine Notizen.</summary>
+        /// <summary>GUID of the entry; setting it reads its notes.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string ObjectGUID
         {
@@ -42,7 +42,7 @@ namespace ECMCommander.Controls
             }
         }
 
-        /// <summary>Die Notizen des Eintrags.</summary>
+        /// <summary>The notes of the entry.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ELONoteCollection NoteItems
         {
@@ -110,7 +110,7 @@ namespace ECMCommander.Controls
             }
         }
 
-        /// <summary>Fragt den Text einer neuen oder vorhandenen Notiz ab und speichert sie.</summary>
+        /// <summary>Asks for the text of a new or existing note and saves it.</summary>
         private bool editNote(ELONote note)
         {
             string text = Utils.PromptText("Text der Notiz:", note == null ? "Neue Notiz" : "Notiz ändern", note != null ? note.Text : string.Empty);

@@ -17,16 +17,16 @@ using PdfSharp.Pdf.IO;
 namespace ECMCommander.Controls
 {
     /// <summary>
-    /// Die Postbox: die Dateien des Postbox-Ordners als Eintraege. Die Verschlagwortung eines
-    /// Eintrags liegt neben der Datei in "&lt;datei&gt;.kwpb" (KeywordingPropertyBag). Auswahl,
-    /// Seiten trennen, Dokumente aus dem Repository einfuegen und die Zeilen-Befehle der
-    /// Skript-Schnittstelle (per Name aufgerufen).
+    /// The postbox: the files of the postbox folder as entries. The keywording of an
+    /// entry lies next to the file in "&lt;file&gt;.kwpb" (KeywordingPropertyBag). Selection,
+    /// page splitting, inserting documents from the repository and the row commands of the
+    /// script interface (called by name).
     /// </summary>
     public class PostboxControl : XtraUserControl, IExplorer, IPostboxControl, IAutoStorageSite
     {
         public const string KEYWORDING_EXTENSION = ".kwpb";
 
-        /// <summary>Ein Eintrag der Postbox: Datei und Verschlagwortung.</summary>
+        /// <summary>An entry of the postbox: file and keywording.</summary>
         public class PostboxEntryWrapper : IPostboxEntry, IAutoStorageSource
         {
             private readonly PostboxControl m_owner;
@@ -44,7 +44,7 @@ namespace ECMCommander.Controls
                 get { return FileName + KEYWORDING_EXTENSION; }
             }
 
-            /// <summary>Kurzname aus der Verschlagwortung, sonst der Dateiname; Setzen speichert ihn dort.</summary>
+            /// <summary>Short name from the keywording, else the file name; setting it saves it there.</summary>
             public string Caption
             {
                 get
@@ -70,13 +70,13 @@ namespace ECMCommander.Controls
                 get { return File.Exists(KeywordingFileName); }
             }
 
-            /// <summary>Die Verschlagwortung; null, wenn der Eintrag noch keine hat.</summary>
+            /// <summary>The keywording; null if the entry has none yet.</summary>
             public KeywordingPropertyBag GetKeywordingPropertyBag()
             {
                 return File.Exists(KeywordingFileName) ? KeywordingPropertyBag.FromFile(KeywordingFileName) : null;
             }
 
-            /// <summary>Loescht nur die Datei.</summary>
+            /// <summary>Deletes only the file.</summary>
             public void Delete()
             {
                 m_owner.unload(this);
@@ -85,7 +85,7 @@ namespace ECMCommander.Controls
                 m_owner.removeEntry(this);
             }
 
-            /// <summary>Loescht die Datei und ihre Verschlagwortung.</summary>
+            /// <summary>Deletes the file and its keywording.</summary>
             public void DeleteWithMetadata()
             {
                 Delete();
@@ -93,7 +93,7 @@ namespace ECMCommander.Controls
                     File.Delete(KeywordingFileName);
             }
 
-            /// <summary>Der Eintrag nach diesem in der Liste (null am Ende); mit select wird er ausgewaehlt.</summary>
+            /// <summary>The entry after this one in the list (null at the end); with select it gets selected.</summary>
             public IPostboxEntry SelectNext(bool select)
             {
                 return m_owner.next(this, select);
@@ -143,9 +143,9 @@ namespace ECMCommander.Controls
             Controls.Add(m_list);
         }
 
-        #region Eigenschaften
+        #region Properties
 
-        /// <summary>Der Postbox-Ordner; wird bei Bedarf angelegt.</summary>
+        /// <summary>The postbox folder; created when needed.</summary>
         [DefaultValue(null)]
         public string Path
         {
@@ -159,7 +159,7 @@ namespace ECMCommander.Controls
             }
         }
 
-        /// <summary>Symbole: das Dokumentsymbol ("Type254_0") steht vor jedem Eintrag.</summary>
+        /// <summary>Icons: the document icon ("Type254_0") stands before each entry.</summary>
         [DefaultValue(null)]
         public ImageList ImageList
         {
@@ -191,9 +191,9 @@ namespace ECMCommander.Controls
 
         #endregion
 
-        #region Laden
+        #region Loading
 
-        /// <summary>Liest den Postbox-Ordner neu; die Auswahl bleibt, soweit die Dateien noch da sind.</summary>
+        /// <summary>Reads the postbox folder again; the selection stays as far as the files still exist.</summary>
         public new void Refresh()
         {
             HashSet<string> selected = new HashSet<string>(SelectedEntries.Select(e => e.FileName), StringComparer.OrdinalIgnoreCase);
@@ -240,7 +240,7 @@ namespace ECMCommander.Controls
 
         #endregion
 
-        #region Auswahl
+        #region Selection
 
         private void list_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -296,20 +296,20 @@ namespace ECMCommander.Controls
             m_entries.Remove(entry);
         }
 
-        /// <summary>Skript-Schnittstelle: alle Zeilen auswaehlen.</summary>
+        /// <summary>Script interface: selects all rows.</summary>
         public void SelectAll()
         {
             foreach (ListViewItem item in m_list.Items)
                 item.Selected = true;
         }
 
-        /// <summary>Skript-Schnittstelle: keine Zeile auswaehlen.</summary>
+        /// <summary>Script interface: selects no row.</summary>
         public void UnselectAll()
         {
             m_list.ClearSelection();
         }
 
-        /// <summary>Skript-Schnittstelle: waehlt eine Zeile (ab 0); additive behaelt die uebrige Auswahl. 1 oder -1 (keine solche Zeile).</summary>
+        /// <summary>Script interface: selects a row (from 0); additive keeps the rest of the selection. 1 or -1 (no such row).</summary>
         public int SelectLine(int lineNo, bool additive)
         {
             if (lineNo < 0 || lineNo >= m_list.Items.Count)
@@ -322,7 +322,7 @@ namespace ECMCommander.Controls
             return 1;
         }
 
-        /// <summary>Skript-Schnittstelle: nimmt eine Zeile aus der Auswahl. 1 oder -1.</summary>
+        /// <summary>Script interface: removes a row from the selection. 1 or -1.</summary>
         public int UnselectLine(int lineNo)
         {
             if (lineNo < 0 || lineNo >= m_list.Items.Count)
@@ -331,7 +331,7 @@ namespace ECMCommander.Controls
             return 1;
         }
 
-        /// <summary>Skript-Schnittstelle: 1 = Zeile ausgewaehlt, 0 = nicht, -1 = keine solche Zeile.</summary>
+        /// <summary>Script interface: 1 = row selected, 0 = not, -1 = no such row.</summary>
         public int IsLineSelected(int lineNo)
         {
             if (lineNo < 0 || lineNo >= m_list.Items.Count)
@@ -339,7 +339,7 @@ namespace ECMCommander.Controls
             return m_list.Items[lineNo].Selected ? 1 : 0;
         }
 
-        /// <summary>Skript-Schnittstelle: uebertraegt die Eintraege in die virtuelle Postbox der Skripte.</summary>
+        /// <summary>Script interface: transfers the entries to the virtual postbox of the scripts.</summary>
         public void SyncPostboxEntries()
         {
             VirtualPostboxEntryCollection entries = new VirtualPostboxEntryCollection();
@@ -352,8 +352,8 @@ namespace ECMCommander.Controls
         }
 
         /// <summary>
-        /// Skript-Schnittstelle: liest die Postbox neu; mode 1 waehlt danach die Zeile line aus.
-        /// Liefert die Zahl der Eintraege.
+        /// Script interface: reads the postbox again; mode 1 then selects the row line.
+        /// Returns the number of entries.
         /// </summary>
         public int UpdatePostbox(int mode, int line)
         {
@@ -366,9 +366,9 @@ namespace ECMCommander.Controls
 
         #endregion
 
-        #region Einfuegen
+        #region Inserting
 
-        /// <summary>Laedt das Dokument eines Repository-Knotens mit seiner Verschlagwortung in die Postbox.</summary>
+        /// <summary>Loads the document of a repository node with its keywording into the postbox.</summary>
         public void InsertRepNode1(ELORepositoryNode repNode)
         {
             string target = uniqueFile(Utils.EscapeFileName(repNode.ShortName) + repNode.GetExtension());
@@ -380,9 +380,9 @@ namespace ECMCommander.Controls
         }
 
         /// <summary>
-        /// Nimmt eine Datei in die Postbox auf (eine Datei ausserhalb wird hineinkopiert, bei
-        /// Namensgleichheit umbenannt) und speichert die Verschlagwortung des Knotens dazu.
-        /// Liefert den Pfad der Datei in der Postbox.
+        /// Takes a file into the postbox (a file from outside is copied in, and renamed when the
+        /// name is taken) and saves the node's keywording with it.
+        /// Returns the path of the file in the postbox.
         /// </summary>
         public string InsertRepNode2(ELORepositoryNode repNode, string fileName)
         {
@@ -458,11 +458,11 @@ namespace ECMCommander.Controls
 
         #endregion
 
-        #region Bearbeiten
+        #region Editing
 
         /// <summary>
-        /// Trennt mehrseitige Eintraege (PDF, TIFF) in einen Eintrag je Seite; die
-        /// Verschlagwortung wird fuer jede Seite uebernommen, der urspruengliche Eintrag entfaellt.
+        /// Splits multi-page entries (PDF, TIFF) into one entry per page; the
+        /// keywording is copied for each page, the original entry is removed.
         /// </summary>
         public void UnclipPages()
         {
@@ -481,7 +481,7 @@ namespace ECMCommander.Controls
                     List<string> pages = splitPages(entry.FileName);
                     if (pages.Count < 2)
                     {
-                        // einseitige oder nicht teilbare Dateien bleiben unveraendert
+                        // single-page or unsplittable files stay unchanged
                         foreach (string p in pages)
                             File.Delete(p);
                         continue;
@@ -508,7 +508,7 @@ namespace ECMCommander.Controls
                 XtraMessageBox.Show("Fehler beim Trennen:\r\n" + string.Join("\r\n", errors), "Seiten trennen", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
-        /// <summary>Schreibt jede Seite als eigene Datei neben die Quelle; liefert die neuen Dateien.</summary>
+        /// <summary>Writes each page as its own file next to the source; returns the new files.</summary>
         private List<string> splitPages(string fileName)
         {
             List<string> result = new List<string>();
@@ -562,7 +562,7 @@ namespace ECMCommander.Controls
             m_list.Items[e.Item].SubItems[4].Text = "Ja";
         }
 
-        /// <summary>Verschlagwortet den Eintrag mit der Maske (FormMask); das Ergebnis wird in die .kwpb-Datei geschrieben.</summary>
+        /// <summary>Keywords the entry with the mask (FormMask); the result is written to the .kwpb file.</summary>
         private void editKeywording()
         {
             PostboxEntryWrapper entry = FocusedEntry as PostboxEntryWrapper;
@@ -604,13 +604,13 @@ namespace ECMCommander.Controls
 
         #region IExplorer, IAutoStorageSite
 
-        /// <summary>Pfad der gewaehlten Datei.</summary>
+        /// <summary>Path of the selected file.</summary>
         public string FileName
         {
             get { return FocusedEntry != null ? FocusedEntry.FileName : null; }
         }
 
-        /// <summary>Loescht die gewaehlten Eintraege mit ihrer Verschlagwortung (nach Rueckfrage).</summary>
+        /// <summary>Deletes the selected entries with their keywording (after confirmation).</summary>
         public void Delete()
         {
             PostboxEntryWrapper[] entries = SelectedEntries.Cast<PostboxEntryWrapper>().ToArray();
@@ -622,7 +622,7 @@ namespace ECMCommander.Controls
                 entry.DeleteWithMetadata();
         }
 
-        /// <summary>Legt einen Unterordner der Postbox an (Name wird erfragt).</summary>
+        /// <summary>Creates a subfolder of the postbox (asks for the name).</summary>
         public void NewFolder()
         {
             string name = Utils.PromptText("Name des neuen Ordners:", "Neuer Ordner", string.Empty);

@@ -8,9 +8,9 @@ using System.Text.RegularExpressions;
 namespace ECMCommander.FileTools
 {
     /// <summary>
-    /// Wandelt Markdown in HTML: Ueberschriften (#), Absaetze, Listen (-, *, +, 1.), Zitate (&gt;),
-    /// Codebloecke (```), Trennlinien, Tabellen (| a | b |) und im Text Code, fett, kursiv,
-    /// Links und Bilder. Text wird HTML-maskiert.
+    /// Converts Markdown to HTML: headings (#), paragraphs, lists (-, *, +, 1.), quotes (&gt;),
+    /// code blocks (```), horizontal rules, tables (| a | b |) and, within text, code, bold, italic,
+    /// links and images. Text is HTML-escaped.
     /// </summary>
     public static class MarkdownToHtmlConverter
     {
@@ -20,7 +20,7 @@ namespace ECMCommander.FileTools
         private static readonly Regex m_rule = new Regex(@"^\s*([-*_])(\s*\1){2,}\s*$");
         private static readonly Regex m_tableSeparator = new Regex(@"^\s*\|?\s*:?-+:?\s*(\|\s*:?-+:?\s*)*\|?\s*$");
 
-        /// <summary>Das HTML der Markdown-Bloecke, ohne umgebendes Dokument.</summary>
+        /// <summary>The HTML of the Markdown blocks, without a surrounding document.</summary>
         public static string ConvertToHtmlFragment(string markdown)
         {
             string[] lines = (markdown ?? string.Empty).Replace("\r\n", "\n").Replace('\r', '\n').Split('\n');
@@ -102,7 +102,7 @@ namespace ECMCommander.FileTools
             return html.ToString();
         }
 
-        /// <summary>Ein vollstaendiges HTML-Dokument mit Titel und dem Stil der Hilfeseiten.</summary>
+        /// <summary>A complete HTML document with a title and the style of the help pages.</summary>
         public static string WrapWithHelpStyle(string title, string htmlBody)
         {
             return "<!DOCTYPE html>\n<html>\n<head>\n<meta charset=\"utf-8\" />\n<title>" + WebUtility.HtmlEncode(title ?? string.Empty) + "</title>\n"
@@ -132,14 +132,14 @@ namespace ECMCommander.FileTools
             return row.Split('|').Select(c => c.Trim());
         }
 
-        /// <summary>Inline-Auszeichnung; Code-Abschnitte bleiben unveraendert.</summary>
+        /// <summary>Inline markup; code spans stay unchanged.</summary>
         private static string inline(string text)
         {
             StringBuilder result = new StringBuilder();
             string[] parts = text.Split('`');
             for (int i = 0; i < parts.Length; i++)
             {
-                // Ungerade Teile stehen zwischen Backticks (bei ungepaartem letzten Backtick nicht).
+                // Odd parts are between backticks (not so for an unpaired last backtick).
                 if (i % 2 == 1 && i < parts.Length - 1)
                 {
                     result.Append("<code>").Append(WebUtility.HtmlEncode(parts[i])).Append("</code>");

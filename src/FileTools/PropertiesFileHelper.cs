@@ -7,16 +7,16 @@ using System.Text;
 namespace ECMCommander.FileTools
 {
     /// <summary>
-    /// Liest und schreibt Java-.properties-Dateien (ISO-8859-1, Zeichen ausserhalb als \uXXXX,
-    /// Kommentare mit # oder !, Fortsetzungszeilen mit \ am Ende).
+    /// Reads and writes Java .properties files (ISO-8859-1, other characters as \uXXXX,
+    /// comments with # or !, continuation lines with \ at the end).
     /// </summary>
     public static class PropertiesFileHelper
     {
         private static readonly Encoding m_latin1 = Encoding.GetEncoding("ISO-8859-1");
 
         /// <summary>
-        /// Sprache aus dem Dateinamen: "texte_de.properties" und "texte_de_AT.properties" ergeben
-        /// "de" bzw. "de_AT", ein Name ohne Sprachteil "default".
+        /// Language from the file name: "texte_de.properties" and "texte_de_AT.properties" give
+        /// "de" and "de_AT", a name without a language part "default".
         /// </summary>
         public static string DetectLanguage(string fileName)
         {
@@ -33,7 +33,7 @@ namespace ECMCommander.FileTools
             return part.Length == 2 && char.IsLetter(part[0]) && char.IsLetter(part[1]) && part == part.ToLowerInvariant();
         }
 
-        /// <summary>Die Eintraege in Dateireihenfolge.</summary>
+        /// <summary>The entries in file order.</summary>
         public static List<KeyValuePair<string, string>> Load(string fileName)
         {
             List<KeyValuePair<string, string>> pairs = new List<KeyValuePair<string, string>>();
@@ -43,7 +43,7 @@ namespace ECMCommander.FileTools
                 string line = lines[i].TrimStart();
                 if (line.Length == 0 || line[0] == '#' || line[0] == '!')
                     continue;
-                // Fortsetzungszeilen anhaengen (ungerade Zahl von \ am Ende)
+                // Append continuation lines (odd number of \ at the end)
                 while (endsWithContinuation(line) && i + 1 < lines.Length)
                     line = line.Substring(0, line.Length - 1) + lines[++i].TrimStart();
 
@@ -53,7 +53,7 @@ namespace ECMCommander.FileTools
                 if (sep >= 0)
                 {
                     int start = sep + 1;
-                    // Leerraum um den Trenner gehoert nicht zum Wert
+                    // Whitespace around the separator is not part of the value
                     while (start < line.Length && (line[start] == ' ' || line[start] == '\t'))
                         start++;
                     if (char.IsWhiteSpace(line[sep]) && start < line.Length && (line[start] == '=' || line[start] == ':'))
@@ -67,7 +67,7 @@ namespace ECMCommander.FileTools
             return pairs;
         }
 
-        /// <summary>Schreibt die Eintraege in dieser Reihenfolge (die Datei wird ersetzt).</summary>
+        /// <summary>Writes the entries in this order (the file is replaced).</summary>
         public static void Save(string fileName, IEnumerable<KeyValuePair<string, string>> pairs)
         {
             StringBuilder sb = new StringBuilder();
@@ -150,7 +150,7 @@ namespace ECMCommander.FileTools
                         sb.Append(c);
                         break;
                     case ' ':
-                        // Leerzeichen im Schluessel und am Wertanfang bleiben erhalten
+                        // Spaces in the key and at the start of the value are kept
                         if (isKey || i == 0)
                             sb.Append('\\');
                         sb.Append(c);

@@ -21,14 +21,14 @@ using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 namespace ECMCommander.Forms
 {
     /// <summary>
-    /// Hauptfenster: die Ribbon-Eintraege, Statusleisten-Elemente und Ansichten, die PostInit
-    /// zusaetzlich zum Designer anlegt.
+    /// Main window: the ribbon items, status bar items and views that PostInit
+    /// creates in addition to the designer.
     /// </summary>
     public partial class FormCommander
     {
-        #region Hilfsfunktionen
+        #region Helpers
 
-        /// <summary>Legt einen Ribbon-Button in der Gruppe an und verbindet ihn mit seinem Handler.</summary>
+        /// <summary>Creates a ribbon button in the group and connects it to its handler.</summary>
         private BarButtonItem addRibbonButton(RibbonPageGroup group, string caption, string hint, ItemClickEventHandler handler)
         {
             BarButtonItem item = new BarButtonItem { Caption = caption, Hint = hint };
@@ -45,7 +45,7 @@ namespace ECMCommander.Forms
             return group;
         }
 
-        /// <summary>Der im aktiven Explorer gewaehlte Repository-Eintrag; null, wenn es keinen gibt.</summary>
+        /// <summary>The repository entry selected in the active explorer; null if there is none.</summary>
         private ELORepositoryNode selectedRepositoryNode
         {
             get
@@ -57,9 +57,9 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Initialize (aus PostInit)
+        #region Initialize (from PostInit)
 
-        /// <summary>Dokument-Ribbon: "Sperre entfernen" und das Hinzufuegen einer Dateianbindung.</summary>
+        /// <summary>Document ribbon: "Sperre entfernen" and adding a file attachment.</summary>
         private void InitializeRemoveLockButton()
         {
             miAddAttachment.ItemClick += miAddAttachment_ItemClick;
@@ -67,7 +67,7 @@ namespace ECMCommander.Forms
             m_removeLockButton.Enabled = false;
         }
 
-        /// <summary>Hilfe-Button im Start-Ribbon und Lizenzstand in der Statusleiste.</summary>
+        /// <summary>Help button in the Start ribbon and license state in the status bar.</summary>
         private void InitializeHelpButton()
         {
             RibbonPageGroup grpHelp = addRibbonGroup(tabStart, "Hilfe");
@@ -75,7 +75,7 @@ namespace ECMCommander.Forms
             m_helpButton.ImageOptions.Image = miAboutApp.ImageOptions.Image;
             m_helpButton.ImageOptions.LargeImage = miAboutApp.ImageOptions.LargeImage;
 
-            // Ohne Lizenzdatei laeuft das Programm als Demo; der Tooltip nennt die Demo-Meldung.
+            // Without a license file the program runs as a demo; the tooltip shows the demo message.
             m_licenseStatusItem = new BarStaticItem();
             m_licenseStatusItem.Caption = LicenseManager.IsLicensed() ? "Lizenz: " + LicenseManager.GetCustomerDisplayName() : "Demo-Version";
             m_licenseStatusItem.Hint = LicenseManager.IsDemo() ? LicenseManager.DemoMessage : LicenseManager.GetCustomerDisplayName();
@@ -85,8 +85,8 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// Gespeicherte Suchen (Ribbon "Recherche" und Liste ueber den Treffern), Skin-Auswahl und
-        /// Ordneransicht (Ribbon "Ansicht"). Liest dazu die Oberflaechen-Einstellungen.
+        /// Saved searches (ribbon "Recherche" and list above the hits), skin selection and
+        /// folder view (ribbon "Ansicht"). Reads the UI settings for this.
         /// </summary>
         private void InitializeRibbonSearchAndAppearance()
         {
@@ -112,7 +112,7 @@ namespace ECMCommander.Forms
             m_savedSearchPanel.Controls.Add(m_savedSearchList);
             m_savedSearchPanel.Controls.Add(new LabelControl { Text = "Gespeicherte Suchen (Doppelklick startet, Entf löscht)", Dock = DockStyle.Top });
             fillSavedSearchList();
-            // Treffer einer Suche (Ribbon, Suchmasken-Buttons, gespeicherte Suche) zeigt die Gruppe "Suche".
+            // Hits of a search (ribbon, search mask buttons, saved search) are shown in the group "Suche".
             searchResultsControl1.ResultShown += (s, e) => nbMain.ActiveGroup = grpSearch;
 
             m_skinDropDownButton = new SkinDropDownButtonItem { Caption = "Skin" };
@@ -136,9 +136,9 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// Ohne Mehrfachanmeldung bekommt jedes NGX-Profil eine eigene Gruppe der Navigationsleiste mit
-        /// seiner Dokumentliste (mit Mehrfachanmeldung zeigt der Archivbaum die NGX-Profile). Dazu die
-        /// Listenansichten (Ribbon "Administration": Listen).
+        /// Without multi-login each NGX profile gets its own group of the navigation bar with
+        /// its document list (with multi-login the archive tree shows the NGX profiles). Also the
+        /// list views (ribbon "Administration": lists).
         /// </summary>
         private void InitializeNgxProfiles()
         {
@@ -170,8 +170,8 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// Administrations-Ribbon: Repository-Werkzeuge, Workflows und die Datenbank-Aufgaben der
-        /// Direktverbindung (Lizenzschluessel, Kinderanzahl, Dokumenttypen).
+        /// Administration ribbon: repository tools, workflows and the database tasks of the
+        /// direct connection (license key, child count, document types).
         /// </summary>
         private void InitializeAdministrationButtons()
         {
@@ -191,7 +191,7 @@ namespace ECMCommander.Forms
             addRibbonButton(grpDatabase, "Dokumenttypen zuordnen", "Dokumenttypen nach den Dateiendungen neu zuordnen", (s, e) => runDirectConnectionTask(ELODirectConnection.TASK_REMAPDOCUMENTTYPES, "Dokumenttypen zuordnen ..."));
         }
 
-        /// <summary>Rechte Navigationsleiste: Gruppe "Verschlagwortung" mit den Indexwerten des angezeigten Eintrags.</summary>
+        /// <summary>Right navigation bar: group "Verschlagwortung" with the index values of the displayed entry.</summary>
         private void InitializeFeedKeywordingSummary()
         {
             m_keywordingSummaryContainer = new NavBarGroupControlContainer();
@@ -208,8 +208,8 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// Umschalter des Anzeigebereichs (Ordner, Formular, Dokument) und die Buttons, die nur bei
-        /// bestimmten Dateien erscheinen (Markdown, Sprachdateien).
+        /// Switches of the display area (folder, form, document) and the buttons that only appear
+        /// for certain files (Markdown, language files).
         /// </summary>
         private void InitializeViewerModeSwitch()
         {
@@ -226,8 +226,8 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// "Extern öffnen": die Datei mit einem anderen Programm; der Button zeigt die Programme zur
-        /// Wahl. Dazu "Versenden als PDF" in derselben Gruppe.
+        /// "Extern öffnen": the file with another program; the button offers the programs to
+        /// choose from. Also "Versenden als PDF" in the same group.
         /// </summary>
         private void InitializeExternalOpenButton()
         {
@@ -244,8 +244,8 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// Ribbon-Seite "Entwicklung": Git-Transfer und Skripte, Objekt-Editor fuer Masken und
-        /// Aspekte, Business Solutions, Sprachdateien.
+        /// Ribbon page "Entwicklung": Git transfer and scripts, object editor for masks and
+        /// aspects, Business Solutions, language files.
         /// </summary>
         private void InitializeDevelopmentRibbonPage()
         {
@@ -265,7 +265,7 @@ namespace ECMCommander.Forms
             m_btnEditLanguageProperties.Visibility = BarItemVisibility.Never;
         }
 
-        /// <summary>Skriptstand des Repositorys in der Statusleiste; ein Klick zeigt die Skripte und Meldungen.</summary>
+        /// <summary>Script state of the repository in the status bar; a click shows the scripts and messages.</summary>
         private void InitializeRepositoryScripts()
         {
             m_scriptRuntimeManager = new ECMCommander.Scripting.RepositoryScriptRuntimeManager();

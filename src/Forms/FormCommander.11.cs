@@ -23,14 +23,14 @@ using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 namespace ECMCommander.Forms
 {
     /// <summary>
-    /// Hauptfenster: Schnittstelle fuer Skripte und Erweiterungen (IMainForm, IActivator), Anzeige
-    /// des gewaehlten Eintrags und die Ereignisse von Archivbaum und Navigationsleiste.
+    /// Main window: interface for scripts and extensions (IMainForm, IActivator), display
+    /// of the selected entry and the events of the archive tree and navigation bar.
     /// </summary>
     public partial class FormCommander
     {
         #region IActivator / IMainForm
 
-        /// <summary>Erzeugt das Objekt auf dem Thread der Oberflaeche (Dialoge der Skript-Schnittstelle).</summary>
+        /// <summary>Creates the object on the UI thread (dialogs of the script interface).</summary>
         public object CreateInstance(Type type)
         {
             return Activator.CreateInstance(type);
@@ -49,7 +49,7 @@ namespace ECMCommander.Forms
             return m_currentObject;
         }
 
-        /// <summary>Zeigt den Eintrag (ID oder GUID) im Archivbaum und waehlt ihn aus.</summary>
+        /// <summary>Shows the entry (ID or GUID) in the archive tree and selects it.</summary>
         public void GotoId(string folderId)
         {
             nbMain.ActiveGroup = grpArchive;
@@ -59,7 +59,7 @@ namespace ECMCommander.Forms
                 Status = "Eintrag " + folderId + " wurde im Archiv nicht gefunden.";
         }
 
-        /// <summary>Zeigt den Eintrag eines Archivpfads; das erste Zeichen des Pfads ist sein Trennzeichen (z.B. "¶Akten¶2024").</summary>
+        /// <summary>Shows the entry of an archive path; the first character of the path is its separator (e.g. "¶Akten¶2024").</summary>
         public void GotoPath(string arcPath)
         {
             string objId = AppEngine.IXWrapperInterface.LookupRepositoryPath(arcPath, arcPath.Substring(0, 1));
@@ -69,9 +69,9 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// Skript-Schnittstelle (SelectView): 0 liefert nur die aktive Ansicht, 1 Archiv, 2 Klemmbrett,
-        /// 3 Suche, 4 Postbox, 5 Aufgaben aktiviert die Ansicht. Liefert die zuvor aktive Ansicht,
-        /// -1 bei einer anderen.
+        /// Script interface (SelectView): 0 only returns the active view, 1 archive, 2 clipboard,
+        /// 3 search, 4 postbox, 5 tasks activate that view. Returns the previously active view,
+        /// -1 for any other.
         /// </summary>
         public int SelectView(int view)
         {
@@ -82,13 +82,13 @@ namespace ECMCommander.Forms
             return current > 0 ? current : -1;
         }
 
-        /// <summary>Skript-Schnittstelle (LoadPostImg): zeigt eine Datei im Anzeigebereich.</summary>
+        /// <summary>Script interface (LoadPostImg): shows a file in the display area.</summary>
         public void RefreshViewFile(string fileName)
         {
             refreshViewerFile(fileName);
         }
 
-        /// <summary>Skript-Schnittstelle (StartFlow): startet einen Workflow am Eintrag objectId.</summary>
+        /// <summary>Script interface (StartFlow): starts a workflow on the entry objectId.</summary>
         public void StartFlow(int mode, int objectId)
         {
             StartWorkflow(AppEngine.IXWrapperInterface.ReadNode(objectId.ToString()));
@@ -109,13 +109,13 @@ namespace ECMCommander.Forms
             get { return webBrowser1; }
         }
 
-        /// <summary>Meldung in der Statusleiste; nach zehn Sekunden zeigt sie wieder den Verbindungsstand.</summary>
+        /// <summary>Message in the status bar; after ten seconds it shows the connection state again.</summary>
         public string Status
         {
             get { return lblStatus.Caption; }
             set
             {
-                // Skripte der REST-Schnittstelle melden sich von ihrem eigenen Thread.
+                // Scripts of the REST interface report from their own thread.
                 if (InvokeRequired)
                 {
                     Invoke(new Action(() => Status = value));
@@ -144,7 +144,7 @@ namespace ECMCommander.Forms
             refreshViewerObject(obj);
         }
 
-        /// <summary>Eine Ansicht einer Erweiterung wird eine eigene Gruppe der Navigationsleiste.</summary>
+        /// <summary>An extension's view becomes its own group of the navigation bar.</summary>
         public void RegisterView(ClientView view)
         {
             if (InvokeRequired)
@@ -161,8 +161,8 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// Die Ribbon-Seite mit diesem Namen (oder dieser Beschriftung); mit add wird sie angelegt,
-        /// wenn es sie nicht gibt. Wie die anderen Ribbon-Methoden auch vom Thread eines Skripts aus.
+        /// The ribbon page with this name (or this caption); with add it is created
+        /// if it does not exist. Like the other ribbon methods, also callable from a script's thread.
         /// </summary>
         public RibbonPage GetRibbonTab(string tabId, string tabLabel, bool add)
         {
@@ -190,7 +190,7 @@ namespace ECMCommander.Forms
             return group;
         }
 
-        /// <summary>Ein Button, der das Skript scriptName startet (bbi_ItemClick); ein gleich beschrifteter wird wiederverwendet.</summary>
+        /// <summary>A button that starts the script scriptName (bbi_ItemClick); one with the same caption is reused.</summary>
         public void GetRibbonButton(RibbonPageGroup pageGroup, string btnLabel, string scriptName, string toolTip)
         {
             if (InvokeRequired)
@@ -213,9 +213,9 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Fenster, Skin, Abmelden
+        #region Window, skin, logout
 
-        /// <summary>Das Programmsymbol (SVG der Ressourcen) als Fenster- und Tray-Symbol.</summary>
+        /// <summary>The program icon (SVG from the resources) as window and tray icon.</summary>
         private void ApplyApplicationSvgIcon()
         {
             DevExpress.Utils.Svg.SvgImage svg = ECMCommander.Properties.Resources.app_apps_applications_tiles_svgrepo_com;
@@ -231,7 +231,7 @@ namespace ECMCommander.Forms
             UserLookAndFeel.Default.SetSkinStyle(skinName);
         }
 
-        /// <summary>Merkt den gewaehlten Skin in den Einstellungen (naechster Start).</summary>
+        /// <summary>Stores the selected skin in the settings (next start).</summary>
         private void SaveCurrentAppearance()
         {
             if (m_savingAppearance)
@@ -248,7 +248,7 @@ namespace ECMCommander.Forms
             }
         }
 
-        /// <summary>Meldet vom Repository ab und schliesst das Hauptfenster.</summary>
+        /// <summary>Logs off from the repository and closes the main window.</summary>
         public void Logout()
         {
             ELOComServerStack.IsReady = false;
@@ -269,7 +269,7 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Repository-Skripte
+        #region Repository scripts
 
         private void StartRepositoryScriptsFor(ConnectionProfile profile, IELOIXWrapper wrapper)
         {
@@ -296,11 +296,11 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Anzeige des gewaehlten Eintrags
+        #region Display of the selected entry
 
         /// <summary>
-        /// Zeigt einen Repository-Eintrag: Notizen und Verschlagwortung, bei Ordnern die
-        /// Ordneransicht, bei Dokumenten die Datei (heruntergeladen in den Cache) mit ihrer Version.
+        /// Shows a repository entry: notes and keywording, for folders the
+        /// folder view, for documents the file (downloaded to the cache) with its version.
         /// </summary>
         private void refreshViewObject(ELORepositoryNode repNode)
         {
@@ -354,7 +354,7 @@ namespace ECMCommander.Forms
             lblVersionComment.Caption = version.Comment ?? string.Empty;
         }
 
-        /// <summary>Die Versionen des angezeigten Dokuments; ein Klick zeigt die Version an.</summary>
+        /// <summary>The versions of the displayed document; a click shows that version.</summary>
         private void miVersions_Popup(object sender, EventArgs e)
         {
             foreach (BarItemLink link in miVersions.ItemLinks.ToArray())
@@ -380,7 +380,7 @@ namespace ECMCommander.Forms
             }
         }
 
-        /// <summary>Die Archivpfade des angezeigten Eintrags; ein Klick zeigt ihn unter diesem Pfad im Archiv.</summary>
+        /// <summary>The archive paths of the displayed entry; a click shows it under that path in the archive.</summary>
         private void rmiArcPaths_Popup(object sender, EventArgs e)
         {
             foreach (BarItemLink link in rmiArcPaths.ItemLinks.ToArray())
@@ -397,14 +397,14 @@ namespace ECMCommander.Forms
             }
         }
 
-        /// <summary>Die Fortschrittsanzeige des Downloads bleibt mittig unter der Viewer-Leiste.</summary>
+        /// <summary>The download progress display stays centered below the viewer bar.</summary>
         private void viewerBarDockCtl_Resize(object sender, EventArgs e)
         {
             int top = viewerBarDockCtl.Visible ? viewerBarDockCtl.Bottom : 0;
             downloadProgressControl1.Location = new Point(Math.Max(0, (panelMain.ClientSize.Width - downloadProgressControl1.Width) / 2), top + 8);
         }
 
-        /// <summary>Formularansicht: Maske, Kurzbezeichnung und Indexwerte des Eintrags als Seite im Anzeigebereich.</summary>
+        /// <summary>Form view: mask, short name and index values of the entry as a page in the display area.</summary>
         private void showFormView()
         {
             ELORepositoryNode node = m_currentObject;
@@ -430,7 +430,7 @@ namespace ECMCommander.Forms
             m_viewDocButton.Down = false;
         }
 
-        /// <summary>Zurueck aus Formular- oder Ordneransicht zur Datei des Eintrags.</summary>
+        /// <summary>Back from form or folder view to the entry's file.</summary>
         private void showDocumentView()
         {
             m_formViewActive = false;
@@ -453,7 +453,7 @@ namespace ECMCommander.Forms
                 m_folderView.Visible = false;
         }
 
-        /// <summary>Ordneransicht und Formularansicht; ihre Ereignisse zeigen Eintraege an.</summary>
+        /// <summary>Folder view and form view; their events display entries.</summary>
         private void initializeCommanderUiExtensions()
         {
             m_folderView = new FolderViewControl { Settings = m_commanderSettings, Visible = false };
@@ -474,7 +474,7 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Browser (Workflow-Formulare)
+        #region Browser (workflow forms)
 
         private void ShowBrowser(string url)
         {
@@ -492,7 +492,7 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Archivbaum und Navigationsleiste
+        #region Archive tree and navigation bar
 
         private void arcTree_NodeSelected(object sender, ELORepositoryNode repNode)
         {
@@ -501,7 +501,7 @@ namespace ECMCommander.Forms
             refreshViewObject(repNode);
         }
 
-        /// <summary>Ein Profil-Knoten des Archivbaums: sein Repository wird das aktive und seine Wurzel, seine NGX-Dokumente bzw. seine SharePoint-Gruppe werden gezeigt.</summary>
+        /// <summary>A profile node of the archive tree: its repository becomes the active one, and its root, its NGX documents or its SharePoint group are shown.</summary>
         private void ArcTree_RepositoryActivationRequested(object sender, ArchiveTreeNew.RepositoryActivationEventArgs e)
         {
             if (Program.ConnectionRegistry != null && !ReferenceEquals(Program.ConnectionRegistry.ActiveProfile, e.Profile))
@@ -509,13 +509,13 @@ namespace ECMCommander.Forms
             if (e.Wrapper != null)
                 refreshViewObject(e.Wrapper.ReadNode(arcTree.RootObjectID));
             else if (string.Equals(e.Profile.Type, "SharePoint", StringComparison.OrdinalIgnoreCase))
-                // die SharePoint-Ansicht des Profils ist eine Gruppe der Navigationsleiste
+                // the profile's SharePoint view is a group of the navigation bar
                 nbMain.ActiveGroup = nbMain.Groups.FirstOrDefault(g => g.Name == "grpSharePoint_" + e.Profile.Id.ToString()) ?? nbMain.ActiveGroup;
             else if (!OpenConnectionRegistry.IsEloProfile(e.Profile))
                 ShowNgxFolderView(new ArchiveTreeNew.NgxGroupSelectedEventArgs { Profile = e.Profile, Caption = OpenConnectionRegistry.GetDisplayName(e.Profile) });
         }
 
-        /// <summary>Ein NGX-Dokument: die Originaldatei wird in den Cache geladen und angezeigt.</summary>
+        /// <summary>An NGX document: the original file is loaded into the cache and shown.</summary>
         private async void ArcTree_NgxDocumentPreviewRequested(object sender, ArchiveTreeNew.NgxDocumentEventArgs e)
         {
             string cacheFile = Program.GenerateCacheFileName() + e.Document.GetExtension();
@@ -532,7 +532,7 @@ namespace ECMCommander.Forms
             ShowNgxFolderView(e);
         }
 
-        /// <summary>Die Dokumentliste eines NGX-Profils (gefiltert nach Dokumenttyp oder Tag) im Anzeigebereich.</summary>
+        /// <summary>The document list of an NGX profile (filtered by document type or tag) in the display area.</summary>
         private void ShowNgxFolderView(ArchiveTreeNew.NgxGroupSelectedEventArgs args)
         {
             m_currentNgxFolderArgs = args;
@@ -568,8 +568,8 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// Zeigt bei Suche und Aufgaben deren Liste neben der Navigationsleiste (mit den gespeicherten
-        /// Suchen) und stellt die Ribbon-Buttons auf den Explorer der Gruppe ein.
+        /// For search and tasks, shows their list next to the navigation bar (with the saved
+        /// searches) and points the ribbon buttons at the group's explorer.
         /// </summary>
         private void nbMain_ActiveGroupChanged(object sender, NavBarGroupEventArgs e)
         {

@@ -25,12 +25,12 @@ using PdfSharp.Pdf.IO;
 namespace ECMCommander.Forms
 {
     /// <summary>
-    /// Hauptfenster: die Ribbon- und Menue-Befehle. Der Scanner ist hier ein Stand-in (kein TWAIN):
-    /// ein Scan liefert die Bilddateien des Ordners ScanSourceFolder (siehe README).
+    /// Main window: the ribbon and menu commands. The scanner here is a stand-in (no TWAIN):
+    /// a scan returns the image files of the folder ScanSourceFolder (see README).
     /// </summary>
     public partial class FormCommander
     {
-        #region Start: Neu, Versenden, Loeschen, Drucken
+        #region Start: new, send, delete, print
 
         private void rbtnAddDocument_ItemClick(object sender, ItemClickEventArgs e)
         {
@@ -47,7 +47,7 @@ namespace ECMCommander.Forms
                 postboxControl1.Refresh();
         }
 
-        /// <summary>Loescht die Auswahl des aktiven Explorers (Archiv, Suche, Postbox, Aufgaben ...).</summary>
+        /// <summary>Deletes the selection of the active explorer (archive, search, postbox, tasks ...).</summary>
         private void rbtnDelete_ItemClick(object sender, ItemClickEventArgs e)
         {
             IExplorer explorer = ActiveExplorer;
@@ -60,9 +60,9 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// "Dokument versenden": die angezeigte Datei als Anhang einer E-Mail; "Versenden als Link":
-        /// ein oeffentlicher Download-Link des gewaehlten Dokuments im Text der E-Mail; "Versenden als PDF":
-        /// die Datei als PDF.
+        /// "Dokument versenden": the displayed file as an e-mail attachment; "Versenden als Link":
+        /// a public download link of the selected document in the e-mail text; "Versenden als PDF":
+        /// the file as PDF.
         /// </summary>
         private void rbtnEmail_ItemClick(object sender, ItemClickEventArgs e)
         {
@@ -88,7 +88,7 @@ namespace ECMCommander.Forms
                 string subject = node != null && node.IsDocument ? node.ShortName : Path.GetFileNameWithoutExtension(file);
                 if (e.Item == rbtnEmailPDF && !string.Equals(Path.GetExtension(file), ".pdf", StringComparison.OrdinalIgnoreCase))
                 {
-                    // Bilder werden als PDF versendet (eine Seite je Bild)
+                    // images are sent as PDF (one page per image)
                     string pdf = Path.Combine(Program.TempPath, Utils.EscapeFileName(subject) + ".pdf");
                     clipFiles(new[] { file }, pdf);
                     file = pdf;
@@ -101,7 +101,7 @@ namespace ECMCommander.Forms
             }
         }
 
-        /// <summary>Haengt eine Datei als Dateianbindung an das gewaehlte Dokument.</summary>
+        /// <summary>Attaches a file to the selected document as a file attachment.</summary>
         private void miAddAttachment_ItemClick(object sender, ItemClickEventArgs e)
         {
             ELORepositoryNode node = selectedRepositoryNode;
@@ -123,9 +123,9 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Archiv: Report
+        #region Archive: report
 
-        /// <summary>Bericht ueber den gewaehlten Ordner: seine Eintraege mit Maske, Datum, Ablage und Indexwerten, als HTML-Seite angezeigt.</summary>
+        /// <summary>Report on the selected folder: its entries with mask, date, filing and index values, shown as an HTML page.</summary>
         private void rbtnReport_ItemClick(object sender, ItemClickEventArgs e)
         {
             ELORepositoryNode folder = selectedRepositoryNode;
@@ -160,9 +160,9 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Erfassung: Scannen, Heften, Versand
+        #region Capture: scan, staple, send
 
-        /// <summary>Die Bilddateien, die der Scanner liefert: die Dateien des gewaehlten Scanner-Ordners, nach Namen geordnet.</summary>
+        /// <summary>The image files the scanner returns: the files of the selected scanner folder, sorted by name.</summary>
         private string[] acquireScanPages()
         {
             if (string.IsNullOrEmpty(Program.Config.ScanSourceFolder) || !Directory.Exists(Program.Config.ScanSourceFolder))
@@ -177,7 +177,7 @@ namespace ECMCommander.Forms
             return pages;
         }
 
-        /// <summary>Ein neuer Dateiname in der Postbox (Scan_Datum_Uhrzeit_Nummer).</summary>
+        /// <summary>A new file name in the postbox (Scan_date_time_number).</summary>
         private string newPostboxFile(string extension, int index)
         {
             string name = "Scan_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + index.ToString("000");
@@ -194,7 +194,7 @@ namespace ECMCommander.Forms
             ELOComServerStack.FireScriptEvent(ELOScriptEvents.AfterScan);
         }
 
-        /// <summary>"Seiten scannen": jede Seite wird ein eigener Eintrag der Postbox.</summary>
+        /// <summary>"Seiten scannen": each page becomes its own postbox entry.</summary>
         private void rbtnScanMultiple_ItemClick(object sender, ItemClickEventArgs e)
         {
             string[] pages = acquireScanPages();
@@ -205,7 +205,7 @@ namespace ECMCommander.Forms
             scanFinished();
         }
 
-        /// <summary>"Dokument scannen": alle Seiten werden ein Dokument (PDF) in der Postbox.</summary>
+        /// <summary>"Dokument scannen": all pages become one document (PDF) in the postbox.</summary>
         private void rbtnScanSingle_ItemClick(object sender, ItemClickEventArgs e)
         {
             string[] pages = acquireScanPages();
@@ -218,7 +218,7 @@ namespace ECMCommander.Forms
             scanFinished();
         }
 
-        /// <summary>Waehlt den Scanner: hier der Ordner, dessen Bilddateien ein Scan liefert.</summary>
+        /// <summary>Selects the scanner: here the folder whose image files a scan returns.</summary>
         private void rbtnSelectScanSource_ItemClick(object sender, ItemClickEventArgs e)
         {
             using (FolderBrowserDialog dlg = new FolderBrowserDialog())
@@ -234,7 +234,7 @@ namespace ECMCommander.Forms
             }
         }
 
-        /// <summary>Heftet die gewaehlten Postbox-Eintraege zu einem PDF-Dokument zusammen (Verschlagwortung des ersten).</summary>
+        /// <summary>Staples the selected postbox entries into one PDF document (keywording of the first).</summary>
         private void rbtnClip_ItemClick(object sender, ItemClickEventArgs e)
         {
             PostboxControl.PostboxEntryWrapper[] entries = postboxControl1.SelectedEntries.Cast<PostboxControl.PostboxEntryWrapper>().ToArray();
@@ -262,7 +262,7 @@ namespace ECMCommander.Forms
             postboxControl1.Refresh();
         }
 
-        /// <summary>Schreibt die Seiten der Dateien (PDF-Seiten, Bilder als je eine Seite) in ein PDF.</summary>
+        /// <summary>Writes the pages of the files (PDF pages, images as one page each) into a PDF.</summary>
         private static void clipFiles(IEnumerable<string> files, string target)
         {
             using (PdfDocument output = new PdfDocument())
@@ -303,13 +303,13 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// "Versand Postbox": die gewaehlten Postbox-Eintraege werden im markierten Ordner des
-        /// Archivbaums abgelegt (Verschieben entfernt sie aus der Postbox, Kopieren behaelt sie);
-        /// ein Dokument aus Archiv oder Suche wird in die Postbox geladen.
+        /// "Versand Postbox": the selected postbox entries are filed in the marked folder of the
+        /// archive tree (moving removes them from the postbox, copying keeps them);
+        /// a document from the archive or search is loaded into the postbox.
         /// </summary>
         private void mnuPostboxTransfer_ItemClick(object sender, ItemClickEventArgs e)
         {
-            // Der Kopf des Menues oeffnet nur seine Eintraege.
+            // The head of the menu only opens its items.
             if (e.Item == mnuPostboxTransfer)
                 return;
             bool move = e.Item == miPostboxMove;
@@ -355,7 +355,7 @@ namespace ECMCommander.Forms
                 Status = stored + " Eintrag/Einträge in " + folder.ShortName + " abgelegt";
         }
 
-        /// <summary>Legt die Datei eines Postbox-Eintrags mit Kurzbezeichnung, Maske und Indexwerten seiner Verschlagwortung im Ordner ab.</summary>
+        /// <summary>Files the file of a postbox entry in the folder with the short name, mask and index values of its keywording.</summary>
         private static void storePostboxEntry(PostboxControl.PostboxEntryWrapper entry, ELORepositoryNode folder)
         {
             RepositoryTreeControl.StoreWithKeywording(AppEngine.IXWrapperInterface, entry.FileName, entry.Caption, entry.GetKeywordingPropertyBag(), folder);
@@ -363,7 +363,7 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Aufgaben
+        #region Tasks
 
         private void rbtnTasksForward_ItemClick(object sender, ItemClickEventArgs e)
         {
@@ -381,21 +381,21 @@ namespace ECMCommander.Forms
             taskListControl1.RefreshView();
         }
 
-        /// <summary>Vertretungsaufgaben: die an den Benutzer delegierten Aufgaben.</summary>
+        /// <summary>Substitute tasks: the tasks delegated to the user.</summary>
         private void rchkTasksSubs_CheckedChanged(object sender, ItemClickEventArgs e)
         {
             taskListControl1.IncludeSubstituteTasks = rchkTasksSubs.Checked;
             taskListControl1.RefreshView();
         }
 
-        /// <summary>Eskalationen: die Aufgaben ueber ihrer Frist in den Workflows, die der Benutzer gestartet hat.</summary>
+        /// <summary>Escalations: the tasks past their deadline in the workflows the user started.</summary>
         private void rchkTasksEscalation_CheckedChanged(object sender, ItemClickEventArgs e)
         {
             taskListControl1.IncludeEscalations = rchkTasksEscalation.Checked;
             taskListControl1.RefreshView();
         }
 
-        /// <summary>Startet einen Workflow (Vorlage waehlen) am Eintrag und zeigt die Aufgaben neu.</summary>
+        /// <summary>Starts a workflow (choose a template) on the entry and shows the tasks again.</summary>
         private void StartWorkflow(ELORepositoryNode repNode)
         {
             if (repNode == null)
@@ -411,9 +411,9 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Recherche: gespeicherte Suchen und Filter
+        #region Search: saved searches and filters
 
-        /// <summary>Eine gespeicherte Suche: Kurzbezeichnung, Maske und Indexwerte.</summary>
+        /// <summary>A saved search: short name, mask and index values.</summary>
         private class SavedFindOptions
         {
             public string ShortName { get; set; }
@@ -428,7 +428,7 @@ namespace ECMCommander.Forms
             ELOComServerStack.FireScriptEvent(ELOScriptEvents.AfterSearch);
         }
 
-        /// <summary>Fragt eine Suche ab (Suchmaske), speichert sie unter einem Namen und fuehrt sie aus.</summary>
+        /// <summary>Asks for a search (search mask), saves it under a name and runs it.</summary>
         private void saveSearch()
         {
             ELOFindOptions options;
@@ -495,7 +495,7 @@ namespace ECMCommander.Forms
             public string Name { get; set; }
         }
 
-        /// <summary>Laesst einen der Werte waehlen (Liste mit Suchfeld); null bei Abbruch.</summary>
+        /// <summary>Lets the user pick one of the values (list with search field); null on cancel.</summary>
         private string chooseValue(string caption, IEnumerable<string> values)
         {
             using (SearchListDialog dlg = new SearchListDialog())
@@ -513,7 +513,7 @@ namespace ECMCommander.Forms
             }
         }
 
-        /// <summary>Die Treffer der letzten Suche; ohne Treffer eine Meldung und null.</summary>
+        /// <summary>The hits of the last search; without hits a message and null.</summary>
         private ELORepositoryNode[] searchHits()
         {
             ELORepositoryNode[] hits = searchResultsControl1.AllNodes.ToArray();
@@ -593,9 +593,9 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Listenansichten (NGX)
+        #region List views (NGX)
 
-        /// <summary>Die gespeicherten NGX-Listen im Ribbon; gewaehlt ist die der angezeigten Liste.</summary>
+        /// <summary>The saved NGX lists in the ribbon; the one of the displayed list is selected.</summary>
         public void RefreshListViewCombo()
         {
             repositoryItemComboBox5.Items.Clear();
@@ -647,7 +647,7 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Extern oeffnen
+        #region Open externally
 
         private List<ShellApplicationInfo> getShellApplications()
         {
@@ -658,7 +658,7 @@ namespace ECMCommander.Forms
             return apps;
         }
 
-        /// <summary>Oeffnet die angezeigte Datei (sonst die der Postbox) mit dem Programm oder ihren Ordner.</summary>
+        /// <summary>Opens the displayed file (else the one of the postbox) with the program, or its folder.</summary>
         private void openExternal(ShellApplicationInfo app)
         {
             string file = !string.IsNullOrEmpty(m_activeFileName) && File.Exists(m_activeFileName) ? m_activeFileName : postboxControl1.FileName;
@@ -684,7 +684,7 @@ namespace ECMCommander.Forms
 
         #endregion
 
-        #region Administration und Entwicklung
+        #region Administration and development
 
         private void rbtnScriptEditor_ItemClick(object sender, ItemClickEventArgs e)
         {
@@ -723,7 +723,7 @@ namespace ECMCommander.Forms
             new FormGitExportImport(AppEngine.IXWrapperInterface, folderId).Show(this);
         }
 
-        /// <summary>Zeigt den Lizenzschluessel der Datenbank (Direktverbindung des Profils) und speichert einen neuen.</summary>
+        /// <summary>Shows the license key of the database (direct connection of the profile) and saves a new one.</summary>
         private void editLicenseKey()
         {
             try
@@ -745,7 +745,7 @@ namespace ECMCommander.Forms
             }
         }
 
-        /// <summary>Fuehrt eine Aufgabe der Datenbank-Direktverbindung mit Fortschrittsanzeige aus.</summary>
+        /// <summary>Runs a task of the direct database connection with a progress display.</summary>
         private void runDirectConnectionTask(string task, string caption)
         {
             try

@@ -5,8 +5,8 @@ using DevExpress.XtraEditors;
 namespace ECMCommander.Forms
 {
     /// <summary>
-    /// Export des gewaehlten Zweigs: Format (ECMCommander oder altes ELO-Format) und ob als
-    /// ZIP-Datei oder in einen Ordner exportiert wird.
+    /// Export of the selected branch: format (ECMCommander or old ELO format) and whether it is
+    /// exported as a ZIP file or into a folder.
     /// </summary>
     public class FormExportWizard : XtraForm
     {
@@ -52,7 +52,7 @@ namespace ECMCommander.Forms
     }
 
     /// <summary>
-    /// Import in den gewaehlten Ordner: Format und ob aus einer ZIP-Datei oder einem Ordner gelesen wird.
+    /// Import into the selected folder: format and whether it reads from a ZIP file or a folder.
     /// </summary>
     public class FormFolderImport : FormExportWizard
     {

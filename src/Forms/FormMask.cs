@@ -12,9 +12,9 @@ using ECMCommander.UI;
 namespace ECMCommander.Forms
 {
     /// <summary>
-    /// Die Maske eines Dokumenttyps: Kurzbezeichnung und die Indexzeilen der Maske. Zum
-    /// Verschlagworten schreibt OK die Werte in den Knoten (DataSource); im Suchmodus
-    /// (SearchMode) werden aus den Eingaben die Suchoptionen (GetFindOptions).
+    /// The mask of a document type: short name and the index lines of the mask. For
+    /// keywording, OK writes the values into the node (DataSource); in search mode
+    /// (SearchMode) the inputs become the search options (GetFindOptions).
     /// </summary>
     public class FormMask : XtraForm, IKeywordingForm
     {
@@ -39,7 +39,7 @@ namespace ECMCommander.Forms
             InitializeComponent();
         }
 
-        /// <summary>Eine neue Maske fuer Erweiterungen, die eine Verschlagwortungsmaske brauchen.</summary>
+        /// <summary>A new mask for extensions that need a keywording mask.</summary>
         public static IKeywordingForm GetInstance()
         {
             return new FormMask();
@@ -85,7 +85,7 @@ namespace ECMCommander.Forms
             Load += FormMask_Load;
         }
 
-        /// <summary>Suchmaske statt Verschlagwortung: Suchmasken, leere Felder sind erlaubt.</summary>
+        /// <summary>Search mask instead of keywording: search masks, empty fields are allowed.</summary>
         public bool SearchMode
         {
             get { return m_searchMode; }
@@ -97,7 +97,7 @@ namespace ECMCommander.Forms
             }
         }
 
-        /// <summary>Der Knoten, dessen Maske, Kurzbezeichnung und Indexwerte die Maske zeigt und bei OK schreibt.</summary>
+        /// <summary>The node whose mask, short name and index values the mask shows and writes on OK.</summary>
         public ELORepositoryNode DataSource
         {
             get { return m_dataSource; }
@@ -137,10 +137,10 @@ namespace ECMCommander.Forms
             }
         }
 
-        /// <summary>Ein Eingabefeld je sichtbarer Indexzeile der gewaehlten Maske.</summary>
+        /// <summary>One input field per visible index line of the selected mask.</summary>
         private void buildLines()
         {
-            // Eingaben bleiben beim Wechsel der Maske fuer gleichnamige Zeilen erhalten.
+            // Inputs are kept for lines of the same name when the mask changes.
             Dictionary<string, string> values = m_lineEdits.ToDictionary(p => p.Key.Name ?? string.Empty, p => p.Value.Text, StringComparer.OrdinalIgnoreCase);
             if (m_lineEdits.Count == 0 && m_dataSource != null && m_dataSource.Keys != null)
                 foreach (ELOObjectKey key in m_dataSource.Keys)
@@ -200,7 +200,7 @@ namespace ECMCommander.Forms
             Close();
         }
 
-        /// <summary>Schreibt Maske, Kurzbezeichnung und Indexwerte in den Knoten.</summary>
+        /// <summary>Writes mask, short name and index values into the node.</summary>
         private void writeDataSource()
         {
             if (m_dataSource == null)
@@ -216,7 +216,7 @@ namespace ECMCommander.Forms
                 m_dataSource.Keys.SetValue(p.Key.Name, p.Value.Text);
         }
 
-        /// <summary>Die Suchoptionen aus den Eingaben: Kurzbezeichnung (mit * am Ende), Maske und die gefuellten Indexzeilen.</summary>
+        /// <summary>The search options from the inputs: short name (with * at the end), mask and the filled index lines.</summary>
         public ELOFindOptions GetFindOptions()
         {
             ELOFindOptions options = new ELOFindOptions();

@@ -10,9 +10,9 @@ using ECMCommander.Localization;
 namespace ECMCommander.Forms
 {
 	/// <summary>
-	/// Verwaltet die gespeicherten Verbindungsprofile (Program.ProfileManager): links die Liste,
-	/// rechts die Eigenschaften des gewaehlten Profils. Neu legt ein Profil an, Loeschen entfernt
-	/// das gewaehlte nach Rueckfrage. Gespeichert wird vom Aufrufer nach dem Schliessen.
+	/// Manages the saved connection profiles (Program.ProfileManager): the list on the left,
+	/// the properties of the selected profile on the right. "Neu" creates a profile, "Löschen" removes
+	/// the selected one after confirmation. The caller saves after closing.
 	/// </summary>
 	public class FormProfileManager : XtraForm
 	{
@@ -35,7 +35,7 @@ namespace ECMCommander.Forms
 			get { return Program.ProfileManager.Profiles; }
 		}
 
-		/// <summary>Das in der Liste gewaehlte Profil; null ohne Auswahl.</summary>
+		/// <summary>The profile selected in the list; null without a selection.</summary>
 		public ConnectionProfile SelectedProfile
 		{
 			get { return lstProfiles.SelectedItem as ConnectionProfile; }
@@ -61,7 +61,7 @@ namespace ECMCommander.Forms
 			cmdDelete.Enabled = SelectedProfile != null;
 		}
 
-		/// <summary>Legt ein neues ELO-Profil an und waehlt es zum Bearbeiten aus.</summary>
+		/// <summary>Creates a new ELO profile and selects it for editing.</summary>
 		public ConnectionProfile AddProfile()
 		{
 			ConnectionProfile profile = new ConnectionProfile { ProfileName = Translator.T("Neues Profil"), Type = "ELO", IndexServerURL = "http://" };
@@ -70,7 +70,7 @@ namespace ECMCommander.Forms
 			return profile;
 		}
 
-		/// <summary>Entfernt das Profil aus der Liste.</summary>
+		/// <summary>Removes the profile from the list.</summary>
 		public void RemoveProfile(ConnectionProfile profile)
 		{
 			Profiles.Remove(profile);
@@ -94,7 +94,7 @@ namespace ECMCommander.Forms
 
 		private void propProfile_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)
 		{
-			// Name oder URL koennen sich geaendert haben: Listentext neu zeichnen.
+			// Name or URL may have changed: redraw the list text.
 			int index = lstProfiles.SelectedIndex;
 			if (index >= 0)
 				lstProfiles.Items[index] = lstProfiles.Items[index];

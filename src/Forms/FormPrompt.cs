@@ -5,7 +5,7 @@ using DevExpress.XtraEditors;
 namespace ECMCommander
 {
     /// <summary>
-    /// Fragt einen Text ab: Beschriftung (PromptCaption), Vorgabe und Ergebnis (PromptText).
+    /// Asks for a text: caption (PromptCaption), default and result (PromptText).
     /// </summary>
     public class FormPrompt : XtraForm
     {

@@ -5,7 +5,7 @@ using DevExpress.XtraEditors;
 namespace ECMCommander.Forms
 {
     /// <summary>
-    /// Registrierung des COM-Servers: ProgId und ob fuer alle Benutzer (sonst nur den aktuellen).
+    /// Registration of the COM server: ProgId and whether for all users (else only the current one).
     /// </summary>
     public class FormRegisterComServer : XtraForm
     {

@@ -10,9 +10,9 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.Forms
 {
     /// <summary>
-    /// Auswahl von Benutzern im Baum der Gruppen: jede Gruppe mit ihren Mitgliedern, Benutzer
-    /// ohne Gruppe darunter. Ein Haken an einer Gruppe setzt ihn bei allen Mitgliedern. Die
-    /// Vorauswahl kommt als IDs, das Ergebnis steht in ResultList (Benutzer und Gruppen mit Haken).
+    /// Selection of users in the tree of groups: each group with its members, users
+    /// without a group below. A check on a group sets it on all members. The
+    /// preselection comes as IDs, the result is in ResultList (checked users and groups).
     /// </summary>
     public class FormUserTree : XtraForm
     {
@@ -43,7 +43,7 @@ namespace ECMCommander.Forms
             FormClosing += (s, e) => { if (DialogResult == DialogResult.OK) ResultList = collect(); };
         }
 
-        /// <summary>Die gewaehlten Benutzer und Gruppen (nach OK), jede ID einmal.</summary>
+        /// <summary>The selected users and groups (after OK), each ID once.</summary>
         public ELOUserInfoList ResultList { get; private set; }
 
         private void fill()

@@ -9,8 +9,8 @@ using ECMCommander.UI;
 namespace ECMCommander.Forms
 {
     /// <summary>
-    /// Unter-Postboxen: die Unterordner der lokalen und der zentralen Postbox. Die Dateien der
-    /// gewaehlten Unter-Postbox werden mit ihrer Verschlagwortung in die lokale Postbox geholt.
+    /// Sub-postboxes: the subfolders of the local and the central postbox. The files of the
+    /// selected sub-postbox are fetched into the local postbox with their keywording.
     /// </summary>
     public class SubPostboxDialog : XtraForm
     {
@@ -42,10 +42,10 @@ namespace ECMCommander.Forms
             FormClosing += SubPostboxDialog_FormClosing;
         }
 
-        /// <summary>Die eigene Postbox; ihre Unterordner sind Unter-Postboxen, sie nimmt die Dateien auf.</summary>
+        /// <summary>The user's own postbox; its subfolders are sub-postboxes, it receives the files.</summary>
         public string LocalPostboxPath { get; set; }
 
-        /// <summary>Die zentrale Postbox; ihre Unterordner sind ebenfalls Unter-Postboxen.</summary>
+        /// <summary>The central postbox; its subfolders are sub-postboxes too.</summary>
         public string CentralPostboxPath { get; set; }
 
         private void fill()
@@ -81,7 +81,7 @@ namespace ECMCommander.Forms
                     for (int i = 1; File.Exists(target); i++)
                         target = Path.Combine(LocalPostboxPath, Path.GetFileNameWithoutExtension(file) + " (" + i + ")" + Path.GetExtension(file));
                     File.Move(file, target);
-                    // die Verschlagwortung folgt ihrer Datei
+                    // the keywording follows its file
                     if (File.Exists(file + ext))
                         File.Move(file + ext, target + ext);
                 }

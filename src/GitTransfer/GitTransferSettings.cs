@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace ECMCommander.GitTransfer
 {
     /// <summary>
-    /// Die zuletzt gewaehlten Optionen des Git-Exports/-Imports, als JSON in
+    /// The last chosen options of the Git export/import, as JSON in
     /// %APPDATA%\ECMCommander\GitTransferSettings.json.
     /// </summary>
     public class GitTransferSettings
@@ -20,7 +20,7 @@ namespace ECMCommander.GitTransfer
         public bool DoImport { get; set; }
         public bool PreviewChanges { get; set; } = true;
 
-        /// <summary>Liest die Optionen; fehlt die Datei, gelten die Vorgaben.</summary>
+        /// <summary>Reads the options; when the file is missing, the defaults apply.</summary>
         public static GitTransferSettings Load()
         {
             if (!File.Exists(SettingsFile))

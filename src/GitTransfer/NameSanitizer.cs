@@ -5,15 +5,15 @@ using System.Linq;
 namespace ECMCommander.GitTransfer
 {
     /// <summary>
-    /// Bildet Repository-Kurznamen auf Datei- und Ordnernamen ab, die unter Windows und Linux
-    /// gueltig sind, und findet zu einem Namen auf der Platte den Repository-Eintrag wieder.
+    /// Maps repository short names to file and folder names that are valid on Windows and Linux,
+    /// and finds the repository entry again for a name on disk.
     /// </summary>
     public static class NameSanitizer
     {
         private const string InvalidChars = "<>:\"/\\|?*";
 
         /// <summary>
-        /// Das Ergebnis der Rueckzuordnung: kein, genau ein oder mehrere passende Eintraege.
+        /// The result of the reverse mapping: no, exactly one or several matching entries.
         /// </summary>
         public class ReverseMatch<T> where T : class
         {
@@ -23,15 +23,15 @@ namespace ECMCommander.GitTransfer
                 IsAmbiguous = isAmbiguous;
             }
 
-            /// <summary>Der eindeutig passende Eintrag; null, wenn keiner oder mehrere passen.</summary>
+            /// <summary>The one matching entry; null when none or several match.</summary>
             public T Match { get; private set; }
             public bool IsAmbiguous { get; private set; }
             public bool HasMatch { get { return Match != null; } }
         }
 
         /// <summary>
-        /// Ersetzt in Dateinamen unzulaessige Zeichen und Steuerzeichen durch '_' und entfernt
-        /// Punkte und Leerzeichen am Ende; ein leerer Name wird "_".
+        /// Replaces characters not allowed in file names and control characters with '_' and removes
+        /// trailing dots and spaces; an empty name becomes "_".
         /// </summary>
         public static string Sanitize(string name)
         {
@@ -40,7 +40,7 @@ namespace ECMCommander.GitTransfer
             return result.Length == 0 ? "_" : result;
         }
 
-        /// <summary>Dateiname eines Dokuments: bereinigter Kurzname plus Endung (ohne Punkt angegeben oder mit).</summary>
+        /// <summary>File name of a document: sanitized short name plus extension (given with or without the dot).</summary>
         public static string DocumentFileName(string shortName, string extension)
         {
             string ext = (extension ?? string.Empty).TrimStart('.');
@@ -48,11 +48,11 @@ namespace ECMCommander.GitTransfer
         }
 
         /// <summary>
-        /// Sucht unter den Kandidaten den Eintrag, dessen Dateiname (bereinigter Name und Endung)
-        /// dem Namen auf der Platte entspricht, ohne Gross-/Kleinschreibung; verglichen wird der
-        /// ganze Dateiname, da ein Name mit Punkt ohne Endung auf der Platte anders geteilt wird.
-        /// Passen mehrere, gewinnt der eine, dessen Name unbereinigt gleich ist; sonst ist das
-        /// Ergebnis mehrdeutig.
+        /// Finds among the candidates the entry whose file name (sanitized name and extension)
+        /// matches the name on disk, ignoring case; the whole file name is compared, since a
+        /// name with a dot and no extension is split differently on disk.
+        /// If several match, the one whose unsanitized name is equal wins; otherwise the
+        /// result is ambiguous.
         /// </summary>
         public static ReverseMatch<T> ResolveExisting<T>(string diskName, string diskExtension, IEnumerable<T> candidates, Func<T, string> nameOf, Func<T, string> extensionOf) where T : class
         {

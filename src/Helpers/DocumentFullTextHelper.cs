@@ -9,8 +9,8 @@ using Belveza.Imaging.PdfIum;
 namespace ECMCommander.Helpers
 {
     /// <summary>
-    /// Volltext einer Postbox-Datei: zwischengespeichert als Textdatei gleichen Namens mit der
-    /// Endung .txt daneben (wie das Aufteilen sie schreibt), sonst per Texterkennung.
+    /// Full text of a postbox file: cached as a text file of the same name with the
+    /// extension .txt beside it (as splitting writes it), else by text recognition.
     /// </summary>
     public static class DocumentFullTextHelper
     {
@@ -25,7 +25,7 @@ namespace ECMCommander.Helpers
             return Path.ChangeExtension(fileName, ".txt");
         }
 
-        /// <summary>Der gespeicherte Volltext; leer, wenn keiner vorhanden ist (oder die Datei selbst .txt ist).</summary>
+        /// <summary>The saved full text; empty when there is none (or the file itself is .txt).</summary>
         public static string ReadCachedFullText(string fileName)
         {
             string cache = GetCacheFileName(fileName);
@@ -42,10 +42,10 @@ namespace ECMCommander.Helpers
         }
 
         /// <summary>
-        /// Texterkennung (Tesseract, deutsch) ueber alle Seiten eines PDFs oder Bildes (jeder
-        /// TIFF-Rahmen eine Seite), 300 dpi. Seiten ohne Text entfallen.
+        /// Text recognition (Tesseract, German) over all pages of a PDF or image (each
+        /// TIFF frame a page), 300 dpi. Pages without text are left out.
         /// </summary>
-        /// <param name="pageSeparators">true: Seiten mit Seitenvorschub (\f) trennen, sonst mit Zeilenumbruch.</param>
+        /// <param name="pageSeparators">true: separate pages with a form feed (\f), else with a line break.</param>
         public static string ExtractOcrText(string fileName, bool pageSeparators)
         {
             string tessdata = m_tessdataCandidates.FirstOrDefault(d =>

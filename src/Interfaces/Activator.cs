@@ -3,8 +3,8 @@ using System;
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Erzeugt Objekte (z.B. Dialoge der Skript-Schnittstelle) auf dem Thread der
-    /// Oberflaeche und meldet die aktive Vorschau.
+    /// Creates objects (e.g. dialogs of the script interface) on the UI
+    /// thread and reports the active preview.
     /// </summary>
     public interface IActivator
     {

@@ -10,7 +10,7 @@ using ECMCommander.Localization;
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Eine Erweiterung, die den KI-Chat anbietet.
+    /// An extension that offers the AI chat.
     /// </summary>
     public interface IAIExtension
     {
@@ -18,12 +18,12 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Umgebung des Clients: der Checkout-Ordner und das Auschecken von Dokumenten.
+    /// Environment of the client: the checkout folder and checking out documents.
     /// </summary>
     public class ClientEnvironment
     {
         /// <summary>
-        /// Ordner der ausgecheckten Dokumente (%APPDATA%\ECMCommander\Checkout); wird bei Bedarf angelegt.
+        /// Folder of the checked-out documents (%APPDATA%\ECMCommander\Checkout); created when needed.
         /// </summary>
         public string CheckoutDir
         {
@@ -36,8 +36,8 @@ namespace ECMCommander.Interfaces
         }
 
         /// <summary>
-        /// Laedt das Dokument als "Kurzname_ID.ext" in den Checkout-Ordner und sperrt es fuer den
-        /// angemeldeten Benutzer (wie der Checkout-Button des Hauptfensters).
+        /// Downloads the document as "Kurzname_ID.ext" into the checkout folder and locks it for the
+        /// logged-in user (like the checkout button of the main window).
         /// </summary>
         public string CheckoutDocument(string objectId)
         {
@@ -56,15 +56,15 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Zentrale Zugriffe der Anwendung: die aktuelle Repository-Verbindung, Benutzer,
-    /// Baum-Symbole, Uebersetzung.
+    /// Central access points of the application: the current repository connection, users,
+    /// tree icons, translation.
     /// </summary>
     public static class AppEngine
     {
         private static ImageList m_treeViewImages = null;
 
         /// <summary>
-        /// Die Verbindung, an die das Hauptfenster gebunden ist; vor dem Hauptfenster die der Anmeldung.
+        /// The connection the main window is bound to; before the main window, the one of the login.
         /// </summary>
         public static IELOIXWrapper IXWrapperInterface
         {
@@ -75,7 +75,7 @@ namespace ECMCommander.Interfaces
             }
         }
 
-        /// <summary>Die aktuelle Verbindung als Index-Server-Wrapper (null bei anderen Wrappern).</summary>
+        /// <summary>The current connection as Index Server wrapper (null for other wrappers).</summary>
         public static ELOIXWrapper IXWrapper
         {
             get { return IXWrapperInterface as ELOIXWrapper; }
@@ -83,21 +83,21 @@ namespace ECMCommander.Interfaces
 
         public static ClientEnvironment Environment { get; } = new ClientEnvironment();
 
-        /// <summary>Alle Benutzer des Repositorys der aktuellen Verbindung.</summary>
+        /// <summary>All users of the repository of the current connection.</summary>
         public static ELOUserInfoList UserTable
         {
             get { return IXWrapperInterface.GetUserInfoList(); }
         }
 
-        /// <summary>Skriptfehler anzeigen (sonst nur protokollieren).</summary>
+        /// <summary>Show script errors (else only log them).</summary>
         public static bool ShowScriptErrors { get; set; }
 
-        /// <summary>Die KI-Erweiterung; null, solange keine geladen ist.</summary>
+        /// <summary>The AI extension; null as long as none is loaded.</summary>
         public static IAIExtension AIExtensionObject { get; set; }
 
         /// <summary>
-        /// Uebersetzt einen Text des Repositorys in die Sprache der Oberflaeche; ohne
-        /// Uebersetzung gilt defaultText.
+        /// Translates a text of the repository into the language of the user interface; without a
+        /// translation, defaultText applies.
         /// </summary>
         public static string TranslateText(string text, string defaultText)
         {
@@ -106,8 +106,8 @@ namespace ECMCommander.Interfaces
         }
 
         /// <summary>
-        /// Symbole der Repository-Eintraege, Schluessel "Type{Objekttyp}_0", bei leeren Ordnern
-        /// "Type{Objekttyp}_1" (1..253 Ordner, 254 Dokument, 9999 Sonderknoten).
+        /// Icons of the repository entries, key "Type{object type}_0", for empty folders
+        /// "Type{object type}_1" (1..253 folders, 254 document, 9999 special node).
         /// </summary>
         public static ImageList TreeViewImages
         {
@@ -120,7 +120,7 @@ namespace ECMCommander.Interfaces
         }
 
         /// <summary>
-        /// Verwirft die Symbole; der naechste Zugriff baut sie neu auf.
+        /// Discards the icons; the next access builds them again.
         /// </summary>
         public static void ResetImageSystem()
         {
@@ -130,7 +130,7 @@ namespace ECMCommander.Interfaces
         private static ImageList buildTreeViewImages()
         {
             ImageList images = new ImageList { ColorDepth = ColorDepth.Depth32Bit, ImageSize = new Size(16, 16) };
-            // Ordnerebenen (Schrank, Ordner, Register ...) in abgestuften Farben
+            // Folder levels (cabinet, folder, register ...) in graded colours
             Color[] folderColors = { Color.Goldenrod, Color.Gold, Color.Khaki, Color.LightSkyBlue, Color.LightGreen };
             for (int type = 1; type <= folderColors.Length; type++)
             {
@@ -151,7 +151,7 @@ namespace ECMCommander.Interfaces
                 g.FillRectangle(b, 1, 3, 6, 2);
                 g.FillRectangle(b, 1, 4, 14, 10);
                 g.DrawRectangle(Pens.DimGray, 1, 4, 13, 9);
-                // ein gefuellter Ordner zeigt ein Blatt
+                // a filled folder shows a sheet
                 if (filled)
                     g.FillRectangle(Brushes.White, 3, 6, 9, 3);
             }

@@ -1,7 +1,7 @@
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Explorer, dessen Eintraege automatisch abgelegt werden koennen (z.B. die Postbox).
+    /// Explorer whose entries can be filed automatically (e.g. the postbox).
     /// </summary>
     public interface IAutoStorageSite
     {
@@ -9,7 +9,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Ein abzulegender Eintrag: seine Datei, ob er ausgewaehlt ist, und das Entfernen nach der Ablage.
+    /// An entry to be filed: its file, whether it is selected, and the removal after filing.
     /// </summary>
     public interface IAutoStorageSource
     {
@@ -19,7 +19,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Die Ablage-Aktion eines Eintrags, wie ein Ablage-Plugin sie sieht.
+    /// The filing action of an entry, as a filing plugin sees it.
     /// </summary>
     public interface IAutoStorageAction
     {
@@ -31,7 +31,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Legt einen Eintrag ab; true, wenn das Plugin ihn behandelt hat.
+    /// Files an entry; true when the plugin has handled it.
     /// </summary>
     public interface IAutoStoragePlugin
     {
@@ -39,7 +39,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Ein Client-Plugin, das der ClientPluginManager aus dem Plugin-Ordner laedt.
+    /// A client plugin that the ClientPluginManager loads from the plugin folder.
     /// </summary>
     public interface IClientExtensibility
     {

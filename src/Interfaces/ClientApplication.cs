@@ -7,7 +7,7 @@ using ECMCommander.Configuration;
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Bereiche der Oberflaeche, die Plugins sperren oder ausblenden koennen.
+    /// Areas of the user interface that plugins can lock or hide.
     /// </summary>
     public enum UIPart
     {
@@ -25,7 +25,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Eine von aussen registrierte Ansicht der Navigationsleiste.
+    /// A view of the navigation bar registered from outside.
     /// </summary>
     public class ClientView
     {
@@ -33,7 +33,7 @@ namespace ECMCommander.Interfaces
 
         public Control ViewControl { get; set; }
 
-        /// <summary>Die Gruppe der Ansicht wurde zugeklappt.</summary>
+        /// <summary>The group of the view was collapsed.</summary>
         public event EventHandler ViewCollapsed;
 
         public void RaiseViewCollapsed()
@@ -44,7 +44,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Die Anwendung, wie Plugins und Automatisierung sie sehen.
+    /// The application as plugins and automation see it.
     /// </summary>
     public interface IClientApplication
     {

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Steuerelement-Arten des Skript-Dialogs (AddAutoDlgControl).
+    /// Control kinds of the script dialog (AddAutoDlgControl).
     /// </summary>
     public enum ControlType
     {
@@ -19,7 +19,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Ein Dialog mit Titel.
+    /// A dialog with a title.
     /// </summary>
     public interface IDialog
     {
@@ -27,20 +27,20 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Der von Skripten aufgebaute Dialog: Steuerelemente hinzufuegen, nach OK die Werte lesen.
+    /// The dialog built by scripts: add controls, read the values after OK.
     /// </summary>
     public interface IAutoDialog
     {
-        /// <param name="rasterInc">Sortierung, 100 oben, 0 unten</param>
+        /// <param name="rasterInc">Sort order, 100 top, 0 bottom</param>
         void AddControl(ControlType controlType, int rasterInc, string caption, object defValue);
 
-        /// <summary>Ein Wert je Steuerelement, in der Reihenfolge des Hinzufuegens.</summary>
+        /// <summary>One value per control, in the order they were added.</summary>
         object[] Values { get; }
     }
 
     /// <summary>
-    /// Ein Kapitel der globalen Einstellungen des Servers (Name = Wert), wie die registrierte
-    /// Funktion es als JSON-Objekt liefert.
+    /// A section of the server's global settings (name = value), as the registered
+    /// function returns it as a JSON object.
     /// </summary>
     public class GlobalSettings : Dictionary<string, string>
     {

@@ -1,11 +1,11 @@
 namespace ECMCommander.Interfaces.Ribbon
 {
     /// <summary>
-    /// Ein dynamisch angelegter Ribbon-Button; sein Klick fuehrt das Skript OnAction aus.
+    /// A dynamically created ribbon button; its click runs the script OnAction.
     /// </summary>
     public class Button
     {
-        /// <summary>Name oder Quelltext des Skripts, das der Klick ausfuehrt.</summary>
+        /// <summary>Name or source of the script that the click runs.</summary>
         public string OnAction { get; set; }
     }
 }

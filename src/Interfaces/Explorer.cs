@@ -3,14 +3,14 @@ using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Meldet das Element, das ein Explorer gerade ausgewaehlt hat oder entlaedt
-    /// (Datei-Pfad, Repository-Knoten, Aufgabe ...).
+    /// Reports the element that an explorer has just selected or unloads
+    /// (file path, repository node, task ...).
     /// </summary>
     public delegate void ItemEventHandler(object sender, object selectedItem);
 
     /// <summary>
-    /// Aktionen, die ein Explorer fuer seine Auswahl anbieten kann; das Hauptfenster
-    /// schaltet danach die Ribbon-Schaltflaechen frei.
+    /// Actions an explorer can offer for its selection; the main window
+    /// enables the ribbon buttons accordingly.
     /// </summary>
     [System.Flags]
     public enum ExplorerActions
@@ -36,15 +36,15 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Eine Ansicht im Hauptfenster, deren Auswahl Vorschau und Ribbon steuert
-    /// (Archiv, Postbox, Aufgaben, Suche, NGX, SharePoint ...).
+    /// A view in the main window whose selection drives the preview and the ribbon
+    /// (repository, postbox, tasks, search, NGX, SharePoint ...).
     /// </summary>
     public interface IExplorer
     {
         event ItemEventHandler QueryUnloadItem;
         event ItemEventHandler SelectedItemChanged;
 
-        /// <summary>Datei des ausgewaehlten Elements, null wenn es keine gibt.</summary>
+        /// <summary>File of the selected element, null when there is none.</summary>
         string FileName { get; }
         void Delete();
         void NewFolder();
@@ -54,7 +54,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Explorer, dessen Auswahl ein Knoten des Repositorys ist.
+    /// Explorer whose selection is a node of the repository.
     /// </summary>
     public interface IRepositoryExplorer : IExplorer
     {
@@ -62,7 +62,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Gastgeber von Explorern (das Hauptfenster).
+    /// Host of explorers (the main window).
     /// </summary>
     public interface IExplorerSite
     {

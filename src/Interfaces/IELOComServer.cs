@@ -3,8 +3,8 @@ using System.Runtime.InteropServices;
 namespace ECMCommander.Interfaces
 {
 	/// <summary>
-	/// Die Automatisierungs-Schnittstelle des Clients (ELOComServer): fuer Skripte im Prozess,
-	/// die REST-Route und als COM-Server.
+	/// The automation interface of the client (ELOComServer): for scripts in the process,
+	/// the REST route and as COM server.
 	/// </summary>
 	[ComVisible(true), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface IELOComServer

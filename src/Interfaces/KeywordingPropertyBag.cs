@@ -6,7 +6,7 @@ using System.Xml.Linq;
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Eine Verschlagwortungs-Eigenschaft (Feldname und Wert).
+    /// A keywording property (field name and value).
     /// </summary>
     public class KeywordingProperty
     {
@@ -15,7 +15,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Eigenschaften in Dateireihenfolge; Namen werden ohne Gross-/Kleinschreibung verglichen.
+    /// Properties in file order; names are compared ignoring case.
     /// </summary>
     public class KeywordingPropertyCollection : List<KeywordingProperty>
     {
@@ -26,7 +26,7 @@ namespace ECMCommander.Interfaces
         }
 
         /// <summary>
-        /// Ueberschreibt den Wert einer vorhandenen Eigenschaft, sonst wird sie angehaengt.
+        /// Overwrites the value of an existing property, else appends it.
         /// </summary>
         public void SetPropertyValue(string name, object value)
         {
@@ -44,7 +44,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Verschlagwortung einer Postbox-Datei, gespeichert als XML-Datei "&lt;datei&gt;.kwpb":
+    /// Keywording of a postbox file, saved as the XML file "&lt;file&gt;.kwpb":
     /// &lt;KeywordingPropertyBag ShortName="..."&gt;&lt;Property Name="..." Value="..."/&gt;...
     /// </summary>
     public class KeywordingPropertyBag

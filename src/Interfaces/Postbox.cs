@@ -1,7 +1,7 @@
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Ein Eintrag der Postbox: die Datei und ihre Verschlagwortung (.kwpb daneben).
+    /// An entry of the postbox: the file and its keywording (.kwpb beside it).
     /// </summary>
     public interface IPostboxEntry
     {
@@ -12,7 +12,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Die Postbox des Hauptfensters, wie die Automatisierung sie weitergibt.
+    /// The postbox of the main window, as the automation passes it on.
     /// </summary>
     public interface IPostboxControl
     {

@@ -1,7 +1,7 @@
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Liefert das Symbol einer Datei (als Icon oder Image).
+    /// Provides the icon of a file (as Icon or Image).
     /// </summary>
     public interface IImageProvider
     {
@@ -9,7 +9,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Liefert die Verschlagwortungsmaske.
+    /// Provides the keywording mask.
     /// </summary>
     public interface IKeywordingFormProvider
     {
@@ -17,7 +17,7 @@ namespace ECMCommander.Interfaces
     }
 
     /// <summary>
-    /// Die Verschlagwortungsmaske (FormMask).
+    /// The keywording mask (FormMask).
     /// </summary>
     public interface IKeywordingForm
     {

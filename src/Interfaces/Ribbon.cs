@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Die festen Seiten des Ribbons; die Seite heisst "tab" + Name (z.B. tabStart).
+    /// The fixed pages of the ribbon; a page is named "tab" + name (e.g. tabStart).
     /// </summary>
     public enum SpecialRibbonTabs
     {

@@ -4,16 +4,16 @@ using System.Windows.Forms;
 namespace ECMCommander.Interfaces
 {
     /// <summary>
-    /// Browser-Steuerelement mit den Eigenschaften, die der Designer setzt, auf dem
-    /// WebBrowser des Frameworks.
+    /// Browser control with the properties the designer sets, on the
+    /// framework's WebBrowser.
     /// </summary>
     public class WebView2CompatBrowser : WebBrowser, System.ComponentModel.ISupportInitialize
     {
-        /// <summary>Der Designer setzt die Eigenschaften zwischen BeginInit und EndInit.</summary>
+        /// <summary>The designer sets the properties between BeginInit and EndInit.</summary>
         public void BeginInit() { SuspendLayout(); }
         public void EndInit() { ResumeLayout(); }
 
-        /// <summary>Die angezeigte Adresse; null laesst den Browser leer.</summary>
+        /// <summary>The address shown; null leaves the browser empty.</summary>
         public new System.Uri Url
         {
             get { return base.Url; }
@@ -21,8 +21,8 @@ namespace ECMCommander.Interfaces
         }
 
         /// <summary>
-        /// Laedt die Adresse; ohne Browser-Engine (Mono ohne Gecko) zeigt sie der Standardbrowser
-        /// des Systems.
+        /// Loads the address; without a browser engine (Mono without Gecko) the system's default
+        /// browser shows it.
         /// </summary>
         public new void Navigate(string url)
         {
@@ -36,20 +36,20 @@ namespace ECMCommander.Interfaces
             }
         }
 
-        /// <summary>Dateien duerfen in den Browser gezogen werden.</summary>
+        /// <summary>Files may be dragged into the browser.</summary>
         public bool AllowExternalDrop
         {
             get { return AllowWebBrowserDrop; }
             set { AllowWebBrowserDrop = value; }
         }
 
-        /// <summary>Erzeugungsoptionen; der WebBrowser des Frameworks braucht keine.</summary>
+        /// <summary>Creation options; the framework's WebBrowser needs none.</summary>
         public object CreationProperties { get; set; }
 
-        /// <summary>Hintergrund, solange keine Seite geladen ist.</summary>
+        /// <summary>Background as long as no page is loaded.</summary>
         public Color DefaultBackgroundColor { get; set; } = Color.White;
 
-        /// <summary>Vergroesserung der Seite (1 = 100 %).</summary>
+        /// <summary>Zoom of the page (1 = 100 %).</summary>
         public double ZoomFactor { get; set; } = 1d;
     }
 }

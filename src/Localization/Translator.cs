@@ -8,10 +8,10 @@ using System.Windows.Forms;
 namespace ECMCommander.Localization
 {
     /// <summary>
-    /// Uebersetzt die Texte der Oberflaeche. Deutsch ist der Quelltext; jede andere Sprache hat
-    /// eine Datei Localization\Languages\&lt;code&gt;.txt neben dem Programm mit Zeilen
-    /// "Deutscher Text=Uebersetzung" (\n und \r stehen fuer Zeilenumbrueche, Zeilen mit # sind
-    /// Kommentare). Was dort fehlt, bleibt deutsch.
+    /// Translates the texts of the user interface. German is the source text; every other language has
+    /// a file Localization\Languages\&lt;code&gt;.txt beside the program with lines
+    /// "German text=translation" (\n and \r stand for line breaks, lines starting with # are
+    /// comments). Whatever is missing there stays German.
     /// </summary>
     public static class Translator
     {
@@ -22,8 +22,8 @@ namespace ECMCommander.Localization
         private static Dictionary<string, string> m_texts = new Dictionary<string, string>();
 
         /// <summary>
-        /// Je schon uebersetztem Steuerelement der deutsche Text und die zuletzt gesetzte
-        /// Uebersetzung, damit ein Sprachwechsel wieder vom Deutschen ausgeht.
+        /// Per control already translated, the German text and the translation set last,
+        /// so that a language change starts from the German again.
         /// </summary>
         private static readonly ConditionalWeakTable<object, string[]> m_sourceTexts = new ConditionalWeakTable<object, string[]>();
 
@@ -39,7 +39,7 @@ namespace ECMCommander.Localization
         }
 
         /// <summary>
-        /// Sprachcode (de/en/fr/cs/es/sk); das Setzen laedt die Texte der Sprache.
+        /// Language code (de/en/fr/cs/es/sk); setting it loads the texts of the language.
         /// </summary>
         public static string CurrentLanguage
         {
@@ -53,7 +53,7 @@ namespace ECMCommander.Localization
         }
 
         /// <summary>
-        /// Ordner der Sprachdateien.
+        /// Folder of the language files.
         /// </summary>
         public static string LanguageDirectory
         {
@@ -61,7 +61,7 @@ namespace ECMCommander.Localization
         }
 
         /// <summary>
-        /// Liest eine Sprachdatei; fehlt sie (oder ist die Sprache Deutsch), bleibt alles deutsch.
+        /// Reads a language file; when it is missing (or the language is German), everything stays German.
         /// </summary>
         public static Dictionary<string, string> LoadLanguage(string code)
         {
@@ -88,7 +88,7 @@ namespace ECMCommander.Localization
         }
 
         /// <summary>
-        /// Liefert die Uebersetzung eines deutschen Textes, ohne Uebersetzung den Text selbst.
+        /// Returns the translation of a German text, without a translation the text itself.
         /// </summary>
         public static string T(string text)
         {
@@ -97,7 +97,7 @@ namespace ECMCommander.Localization
         }
 
         /// <summary>
-        /// true, wenn die aktuelle Sprache eine Uebersetzung des Textes hat.
+        /// true when the current language has a translation of the text.
         /// </summary>
         public static bool TryTranslate(string text, out string translated)
         {
@@ -106,15 +106,15 @@ namespace ECMCommander.Localization
         }
 
         /// <summary>
-        /// Uebersetzt die Texte eines Steuerelements, seiner Kinder und seiner Menue-/Toolbar-Eintraege
-        /// in die aktuelle Sprache.
+        /// Translates the texts of a control, its children and its menu/toolbar items
+        /// into the current language.
         /// </summary>
         public static void Translate(Control control)
         {
             if (control == null)
                 return;
-            // Der Fenstertitel eines Formulars enthaelt oft Laufzeitwerte und bleibt, wie er ist;
-            // Eingabefelder enthalten Benutzereingaben.
+            // The title of a form often holds runtime values and stays as it is;
+            // input fields hold user input.
             if (!(control is Form || control is TextBoxBase || control is ComboBox || control is UpDownBase || control is DateTimePicker))
             {
                 string text = TranslateSource(control, control.Text);
@@ -147,7 +147,7 @@ namespace ECMCommander.Localization
         private static string TranslateSource(object owner, string currentText)
         {
             string[] entry = m_sourceTexts.GetValue(owner, o => new string[] { currentText, currentText });
-            // Hat das Programm den Text seit der letzten Uebersetzung selbst gesetzt, gilt der neue Text.
+            // If the program has set the text itself since the last translation, the new text applies.
             if (entry[1] != currentText)
                 entry[0] = currentText;
             entry[1] = T(entry[0]);

@@ -7,9 +7,9 @@ using System.Text.Json.Serialization;
 namespace ECMCommander.Models
 {
     /// <summary>
-    /// Die Erkennungsergebnisse je Seite (leer, Barcodes, OCR) eines Dokuments, das aufgeteilt
-    /// wird; als JSON neben dem Dokument gespeichert ("&lt;datei&gt;.autorecog.json"), damit ein
-    /// erneutes Oeffnen sie nicht wiederholen muss.
+    /// The recognition results per page (blank, barcodes, OCR) of a document being
+    /// split; saved as JSON beside the document ("&lt;file&gt;.autorecog.json") so that
+    /// opening it again need not repeat them.
     /// </summary>
     public class AutoRecogState
     {
@@ -21,7 +21,7 @@ namespace ECMCommander.Models
             return sourceFile + ".autorecog.json";
         }
 
-        /// <summary>Der gespeicherte Zustand; null, wenn keiner vorhanden oder lesbar ist.</summary>
+        /// <summary>The saved state; null when there is none or it is not readable.</summary>
         public static AutoRecogState TryLoad(string sourceFile)
         {
             try

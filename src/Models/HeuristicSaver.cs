@@ -7,9 +7,9 @@ using ECMCommander.Configuration;
 namespace ECMCommander.Models
 {
     /// <summary>
-    /// Speichert die Schritte einer manuellen Aufteilung als Heuristik: je Lauf ein Ordner unter
-    /// %APPDATA%\ECMCommander\Heuristics mit einer Kopie des Quelldokuments (source.pdf) und der
-    /// Beschreibung (heuristic.json, HeuristicDescriptor).
+    /// Saves the steps of a manual split as a heuristic: per run a folder below
+    /// %APPDATA%\ECMCommander\Heuristics with a copy of the source document (source.pdf) and the
+    /// description (heuristic.json, HeuristicDescriptor).
     /// </summary>
     public static class HeuristicSaver
     {
@@ -18,9 +18,9 @@ namespace ECMCommander.Models
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ECMCommander", "Heuristics"); }
         }
 
-        /// <param name="sourceFile">Das aufgeteilte Dokument (sein Name kommt in die Beschreibung).</param>
-        /// <param name="sourceCopy">Die Kopie, aus der aufgeteilt wurde; sie wird in den Ordner kopiert.</param>
-        /// <returns>Der angelegte Ordner; null, wenn der Modus Disabled ist.</returns>
+        /// <param name="sourceFile">The split document (its name goes into the description).</param>
+        /// <param name="sourceCopy">The copy that was split; it is copied into the folder.</param>
+        /// <returns>The created folder; null when the mode is Disabled.</returns>
         public static string Save(string sourceFile, string sourceCopy, List<AutoRecogPageState> pages, List<HeuristicSplitGroup> splits, HeuristicMode mode)
         {
             if (mode == HeuristicMode.Disabled)

@@ -7,20 +7,20 @@ using ECMCommander.Configuration;
 namespace ECMCommander.Scripting
 {
     /// <summary>
-    /// Ermittelt nach der Anmeldung an ein Profil die Skripte seines Repositorys und haelt ihren
-    /// Stand (RepositoryScriptStatus) fuer die Anzeige im Hauptfenster.
+    /// After the login to a profile, finds the scripts of its repository and keeps their
+    /// status (RepositoryScriptStatus) for display in the main window.
     /// </summary>
     internal sealed class RepositoryScriptRuntimeManager
     {
-        /// <summary>Der Stand des zuletzt gestarteten Profils.</summary>
+        /// <summary>The status of the profile started last.</summary>
         public RepositoryScriptStatus Status { get; private set; } = new RepositoryScriptStatus { State = RepositoryScriptState.Disabled, Caption = "Skripte: -" };
 
-        /// <summary>Der Stand hat sich geaendert.</summary>
+        /// <summary>The status has changed.</summary>
         public event EventHandler StatusChanged;
 
         /// <summary>
-        /// Liest die Skripte der Verbindung neu ein. Ohne ELO-Verbindung ist der Stand Disabled,
-        /// ein Fehler beim Lesen ergibt Problem mit der Meldung.
+        /// Reads the scripts of the connection again. Without an ELO connection the status is Disabled,
+        /// an error while reading gives Problem with the message.
         /// </summary>
         public RepositoryScriptStatus Start(ConnectionProfile profile, IELOIXWrapper wrapper)
         {

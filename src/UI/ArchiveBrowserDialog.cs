@@ -9,8 +9,8 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Auswahl eines Eintrags im Repository-Baum (ohne Dokumente, wenn ShowDocuments aus ist);
-    /// das Ergebnis steht in SelectedObjectID.
+    /// Selects an entry in the repository tree (without documents when ShowDocuments is off);
+    /// the result is in SelectedObjectID.
     /// </summary>
     public class ArchiveBrowserDialog : XtraForm
     {
@@ -45,7 +45,7 @@ namespace ECMCommander.UI
             };
         }
 
-        /// <summary>Dokumente anbieten (sonst nur Ordner).</summary>
+        /// <summary>Offer documents (otherwise only folders).</summary>
         [DefaultValue(true)]
         public bool ShowDocuments
         {
@@ -53,7 +53,7 @@ namespace ECMCommander.UI
             set { m_tree.ShowDocuments = value; }
         }
 
-        /// <summary>ID des gewaehlten Eintrags; 0, wenn keiner gewaehlt ist.</summary>
+        /// <summary>ID of the selected entry; 0 if none is selected.</summary>
         [Browsable(false)]
         public int SelectedObjectID
         {

@@ -12,16 +12,16 @@ namespace ECMCommander.UI
 {
     public enum ArchiveTreeMode
     {
-        /// <summary>Das Repository ab der Wurzel.</summary>
+        /// <summary>The repository from the root.</summary>
         Archive,
-        /// <summary>Die Eintraege der Ablage (ELOClipboardManager) mit ihrem Inhalt.</summary>
+        /// <summary>The entries of the clipboard (ELOClipboardManager) with their content.</summary>
         Clipboard
     }
 
     /// <summary>
-    /// Baum der Ablage (Klemmbrett): die gesammelten Objekte als Wurzeln, Ordner aufklappbar.
-    /// FilterMask zeigt nur Dokumente einer Maske; mit EnableMultiSelect markiert Strg+Klick
-    /// mehrere Eintraege (Entfernen wirkt auf alle markierten).
+    /// Tree of the clipboard: the collected objects as roots, folders can be expanded.
+    /// FilterMask shows only documents of one mask; with EnableMultiSelect, Ctrl+click marks
+    /// several entries (Remove applies to all marked ones).
     /// </summary>
     public class ArchiveTree : RepositoryTreeControl
     {
@@ -58,7 +58,7 @@ namespace ECMCommander.UI
             }
         }
 
-        /// <summary>Nur Dokumente dieser Maske zeigen; -1 = alle.</summary>
+        /// <summary>Show only documents of this mask; -1 = all.</summary>
         [DefaultValue(-1)]
         public int FilterMask
         {
@@ -74,7 +74,7 @@ namespace ECMCommander.UI
         [DefaultValue(false)]
         public bool EnableMultiSelect { get; set; }
 
-        /// <summary>Die markierten Eintraege, sonst der gewaehlte.</summary>
+        /// <summary>The marked entries, otherwise the selected one.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ELORepositoryNode[] SelectedNodes
         {
@@ -97,7 +97,7 @@ namespace ECMCommander.UI
                 }
                 catch (Exception)
                 {
-                    // ohne erreichbares Repository bleibt der Baum leer
+                    // without a reachable repository the tree stays empty
                     m_tree.Nodes.Clear();
                 }
             }
@@ -140,7 +140,7 @@ namespace ECMCommander.UI
                         }
                         catch (Exception)
                         {
-                            // ein inzwischen geloeschtes Objekt bleibt nicht in der Anzeige
+                            // an object deleted in the meantime does not stay in the view
                             continue;
                         }
                         if (accepts(node))
@@ -187,7 +187,7 @@ namespace ECMCommander.UI
             }
         }
 
-        /// <summary>In der Ablage: entfernt die markierten (sonst den gewaehlten) Eintraege aus der Ablage.</summary>
+        /// <summary>In the clipboard: removes the marked (otherwise the selected) entries from the clipboard.</summary>
         public override void Delete()
         {
             if (m_mode != ArchiveTreeMode.Clipboard)
@@ -208,7 +208,7 @@ namespace ECMCommander.UI
             get
             {
                 ExplorerActions a = base.SupportedActions;
-                // in der Ablage werden keine Ordner angelegt
+                // no folders are created in the clipboard
                 if (m_mode == ArchiveTreeMode.Clipboard)
                     a &= ~(ExplorerActions.AddFolderAction | ExplorerActions.AddDocumentAction);
                 return a;

@@ -14,27 +14,27 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Der Repository-Baum der Navigationsleiste. Mit einem Profil zeigt er die Wurzel
-    /// (RootObjectID) des angemeldeten Repositorys; mit mehreren Profilen (MultiProfiles) je
-    /// Profil einen Knoten: ELO-Profile verbinden sich beim Aufklappen ueber
-    /// ConnectProfileCallback und zeigen ihr Repository, NGX-Profile ihre Dokumenttypen und Tags
-    /// mit den Dokumenten darunter.
+    /// The repository tree of the navigation bar. With one profile it shows the root
+    /// (RootObjectID) of the logged-in repository; with several profiles (MultiProfiles) one
+    /// node per profile: ELO profiles connect on expand through
+    /// ConnectProfileCallback and show their repository, NGX profiles their document types and tags
+    /// with the documents below them.
     /// </summary>
     public class ArchiveTreeNew : RepositoryTreeControl
     {
-        /// <summary>Ein NGX-Dokumenttyp oder Tag wurde gewaehlt: die Ordneransicht zeigt seine Dokumente.</summary>
+        /// <summary>An NGX document type or tag was selected: the folder view shows its documents.</summary>
         public class NgxGroupSelectedEventArgs : EventArgs
         {
             public ConnectionProfile Profile { get; set; }
             public PaperlessClient Client { get; set; }
-            /// <summary>Id des Dokumenttyps; null bei einem Tag.</summary>
+            /// <summary>Id of the document type; null for a tag.</summary>
             public string DocumentTypeId { get; set; }
-            /// <summary>Name des Tags; null bei einem Dokumenttyp.</summary>
+            /// <summary>Name of the tag; null for a document type.</summary>
             public string TagName { get; set; }
             public string Caption { get; set; }
         }
 
-        /// <summary>Ein NGX-Dokument soll in der Vorschau gezeigt werden.</summary>
+        /// <summary>An NGX document is to be shown in the preview.</summary>
         public class NgxDocumentEventArgs : EventArgs
         {
             public ConnectionProfile Profile { get; set; }
@@ -42,15 +42,15 @@ namespace ECMCommander.UI
             public PaperlessDocument Document { get; set; }
         }
 
-        /// <summary>Ein Profil-Knoten wurde gewaehlt: das Hauptfenster soll dieses Repository aktivieren.</summary>
+        /// <summary>A profile node was selected: the main window should activate this repository.</summary>
         public class RepositoryActivationEventArgs : EventArgs
         {
             public ConnectionProfile Profile { get; set; }
-            /// <summary>Die Verbindung des Profils; null bei NGX-Profilen oder wenn keine zustande kam.</summary>
+            /// <summary>The profile's connection; null for NGX profiles or when none was established.</summary>
             public IELOIXWrapper Wrapper { get; set; }
         }
 
-        /// <summary>Knoten eines Profils (Wurzel im Mehrprofil-Betrieb).</summary>
+        /// <summary>Node of a profile (root in multi-profile mode).</summary>
         private class ProfileNodeInfo
         {
             public ConnectionProfile Profile;
@@ -58,7 +58,7 @@ namespace ECMCommander.UI
             public PaperlessClient Client;
         }
 
-        /// <summary>Knoten "Dokumenttypen"/"Tags" oder ein einzelner Typ/Tag eines NGX-Profils.</summary>
+        /// <summary>Node "Dokumenttypen"/"Tags" or a single type/tag of an NGX profile.</summary>
         private class NgxGroupInfo
         {
             public ProfileNodeInfo Owner;
@@ -89,7 +89,7 @@ namespace ECMCommander.UI
             m_tree.ContextMenuStrip = menu;
         }
 
-        /// <summary>Objekt (ID oder GUID), dessen Inhalt der Baum zeigt.</summary>
+        /// <summary>Object (ID or GUID) whose content the tree shows.</summary>
         [DefaultValue("1")]
         public string RootObjectID
         {
@@ -97,22 +97,22 @@ namespace ECMCommander.UI
             set
             {
                 string root = string.IsNullOrEmpty(value) ? "1" : value;
-                // ein schon aufgebauter Baum einer anderen Wurzel wird beim naechsten Expand neu aufgebaut
+                // a tree already built for another root is rebuilt on the next Expand
                 if (root != m_rootObjectID && (m_multiProfiles == null || m_multiProfiles.Count == 0))
                     m_tree.Nodes.Clear();
                 m_rootObjectID = root;
             }
         }
 
-        /// <summary>Ordnermaske (Name oder ID) fuer neue Ordner; null = Standard.</summary>
+        /// <summary>Folder mask (name or ID) for new folders; null = default.</summary>
         [DefaultValue(null)]
         public string FolderMaskID { get; set; }
 
-        /// <summary>Verbindet ein Profil und liefert seine Repository-Verbindung (null, wenn keine).</summary>
+        /// <summary>Connects a profile and returns its repository connection (null if none).</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public Func<ConnectionProfile, IELOIXWrapper> ConnectProfileCallback { get; set; }
 
-        /// <summary>Die Profile des Mehrprofil-Betriebs; jedes wird ein Wurzelknoten.</summary>
+        /// <summary>The profiles of multi-profile mode; each one becomes a root node.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public List<ConnectionProfile> MultiProfiles
         {
@@ -125,7 +125,7 @@ namespace ECMCommander.UI
             }
         }
 
-        /// <summary>Zeigt den Baum ab einem anderen Objekt.</summary>
+        /// <summary>Shows the tree from another object.</summary>
         public void NavigateToRoot(string rootObjectId)
         {
             RootObjectID = rootObjectId;
@@ -133,8 +133,8 @@ namespace ECMCommander.UI
         }
 
         /// <summary>
-        /// Baut den Baum beim ersten Aufruf auf und klappt die Wurzel auf; danach wird der
-        /// gewaehlte Zweig neu gelesen und aufgeklappt.
+        /// Builds the tree on the first call and expands the root; after that the
+        /// selected branch is read again and expanded.
         /// </summary>
         public void Expand()
         {
@@ -168,7 +168,7 @@ namespace ECMCommander.UI
                 }
                 catch (Exception)
                 {
-                    // ohne Verbindung bleibt der Baum leer; Expand baut ihn spaeter auf
+                    // without a connection the tree stays empty; Expand builds it later
                     m_tree.Nodes.Clear();
                 }
             }
@@ -188,7 +188,7 @@ namespace ECMCommander.UI
                         node.Nodes.Add(new TreeNode("...") { Tag = LoadMarker });
                         m_tree.Nodes.Add(node);
                     }
-                    // das aktive Profil zeigt sein Repository gleich
+                    // the active profile shows its repository right away
                     ConnectionProfile active = Program.ConnectionRegistry != null ? Program.ConnectionRegistry.ActiveProfile : null;
                     TreeNode activeNode = m_tree.Nodes.Cast<TreeNode>().FirstOrDefault(n => ((ProfileNodeInfo)n.Tag).Profile == active);
                     if (activeNode != null)
@@ -235,7 +235,7 @@ namespace ECMCommander.UI
             }
         }
 
-        #region Profile und NGX
+        #region Profiles and NGX
 
         private IELOIXWrapper connect(ProfileNodeInfo info)
         {
@@ -285,7 +285,7 @@ namespace ECMCommander.UI
             }
             else if (group != null)
             {
-                // die Dokumente eines Typs/Tags (erste Seite der Trefferliste)
+                // the documents of a type/tag (first page of the hit list)
                 PaperlessQuery query = new PaperlessQuery { PageSize = 100 };
                 if (group.DocumentTypeId != null)
                     query.DocumentType.Add(group.DocumentTypeId);
@@ -329,7 +329,7 @@ namespace ECMCommander.UI
                 RepositoryActivationRequested?.Invoke(this, new RepositoryActivationEventArgs { Profile = profile.Profile, Wrapper = wrapper });
                 return;
             }
-            // ein Knoten eines anderen Repositorys macht dessen Profil zum aktiven
+            // a node of another repository makes its profile the active one
             if (!isNgx(profile.Profile) && ConnectProfileCallback != null)
                 profile.Wrapper = ConnectProfileCallback(profile.Profile) ?? profile.Wrapper;
 

@@ -9,9 +9,9 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Der von Skripten aufgebaute Dialog (CreateAutoDlg / AddAutoDlgControl / ShowAutoDlg):
-    /// Steuerelemente nach Raster (100 oben, 0 unten, gleiches Raster alphabetisch), nach OK je
-    /// Steuerelement ein Wert in der Reihenfolge des Hinzufuegens.
+    /// The dialog built by scripts (CreateAutoDlg / AddAutoDlgControl / ShowAutoDlg):
+    /// controls laid out by grid (100 top, 0 bottom, same grid alphabetically), after OK one
+    /// value per control in the order they were added.
     /// </summary>
     public class AutoDialog : XtraForm, IAutoDialog, IDialog
     {
@@ -53,7 +53,7 @@ namespace ECMCommander.UI
             FormClosing += (s, e) => { if (DialogResult == DialogResult.OK) m_values = m_entries.Select(valueOf).ToArray(); };
         }
 
-        /// <summary>Fuegt ein Steuerelement hinzu (siehe AddAutoDlgControl der Skript-Schnittstelle).</summary>
+        /// <summary>Adds a control (see AddAutoDlgControl of the script interface).</summary>
         public void AddControl(ControlType controlType, int rasterInc, string caption, object defValue)
         {
             Entry entry = new Entry { Type = controlType, Raster = rasterInc, Caption = caption ?? string.Empty, Default = defValue };
@@ -62,7 +62,7 @@ namespace ECMCommander.UI
             layoutControls();
         }
 
-        /// <summary>Ein Wert je Steuerelement nach OK: Text, Auswahl (Schluessel vor ":"), 1/0 fuer Schalter.</summary>
+        /// <summary>One value per control after OK: text, selection (key before ":"), 1/0 for check boxes.</summary>
         public object[] Values
         {
             get { return m_values; }
@@ -80,7 +80,7 @@ namespace ECMCommander.UI
                 case ControlType.ComboBoxType:
                 case ControlType.ListBoxType:
                     {
-                        // "Wert1¶1¶Wert2": eine Zahl hinter einem Eintrag waehlt ihn vor.
+                        // "Value1¶1¶Value2": a number after an entry preselects it.
                         List<string> items = new List<string>();
                         int selected = 0;
                         int priority;

@@ -10,8 +10,8 @@ using EloixClient.IndexServer;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Endgueltiges Loeschen: alle als geloescht markierten Eintraege des Repositorys werden
-    /// nach Bestaetigung vom Aufraeum-Job des Servers entfernt; der Job erscheint in der Jobanzeige.
+    /// Permanent deletion: after confirmation, all entries of the repository marked as deleted
+    /// are removed by the server's cleanup job; the job appears in the job view.
     /// </summary>
     public class DeletePermanentlyControl : XtraUserControl
     {
@@ -31,7 +31,7 @@ namespace ECMCommander.UI
             Controls.Add(text);
         }
 
-        /// <summary>Der Dialog zum endgueltigen Loeschen.</summary>
+        /// <summary>The dialog for permanent deletion.</summary>
         public static ModalDialog CreateModalDialog()
         {
             DeletePermanentlyControl control = new DeletePermanentlyControl();

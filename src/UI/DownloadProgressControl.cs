@@ -12,8 +12,8 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Zeigt den Fortschritt eines Downloads aus dem Repository (Name, geladene Menge,
-    /// Abbrechen). Ohne Platz in einem Fenster erscheint er in einem eigenen kleinen Fenster.
+    /// Shows the progress of a download from the repository (name, amount loaded,
+    /// cancel). Without room in a window it appears in a small window of its own.
     /// </summary>
     public class DownloadProgressControl : XtraUserControl
     {
@@ -36,14 +36,14 @@ namespace ECMCommander.UI
             Controls.Add(m_lblText);
         }
 
-        /// <summary>Der Benutzer hat abgebrochen; der Download liefert dann keine Datei.</summary>
+        /// <summary>The user cancelled; the download then returns no file.</summary>
         [DefaultValue(false)]
         public bool Cancel { get; set; }
 
         /// <summary>
-        /// Laedt die Datei eines Eintrags ("!id" fuer eine bestimmte Dokumentversion) nach fileName
-        /// (die Endung des Dokuments wird angehaengt) und zeigt dabei den Fortschritt. Nach
-        /// Abbrechen wird die Datei verworfen und fileName geleert.
+        /// Downloads the file of an entry ("!id" for a specific document version) to fileName
+        /// (the document's extension is appended) and shows the progress meanwhile. After a
+        /// cancel the file is discarded and fileName is cleared.
         /// </summary>
         public void VisualizedDownloadDocument(string objId, ref string fileName)
         {
@@ -81,7 +81,7 @@ namespace ECMCommander.UI
             {
                 while (!download.IsCompleted)
                 {
-                    // die Groesse der entstehenden Datei zeigt den Fortschritt
+                    // the size of the file being written shows the progress
                     long size = Directory.Exists(folder) ? new DirectoryInfo(folder).GetFiles(baseName + "*").Select(f => f.Length).DefaultIfEmpty(0).Max() : 0;
                     m_lblText.Text = "Lade " + objId + " ...  " + (size / 1024) + " KB" + (Cancel ? "  (wird abgebrochen)" : string.Empty);
                     Application.DoEvents();

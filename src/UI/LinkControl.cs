@@ -10,8 +10,8 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Die Verknuepfungen eines Eintrags: anzeigen, einen verknuepften Eintrag im Hauptfenster
-    /// ansteuern, neue Verknuepfungen ueber die Archivauswahl anlegen.
+    /// The links of an entry: shows them, goes to a linked entry in the main window,
+    /// creates new links through the archive selection.
     /// </summary>
     public class LinkControl : XtraUserControl
     {
@@ -36,7 +36,7 @@ namespace ECMCommander.UI
             Controls.Add(buttons);
         }
 
-        /// <summary>Der Eintrag (ID oder GUID), dessen Verknuepfungen gezeigt werden.</summary>
+        /// <summary>The entry (ID or GUID) whose links are shown.</summary>
         public string ObjectID
         {
             get { return m_objectId; }
@@ -47,7 +47,7 @@ namespace ECMCommander.UI
             }
         }
 
-        /// <summary>Das Hauptfenster, in dem "Gehe zu" den Eintrag auswaehlt.</summary>
+        /// <summary>The main window in which "Gehe zu" selects the entry.</summary>
         public IExplorerSite ExplorerSite { get; set; }
 
         private void reload()

@@ -4,8 +4,8 @@ using System.Windows.Forms;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Auswahl einer ListView ueber die Eintraege selbst: gilt auch, solange die Liste nicht
-    /// sichtbar ist (z.B. wenn ein Skript Zeilen der verborgenen Postbox waehlt).
+    /// Selection of a ListView through the items themselves: also works while the list is not
+    /// visible (e.g. when a script selects rows of the hidden postbox).
     /// </summary>
     internal static class ListViewSelection
     {

@@ -5,7 +5,7 @@ using MimeKit;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Wandelt eine Outlook-Nachricht (.msg) in eine Internet-Nachricht (.eml) um: Kopf, Text und HTML-Text.
+    /// Converts an Outlook message (.msg) into an Internet message (.eml): header, text and HTML text.
     /// </summary>
     internal static class MailConverter
     {

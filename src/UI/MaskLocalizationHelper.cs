@@ -4,12 +4,12 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Anzeigenamen der Masken in der Sprache der Oberflaeche.
+    /// Display names of the masks in the language of the user interface.
     /// </summary>
     public static class MaskLocalizationHelper
     {
         /// <summary>
-        /// Der uebersetzte Name der Maske; ohne Uebersetzung ihr Name, bei einer Maske ohne Namen ihre Nummer.
+        /// The translated name of the mask; without a translation its name, for a mask without a name its number.
         /// </summary>
         public static string GetLocalizedMaskName(ELODocMaskName mask)
         {

@@ -6,9 +6,9 @@ using DevExpress.XtraEditors;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Fortschritt einer WorkerThread-Arbeit: startet sie beim Anzeigen, zeigt Schritte und
-    /// Elemente, bricht auf Wunsch ab und schliesst sich, wenn die Arbeit beendet ist
-    /// (DialogResult OK, nach Abbruch Cancel; ein Fehler der Arbeit wird gemeldet).
+    /// Progress of a WorkerThread job: starts it when shown, shows steps and
+    /// items, cancels on request and closes when the job has ended
+    /// (DialogResult OK, after a cancel Cancel; an error of the job is reported).
     /// </summary>
     public class ProgressDialog : XtraForm
     {
@@ -53,7 +53,7 @@ namespace ECMCommander.UI
 
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            // Solange die Arbeit laeuft, schliesst nur ihr Ende den Dialog.
+            // While the job is running, only its end closes the dialog.
             if (!m_finished && m_thread.IsRunning)
             {
                 e.Cancel = true;

@@ -9,8 +9,8 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Legt einen oeffentlichen Download-Link (externen Link) auf ein Dokument an: Ablaufdatum
-    /// waehlen; nach OK wird der Link erzeugt, angezeigt und in die Zwischenablage kopiert.
+    /// Creates a public download link (external link) to a document: choose an expiry
+    /// date; after OK the link is created, shown and copied to the clipboard.
     /// </summary>
     public class PublicDownloadControl : XtraUserControl
     {
@@ -35,10 +35,10 @@ namespace ECMCommander.UI
 
         public ELOPublicDownloadOptions Options { get; set; }
 
-        /// <summary>Der erzeugte Link (nach OK).</summary>
+        /// <summary>The created link (after OK).</summary>
         public ELOPublicDownload Download { get; private set; }
 
-        /// <summary>Der Dialog, der den Link zum Eintrag objectId mit diesen Vorgaben anlegt.</summary>
+        /// <summary>The dialog that creates the link to the entry objectId with these settings.</summary>
         public static ModalDialog CreateModalDialog(string objectId, ELOPublicDownloadOptions options)
         {
             PublicDownloadControl control = new PublicDownloadControl { ObjectID = objectId, Options = options ?? new ELOPublicDownloadOptions() };

@@ -11,8 +11,8 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Kacheln der Navigationsleiste: je Ordner der obersten Ebene des Repositorys eine Kachel
-    /// in seiner Farbe; ein Klick waehlt den Ordner im Hauptfenster aus.
+    /// Tiles of the navigation bar: one tile per top-level folder of the repository
+    /// in its color; a click selects the folder in the main window.
     /// </summary>
     public class RenderTileControl : XtraUserControl
     {
@@ -26,7 +26,7 @@ namespace ECMCommander.UI
             VisibleChanged += (s, e) => { if (Visible && !m_loaded) LoadTiles(); };
         }
 
-        /// <summary>Liest die Ordner der obersten Ebene und baut die Kacheln neu.</summary>
+        /// <summary>Reads the top-level folders and rebuilds the tiles.</summary>
         public void LoadTiles()
         {
             IELOIXWrapper wrapper = AppEngine.IXWrapperInterface;

@@ -12,18 +12,18 @@ using ECMCommander.Interfaces;
 
 namespace ECMCommander.UI
 {
-    /// <summary>Ein Knoten des Repositorys wurde ausgewaehlt oder doppelt geklickt.</summary>
+    /// <summary>A node of the repository was selected or double-clicked.</summary>
     public delegate void ArchiveTreeNodeEventHandler(object sender, ELORepositoryNode repNode);
 
     /// <summary>
-    /// Grundlage der Repository-Baeume: Knoten mit ihrem ELORepositoryNode im Tag, Kinder werden
-    /// beim Aufklappen gelesen; Symbole aus der ImageList ("Type{Typ}_0", leere Ordner "_1"),
-    /// Schriftfarbe aus der Farbliste; Ziehen von Knoten (als TreeNode), Ablegen von Dateien und
-    /// Postbox-Eintraegen auf Ordner.
+    /// Base of the repository trees: nodes with their ELORepositoryNode in Tag, children are
+    /// read on expand; icons from the ImageList ("Type{type}_0", empty folders "_1"),
+    /// font color from the color list; dragging nodes (as TreeNode), dropping files and
+    /// postbox entries onto folders.
     /// </summary>
     public abstract class RepositoryTreeControl : XtraUserControl, IRepositoryExplorer
     {
-        /// <summary>Platzhalter-Kind eines noch nicht gelesenen Ordners.</summary>
+        /// <summary>Placeholder child of a folder that has not been read yet.</summary>
         protected static readonly object LoadMarker = new object();
 
         protected readonly TreeView m_tree;
@@ -49,7 +49,7 @@ namespace ECMCommander.UI
             Controls.Add(m_tree);
         }
 
-        #region Eigenschaften
+        #region Properties
 
         [DefaultValue(null)]
         public ImageList ImageList
@@ -63,7 +63,7 @@ namespace ECMCommander.UI
             }
         }
 
-        /// <summary>Die Farben der Eintraege (ColorID eines Knotens).</summary>
+        /// <summary>The colors of the entries (ColorID of a node).</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ELOColorList ColorList { get; set; }
 
@@ -74,7 +74,7 @@ namespace ECMCommander.UI
             set { m_tree.CheckBoxes = value; }
         }
 
-        /// <summary>Dokumente unter den Ordnern zeigen (sonst nur Ordner).</summary>
+        /// <summary>Show documents below the folders (otherwise only folders).</summary>
         [DefaultValue(true)]
         public bool ShowDocuments
         {
@@ -82,7 +82,7 @@ namespace ECMCommander.UI
             set { m_showDocuments = value; }
         }
 
-        /// <summary>Knoten ziehen und Dateien/Postbox-Eintraege auf Ordner ablegen.</summary>
+        /// <summary>Drag nodes and drop files/postbox entries onto folders.</summary>
         [DefaultValue(false)]
         public bool EnableDragDrop { get; set; }
 
@@ -96,7 +96,7 @@ namespace ECMCommander.UI
             }
         }
 
-        /// <summary>Beim Ablegen werden Outlook-Nachrichten (.msg) als .eml gespeichert.</summary>
+        /// <summary>On drop, Outlook messages (.msg) are saved as .eml.</summary>
         [DefaultValue(false)]
         public bool ConvertMSGToEML { get; set; }
 
@@ -108,21 +108,21 @@ namespace ECMCommander.UI
 
         #endregion
 
-        #region Laden
+        #region Loading
 
-        /// <summary>Die Verbindung, aus der ein Knoten stammt.</summary>
+        /// <summary>The connection a node comes from.</summary>
         protected virtual IELOIXWrapper GetWrapper(TreeNode node)
         {
             return AppEngine.IXWrapperInterface;
         }
 
-        /// <summary>Die Kinder eines Repository-Knotens.</summary>
+        /// <summary>The children of a repository node.</summary>
         protected virtual IEnumerable<ELORepositoryNode> ReadChildren(IELOIXWrapper wrapper, ELORepositoryNode parent)
         {
             return wrapper.CollectChildList(parent.GUID ?? parent.ID.ToString(), null, true, m_showDocuments);
         }
 
-        /// <summary>Liest die Kinder eines nicht-Repository-Knotens (Profile, NGX-Gruppen ...).</summary>
+        /// <summary>Reads the children of a non-repository node (profiles, NGX groups ...).</summary>
         protected virtual void LoadSpecialChildren(TreeNode node)
         {
         }
@@ -181,7 +181,7 @@ namespace ECMCommander.UI
             }
         }
 
-        /// <summary>Liest den gewaehlten Knoten neu und, wenn er aufgeklappt war, seine Kinder.</summary>
+        /// <summary>Reads the selected node again and, if it was expanded, its children.</summary>
         public virtual void RefreshCurrentBranch()
         {
             TreeNode node = m_tree.SelectedNode;
@@ -198,7 +198,7 @@ namespace ECMCommander.UI
             }
             if (repNode == null || ((ELORepositoryNode)node.Tag).IsFolder)
             {
-                // ein aufgeklappter Zweig wird gleich neu gelesen, ein zugeklappter beim naechsten Aufklappen
+                // an expanded branch is read again right away, a collapsed one on its next expand
                 if (node.IsExpanded)
                     LoadChildren(node);
                 else
@@ -214,7 +214,7 @@ namespace ECMCommander.UI
 
         #endregion
 
-        #region Auswahl
+        #region Selection
 
         private void tree_AfterSelect(object sender, TreeViewEventArgs e)
         {
@@ -228,7 +228,7 @@ namespace ECMCommander.UI
             SelectedItemChanged?.Invoke(this, repNode);
         }
 
-        /// <summary>Vor NodeSelected: z.B. das Profil des Knotens aktivieren.</summary>
+        /// <summary>Before NodeSelected: e.g. activate the node's profile.</summary>
         protected virtual void OnNodeSelected(TreeNode node)
         {
         }
@@ -247,15 +247,15 @@ namespace ECMCommander.UI
         }
 
         /// <summary>
-        /// Waehlt das Objekt im Baum aus: sein Pfad von der Wurzel wird aufgeklappt. False, wenn es
-        /// nicht unter den angezeigten Knoten liegt.
+        /// Selects the object in the tree: its path from the root is expanded. False if it
+        /// is not below the shown nodes.
         /// </summary>
         public bool SelectObject(string objId)
         {
             IELOIXWrapper wrapper = AppEngine.IXWrapperInterface;
             if (wrapper == null || string.IsNullOrEmpty(objId))
                 return false;
-            // Weg nach oben sammeln: Objekt, Eltern ... bis zur Wurzel (ID 1).
+            // Collect the path upwards: object, parent ... up to the root (ID 1).
             List<int> path = new List<int>();
             int id = wrapper.GetSordID(objId);
             while (id > 0 && path.Count < 64)
@@ -277,7 +277,7 @@ namespace ECMCommander.UI
                 if (next == null)
                 {
                     if (found == null)
-                        continue; // Knoten oberhalb der angezeigten Wurzel
+                        continue; // node above the shown root
                     return false;
                 }
                 found = next;
@@ -296,7 +296,7 @@ namespace ECMCommander.UI
 
         #endregion
 
-        #region Darstellung
+        #region Display
 
         private void applyImage(TreeNode node)
         {
@@ -338,7 +338,7 @@ namespace ECMCommander.UI
 
         #endregion
 
-        #region Ziehen und Ablegen
+        #region Drag and drop
 
         private void tree_ItemDrag(object sender, ItemDragEventArgs e)
         {
@@ -421,8 +421,8 @@ namespace ECMCommander.UI
         }
 
         /// <summary>
-        /// Legt eine Datei als Dokument im Ordner ab; Kurzname und Indexwerte aus der
-        /// Verschlagwortung, sonst der Dateiname. Liefert die ID des neuen Dokuments.
+        /// Stores a file as a document in the folder; short name and index values from the
+        /// keywording, otherwise the file name. Returns the ID of the new document.
         /// </summary>
         protected string StoreFile(IELOIXWrapper wrapper, ELORepositoryNode folder, string fileName, KeywordingPropertyBag bag)
         {
@@ -446,8 +446,8 @@ namespace ECMCommander.UI
         }
 
         /// <summary>
-        /// Legt eine Datei im Ordner ab: Kurzbezeichnung, Maske und Indexwerte aus der
-        /// Verschlagwortung (ohne Kurzbezeichnung dort: shortName). Liefert die ID des neuen Dokuments.
+        /// Stores a file in the folder: short name, mask and index values from the
+        /// keywording (without a short name there: shortName). Returns the ID of the new document.
         /// </summary>
         internal static string StoreWithKeywording(IELOIXWrapper wrapper, string file, string shortName, KeywordingPropertyBag bag, ELORepositoryNode folder)
         {
@@ -479,7 +479,7 @@ namespace ECMCommander.UI
 
         #region IExplorer
 
-        /// <summary>Name des gewaehlten Dokuments (ohne Endung); null bei Ordnern.</summary>
+        /// <summary>Name of the selected document (without extension); null for folders.</summary>
         public string FileName
         {
             get
@@ -515,7 +515,7 @@ namespace ECMCommander.UI
             get { return m_tree.GetNodeCount(true); }
         }
 
-        /// <summary>Loescht den gewaehlten Eintrag (nach Rueckfrage).</summary>
+        /// <summary>Deletes the selected entry (after confirmation).</summary>
         public virtual void Delete()
         {
             TreeNode node = m_tree.SelectedNode;
@@ -531,7 +531,7 @@ namespace ECMCommander.UI
             node.Remove();
         }
 
-        /// <summary>Legt unter dem gewaehlten Ordner einen neuen Ordner an (Name wird erfragt).</summary>
+        /// <summary>Creates a new folder below the selected folder (the name is asked for).</summary>
         public virtual void NewFolder()
         {
             TreeNode node = m_tree.SelectedNode;
@@ -550,7 +550,7 @@ namespace ECMCommander.UI
             ELORepositoryNode folder = wrapper.CreateNode(parent.ID.ToString());
             folder.ShortName = name.Trim();
             folder.ParentID = parent.ID;
-            // Ordner liegen eine Ebene tiefer als ihr Elternordner (Schrank, Ordner, Register ...).
+            // Folders are one level deeper than their parent folder (cabinet, folder, register ...).
             folder.Type = Math.Min(253, Math.Max(1, parent.Type + 1));
             ApplyFolderMask(wrapper, folder);
             wrapper.WriteNode(folder);

@@ -14,13 +14,13 @@ using EloixClient.Server;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Die Aufgaben (aktiven Workflow-Knoten) des angemeldeten Benutzers. Die Auswahl zeigt das
-    /// Objekt der Aufgabe in der Vorschau; Abgeben, Weiterleiten, Delegieren, Zurueckstellen,
-    /// Uebernehmen, Workflow-Verlauf und Workflow-Uebersicht.
+    /// The tasks (active workflow nodes) of the logged-in user. The selection shows the
+    /// task's object in the preview; complete, forward, delegate, postpone,
+    /// take over, workflow history and workflow overview.
     /// </summary>
     public class TaskListControl : XtraUserControl, IRepositoryExplorer
     {
-        /// <summary>Eine Aufgabe: der Workflow-Knoten (mit Formular) und das Objekt, an dem der Workflow laeuft.</summary>
+        /// <summary>A task: the workflow node (with form) and the object the workflow runs on.</summary>
         public class UserTask
         {
             public WFCollectNode Task { get; internal set; }
@@ -61,15 +61,15 @@ namespace ECMCommander.UI
             VisibleChanged += (s, e) => { if (Visible && m_list.Items.Count == 0 && !DesignMode && AppEngine.IXWrapperInterface is IELOHasIxInterface) RefreshView(); };
         }
 
-        /// <summary>Auch die Aufgaben der Gruppen des Benutzers zeigen.</summary>
+        /// <summary>Also show the tasks of the user's groups.</summary>
         [DefaultValue(true)]
         public bool IncludeGroupTasks { get; set; } = true;
 
-        /// <summary>Auch die an den Benutzer delegierten Aufgaben zeigen (Vertretung).</summary>
+        /// <summary>Also show the tasks delegated to the user (substitution).</summary>
         [DefaultValue(true)]
         public bool IncludeSubstituteTasks { get; set; } = true;
 
-        /// <summary>Auch die Aufgaben ueber ihrer Frist in den Workflows zeigen, die der Benutzer gestartet hat.</summary>
+        /// <summary>Also show the tasks past their deadline in the workflows the user has started.</summary>
         [DefaultValue(true)]
         public bool IncludeEscalations { get; set; } = true;
 
@@ -96,7 +96,7 @@ namespace ECMCommander.UI
             }
         }
 
-        /// <summary>Liest die Aufgaben neu.</summary>
+        /// <summary>Reads the tasks again.</summary>
         public void RefreshView()
         {
             if (AppEngine.IXWrapperInterface == null)
@@ -109,7 +109,7 @@ namespace ECMCommander.UI
                 foreach (WFCollectNode task in indexServer.findTasks(IncludeGroupTasks, IncludeSubstituteTasks, IncludeEscalations).OrderByDescending(t => t.activateDateIso))
                 {
                     UserTask userTask = new UserTask { Task = task };
-                    // Zurueckgestellte Aufgaben erscheinen erst ab ihrem Datum wieder.
+                    // Postponed tasks show up again only from their date on.
                     if (userTask.PostponeDate > DateTime.Now)
                         continue;
                     ListViewItem item = new ListViewItem(new[] { task.nodeName, task.objName, task.flowName, task.userName, userTask.ActivateDate == DateTime.MinValue ? string.Empty : userTask.ActivateDate.ToString("dd.MM.yyyy HH:mm"), task.prio.ToString() }) { Tag = userTask };
@@ -143,13 +143,13 @@ namespace ECMCommander.UI
             m_selected = task;
             if (task != null)
             {
-                // Das Objekt wird erst bei der Auswahl gelesen.
+                // The object is read only when the task is selected.
                 task.Node = AppEngine.IXWrapperInterface.ReadNode(task.Task.objGuid ?? task.Task.objId.ToString());
             }
             SelectedItemChanged?.Invoke(this, task != null ? task.Node : null);
         }
 
-        /// <summary>Nimmt die gewaehlte Aufgabe aus der Liste (z.B. nachdem ihr Formular sie erledigt hat).</summary>
+        /// <summary>Removes the selected task from the list (e.g. after its form has completed it).</summary>
         public void RemoveCurrentTask()
         {
             ListViewItem item = m_list.Selection().FirstOrDefault();
@@ -172,7 +172,7 @@ namespace ECMCommander.UI
             return false;
         }
 
-        /// <summary>Gibt die erledigte Aufgabe ab: bei mehreren Folgeknoten waehlt der Benutzer, welche aktiv werden.</summary>
+        /// <summary>Completes the finished task: with several successor nodes the user chooses which ones become active.</summary>
         public void WorkflowHandoff()
         {
             if (!hasTask())
@@ -203,7 +203,7 @@ namespace ECMCommander.UI
             RemoveCurrentTask();
         }
 
-        /// <summary>Leitet die Aufgabe an einen anderen Benutzer weiter, der sie als Verantwortlicher uebernimmt.</summary>
+        /// <summary>Forwards the task to another user, who takes it over as the responsible user.</summary>
         public void WorkflowForward()
         {
             string user = chooseUser("Weiterleiten an");
@@ -213,7 +213,7 @@ namespace ECMCommander.UI
             RefreshView();
         }
 
-        /// <summary>Delegiert die Aufgabe an einen anderen Benutzer (der Verantwortliche bleibt).</summary>
+        /// <summary>Delegates the task to another user (the responsible user stays the same).</summary>
         public void WorkflowDelegate()
         {
             string user = chooseUser("Delegieren an");
@@ -223,7 +223,7 @@ namespace ECMCommander.UI
             RefreshView();
         }
 
-        /// <summary>Uebernimmt die Aufgabe (z.B. einer Gruppe) fuer den angemeldeten Benutzer.</summary>
+        /// <summary>Takes over the task (e.g. a group's task) for the logged-in user.</summary>
         public void WorkflowTakeover()
         {
             if (!hasTask())
@@ -232,7 +232,7 @@ namespace ECMCommander.UI
             RefreshView();
         }
 
-        /// <summary>Stellt die Aufgabe bis zu einem Datum zurueck.</summary>
+        /// <summary>Postpones the task until a date.</summary>
         public void WorkflowPostpone()
         {
             if (!hasTask())
@@ -249,7 +249,7 @@ namespace ECMCommander.UI
             RefreshView();
         }
 
-        /// <summary>Zeigt den Verlauf des Workflows der Aufgabe (alle Knoten mit Bearbeiter und Zeiten).</summary>
+        /// <summary>Shows the history of the task's workflow (all nodes with assignee and times).</summary>
         public void WorkflowShow()
         {
             if (!hasTask())
@@ -259,7 +259,7 @@ namespace ECMCommander.UI
                 dlg.ShowDialog(this);
         }
 
-        /// <summary>Zeigt die laufenden Workflows (templates = false) oder die Vorlagen.</summary>
+        /// <summary>Shows the running workflows (templates = false) or the templates.</summary>
         public void WorkflowOverview(bool templates)
         {
             using (WorkflowOverviewDialog dlg = new WorkflowOverviewDialog(templates))
@@ -287,7 +287,7 @@ namespace ECMCommander.UI
             public override string ToString() { return Node.name + (string.IsNullOrEmpty(Node.userName) ? string.Empty : " (" + Node.userName + ")"); }
         }
 
-        /// <summary>OK und Abbrechen fuer die kleinen Dialoge.</summary>
+        /// <summary>OK and Cancel for the small dialogs.</summary>
         internal static FlowLayoutPanel dialogButtons(Form dlg)
         {
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(4) };
@@ -307,7 +307,7 @@ namespace ECMCommander.UI
             get { return m_selected != null && m_selected.Node != null ? m_selected.Node.ShortName : null; }
         }
 
-        /// <summary>Beendet den Workflow der gewaehlten Aufgabe (nach Rueckfrage).</summary>
+        /// <summary>Ends the workflow of the selected task (after confirmation).</summary>
         public void Delete()
         {
             if (!hasTask())
@@ -318,7 +318,7 @@ namespace ECMCommander.UI
             RemoveCurrentTask();
         }
 
-        /// <summary>Aufgaben haben keine Ordner: legt den Ordner unter dem Objekt der Aufgabe an, wenn es ein Ordner ist.</summary>
+        /// <summary>Tasks have no folders: creates the folder below the task's object if that is a folder.</summary>
         public void NewFolder()
         {
             SearchResultsControl.NewFolderBelow(SelectedNode);

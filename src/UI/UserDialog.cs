@@ -10,8 +10,8 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Auswahl von Benutzern und Gruppen des Repositorys, mit Suchfeld; MultiSelect erlaubt
-    /// mehrere, SuppressOwnName blendet den angemeldeten Benutzer aus. Das Ergebnis steht in UserIDList.
+    /// Selection of users and groups of the repository, with a search box; MultiSelect allows
+    /// several, SuppressOwnName hides the logged-in user. The result is in UserIDList.
     /// </summary>
     public class UserDialog : XtraForm
     {
@@ -43,11 +43,11 @@ namespace ECMCommander.UI
             FormClosing += UserDialog_FormClosing;
         }
 
-        /// <summary>Der angemeldete Benutzer wird nicht angeboten.</summary>
+        /// <summary>The logged-in user is not offered.</summary>
         [DefaultValue(false)]
         public bool SuppressOwnName { get; set; }
 
-        /// <summary>Mehrere Eintraege (mit Haken) auswaehlen.</summary>
+        /// <summary>Select several entries (with check marks).</summary>
         [DefaultValue(false)]
         public bool MultiSelect
         {
@@ -55,7 +55,7 @@ namespace ECMCommander.UI
             set { m_list.CheckBoxes = value; }
         }
 
-        /// <summary>Die IDs der gewaehlten Benutzer und Gruppen (nach OK).</summary>
+        /// <summary>The IDs of the selected users and groups (after OK).</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public int[] UserIDList
         {

@@ -11,9 +11,9 @@ using EloixClient.Server;
 namespace ECMCommander.UI
 {
     /// <summary>
-    /// Uebersicht der Workflows: links die Vorlagen oder die laufenden Workflows, rechts die
-    /// Knoten des gewaehlten Workflows mit Bearbeiter, Zeiten, Zustand und Kommentar. Bei den
-    /// Vorlagen legt "Neue Vorlage" eine Vorlage an: eine Folge von Knoten mit Bearbeiter und Frist.
+    /// Overview of the workflows: on the left the templates or the running workflows, on the right the
+    /// nodes of the selected workflow with assignee, times, state and comment. For the
+    /// templates, "Neue Vorlage" creates a template: a sequence of nodes with assignee and deadline.
     /// </summary>
     public class WorkflowOverviewDialog : XtraForm
     {
@@ -21,7 +21,7 @@ namespace ECMCommander.UI
         private readonly ListView m_nodes;
         private readonly Panel m_bottom;
 
-        /// <param name="templates">Vorlagen statt laufender Workflows zeigen.</param>
+        /// <param name="templates">Show templates instead of running workflows.</param>
         public WorkflowOverviewDialog(bool templates) : this()
         {
             Text = templates ? "Workflow-Vorlagen" : "Laufende Workflows";
@@ -34,7 +34,7 @@ namespace ECMCommander.UI
             }
         }
 
-        /// <summary>Zeigt den Verlauf eines einzelnen Workflows.</summary>
+        /// <summary>Shows the history of a single workflow.</summary>
         public WorkflowOverviewDialog(WFDiagram flow) : this()
         {
             Text = "Workflow-Verlauf: " + flow.name;
@@ -86,8 +86,8 @@ namespace ECMCommander.UI
         }
 
         /// <summary>
-        /// Legt eine Vorlage an: Start, die eingegebenen Knoten nacheinander (Bearbeiter ein Benutzer
-        /// oder eine Gruppe, Frist in Tagen bis zur Eskalation an den Starter) und Ende.
+        /// Creates a template: start, the entered nodes one after the other (assignee a user
+        /// or a group, deadline in days until escalation to the starter) and end.
         /// </summary>
         private void newTemplate()
         {

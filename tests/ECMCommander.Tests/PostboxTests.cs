@@ -27,7 +27,7 @@ namespace ECMCommander.Tests
     /// <summary>The postbox, scan, barcode and filing jobs of the main window, each from its ribbon item.</summary>
     public class PostboxTests
     {
-        #region Hilfen
+        #region Helpers
 
         /// <summary>The program's postbox, emptied.</summary>
         private static string EmptyPostbox()

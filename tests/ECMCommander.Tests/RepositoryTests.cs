@@ -16,7 +16,7 @@ namespace ECMCommander.Tests
     /// <summary>The repository jobs of the main window, each started from its ribbon item.</summary>
     public class RepositoryTests
     {
-        #region Hilfen
+        #region Helpers
 
         /// <summary>
         /// Runs an action and answers the modal dialogs it opens, in order: each one is handed to the

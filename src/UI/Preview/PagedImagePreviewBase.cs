@@ -7,8 +7,8 @@ using System.Windows.Forms;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// Grundlage der Seiten-Vorschauen (Bilder, PDF): zeigt eine Seite als Bild, mit
-    /// Vergroesserung, Drehung und Blaettern (Bild auf/ab, Strg+Mausrad vergroessert).
+    /// Base of the page previews (images, PDF): shows a page as an image, with
+    /// zoom, rotation and paging (Page Up/Down; Ctrl+mouse wheel zooms).
     /// </summary>
     public abstract class PagedImagePreviewBase : PreviewControlBase, IPageablePreviewControl
     {
@@ -31,15 +31,15 @@ namespace ECMCommander.UI.Preview
             Controls.Add(m_picture);
         }
 
-        /// <summary>Oeffnet die Datei; gibt die Seitenzahl zurueck.</summary>
+        /// <summary>Opens the file; returns the page count.</summary>
         protected abstract int OpenPages(string fileName);
 
-        /// <summary>Die Seite als Bild in der angegebenen Vergroesserung (1 = 100 %).</summary>
+        /// <summary>The page as an image at the given zoom (1 = 100 %).</summary>
         protected abstract Image RenderPage(int pageIndex, float zoomFactor);
 
         protected abstract void ClosePages();
 
-        /// <summary>Zeichnet ueber die Seite (z.B. Notizen).</summary>
+        /// <summary>Draws over the page (e.g. notes).</summary>
         protected virtual void PaintOverlay(Graphics g, int pageIndex, float zoomFactor)
         {
         }
@@ -62,7 +62,7 @@ namespace ECMCommander.UI.Preview
             set { setPage(value, false); }
         }
 
-        /// <summary>Vergroesserung in Zehnteln: 10 = 100 %, erlaubt 1 bis 80.</summary>
+        /// <summary>Zoom in tenths: 10 = 100 %, allowed from 1 to 80.</summary>
         [DefaultValue(10)]
         public int Zoom
         {
@@ -84,7 +84,7 @@ namespace ECMCommander.UI.Preview
             showPage();
         }
 
-        /// <summary>Passt die Vergroesserung so an, dass die Seite in die Breite passt.</summary>
+        /// <summary>Sets the zoom so that the page fits the width.</summary>
         public void ZoomToWidth()
         {
             if (m_pageCount == 0)

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// Vorschau fuer Dateien ohne eigene Anzeige: Name, Art und Groesse, Oeffnen mit dem zugeordneten Programm.
+    /// Preview for files without a display of their own: name, type and size, opening with the associated program.
     /// </summary>
     public class PreviewAnyControl : PreviewControlBase
     {
@@ -32,8 +32,8 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// Vorschau ueber einen Vorschau-Handler des Systems; wo es keinen gibt (Mono), werden die
-    /// Dateiangaben gezeigt und die Datei auf Wunsch extern geoeffnet.
+    /// Preview through a preview handler of the system; where there is none (Mono), the
+    /// file details are shown and the file is opened externally on request.
     /// </summary>
     public class PreviewHandlerControl : PreviewAnyControl
     {
@@ -44,7 +44,7 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// Audio- und Videodateien: abgespielt vom zugeordneten Programm.
+    /// Audio and video files: played by the associated program.
     /// </summary>
     public class PreviewVideoControl : PreviewAnyControl
     {

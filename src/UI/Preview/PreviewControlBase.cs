@@ -9,8 +9,8 @@ using DevExpress.XtraEditors;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// Gemeinsame Grundlage der Vorschauen: FileName laedt die Datei (leer = nichts anzeigen),
-    /// Unload gibt sie frei.
+    /// Common base of the previews: FileName loads the file (empty = show nothing),
+    /// Unload releases it.
     /// </summary>
     public abstract class PreviewControlBase : XtraUserControl, IPreviewControl
     {
@@ -42,7 +42,7 @@ namespace ECMCommander.UI.Preview
 
         protected abstract void UnloadFile();
 
-        /// <summary>Oeffnet die Datei mit dem Programm, das das System ihr zuordnet.</summary>
+        /// <summary>Opens the file with the program the system associates with it.</summary>
         public static void OpenExternal(string fileName)
         {
             if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
@@ -59,8 +59,8 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// Zeigt Name, Art und Groesse einer Datei, die ein externes Programm anzeigen muss, und
-    /// oeffnet sie auf Knopfdruck.
+    /// Shows name, type and size of a file that an external program has to display, and
+    /// opens it at the push of a button.
     /// </summary>
     public class ExternalFilePanel : Panel
     {
@@ -81,7 +81,7 @@ namespace ECMCommander.UI.Preview
             Controls.Add(m_lblName);
         }
 
-        /// <summary>Beschriftung des Knopfs (z.B. "Abspielen").</summary>
+        /// <summary>Caption of the button (e.g. "Abspielen").</summary>
         public string OpenCaption
         {
             get { return m_btnOpen.Text; }

@@ -7,7 +7,7 @@ using Belveza.Runtime.InteropServices.MAPI;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// E-Mails (.eml, .msg): Kopf (Von, An, Cc, Datum, Betreff, Anlagen) und Text der Nachricht.
+    /// E-mails (.eml, .msg): header (From, To, Cc, Date, Subject, Attachments) and text of the message.
     /// </summary>
     public class PreviewEmailControl : PreviewControlBase
     {
@@ -43,7 +43,7 @@ namespace ECMCommander.UI.Preview
             return value;
         }
 
-        /// <summary>Die angezeigte Nachricht; FileName setzt sie aus der Datei.</summary>
+        /// <summary>The displayed message; FileName sets it from the file.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public MAPIMessage MAPIMessage
         {

@@ -9,7 +9,7 @@ using Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// Bilddateien (auch mehrseitige TIFF) als Bild; die Notizen des Objekts werden auf ihrer Seite gezeigt.
+    /// Image files (multi-page TIFF too) as an image; the object's notes are shown on their page.
     /// </summary>
     public class PreviewImageControl : PagedImagePreviewBase
     {
@@ -17,15 +17,15 @@ namespace ECMCommander.UI.Preview
         private Image m_image;
         private bool m_showNotes = true;
 
-        /// <summary>Die Notizen des angezeigten Objekts.</summary>
+        /// <summary>The notes of the displayed object.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public ELONoteCollection NoteItems { get; set; }
 
-        /// <summary>GUID des Objekts, zu dem die Notizen gehoeren.</summary>
+        /// <summary>GUID of the object the notes belong to.</summary>
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string ObjectGUID { get; set; }
 
-        /// <summary>Die angezeigte Seite (wie PageIndex).</summary>
+        /// <summary>The displayed page (like PageIndex).</summary>
         [DefaultValue(0)]
         public int FocusedIndex
         {
@@ -33,7 +33,7 @@ namespace ECMCommander.UI.Preview
             set { PageIndex = value; }
         }
 
-        /// <summary>Notizen auf der Seite zeigen.</summary>
+        /// <summary>Show notes on the page.</summary>
         [DefaultValue(true)]
         public bool ShowNotes
         {
@@ -45,7 +45,7 @@ namespace ECMCommander.UI.Preview
             }
         }
 
-        /// <summary>Richtet das Kontextmenue der Vorschau ein (einmal, nach dem Anlegen des Hauptfensters).</summary>
+        /// <summary>Sets up the preview's context menu (once, after the main window is created).</summary>
         public void Init()
         {
             if (ContextMenuStrip != null)
@@ -67,7 +67,7 @@ namespace ECMCommander.UI.Preview
 
         protected override int OpenPages(string fileName)
         {
-            // Das Bild wird aus dem Speicher gelesen, damit die Datei nicht gesperrt bleibt.
+            // The image is read from memory so that the file does not stay locked.
             m_stream = new MemoryStream(File.ReadAllBytes(fileName));
             m_image = Image.FromStream(m_stream);
             try
@@ -120,7 +120,7 @@ namespace ECMCommander.UI.Preview
                 {
                     if (Math.Max(0, note.PageIndex) != pageIndex)
                         continue;
-                    // Notizen ohne Groesse bekommen einen Zettel fuer ihren Text.
+                    // Notes without a size get a sticky note for their text.
                     SizeF textSize = g.MeasureString(note.Text ?? string.Empty, font, (int)(200 * zoomFactor));
                     RectangleF r = new RectangleF(note.XPos * zoomFactor, note.YPos * zoomFactor,
                         note.Width > 0 ? note.Width * zoomFactor : textSize.Width + 6, note.Height > 0 ? note.Height * zoomFactor : textSize.Height + 6);

@@ -3,7 +3,7 @@ using System;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// Eine Vorschau im Hauptfenster: zeigt die Datei FileName; Unload gibt die Datei wieder frei.
+    /// A preview in the main window: shows the file FileName; Unload releases the file again.
     /// </summary>
     public interface IPreviewControl
     {
@@ -12,22 +12,22 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// Eine Vorschau mit Seiten (Bilder, PDF).
+    /// A preview with pages (images, PDF).
     /// </summary>
     public interface IPageablePreviewControl : IPreviewControl
     {
-        /// <summary>Die angezeigte Seite, ab 0.</summary>
+        /// <summary>The displayed page, from 0.</summary>
         int PageIndex { get; set; }
         int PageCount { get; }
-        /// <summary>Vergroesserung in Zehnteln (10 = 100 %).</summary>
+        /// <summary>Zoom in tenths (10 = 100 %).</summary>
         int Zoom { get; set; }
-        /// <summary>Dreht die angezeigte Seite um 90 Grad im Uhrzeigersinn.</summary>
+        /// <summary>Rotates the displayed page by 90 degrees clockwise.</summary>
         void RotatePage();
         event EventHandler<PageIndexChangedEventArgs> PageIndexChanged;
     }
 
     /// <summary>
-    /// Eine Vorschau, in der die Datei bearbeitet werden kann (nur im Checkout-Ordner).
+    /// A preview in which the file can be edited (only in the checkout folder).
     /// </summary>
     public interface IEditControl
     {
@@ -35,7 +35,7 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// Gastgeber der Vorschau-Steuerelemente (das Hauptfenster): meldet die aktive Vorschau.
+    /// Host of the preview controls (the main window): reports the active preview.
     /// </summary>
     public interface IViewerSite
     {
@@ -53,7 +53,7 @@ namespace ECMCommander.UI.Preview
 
         public int PageIndex { get; private set; }
 
-        /// <summary>True, wenn die Vorschau selbst die Seite gewechselt hat (z.B. durch Blaettern mit der Maus).</summary>
+        /// <summary>True if the preview changed the page itself (e.g. by paging with the mouse).</summary>
         public bool IsInternal { get; private set; }
     }
 }

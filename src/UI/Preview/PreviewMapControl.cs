@@ -9,8 +9,8 @@ using System.Xml.Linq;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// GPS-Dateien (.gpx, .kml): Strecken als Linien und Wegpunkte mit Namen, massstabsgetreu
-    /// in die Flaeche gelegt, dazu Laenge und Ausdehnung.
+    /// GPS files (.gpx, .kml): tracks as lines and waypoints with names, fitted into the area
+    /// true to scale, plus length and extent.
     /// </summary>
     public class PreviewMapControl : PreviewControlBase
     {
@@ -111,7 +111,7 @@ namespace ECMCommander.UI.Preview
             }
         }
 
-        /// <summary>Entfernung zweier Punkte in Metern (Haversine).</summary>
+        /// <summary>Distance between two points in meters (haversine).</summary>
         private static double distance(GeoPoint a, GeoPoint b)
         {
             const double r = 6371000.0;
@@ -127,7 +127,7 @@ namespace ECMCommander.UI.Preview
                 return;
             e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             double minLat = all.Min(p => p.Lat), maxLat = all.Max(p => p.Lat), minLon = all.Min(p => p.Lon), maxLon = all.Max(p => p.Lon);
-            // Laengengrade werden mit dem Kosinus der mittleren Breite verkuerzt, damit die Karte nicht verzerrt.
+            // Longitudes are shortened by the cosine of the mean latitude so that the map is not distorted.
             double lonScale = Math.Cos((minLat + maxLat) / 2 * Math.PI / 180.0);
             double w = Math.Max((maxLon - minLon) * lonScale, 1e-6), h = Math.Max(maxLat - minLat, 1e-6);
             const int margin = 24;

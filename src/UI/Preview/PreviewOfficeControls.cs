@@ -14,8 +14,8 @@ using DevExpress.XtraEditors;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// Gemeinsame Leiste der Office-Vorschauen: Dateiname, Zustand und "Bearbeiten" mit dem
-    /// zugeordneten Programm, das nur im Checkout-Ordner (ReadOnly = false) angeboten wird.
+    /// Common bar of the Office previews: file name, state and "Bearbeiten" with the
+    /// associated program, which is offered only in the checkout folder (ReadOnly = false).
     /// </summary>
     public abstract class PreviewOfficeControlBase : PreviewControlBase, IEditControl
     {
@@ -78,7 +78,7 @@ namespace ECMCommander.UI.Preview
             m_lblFile.Text = string.IsNullOrEmpty(FileName) ? string.Empty : Path.GetFileName(FileName) + (m_readOnly ? "  (schreibgeschützt)" : "  (ausgecheckt – bearbeitbar)");
         }
 
-        /// <summary>Liest einen Eintrag eines Office-Pakets (ZIP) als XML; null, wenn es ihn nicht gibt.</summary>
+        /// <summary>Reads an entry of an Office package (ZIP) as XML; null if there is none.</summary>
         protected static XDocument ReadPart(ZipArchive zip, string name)
         {
             ZipArchiveEntry entry = zip.GetEntry(name);
@@ -95,8 +95,8 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// Textverarbeitung: RTF wird formatiert angezeigt und im Checkout-Ordner direkt bearbeitet
-    /// (Strg+S speichert); bei DOCX der Text der Absaetze; DOC oeffnet das zugeordnete Programm.
+    /// Word processing: RTF is shown formatted and edited directly in the checkout folder
+    /// (Ctrl+S saves); for DOCX the text of the paragraphs; DOC opens the associated program.
     /// </summary>
     public class PreviewEditWordControl : PreviewOfficeControlBase
     {
@@ -172,7 +172,7 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// Tabellen (XLSX/XLSM): jedes Blatt als Tabelle; XLS oeffnet das zugeordnete Programm.
+    /// Spreadsheets (XLSX/XLSM): each sheet as a table; XLS opens the associated program.
     /// </summary>
     public class PreviewEditExcelControl : PreviewOfficeControlBase
     {
@@ -237,7 +237,7 @@ namespace ECMCommander.UI.Preview
             m_sheets.TabPages.Clear();
         }
 
-        /// <summary>Die Zellen eines Blatts als Tabelle; Spalten heissen wie in Excel (A, B, ...).</summary>
+        /// <summary>The cells of a sheet as a table; columns are named as in Excel (A, B, ...).</summary>
         private static DataTable readSheet(XDocument sheet, List<string> shared)
         {
             DataTable table = new DataTable();

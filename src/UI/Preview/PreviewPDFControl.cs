@@ -8,7 +8,7 @@ using Belveza.Imaging.PdfIum;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// PDF-Dateien als Seitenbilder, gerechnet von Belveza.Imaging.
+    /// PDF files as page images, rendered by Belveza.Imaging.
     /// </summary>
     public class PreviewPDFControl : PagedImagePreviewBase
     {
@@ -34,8 +34,8 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// PDF fuer Acrobat: Seitenzahl und Text des Dokuments; Acrobat (bzw. der PDF-Betrachter des
-    /// Systems) oeffnet die Datei auf Knopfdruck.
+    /// PDF for Acrobat: page count and text of the document; Acrobat (or the system's PDF
+    /// viewer) opens the file at the push of a button.
     /// </summary>
     public class PreviewAcrobatControl : PreviewControlBase
     {

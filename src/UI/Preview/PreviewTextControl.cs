@@ -9,7 +9,7 @@ using DevExpress.XtraEditors;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// Textdateien als Text (nur lesen).
+    /// Text files as text (read-only).
     /// </summary>
     public class PreviewTextControl : PreviewControlBase
     {
@@ -32,8 +32,8 @@ namespace ECMCommander.UI.Preview
         }
 
         /// <summary>
-        /// Liest eine Textdatei: UTF-8 bzw. die Kodierung ihrer BOM; Dateien, die kein gueltiges
-        /// UTF-8 sind, als Windows-1252.
+        /// Reads a text file: UTF-8 or the encoding of its BOM; files that are not valid
+        /// UTF-8 as Windows-1252.
         /// </summary>
         internal static string ReadText(string fileName)
         {
@@ -53,8 +53,8 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// Quelltext und Konfigurationsdateien mit Hervorhebung; im Checkout-Ordner bearbeitbar,
-    /// Strg+S speichert die Datei.
+    /// Source code and configuration files with highlighting; editable in the checkout folder,
+    /// Ctrl+S saves the file.
     /// </summary>
     public class PreviewCodeControl : PreviewControlBase, IEditControl
     {
@@ -115,7 +115,7 @@ namespace ECMCommander.UI.Preview
 
         private string m_lastFile;
 
-        /// <summary>Fragt vor dem Verwerfen geaenderten Textes, ob er in die bisherige Datei gespeichert wird.</summary>
+        /// <summary>Before changed text is discarded, asks whether to save it to the previous file.</summary>
         private void askSave()
         {
             if (m_dirty && !m_editor.ReadOnly && XtraMessageBox.Show("Änderungen an " + Path.GetFileName(m_lastFile) + " speichern?", "Vorschau", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)

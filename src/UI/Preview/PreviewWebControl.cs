@@ -9,8 +9,8 @@ using ECMCommander.Interfaces;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// HTML-Seiten im WebBrowser des Frameworks; steht kein Browser zur Verfuegung, wird der
-    /// Text der Seite gezeigt.
+    /// HTML pages in the framework's WebBrowser; if no browser is available, the
+    /// text of the page is shown.
     /// </summary>
     public class PreviewWebControl : PreviewControlBase
     {
@@ -26,7 +26,7 @@ namespace ECMCommander.UI.Preview
             }
             catch (Exception)
             {
-                // ohne Browser-Engine (z.B. Mono ohne Gecko) bleibt die Textanzeige
+                // without a browser engine (e.g. Mono without Gecko) the text view stays
                 m_browser = null;
                 m_text = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, BackColor = SystemColors.Window };
                 Controls.Add(m_text);
@@ -44,7 +44,7 @@ namespace ECMCommander.UI.Preview
                 }
                 catch (Exception)
                 {
-                    // faellt auf die Textanzeige zurueck
+                    // falls back to the text view
                 }
             }
             showText(HtmlToText(PreviewTextControl.ReadText(fileName)));
@@ -78,7 +78,7 @@ namespace ECMCommander.UI.Preview
             box.Text = text;
         }
 
-        /// <summary>Der lesbare Text einer HTML-Seite: ohne Skripte, Stile und Tags, Absaetze als Zeilen.</summary>
+        /// <summary>The readable text of an HTML page: without scripts, styles and tags, paragraphs as lines.</summary>
         internal static string HtmlToText(string html)
         {
             if (string.IsNullOrEmpty(html))

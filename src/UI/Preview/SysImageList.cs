@@ -12,8 +12,8 @@ namespace ECMCommander.UI.Preview
     }
 
     /// <summary>
-    /// Symbole von Dateien nach ihrer Endung, je Endung einmal erzeugt: das der Datei
-    /// zugeordnete Symbol des Systems, wo es eines gibt, sonst ein gezeichnetes Blatt mit der Endung.
+    /// Icons of files by their extension, created once per extension: the icon the system
+    /// associates with the file where there is one, otherwise a drawn sheet with the extension.
     /// </summary>
     public class SysImageList : IDisposable
     {
@@ -28,8 +28,8 @@ namespace ECMCommander.UI.Preview
         }
 
         /// <summary>
-        /// Index des Symbols einer Datei; mit forceLoadFromDisk wird das Symbol der vorhandenen
-        /// Datei selbst gelesen statt das ihrer Endung.
+        /// Index of a file's icon; with forceLoadFromDisk the icon of the existing
+        /// file itself is read instead of the one of its extension.
         /// </summary>
         public int IconIndex(string fileName, bool forceLoadFromDisk)
         {
@@ -47,7 +47,7 @@ namespace ECMCommander.UI.Preview
                     using (System.Drawing.Icon associated = System.Drawing.Icon.ExtractAssociatedIcon(fileName))
                         if (associated != null)
                             icon = new System.Drawing.Icon(associated, m_size, m_size);
-                    // ohne Symbol dieser Groesse (z.B. unter Mono) wird gezeichnet
+                    // without an icon of this size (e.g. under Mono) one is drawn
                     if (icon != null && icon.Width != m_size)
                     {
                         icon.Dispose();
@@ -75,7 +75,7 @@ namespace ECMCommander.UI.Preview
 
         private Icon drawIcon(string ext)
         {
-            // Das Bitmap lebt so lange wie das Symbol, das aus ihm entsteht.
+            // The bitmap lives as long as the icon created from it.
             Bitmap bmp = new Bitmap(m_size, m_size);
             m_bitmaps.Add(bmp);
             {

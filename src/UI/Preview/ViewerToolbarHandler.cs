@@ -5,10 +5,10 @@ using DevExpress.XtraEditors.Repository;
 namespace ECMCommander.UI.Preview
 {
     /// <summary>
-    /// Fuellt die Werkzeugleiste der Vorschau: Seiten blaettern, Vergroesserung und Drehen wirken
-    /// direkt auf die aktive Vorschau des Gastgebers; Drucken, E-Mail, Speichern unter und der
-    /// Wechsel des PDF-Betrachters werden als ButtonClicked an den Gastgeber gemeldet (Erkennung
-    /// am Namensende: print, email, saveas, togglepreview).
+    /// Fills the preview toolbar: paging, zoom and rotation act
+    /// directly on the host's active preview; print, e-mail, save as and
+    /// switching the PDF viewer are reported to the host as ButtonClicked (recognized
+    /// by the name ending: print, email, saveas, togglepreview).
     /// </summary>
     public class ViewerToolbarHandler
     {
@@ -23,10 +23,10 @@ namespace ECMCommander.UI.Preview
         private IPageablePreviewControl m_pageable;
         private bool m_updatingSpin;
 
-        /// <summary>Ein Knopf fuer den Gastgeber wurde geklickt.</summary>
+        /// <summary>A button for the host was clicked.</summary>
         public event ItemClickEventHandler ButtonClicked;
 
-        /// <param name="withFileCommands">Drucken, E-Mail, Speichern unter und PDF-Betrachter anbieten.</param>
+        /// <param name="withFileCommands">Offer print, e-mail, save as and PDF viewer.</param>
         public ViewerToolbarHandler(Bar bar, IViewerSite site, bool withFileCommands)
         {
             m_bar = bar;
@@ -70,20 +70,20 @@ namespace ECMCommander.UI.Preview
             attach(m_site.ActiveViewerControl as IPageablePreviewControl);
         }
 
-        /// <summary>Stellt die Seitenanzeige auf die erste Seite der aktiven Vorschau.</summary>
+        /// <summary>Sets the page display to the first page of the active preview.</summary>
         public void ResetPageSpin()
         {
             attach(m_site.ActiveViewerControl as IPageablePreviewControl);
             updatePageDisplay();
         }
 
-        /// <summary>Notiz-Befehle anbieten oder sperren.</summary>
+        /// <summary>Offer or disable the note commands.</summary>
         public void EnableAnnotCommands(bool enabled)
         {
             m_notesButton.Enabled = enabled;
         }
 
-        /// <summary>Befehle zum Blaettern, Vergroessern und Drehen anbieten oder sperren.</summary>
+        /// <summary>Offer or disable the commands for paging, zooming and rotating.</summary>
         public void EnableViewerCommands(bool enabled)
         {
             foreach (BarItem item in m_viewerItems)
