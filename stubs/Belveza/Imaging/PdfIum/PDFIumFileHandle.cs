@@ -1,81 +1,110 @@
-// Stand-in for the maker's Belveza.Imaging.PdfIum.PDFIumFileHandle (a PDF renderer handle), as the
-// split dialog uses it. The page count and page sizes are read with PDFsharp. No renderer is
-// rebuilt: a page image is a white page of the page's size at the given resolution, with the
-// images placed on the page (as on scanned pages) drawn into it, read with PdfPig.
+// The maker's Belveza.Imaging.PdfIum.PDFIumFileHandle: a thin wrapper that hands on to PDFium's C API
+// (libpdfium.so of the bblanchon.PDFium.Linux package, copied beside the program by the build).
+// PDFium is not thread-safe, so every call runs under one lock.
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
-using System.Linq;
-using PdfSharp.Pdf;
-using PdfSharp.Pdf.IO;
-using UglyToad.PdfPig.Content;
+using System.Runtime.InteropServices;
 
 namespace Belveza.Imaging.PdfIum
 {
     public class PDFIumFileHandle : IDisposable
     {
-        private readonly PdfSharp.Pdf.PdfDocument m_document;
-        private readonly UglyToad.PdfPig.PdfDocument m_images;
+        private static readonly object s_lock = new object();
+        private IntPtr m_document;
+
+        static PDFIumFileHandle()
+        {
+            FPDF_InitLibrary();
+        }
 
         public PDFIumFileHandle(string fileName, string password)
         {
-            m_document = string.IsNullOrEmpty(password)
-                ? PdfReader.Open(fileName, PdfDocumentOpenMode.Import)
-                : PdfReader.Open(fileName, password, PdfDocumentOpenMode.Import);
-            m_images = UglyToad.PdfPig.PdfDocument.Open(fileName, new UglyToad.PdfPig.ParsingOptions { Password = password });
+            lock (s_lock)
+                m_document = FPDF_LoadDocument(fileName, password);
+            if (m_document == IntPtr.Zero)
+                throw new IOException("PDF-Dokument kann nicht geöffnet werden: " + fileName);
         }
 
         public int GetPageCount()
         {
-            return m_document.PageCount;
+            lock (s_lock)
+                return FPDF_GetPageCount(m_document);
         }
 
         /// <summary>The page (from 0) as an image of dpi dots per inch.</summary>
         public Bitmap GetPageImage(int pageIndex, float dpi)
         {
-            PdfPage page = m_document.Pages[pageIndex];
-            double scale = dpi / 72.0;
-            var bitmap = new Bitmap(Math.Max(1, (int)Math.Round(page.Width.Point * scale)), Math.Max(1, (int)Math.Round(page.Height.Point * scale)));
-            bitmap.SetResolution(dpi, dpi);
-            using (Graphics g = Graphics.FromImage(bitmap))
+            lock (s_lock)
             {
-                g.Clear(Color.White);
-                Page content = m_images.GetPage(pageIndex + 1);
-                foreach (IPdfImage image in content.GetImages())
+                IntPtr page = FPDF_LoadPage(m_document, pageIndex);
+                if (page == IntPtr.Zero)
+                    throw new ArgumentOutOfRangeException(nameof(pageIndex));
+                try
                 {
-                    using (Image picture = ToImage(image))
+                    double scale = dpi / 72.0;
+                    int width = Math.Max(1, (int)Math.Round(FPDF_GetPageWidthF(page) * scale));
+                    int height = Math.Max(1, (int)Math.Round(FPDF_GetPageHeightF(page) * scale));
+                    var bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+                    bitmap.SetResolution(dpi, dpi);
+                    BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+                    try
                     {
-                        if (picture == null)
-                            continue;
-                        // PDF coordinates start bottom left, bitmap coordinates top left.
-                        var r = image.Bounds;
-                        g.DrawImage(picture, (float)(r.Left * scale), (float)((content.Height - r.Top) * scale), (float)(r.Width * scale), (float)(r.Height * scale));
+                        IntPtr target = FPDFBitmap_CreateEx(width, height, FPDFBitmap_BGRA, data.Scan0, data.Stride);
+                        FPDFBitmap_FillRect(target, 0, 0, width, height, 0xFFFFFFFF);
+                        FPDF_RenderPageBitmap(target, page, 0, 0, width, height, 0, FPDF_ANNOT);
+                        FPDFBitmap_Destroy(target);
                     }
+                    finally
+                    {
+                        bitmap.UnlockBits(data);
+                    }
+                    return bitmap;
                 }
-            }
-            return bitmap;
-        }
-
-        /// <summary>The image as decoded by PdfPig, or the JPEG data of a DCT image; null when neither works.</summary>
-        private static Image ToImage(IPdfImage image)
-        {
-            byte[] png;
-            byte[] data = image.TryGetPng(out png) ? png : image.RawBytes.ToArray();
-            try
-            {
-                using (var ms = new MemoryStream(data))
-                    return new Bitmap(Image.FromStream(ms));
-            }
-            catch (ArgumentException)
-            {
-                return null;
+                finally
+                {
+                    FPDF_ClosePage(page);
+                }
             }
         }
 
         public void Dispose()
         {
-            m_document.Dispose();
-            m_images.Dispose();
+            lock (s_lock)
+            {
+                if (m_document != IntPtr.Zero)
+                    FPDF_CloseDocument(m_document);
+                m_document = IntPtr.Zero;
+            }
         }
+
+        private const int FPDFBitmap_BGRA = 4;
+        private const int FPDF_ANNOT = 0x01;
+
+        [DllImport("pdfium")]
+        private static extern void FPDF_InitLibrary();
+        [DllImport("pdfium")]
+        private static extern IntPtr FPDF_LoadDocument([MarshalAs(UnmanagedType.LPUTF8Str)] string filePath, [MarshalAs(UnmanagedType.LPUTF8Str)] string password);
+        [DllImport("pdfium")]
+        private static extern void FPDF_CloseDocument(IntPtr document);
+        [DllImport("pdfium")]
+        private static extern int FPDF_GetPageCount(IntPtr document);
+        [DllImport("pdfium")]
+        private static extern IntPtr FPDF_LoadPage(IntPtr document, int pageIndex);
+        [DllImport("pdfium")]
+        private static extern void FPDF_ClosePage(IntPtr page);
+        [DllImport("pdfium")]
+        private static extern float FPDF_GetPageWidthF(IntPtr page);
+        [DllImport("pdfium")]
+        private static extern float FPDF_GetPageHeightF(IntPtr page);
+        [DllImport("pdfium")]
+        private static extern IntPtr FPDFBitmap_CreateEx(int width, int height, int format, IntPtr firstScan, int stride);
+        [DllImport("pdfium")]
+        private static extern void FPDFBitmap_FillRect(IntPtr bitmap, int left, int top, int width, int height, uint color);
+        [DllImport("pdfium")]
+        private static extern void FPDF_RenderPageBitmap(IntPtr bitmap, IntPtr page, int startX, int startY, int sizeX, int sizeY, int rotate, int flags);
+        [DllImport("pdfium")]
+        private static extern void FPDFBitmap_Destroy(IntPtr bitmap);
     }
 }
