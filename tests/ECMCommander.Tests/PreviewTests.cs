@@ -44,7 +44,7 @@ namespace ECMCommander.Tests
                 bitmap.Save(Path.Combine(dir, "Bild.png"), System.Drawing.Imaging.ImageFormat.Png);
             using (var pdf = new PdfSharp.Pdf.PdfDocument())
             {
-                pdf.AddPage();
+                TestEnvironment.DrawLetter(pdf.AddPage());
                 pdf.AddPage();
                 pdf.Save(Path.Combine(dir, "Brief.pdf"));
             }
@@ -68,10 +68,13 @@ namespace ECMCommander.Tests
                 Assert.Equal(1, Assert.IsType<PreviewImageControl>(Shown(form, tree, image, out texts)).PageCount);
                 PreviewPDFControl pages = Assert.IsType<PreviewPDFControl>(Shown(form, tree, pdfDoc, out texts));
                 Assert.Equal(2, pages.PageCount);
+                // the letter's text drawn by PDFium, the empty page white
+                Assert.True(TestEnvironment.DarkPixels(AllControls(pages).OfType<PictureBox>().Single().Image) > 5000);
                 // the viewer bar pages through it
                 var viewerBar = TestEnvironment.Field<DevExpress.XtraBars.Bar>(form, "barViewer");
                 TestEnvironment.ClickItem(viewerBar.ItemLinks.Select(l => l.Item).Single(i => i.Name == "bbiViewerNextPage"));
                 Assert.Equal(1, pages.PageIndex);
+                Assert.Equal(0, TestEnvironment.DarkPixels(AllControls(pages).OfType<PictureBox>().Single().Image));
                 Assert.IsType<PreviewWebControl>(Shown(form, tree, web, out texts));
                 Assert.IsType<PreviewEmailControl>(Shown(form, tree, mail, out texts));
                 Assert.Contains("Angebot Mai", texts);

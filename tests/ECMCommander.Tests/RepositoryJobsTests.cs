@@ -267,7 +267,15 @@ namespace ECMCommander.Tests
         {
             IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
             string doc = Store(wrapper, "1", "Brief", ".txt", "Zeile 1\r\nZeile 2");
-            using (FormCommander form = OpenAt(doc))
+            string file = Path.Combine(TestEnvironment.Root, Guid.NewGuid().ToString("N") + ".pdf");
+            using (var letter = new PdfSharp.Pdf.PdfDocument())
+            {
+                TestEnvironment.DrawLetter(letter.AddPage());
+                letter.Save(file);
+            }
+            string pdf = wrapper.StoreDocument(file, null, "Rechnung", string.Empty, DateTime.Now, DateTime.Now, string.Empty, new string[0], new string[0], "1", string.Empty);
+            ArchiveTreeNew tree;
+            using (FormCommander form = OpenAt(doc, out tree))
             {
                 TestEnvironment.PumpUntil(() => TestEnvironment.Field<string>(form, "m_activeFileName") != null);
                 int pages = -1;
@@ -279,6 +287,17 @@ namespace ECMCommander.Tests
                 });
                 Assert.Single(seen);
                 Assert.Equal(1, pages);
+                // a PDF page of text: its text drawn by PDFium
+                Assert.True(tree.SelectObject(pdf));
+                TestEnvironment.PumpUntil(() => TestEnvironment.Field<string>(form, "m_activeFileName").EndsWith(".pdf"));
+                int dark = -1;
+                NgxTests.AnswerDialogs(() => TestEnvironment.ClickItem(form, "rbtnPrint"), f =>
+                {
+                    dark = TestEnvironment.DarkPixels(AllControls(f).OfType<PictureBox>().Single().Image);
+                    f.Close();
+                    return true;
+                });
+                Assert.True(dark > 5000);
             }
         }
 

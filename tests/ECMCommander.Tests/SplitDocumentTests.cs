@@ -21,18 +21,24 @@ namespace ECMCommander.Tests
     {
         /// <summary>
         /// A scan of five pages in the postbox: a QR code with text, a printed page, an empty page,
-        /// a second QR code, a printed page. Gives the file.
+        /// a second QR code, a letter's page of text only. Gives the file.
         /// </summary>
         private static string NewScan(params string[] codes)
         {
             string file = Path.Combine(Program.PostboxPath, "scan" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".pdf");
+            const string letter = "Brief";
             using (var pdf = new PdfSharp.Pdf.PdfDocument())
             {
-                foreach (string code in new[] { codes[0], "", null, codes[1], "" })
+                foreach (string code in new[] { codes[0], "", null, codes[1], letter })
                 {
                     var page = pdf.AddPage();
                     if (code == null)
                         continue;
+                    if (code == letter)
+                    {
+                        DrawLetter(page);
+                        continue;
+                    }
                     Bitmap image = code.Length > 0
                         ? new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.QR_CODE, Options = { Width = 400, Height = 400 } }.Write(code)
                         : new Bitmap(400, 300);
@@ -125,6 +131,8 @@ namespace ECMCommander.Tests
                 Assert.Equal(new Size(909, 1286), printed.Size);
                 Assert.Equal(Color.DimGray.ToArgb(), printed.GetPixel(300, 300).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), empty.GetPixel(300, 300).ToArgb());
+                // the letter's text drawn by PDFium
+                Assert.True(DarkPixels(cards[4].Controls.OfType<PictureBox>().First(p => p.Width == 240).Image) > 5000);
                 // the lens shows the page large, at 180 dpi
                 NgxTests.Raise(cards[1].Controls.OfType<PictureBox>().Single(p => p.Width == 22), "OnClick", EventArgs.Empty);
                 Assert.True(Field<Panel>(split, "m_previewPanel").Visible);
@@ -140,6 +148,7 @@ namespace ECMCommander.Tests
             {
                 Field<CheckEdit>(split, "m_chkUseBarcodes").Checked = false;
                 Click(split, "m_btnDetect");
+                // only the empty page, not the letter's page of text
                 Assert.Equal("- - L- - -", Cards(split));
             });
         }

@@ -97,6 +97,28 @@ namespace ECMCommander.Tests
             throw new MissingFieldException(obj.GetType().Name, name);
         }
 
+        /// <summary>A page of a letter: lines of text only, no image (fonts from PDFsharp's Segoe WP resolver).</summary>
+        public static void DrawLetter(PdfSharp.Pdf.PdfPage page)
+        {
+            if (PdfSharp.Fonts.GlobalFontSettings.FontResolver == null)
+                PdfSharp.Fonts.GlobalFontSettings.FontResolver = new PdfSharp.Snippets.Font.SegoeWpFontResolver();
+            using (var g = PdfSharp.Drawing.XGraphics.FromPdfPage(page))
+                for (int i = 0; i < 30; i++)
+                    g.DrawString("Sehr geehrte Damen und Herren, anbei unsere Rechnung Nr. 4711 vom 3. Mai.", new PdfSharp.Drawing.XFont("Segoe WP", 11), PdfSharp.Drawing.XBrushes.Black, 60, 80 + i * 22);
+        }
+
+        /// <summary>The number of dark pixels (such as text) of the image.</summary>
+        public static int DarkPixels(System.Drawing.Image image)
+        {
+            var bitmap = (System.Drawing.Bitmap)image;
+            int dark = 0;
+            for (int y = 0; y < bitmap.Height; y++)
+                for (int x = 0; x < bitmap.Width; x++)
+                    if (bitmap.GetPixel(x, y).GetBrightness() < 0.5f)
+                        dark++;
+            return dark;
+        }
+
         /// <summary>All controls below root, at every depth.</summary>
         public static IEnumerable<Control> AllControls(Control root)
         {
