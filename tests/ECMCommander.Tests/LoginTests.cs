@@ -58,11 +58,8 @@ namespace ECMCommander.Tests
                     using (Bitmap shot = new Bitmap(list.Width, list.Height))
                     {
                         list.DrawToBitmap(shot, new Rectangle(Point.Empty, list.Size));
-                        int dark = 0;
-                        for (int y = 2; y < 20; y++)
-                            for (int x = 2; x < list.Width - 2; x++)
-                                dark += shot.GetPixel(x, y).GetBrightness() < 0.4 ? 1 : 0;
-                        Assert.True(dark > 10);
+                        using (Bitmap line = shot.Clone(new Rectangle(2, 2, list.Width - 4, 18), shot.PixelFormat))
+                            Assert.True(TestEnvironment.DarkPixels(line) > 10);
                     }
                 }
             }
