@@ -1,6 +1,6 @@
 using System.Drawing;
-using System.Linq;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
