@@ -273,7 +273,14 @@ namespace ECMCommander.UI
             TreeNode found = null;
             foreach (int step in path)
             {
-                TreeNode next = nodes.Cast<TreeNode>().FirstOrDefault(n => n.Tag is ELORepositoryNode && ((ELORepositoryNode)n.Tag).ID == step);
+                Func<TreeNode> findStep = () => nodes.Cast<TreeNode>().FirstOrDefault(n => n.Tag is ELORepositoryNode && ((ELORepositoryNode)n.Tag).ID == step);
+                TreeNode next = findStep();
+                if (next == null && found != null)
+                {
+                    // the entry may have been made after the folder was opened: read its children again once
+                    LoadChildren(found);
+                    next = findStep();
+                }
                 if (next == null)
                 {
                     if (found == null)

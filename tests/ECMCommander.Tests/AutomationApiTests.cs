@@ -399,6 +399,10 @@ r.push(Elo.SetCookie('Lauf', '7'), Elo.GetCookie('Lauf'));");
 var r = [], kunden = Elo.LookupIndex('¶Kunden');
 r.push(Elo.GotoPath('¶Kunden¶Meier'), Elo.GetEntryId(-1));
 r.push(Elo.GotoId(kunden), Elo.GetEntryId(-1) == kunden);
+// entries made below the opened root after it was read
+var made = [];
+for (var i = 0; i < 2; i++) { Elo.PrepareObject(0, 3, 0); Elo.ObjShort = 'Neu' + i; Elo.UpdateObject(); made.push(Elo.GetObjFromGuid(Elo.ObjGuid)); }
+r.push(Elo.GotoId(made[0]), Elo.GetEntryId(-1) == made[0], Elo.StartFlow(4, made[1]), Elo.GetEntryId(-1) == made[1]);
 Elo.PrepareObject(0, 3, 0);
 Elo.ObjShort = 'Meier';
 r.push(Elo.DoInvisibleSearch(), Elo.GetEntryId(268435456), Elo.GetEntryId(-2));
@@ -409,8 +413,8 @@ Elo.SetCookie('r', r.join('\n'));");
             using (var server = new ELOComServerREST(FreePort().ToString()))
             {
                 Assert.Equal("200 0", CallWhilePumping(server.ListenerPrefix, "/runscript?sync=1&scriptname=" + script));
-                Assert.Equal("1\n" + meier + "\n1\ntrue\n1\n" + meier + "\n-1\n1\n4\n1\ntrue", ELOComServerStack.Cookies["r"]);
-                Assert.Equal(m_wrapper.GetParentID(meier, false), form.GetCurrentObject().ID.ToString());
+                Assert.Equal("1\n" + meier + "\n1\ntrue\n1\ntrue\n1\ntrue\n1\n" + meier + "\n-1\n1\n4\n1\ntrue", ELOComServerStack.Cookies["r"]);
+                Assert.Equal("Neu1", form.GetCurrentObject().ShortName);
                 Assert.Equal("Skript fertig", form.Status);
 
                 Assert.Equal("200 Shutdown", CallWhilePumping(server.ListenerPrefix, "/shutdown"));
