@@ -422,38 +422,6 @@ Elo.SetCookie('r', r.join('\n'));");
             }
         }
 
-        /// <summary>
-        /// Runs an action that opens modal dialogs; each is handed to the next answer, in order
-        /// (which closes it), or else confirmed. Returns the texts of the message boxes.
-        /// </summary>
-        private static List<string> WithDialogs(Action action, params Action<Form>[] answers)
-        {
-            var seen = new List<string>();
-            var handled = new HashSet<Form>();
-            var queue = new Queue<Action<Form>>(answers);
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && handled.Add(f)).ToList())
-                {
-                    var text = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                    if (text != null)
-                        seen.Add((string)text.GetValue(f));
-                    if (text == null && queue.Count > 0)
-                        queue.Dequeue()(f);
-                    else if (f.AcceptButton != null)
-                        f.AcceptButton.PerformClick();
-                    else
-                        f.DialogResult = DialogResult.OK;
-                }
-            };
-            timer.Start();
-            try { action(); }
-            finally { timer.Stop(); timer.Dispose(); }
-            Assert.Empty(queue);
-            return seen;
-        }
-
         [Fact]
         public void ScriptAsksTheUserThroughAutoDlg()
         {
@@ -461,7 +429,7 @@ Elo.SetCookie('r', r.join('\n'));");
             using (FormCommander form = TestEnvironment.OpenMainWindow())
             {
                 string result = null, title = null;
-                WithDialogs(() => result = RunScript(@"
+                NgxTests.AnswerDialogs(() => result = RunScript(@"
 r.push(Elo.CreateAutoDlg('Angaben'), Elo.AddAutoDlgControl(20, 30, 'Name:', 'Meier'), Elo.AddAutoDlgControl(60, 20, 'Eilig', '0'));
 r.push(Elo.ShowAutoDlg(), Elo.GetAutoDlgValue(1), Elo.GetAutoDlgValue(2));"),
                     f =>
@@ -470,6 +438,7 @@ r.push(Elo.ShowAutoDlg(), Elo.GetAutoDlgValue(1), Elo.GetAutoDlgValue(2));"),
                         AllControls(f).OfType<TextBox>().First().Text = "Schulze";
                         AllControls(f).OfType<CheckBox>().First().Checked = true;
                         f.AcceptButton.PerformClick();
+                        return true;
                     });
                 Assert.Equal("Angaben", title);
                 Assert.Equal("1\n1\n1\n1\nSchulze\n1", result);
@@ -486,7 +455,7 @@ r.push(Elo.ShowAutoDlg(), Elo.GetAutoDlgValue(1), Elo.GetAutoDlgValue(2));"),
             using (FormCommander form = TestEnvironment.OpenMainWindow())
             {
                 string result = null, title = null;
-                WithDialogs(() => result = RunScript("Elo.OpenSave[9] = 'Ziel wählen'; Elo.OpenSave[7] = '" + dir.Replace("\\", "\\\\") + "'; r.push(Elo.OpenSaveDialog(2), Elo.OpenSave[3]);"),
+                NgxTests.AnswerDialogs(() => result = RunScript("Elo.OpenSave[9] = 'Ziel wählen'; Elo.OpenSave[7] = '" + dir.Replace("\\", "\\\\") + "'; r.push(Elo.OpenSaveDialog(2), Elo.OpenSave[3]);"),
                     f =>
                     {
                         title = f.Text;
@@ -495,6 +464,7 @@ r.push(Elo.ShowAutoDlg(), Elo.GetAutoDlgValue(1), Elo.GetAutoDlgValue(2));"),
                         for (DateTime end = DateTime.Now.AddMilliseconds(500); DateTime.Now < end; )
                             Application.DoEvents();
                         ((Button)f.AcceptButton).PerformClick();
+                        return true;
                     });
                 Assert.Equal("Ziel wählen", title);
                 Assert.Equal("1\n" + file, result);
@@ -527,7 +497,7 @@ r.push(Elo.ShowAutoDlg(), Elo.GetAutoDlgValue(1), Elo.GetAutoDlgValue(2));"),
             try
             {
                 // a main window still listening shows the error too
-                WithDialogs(() => new ELOComServer().RunEloScript(name));
+                NgxTests.AnswerDialogs(() => new ELOComServer().RunEloScript(name));
             }
             finally
             {
