@@ -592,7 +592,7 @@ namespace ECMCommander.ComServer
             if (ELOComServerStack.HasMainForm())
             {
                 context.Response.SendResponse("Shutdown");
-                ELOComServerStack.MainForm.Close();
+                ELOComServerStack.MainForm.BeginInvoke(new MethodInvoker(ELOComServerStack.MainForm.Close), null);
             }
             else
             {
