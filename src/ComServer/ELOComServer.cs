@@ -540,7 +540,7 @@ namespace ECMCommander.ComServer
 
 		public int AddNoteEx(int objectId, int noteType, string text, int pageNo, int x, int y)
 		{
-			return AddNoteEx2(objectId, noteType, text, pageNo, 0, 0, 0);
+			return AddNoteEx2(objectId, noteType, text, pageNo, x, y, 0);
 		}
 
 		public int AddNoteEx2(int objectId, int noteType, string text, int pageNo, int x, int y, int color)
@@ -3867,7 +3867,7 @@ namespace ECMCommander.ComServer
 
 					// The parent ID is read as two-letter steps after its first character. Each
 					// letter pair gives a child index: with "ABC", B=1 and C=2 give
-					// (1*26)+(2*26)=78.
+					// (1*26)+2=28.
 					for (int i = 1; i < parentId.Length; i += 2)
 					{
 						string firstChar = parentId.Substring(i, 1);
@@ -3879,7 +3879,7 @@ namespace ECMCommander.ComServer
 						if (firstIndex != -1 && secondIndex != -1)
 						{
 							int firstMultiplicator = firstIndex * delimiters.Length;
-							int secondMultiplicator = secondIndex * delimiters.Length;
+							int secondMultiplicator = secondIndex;
 							int levelIndex = firstMultiplicator + secondMultiplicator;
 
 							if (keywords.Count > levelIndex)
@@ -4059,9 +4059,13 @@ namespace ECMCommander.ComServer
 			{
 				ELOWorkflowDiagram dia = ELOComServerStack.WorkflowNode.Parent;
 
-				// Changes the current node only when the index is valid, yet always returns -2.
+				// Changes the current node only when the index is valid and then returns 1,
+				// otherwise -2.
 				if (dia.Nodes.Count > nodeNumber && nodeNumber >= 0)
+				{
 					ELOComServerStack.WorkflowNode = dia.Nodes[nodeNumber];
+					result = 1;
+				}
 			}
 
 			return result;

@@ -299,9 +299,8 @@ r.push(tpl > 0, Elo.ActivateFlow(tpl, Elo.TextParam, -1, 'Urlaub Meier') > 0, El
                 // -2: the task selected in the task list
                 string result = RunScript(@"
 r.push(Elo.IsWFLine, Elo.ReadWFNode(-2, 0, 0, 0), Elo.NodeName, Elo.NodeComment, Elo.NodeFlowName, Elo.NodeUser == Elo.ActiveUserId, Elo.NodeObjectId == Elo.TextParam, Elo.GetNodeList(0));
-Elo.SelectNode(2);
-r.push(Elo.NodeName, Elo.NodeType);");
-                Assert.Equal("1\n1\nPrüfen\nBitte prüfen\nUrlaub Meier\ntrue\ntrue\n3\nEnde\n2", result);
+r.push(Elo.SelectNode(2), Elo.NodeName, Elo.NodeType);");
+                Assert.Equal("1\n1\nPrüfen\nBitte prüfen\nUrlaub Meier\ntrue\ntrue\n3\n1\nEnde\n2", result);
 
                 // StartFlow: 3 shows the entry's workflow, 5 the started workflows, 4 goes to the entry, 0 offers the templates
                 List<string> dialogs = NgxTests.AnswerDialogs(() => RunScript("var id = parseInt(Elo.TextParam); Elo.StartFlow(3, id); Elo.StartFlow(5, 0); Elo.StartFlow(4, id); Elo.StartFlow(0, id);"));
