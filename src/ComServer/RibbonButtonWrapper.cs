@@ -95,6 +95,7 @@ namespace ECMCommander.ComServer
     {
       // Only the most recently passed handler is invoked.
       this.m_eventHandler = handler;
+      this.m_button.ItemClick -= new ItemClickEventHandler(this.m_button_ItemClick);
       this.m_button.ItemClick += new ItemClickEventHandler(this.m_button_ItemClick);
     }
 
