@@ -250,9 +250,18 @@ namespace ECMCommander.Controls
             // Default system layout first, then the saved layout, then the system columns again,
             // so a saved state cannot hide or move the icon and name columns or show the id and
             // node columns.
-            ConfigureColumns();
-            RestoreColumns();
-            ConfigureSystemColumns();
+            bool wasLoading = m_loading;
+            m_loading = true;
+            try
+            {
+                ConfigureColumns();
+                RestoreColumns();
+                ConfigureSystemColumns();
+            }
+            finally
+            {
+                m_loading = wasLoading;
+            }
             m_prev.Enabled = m_pageIndex > 0;
             m_next.Enabled = m_pageIndex + 1 < pageCount;
             m_page.Text = String.Format("{0:n0} Einträge - Seite {1:n0}/{2:n0}", all.Count, m_pageIndex + 1, pageCount);
