@@ -156,6 +156,7 @@ namespace ECMCommander.Controls
       {
         this.m_sharePoint = this.CreateClient();
         this.m_lstLibraries.Items.Clear();
+        this.m_lstLibraries.DisplayMember = "Title";
         foreach (Microsoft.SharePoint.Client.List docLibrary in this.m_sharePoint.GetDocLibraries())
           this.m_lstLibraries.Items.Add((object) docLibrary);
         // Selecting the first library raises SelectedIndexChanged, which opens its root folder.

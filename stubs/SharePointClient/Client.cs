@@ -8,12 +8,6 @@ namespace Microsoft.SharePoint.Client
         public string Title { get; set; }
 
         public Folder RootFolder { get; set; }
-
-        /// <summary>Lists show the library by its title.</summary>
-        public override string ToString()
-        {
-            return Title;
-        }
     }
 
     /// <summary>A folder of a site; the root folder of the site has no parent.</summary>

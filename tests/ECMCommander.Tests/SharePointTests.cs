@@ -47,7 +47,7 @@ namespace ECMCommander.Tests
                     SharePointFolderViewControl view = group.ControlContainer.Controls[0].Controls[0].Controls.OfType<SharePointFolderViewControl>().Single();
                     ListBox libraries = view.Controls.OfType<ListBox>().Single();
                     GridControl grid = view.Controls.OfType<GridControl>().Single();
-                    Assert.Equal(new[] { "Dokumente", "Verträge" }, libraries.Items.Cast<object>().Select(o => o.ToString()));
+                    Assert.Equal(new[] { "Dokumente", "Verträge" }, libraries.Items.Cast<object>().Select(libraries.GetItemText));
                     Assert.Equal(new[] { "Bericht.docx" }, Names(grid));
 
                     var seen = NgxTests.AnswerDialogs(() => NgxTests.Raise(grid, "OnDragDrop", NgxTests.FileDrop(upload)));
