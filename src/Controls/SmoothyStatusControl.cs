@@ -158,15 +158,17 @@ namespace ECMCommander.Controls
 				Rectangle r = ClientRectangle;
 				Rectangle rect1 = ClientRectangle;
 				Rectangle rect2 = ClientRectangle;
+				int w = Math.Max (r.Width, 2);
+				int h = Math.Max (r.Height, 1);
 				// The left half is one pixel wider and is filled last, so it covers the seam where
 				// the two gradients meet. With width 415: left half is x 0..207, right half starts
 				// at 207 with width 207.
-				rect1 = new Rectangle (r.X,r.Y,r.Width/2 + 1,r.Height);
-				rect2 = new Rectangle (r.Width/2,r.Y,r.Width/2,r.Height);
+				rect1 = new Rectangle (r.X,r.Y,w/2 + 1,h);
+				rect2 = new Rectangle (w/2,r.Y,w/2,h);
  
 				System.Drawing.Drawing2D.LinearGradientBrush br1 = new System.Drawing.Drawing2D.LinearGradientBrush (rect1,m_color1 ,m_color2 ,System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
 				System.Drawing.Drawing2D.LinearGradientBrush br2 = new System.Drawing.Drawing2D.LinearGradientBrush (rect2,m_color2 ,m_color1 ,System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
-				Bitmap b = new Bitmap (r.Width,r.Height);
+				Bitmap b = new Bitmap (w,h);
 				Graphics g = System.Drawing.Graphics.FromImage(b);
  
 				g.FillRectangle (br2 , rect2);
@@ -193,11 +195,11 @@ namespace ECMCommander.Controls
  
 			if (e.ClipRectangle.Width > 0 && e.ClipRectangle.Height > 0) 
 			{
-				// Everything is drawn into an off-screen bitmap the size of the clip and then
-				// copied at 0,0, so the strip and the top line are laid out from the top-left of
-				// the clip.
+				// Everything is drawn into an off-screen bitmap the size of the clip, laid out in
+				// control coordinates, and then copied at the clip's position.
 				Bitmap b = new Bitmap (e.ClipRectangle.Width ,e.ClipRectangle.Height);
 				Graphics g = System.Drawing.Graphics.FromImage(b);
+				g.TranslateTransform (-e.ClipRectangle.X, -e.ClipRectangle.Y);
  
 				// Wraps the offset back once it passes the strip width so the source rectangles
 				// below stay inside the bitmap; an offset exactly equal to the width is kept and
@@ -225,11 +227,11 @@ namespace ECMCommander.Controls
 				if (m_topLineColor != Color.Transparent ) 
 				{
 					Pen p = new Pen (m_topLineColor );
-					g.DrawLine (p, 0, 0, e.ClipRectangle.Width , 0);
+					g.DrawLine (p, 0, 0, e.ClipRectangle.Right , 0);
 					p.Dispose();
 				}
  
-				e.Graphics.DrawImage (b , 0 , 0 );
+				e.Graphics.DrawImage (b , e.ClipRectangle.X , e.ClipRectangle.Y );
  
 				g.Dispose();
 				b.Dispose();
