@@ -99,6 +99,7 @@ namespace ECMCommander.Forms
             m_grid.MainView = m_view;
             m_grid.ViewCollection.Add(m_view);
             this.Controls.Add(m_grid);
+            m_grid.BringToFront();
 
             var buttonPanel = new Panel
             {
