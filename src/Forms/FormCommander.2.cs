@@ -752,6 +752,15 @@ public partial class FormCommander : RibbonForm, IActivator, IViewerSite, IExplo
                 method.Invoke(wrapper, args);
                 return true;
             }
+            catch (TargetInvocationException ex)
+            {
+                DevExpress.XtraEditors.XtraMessageBox.Show(
+                    "Fehler beim Import: " + (ex.InnerException ?? ex).Message,
+                    "PROBLEM",
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Exclamation);
+                return true;
+            }
             catch
             {
                 continue;
