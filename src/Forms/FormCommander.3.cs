@@ -332,7 +332,7 @@ namespace ECMCommander.Forms {
 				RefreshSearchMaskButtons();
 			}
 
-			if(Program.HiddenMode) {
+			if(Program.HiddenMode && Program.ELOIXWrapper != null) {
 				notifyIcon1.ShowBalloonTip(3000, "ECMCommander Login", ECMCommander.Localization.Translator.T("Anmeldung an Archiv ") + Program.ELOIXWrapper.GetArcName() + ECMCommander.Localization.Translator.T(" erfolgreich"), ToolTipIcon.Info);
 			}
 
