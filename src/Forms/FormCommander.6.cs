@@ -614,6 +614,7 @@ namespace ECMCommander.Forms
 		private void attachmentAction(BarItem bi)
 		{
 			ELORepositoryNode node = ((this.ActiveExplorer is IRepositoryExplorer) && ((this.ActiveExplorer as IRepositoryExplorer).SelectedNode != null)) ? (this.ActiveExplorer as IRepositoryExplorer).SelectedNode : null;
+			if (node == null) return;
 			Sord s = node;
 			// Only open and save are handled here; any other item does nothing.
 			if (bi.Equals(miAttachmentOpen) || bi.Equals(miAttachmentSave))
