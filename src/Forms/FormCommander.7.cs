@@ -146,6 +146,11 @@ namespace ECMCommander.Forms {
                     string csState = "Download des Dokuments";
 
                     try {
+                        // A lock held by another user fails the checkout before anything is
+                        // downloaded, so no copy is left in the checkout folder.
+                        if (node.IsLocked && node.LockID != AppEngine.IXWrapper.ActiveUserId) {
+                            throw new InvalidOperationException("Das Dokument ist von einem anderen Benutzer gesperrt.");
+                        }
                         // FileMode.Create truncates any existing file. If the download fails, a
                         // partial file may be left at this path.
                         using (FileStream stream = new FileStream(filename, FileMode.Create, FileAccess.Write)) {

@@ -420,11 +420,22 @@ namespace ECMCommander.Tests
         [Fact]
         public void CheckoutCheckinAndDiscardChanges()
         {
-            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            ELOIXWrapper wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
             string doc = StoreText(wrapper, "1", "Bericht", "Stand 1");
+            string other = StoreText(wrapper, "1", "Vertrag", "frei");
+            wrapper.WriteUser(new ELOUserInfo { UserName = "anna" });
+            wrapper.SetUserPassword("anna", "a");
+            var anna = new ELOIXWrapper(new Belveza.Runtime.Wrappers.ELOIndexServerBS.Configuration.ELOIXConfig { IndexServerURL = wrapper.Config.IndexServerURL, UserName = "anna", Password = "a" });
+            anna.Login();
+            anna.LockSord(other, false);
             ArchiveTreeNew tree;
             using (FormCommander form = OpenArchive(out tree))
             {
+                // a document locked by another user is not checked out, and no copy is left
+                Select(tree, other);
+                Assert.Contains("von einem anderen Benutzer gesperrt", WithDialogs(() => TestEnvironment.ClickItem(form, "rbtnCheckout")).Single());
+                Assert.False(File.Exists(Path.Combine(ECMCommander.Interfaces.AppEngine.Environment.CheckoutDir, "Vertrag_" + other + ".txt")));
+
                 Select(tree, doc);
                 TestEnvironment.ClickItem(form, "rbtnCheckout");
                 string local = Path.Combine(ECMCommander.Interfaces.AppEngine.Environment.CheckoutDir, "Bericht_" + doc + ".txt");
