@@ -374,12 +374,21 @@ namespace ECMCommander.Forms
             // Processing starts at the selected node, with documents included.
             ni.startIDs = new string[] { m_parentId.ToString() };
 
-            JobState jobState = m_ixInterface.IndexServer.processTrees(ni, processInfo);
+            try
+            {
+                JobState jobState = m_ixInterface.IndexServer.processTrees(ni, processInfo);
 
-            JobState = jobState;
-            // Registers the job with the application's job list in addition to this dialog's own
-            // polling.
-            ELOJobManager.AddJob(new ELOJobStateHolder() { State = jobState });
+                JobState = jobState;
+                // Registers the job with the application's job list in addition to this dialog's own
+                // polling.
+                ELOJobManager.AddJob(new ELOJobStateHolder() { State = jobState });
+            }
+            catch (Exception ex)
+            {
+                marqueeProgressBarControl1.Properties.Stopped = true;
+                cmdCancel.Enabled = false;
+                XtraMessageBox.Show("Fehler beim Zählen: " + ex.Message);
+            }
         }
 
         private void startDetailedReport()
@@ -556,12 +565,12 @@ namespace ECMCommander.Forms
         }
 
         /// <summary>
-        /// Any type other than 254 counts as a folder, so folders get size 0 and no size column.
+        /// Any type below 254 counts as a folder, so folders get size 0 and no size column.
         /// The first reference path is preferred over the plain name when it is present.
         /// </summary>
         private static ReportRow ToReportRow(Sord sord)
         {
-            bool isFolder = (sord.type != 254);
+            bool isFolder = (sord.type < 254);
 
             string path = sord.name;
             if (sord.refPaths != null && sord.refPaths.Length > 0 && !string.IsNullOrEmpty(sord.refPaths[0].pathAsString))

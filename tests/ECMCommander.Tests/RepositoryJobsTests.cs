@@ -120,10 +120,14 @@ namespace ECMCommander.Tests
         [Fact]
         public void CountEntriesCountsTheTreeAndWritesTheDetailedReport()
         {
-            IELOIXWrapper wrapper = TestEnvironment.LoginNewRepository();
+            ELOIXWrapper wrapper = (ELOIXWrapper)TestEnvironment.LoginNewRepository();
             string folder = wrapper.CreateRepositoryPath("¶Akten¶Alt", "¶");
             Store(wrapper, folder, "Eins", ".txt", "12345");
-            Store(wrapper, folder, "Zwei", ".txt", "123");
+            string second = Store(wrapper, folder, "Zwei", ".txt", "123");
+            // a document type above the base document type is still a document
+            var sord = wrapper.IndexServer.checkoutSord(second, EloixClient.IndexServer.EditInfoC.mbSord, EloixClient.IndexServer.LockC.NO).sord;
+            sord.type = 255;
+            wrapper.IndexServer.checkinSord(sord, EloixClient.IndexServer.SordC.mbAll, EloixClient.IndexServer.LockC.NO);
             using (FormCommander form = OpenAt(wrapper.LookupRepositoryPath("¶Akten", "¶")))
             {
                 TestEnvironment.ClickItem(form, "rbtnCountEntries");
