@@ -325,14 +325,21 @@ namespace ECMCommander.Forms
             }
             catch (Exception ex)
             {
-                Log("FEHLER: " + ex);
-                // On failure, only Run is re-enabled. Save stays disabled because no report was
-                // produced.
-                BeginInvoke(new Action(() =>
+                try
                 {
-                    m_btnRun.Enabled = true;
-                    m_running = false;
-                }));
+                    Log("FEHLER: " + ex);
+                    // On failure, only Run is re-enabled. Save stays disabled because no report was
+                    // produced.
+                    BeginInvoke(new Action(() =>
+                    {
+                        m_btnRun.Enabled = true;
+                        m_running = false;
+                    }));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The dialog was closed while the scan was running; there is nothing left to update.
+                }
             }
         }
 
