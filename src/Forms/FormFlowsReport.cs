@@ -212,7 +212,7 @@ namespace ECMCommander.Forms
         {
             StringBuilder sb = new StringBuilder();
             // 'Stop' turns non-terminating cmdlet errors into terminating ones; the error then
-            // lands on stderr, which QueryPackages does not collect.
+            // lands on stderr and RunPowerShellScript reports it through the exit code.
             sb.AppendLine("$ErrorActionPreference = 'Stop'");
             sb.AppendLine("Import-Module SwxPS4ELO -Force -WarningAction SilentlyContinue");
             if (!string.IsNullOrEmpty(profile))
@@ -266,6 +266,7 @@ namespace ECMCommander.Forms
                 };
 
                 StringBuilder stdout = new StringBuilder();
+                StringBuilder stderr = new StringBuilder();
                 using (Process p = Process.Start(psi))
                 {
                     p.OutputDataReceived += (s, e) =>
@@ -277,6 +278,7 @@ namespace ECMCommander.Forms
                     p.ErrorDataReceived += (s, e) =>
                     {
                         if (e.Data == null) return;
+                        stderr.AppendLine(e.Data);
                         if (onOutputLine != null) onOutputLine("[stderr] " + e.Data);
                     };
                     // Both streams are read asynchronously before WaitForExit, so a full stderr
@@ -287,6 +289,8 @@ namespace ECMCommander.Forms
                     // output handlers to reach end of stream, so stdout is complete when it is
                     // returned.
                     p.WaitForExit();
+                    if (p.ExitCode != 0)
+                        throw new InvalidOperationException("PowerShell beendet mit Exit Code " + p.ExitCode + ". " + stderr.ToString().Trim());
                 }
                 return stdout.ToString();
             }
@@ -368,12 +372,19 @@ namespace ECMCommander.Forms
 
             // The UI state is reset and the report offer is made on the UI thread once all
             // packages are done.
-            this.BeginInvoke(new Action(() =>
+            try
             {
-                m_running = false;
-                m_btnRun.Enabled = true;
-                OfferToOpenNewReports(exportDir);
-            }));
+                this.BeginInvoke(new Action(() =>
+                {
+                    m_running = false;
+                    m_btnRun.Enabled = true;
+                    OfferToOpenNewReports(exportDir);
+                }));
+            }
+            catch (InvalidOperationException)
+            {
+                // The form has already been closed; there is nothing left to update.
+            }
         }
 
         private void RunFlowsReportScript(string package, string profile, string exportDir, bool showDetails)
@@ -386,7 +397,9 @@ namespace ECMCommander.Forms
             args.Append(" -PackageName \"").Append(package.Replace("\"", "")).Append("\"");
             if (!string.IsNullOrEmpty(profile))
                 args.Append(" -ProfileName \"").Append(profile.Replace("\"", "")).Append("\"");
-            args.Append(" -ExportPath \"").Append(exportDir.Replace("\"", "")).Append("\"");
+            string exportArg = exportDir.Replace("\"", "");
+            exportArg += new string('\\', exportArg.Length - exportArg.TrimEnd('\\').Length);
+            args.Append(" -ExportPath \"").Append(exportArg).Append("\"");
             if (showDetails) args.Append(" -ShowDetails");
 
             ProcessStartInfo psi = new ProcessStartInfo("powershell.exe", args.ToString())
