@@ -215,6 +215,10 @@ namespace ECMCommander.Forms
 				EnsureChildrenLoaded(e.Node, repNode);
 				SetDescendantCheckState(e.Node, e.Node.CheckState);
 			}
+			catch (Exception ex)
+			{
+				Log("Fehler beim Laden der Unterelemente: " + ex.Message);
+			}
 			finally
 			{
 				m_updatingChecks = false;
@@ -231,8 +235,8 @@ namespace ECMCommander.Forms
 			if (!hasDummy)
 				return;
 
-			node.Nodes.Clear();
 			ELORepositoryNodeCollection children = m_wrapper.CollectChildList(repNode.GUID, null, true, true);
+			node.Nodes.Clear();
 			foreach (ELORepositoryNode child in children)
 			{
 				TreeListNode childNode = treeList.AppendNode(new object[] { child.ShortName }, node);
@@ -299,6 +303,7 @@ namespace ECMCommander.Forms
 			m_settings.Save();
 
 			bool preview = chkPreview.Checked;
+			cmdStart.Enabled = false;
 			memoLog.Text = string.Empty;
 			Log(preview ? "=== VORSCHAU (es werden keine Änderungen durchgeführt) ===" : "=== AUSFÜHRUNG ===");
 
@@ -335,6 +340,7 @@ namespace ECMCommander.Forms
 			}
 			finally
 			{
+				cmdStart.Enabled = true;
 				Cursor.Current = Cursors.Default;
 			}
 		}
@@ -852,6 +858,17 @@ namespace ECMCommander.Forms
 						catch (Exception ex)
 						{
 							Log("  Fehler beim Aktualisieren von '" + diskFileName + "': " + ex.Message);
+							// The upload did not happen, so the metadata keeps the state of the last sync.
+							if (m_syncMode)
+							{
+								string failedGuid = resolved.Match.GUID;
+								GitTransferDocumentMetadata previousDocument = m_syncMetadata == null || m_syncMetadata.Documents == null
+									? null
+									: m_syncMetadata.Documents.FirstOrDefault(document => string.Equals(document.Guid, failedGuid, StringComparison.OrdinalIgnoreCase));
+								m_exportedDocuments.RemoveAll(document => string.Equals(document.Guid, failedGuid, StringComparison.OrdinalIgnoreCase));
+								if (previousDocument != null)
+									m_exportedDocuments.Add(previousDocument);
+							}
 						}
 					}
 				}
