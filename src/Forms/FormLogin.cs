@@ -838,9 +838,11 @@ namespace ECMCommander.Forms
                 setter.SetCtrlProperty<string>(this, "ProfileName", arcName);
 
 
-            // The field text is stored per profile name before the login thread starts; when a
-            // cached password is set this text is the eight-asterisk placeholder.
-            string cachedPassword = setter.GetCtrlProperty(this, "ELOPassword") as string;
+            // The password is stored per profile name before the login thread starts; a cached
+            // password is taken in place of the eight-asterisk placeholder in the field.
+            string cachedPassword = setter.GetCtrlProperty(this, "ELOPasswordCached") as string;
+            if (string.IsNullOrEmpty(cachedPassword))
+                cachedPassword = setter.GetCtrlProperty(this, "ELOPassword") as string;
             string serverProfileName = setter.GetCtrlProperty(this, "ProfileName") as string;
             if (!string.IsNullOrEmpty(cachedPassword) && !string.IsNullOrEmpty(serverProfileName))
                 LocalRepositoryPasswordCache.PasswordCache[serverProfileName] = cachedPassword;
@@ -1047,9 +1049,8 @@ namespace ECMCommander.Forms
                 m_setter.CallMethod(this, "Status", new object[] { Translator.T("Fehler beim Verbinden mit Indexserver") });
                 m_setter.CallMethod(this, "ShowFail", new object[] { ex.ToString() });
                 m_setter.CallMethod(this.toolTip1, "SetToolTip", new object[] { this.lblStatus, ex.Message });
-                // Runs on the worker thread but touches cmdOK directly, unlike the other calls
-                // here, which go through m_setter.
-                updateOkButtonState();
+                // Runs on the worker thread, so the cmdOK update is marshalled to the UI thread.
+                this.Invoke(new MethodInvoker(updateOkButtonState));
                 m_setter.CallMethod(this.notifyIcon1, "ShowBalloonTip", new object[] { 3000, "ECMCommander Login", Translator.T("Fehler bei der Anmeldung: ") + ex.Message, ToolTipIcon.Error });
                 if (log.IsErrorEnabled)
                     log.Error("Error while logging in: ", ex);
@@ -1656,6 +1657,10 @@ namespace ECMCommander.Forms
             ((System.ComponentModel.ISupportInitialize)(this.cmbLanguage.Properties)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.txtPassword.Properties)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.txtUserName.Properties)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.panelMulti)).EndInit();
+            this.panelMulti.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.chkListProfiles)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.chkMultiRemember.Properties)).EndInit();
             this.panelStatus.ResumeLayout(false);
             this.panelStatus.PerformLayout();
             this.panelSingleProfile.ResumeLayout(false);
