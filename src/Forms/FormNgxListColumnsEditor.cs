@@ -159,7 +159,7 @@ namespace ECMCommander.Forms
             m_rows.Insert(newIndex, row);
             // Focus follows the moved row so repeated clicks keep moving it, e.g. up from index 2
             // gives index 1.
-            m_view.FocusedRowHandle = newIndex;
+            m_view.FocusedRowHandle = m_view.GetRowHandle(newIndex);
         }
 
         private void BtnOk_Click(object sender, EventArgs e)

@@ -451,6 +451,16 @@ namespace DevExpress.XtraGrid.Views.Base
         public object GetRow(int rowHandle) => IsValidRowHandle(rowHandle) ? Grid.Rows[rowHandle].DataBoundItem : null;
         public object GetFocusedRow() => GetRow(FocusedRowHandle);
 
+        /// <summary>The handle of the row that shows the list source's item at the given index.</summary>
+        public int GetRowHandle(int dataSourceIndex)
+        {
+            var list = GridControl?.DataSource as IList;
+            if (list == null || dataSourceIndex < 0 || dataSourceIndex >= list.Count) return GridControl.InvalidRowHandle;
+            for (int r = 0; r < RowCount; r++)
+                if (Equals(GetRow(r), list[dataSourceIndex])) return r;
+            return GridControl.InvalidRowHandle;
+        }
+
         public object GetRowCellValue(int rowHandle, GridColumn column) => GetRowCellValue(rowHandle, column?.FieldName);
         public object GetRowCellValue(int rowHandle, string fieldName)
         {
