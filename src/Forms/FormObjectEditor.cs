@@ -421,11 +421,13 @@ namespace ECMCommander.Forms
 
             if (schemaNode != null && schemaNode.Kind == SchemaNodeKind.DocumentType)
             {
-                LoadMaskEditor(schemaNode);
+                try { LoadMaskEditor(schemaNode); }
+                catch (Exception ex) { ResetEditorAfterLoadError(ex); }
             }
             else if (schemaNode != null && schemaNode.Kind == SchemaNodeKind.Aspect)
             {
-                LoadAspectEditor(schemaNode);
+                try { LoadAspectEditor(schemaNode); }
+                catch (Exception ex) { ResetEditorAfterLoadError(ex); }
             }
             else if (schemaNode != null && schemaNode.Kind == SchemaNodeKind.KeywordList)
             {
@@ -454,6 +456,16 @@ namespace ECMCommander.Forms
                 m_caption.Text = schemaNode == null ? "Object Editor" : schemaNode.Kind.ToString();
                 m_grid.DataSource = null;
             }
+        }
+
+        private void ResetEditorAfterLoadError(Exception ex)
+        {
+            m_currentMask = null;
+            m_currentAspect = null;
+            m_currentWrapper = null;
+            m_saveButton.Enabled = false;
+            m_grid.DataSource = null;
+            DialogTools.ShowAlertBox("Schemaobjekt konnte nicht geladen werden: " + ex.Message, "Object Editor", false);
         }
 
         private async void LoadNgxFieldsAsync(ConnectionProfile profile)
