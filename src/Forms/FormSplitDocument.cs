@@ -490,7 +490,9 @@ namespace ECMCommander.Forms
                     foreach (var b in ps.Barcodes)
                         page.Barcodes.Add(new Barcode { Type = b.Type, Text = b.Value });
                     page.BarcodeAttempted = true;
+                    if (page.Barcodes.Count > 0) SetDocumentStart(page, true);
                     UpdateBarcodeBadge(page);
+                    UpdateCardState(page);
                 }
                 if (ps.OcrAttempted)
                 {
@@ -1188,8 +1190,7 @@ namespace ECMCommander.Forms
                         // Legacy: per-page data
                         foreach (var item in arr)
                         {
-                            if (!item.TryGetProperty("page_id", out var pidEl)) continue;
-                            int pageId = pidEl.GetInt32();
+                            if (!item.TryGetProperty("page_id", out var pidEl) || pidEl.ValueKind != System.Text.Json.JsonValueKind.Number || !pidEl.TryGetInt32(out int pageId)) continue;
                             var p = m_pages.FirstOrDefault(page => page.Index == pageId);
                             if (p == null) continue;
                             bool start = item.TryGetProperty("start_document", out var sdEl) && sdEl.GetBoolean();
@@ -1206,7 +1207,7 @@ namespace ECMCommander.Forms
                                 if (item.TryGetProperty("metadata", out var mdEl))
                                 {
                                     foreach (var kv in mdEl.EnumerateObject())
-                                        meta.FieldValues[kv.Name] = kv.Value.GetString() ?? string.Empty;
+                                        meta.FieldValues[kv.Name] = (kv.Value.ValueKind == System.Text.Json.JsonValueKind.String ? kv.Value.GetString() : kv.Value.ToString()) ?? string.Empty;
                                 }
                             }
                         }
@@ -1217,7 +1218,7 @@ namespace ECMCommander.Forms
                         foreach (var grp in arr)
                         {
                             if (!grp.TryGetProperty("page_ids", out var pidsEl) || pidsEl.ValueKind != System.Text.Json.JsonValueKind.Array) continue;
-                            var pageIds = pidsEl.EnumerateArray().Select(p => p.GetInt32()).ToList();
+                            var pageIds = pidsEl.EnumerateArray().Where(p => p.ValueKind == System.Text.Json.JsonValueKind.Number && p.TryGetInt32(out _)).Select(p => p.GetInt32()).ToList();
                             if (pageIds.Count == 0) continue;
 
                             // Only the first id of each group becomes a start. The remaining ids
@@ -1239,7 +1240,7 @@ namespace ECMCommander.Forms
                             if (grp.TryGetProperty("metadata", out var mdEl))
                             {
                                 foreach (var kv in mdEl.EnumerateObject())
-                                    meta.FieldValues[kv.Name] = kv.Value.GetString() ?? string.Empty;
+                                    meta.FieldValues[kv.Name] = (kv.Value.ValueKind == System.Text.Json.JsonValueKind.String ? kv.Value.GetString() : kv.Value.ToString()) ?? string.Empty;
                             }
                         }
                     }
