@@ -158,7 +158,7 @@ namespace ECMCommander
                         p.StartInfo.UseShellExecute = false;
                         // rundll32 expects "dllpath,EntryPoint args"; the DLL is looked for next
                         // to this assembly. The temp path is appended without quotes.
-                        p.StartInfo.Arguments = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "MAPISendMail.dll") + ",SendMailXML " + tempFile;
+                        p.StartInfo.Arguments = "\"" + Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "MAPISendMail.dll") + "\",SendMailXML " + tempFile;
                         p.StartInfo.WorkingDirectory = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
                         // The process is started and not waited for, so the outcome of sending is
                         // never checked.
