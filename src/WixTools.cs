@@ -101,9 +101,9 @@ namespace ECMCommander
 			//foreach option to attach
 			foreach (string key in eloOptions.Keys)
 			{
-				// These elements are created without the WiX namespace, unlike the nodes made in
+				// These elements are created in the WiX namespace, like the nodes made in
 				// CreateDataSourceXml.
-				XmlNode regNode = compNode.AppendChild((wixXml.CreateElement("Registry")));
+				XmlNode regNode = compNode.AppendChild((wixXml.CreateElement("Registry", "http://schemas.microsoft.com/wix/2003/01/wi")));
 				regNode.Attributes.Append(wixXml.CreateAttribute("Root")).InnerText = mainKey;
 				regNode.Attributes.Append(wixXml.CreateAttribute("Key")).InnerText = @"Software\ELO Digital\Elo32.1\Options";
 				regNode.Attributes.Append(wixXml.CreateAttribute("Name")).InnerText = key;
