@@ -101,7 +101,7 @@ namespace ECMCommander.ComServer
 		{
 			int result = 0;
 
-			if (objTypeEx >= 254)
+			if (objTypeEx >= EloixClient.IndexServer.SordC.LBT_DOCUMENT)
 				result = 0x4;
 			else if (objTypeEx >= 3 && objTypeEx <= 253)
 				result = 0x3;
@@ -1218,7 +1218,7 @@ namespace ECMCommander.ComServer
 				// folders. A negative type searches both.
 				if (currentNode.Type >= 0)
 				{
-					if (currentNode.Type >= 254)
+					if (currentNode.Type >= EloixClient.IndexServer.SordC.LBT_DOCUMENT)
 					{
 						findOptions.IncludeFolders = false;
 						findOptions.IncludeDocuments = true;
@@ -3612,7 +3612,7 @@ namespace ECMCommander.ComServer
 			{
 				// Types of 254 or more create a document, and anything lower creates a folder.
 				// convertToOldObjType uses the same boundary.
-				if (objectType >= 254)
+				if (objectType >= EloixClient.IndexServer.SordC.LBT_DOCUMENT)
 					node = ((ELOIXWrapper)Program.ELOIXWrapper).CreateDocument(null);
 				else
 					node = ((ELOIXWrapper)Program.ELOIXWrapper).CreateNode(null);

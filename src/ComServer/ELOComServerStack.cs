@@ -1103,7 +1103,7 @@ namespace ECMCommander.ComServer
             {
                 // A type of 254 or above is treated apart from lower types, but neither branch
                 // sets any bit, so the result is always 0.
-                if (m_repNode.Type >= 254)
+                if (m_repNode.Type >= EloixClient.IndexServer.SordC.LBT_DOCUMENT)
                 {
                 }
                 else
@@ -1683,7 +1683,7 @@ namespace ECMCommander.ComServer
         {
             if (HasNode())
             {
-                if (m_repNode.Type >= 254)
+                if (m_repNode.Type >= EloixClient.IndexServer.SordC.LBT_DOCUMENT)
                 {
                 }
                 else

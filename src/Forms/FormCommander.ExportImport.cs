@@ -544,7 +544,7 @@ public partial class FormCommander : RibbonForm, IActivator, IViewerSite, IExplo
         if (repNode == null)
             return false;
 
-        return repNode.Type < 254 && repNode.Type != 9999;
+        return repNode.Type < EloixClient.IndexServer.SordC.LBT_DOCUMENT && repNode.Type != 9999;
     }
 
     private static string normalizeExtension(string extension)

@@ -608,7 +608,7 @@ namespace ECMCommander.Forms
                         ELORepositoryNode repNode = (ELORepositoryNode)node.Tag;
                         // Type values of 254 and above mark documents; only documents go to the
                         // postbox or checkout, and folders are dropped silently.
-                        if (!(repNode.Type < 254))
+                        if (!(repNode.Type < EloixClient.IndexServer.SordC.LBT_DOCUMENT))
                         {
                             postboxControl1.InsertRepNode1(repNode);
                             postboxControl1.Refresh();
@@ -622,7 +622,7 @@ namespace ECMCommander.Forms
                         // Get the node that the node data represents.
                         TreeNode node = (TreeNode)e.Data.GetData(typeof(TreeNode));
                         ELORepositoryNode repNode = (ELORepositoryNode)node.Tag;
-                        if (!(repNode.Type < 254))
+                        if (!(repNode.Type < EloixClient.IndexServer.SordC.LBT_DOCUMENT))
                         {
                             try
                             {
@@ -692,7 +692,7 @@ namespace ECMCommander.Forms
                 {
                     isDocument = false;
 
-                    if (hasRepNode && !(((IRepositoryExplorer)ex).SelectedNode.Type < 254))
+                    if (hasRepNode && !(((IRepositoryExplorer)ex).SelectedNode.Type < EloixClient.IndexServer.SordC.LBT_DOCUMENT))
                     {
                         isDocument = true;
                     }

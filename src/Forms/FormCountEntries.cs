@@ -570,7 +570,7 @@ namespace ECMCommander.Forms
         /// </summary>
         private static ReportRow ToReportRow(Sord sord)
         {
-            bool isFolder = (sord.type < 254);
+            bool isFolder = (sord.type < SordC.LBT_DOCUMENT);
 
             string path = sord.name;
             if (sord.refPaths != null && sord.refPaths.Length > 0 && !string.IsNullOrEmpty(sord.refPaths[0].pathAsString))

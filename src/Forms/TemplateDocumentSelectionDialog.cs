@@ -148,7 +148,7 @@ namespace ECMCommander.Forms
 			ELORepositoryNode node = selectedItem as ELORepositoryNode;
 			// Only nodes with Type 254 or higher count as documents. A null or foreign selection
 			// counts as none.
-			bool isDocument = node != null && node.Type >= 254;
+			bool isDocument = node != null && node.Type >= EloixClient.IndexServer.SordC.LBT_DOCUMENT;
 			SelectedTemplateNode = isDocument ? node : null;
 			m_okButton.Enabled = isDocument;
 
