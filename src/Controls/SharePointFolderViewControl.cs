@@ -50,7 +50,7 @@ namespace ECMCommander.Controls
       this.AllowDrop = true;
       // Connecting waits until Load, so the constructor makes no server calls and error boxes can
       // use this control as owner.
-      this.Load += (EventHandler) ((s, e) => this.ConnectAndLoad());
+      this.Load += (s, e) => this.ConnectAndLoad();
     }
 
     private void InitializeComponent()
@@ -67,13 +67,13 @@ namespace ECMCommander.Controls
         Top = 8,
         Width = 220
       };
-      ((Control) this.m_txtFilter).KeyDown += (KeyEventHandler) ((s, e) =>
+      this.m_txtFilter.KeyDown += (s, e) =>
       {
         if (e.KeyCode != Keys.Return)
           return;
         e.SuppressKeyPress = true;
         this.ApplyFilter();
-      });
+      };
       SimpleButton simpleButton1 = new SimpleButton();
       simpleButton1.Text = "Filtern";
       simpleButton1.Left = 234;
@@ -81,7 +81,7 @@ namespace ECMCommander.Controls
       simpleButton1.Width = 80;
       simpleButton1.Height = 24;
       this.m_btnFilter = simpleButton1;
-      ((BaseButton) this.m_btnFilter).Click += (EventHandler) ((s, e) => this.ApplyFilter());
+      this.m_btnFilter.Click += (s, e) => this.ApplyFilter();
       SimpleButton simpleButton2 = new SimpleButton();
       simpleButton2.Text = "Eine Ebene hoch";
       simpleButton2.Left = 324;
@@ -89,7 +89,7 @@ namespace ECMCommander.Controls
       simpleButton2.Width = 130;
       simpleButton2.Height = 24;
       this.m_btnUp = simpleButton2;
-      ((BaseButton) this.m_btnUp).Click += (EventHandler) ((s, e) => this.NavigateUp());
+      this.m_btnUp.Click += (s, e) => this.NavigateUp();
       this.m_lblPath = new LabelControl()
       {
         Left = 466,
@@ -99,10 +99,10 @@ namespace ECMCommander.Controls
       };
       panel.Controls.AddRange(new Control[4]
       {
-        (Control) this.m_txtFilter,
-        (Control) this.m_btnFilter,
-        (Control) this.m_btnUp,
-        (Control) this.m_lblPath
+        this.m_txtFilter,
+        this.m_btnFilter,
+        this.m_btnUp,
+        this.m_lblPath
       });
       this.m_lstLibraries = new ListBox()
       {
@@ -110,7 +110,7 @@ namespace ECMCommander.Controls
         Width = 200,
         AllowDrop = true
       };
-      this.m_lstLibraries.SelectedIndexChanged += (EventHandler) ((s, e) => this.OpenSelectedLibrary());
+      this.m_lstLibraries.SelectedIndexChanged += (s, e) => this.OpenSelectedLibrary();
       this.m_lstLibraries.DragEnter += new DragEventHandler(this.LibraryList_DragEnter);
       this.m_lstLibraries.DragDrop += new DragEventHandler(this.LibraryList_DragDrop);
       this.m_grid = new GridControl()
@@ -118,18 +118,18 @@ namespace ECMCommander.Controls
         Dock = DockStyle.Fill,
         AllowDrop = true
       };
-      this.m_gridView = new GridView((GridControl) this.m_grid);
-      this.m_grid.MainView = (DevExpress.XtraGrid.Views.Base.BaseView) this.m_gridView;
-      this.m_grid.ViewCollection.Add((DevExpress.XtraGrid.Views.Base.BaseView) this.m_gridView);
+      this.m_gridView = new GridView(this.m_grid);
+      this.m_grid.MainView = this.m_gridView;
+      this.m_grid.ViewCollection.Add(this.m_gridView);
       this.m_gridView.OptionsView.ShowGroupPanel = false;
-      ((ColumnViewOptionsBehavior) ((ColumnView) this.m_gridView).OptionsBehavior).Editable = false;
-      ((ColumnView) this.m_gridView).Columns.AddVisible("Name", "Name").Width = 400;
-      ((BaseView) this.m_gridView).DoubleClick += new EventHandler(this.GridView_DoubleClick);
-      ((Control) this.m_grid).DragEnter += new DragEventHandler(this.Grid_DragEnter);
-      ((Control) this.m_grid).DragDrop += new DragEventHandler(this.Grid_DragDrop);
-      this.Controls.Add((Control) this.m_grid);
-      this.Controls.Add((Control) this.m_lstLibraries);
-      this.Controls.Add((Control) panel);
+      this.m_gridView.OptionsBehavior.Editable = false;
+      this.m_gridView.Columns.AddVisible("Name", "Name").Width = 400;
+      this.m_gridView.DoubleClick += new EventHandler(this.GridView_DoubleClick);
+      this.m_grid.DragEnter += new DragEventHandler(this.Grid_DragEnter);
+      this.m_grid.DragDrop += new DragEventHandler(this.Grid_DragDrop);
+      this.Controls.Add(this.m_grid);
+      this.Controls.Add(this.m_lstLibraries);
+      this.Controls.Add(panel);
       Translator.Translate(this);
     }
 
@@ -140,14 +140,14 @@ namespace ECMCommander.Controls
     private SharePoint CreateClient()
     {
       string url = this.m_profile.IndexServerURL;
-      bool flag1 = !string.IsNullOrEmpty(this.m_profile.ClientSecret);
-      bool flag2 = !string.IsNullOrEmpty(this.m_profile.CertificateFile);
+      bool hasClientSecret = !string.IsNullOrEmpty(this.m_profile.ClientSecret);
+      bool hasCertificate = !string.IsNullOrEmpty(this.m_profile.CertificateFile);
       AuthMode mode = AuthMode.OnlineSharePointSmart;
-      string clientId = flag1 | flag2 ? this.m_profile.ClientId : (string) null;
-      string clientSecret = flag1 ? this.m_profile.ClientSecret : (string) null;
-      string certificateFile = flag2 ? this.m_profile.CertificateFile : (string) null;
-      string certificatePassword = flag2 ? this.m_profile.CertificatePassword : (string) null;
-      return new SharePoint(mode, this.m_profile.UserName, this.m_profile.PasswordDecrypted, url, clientId, clientSecret, this.m_profile.TenantId, certificateFile, certificatePassword, (byte[]) null);
+      string clientId = hasClientSecret | hasCertificate ? this.m_profile.ClientId : null;
+      string clientSecret = hasClientSecret ? this.m_profile.ClientSecret : null;
+      string certificateFile = hasCertificate ? this.m_profile.CertificateFile : null;
+      string certificatePassword = hasCertificate ? this.m_profile.CertificatePassword : null;
+      return new SharePoint(mode, this.m_profile.UserName, this.m_profile.PasswordDecrypted, url, clientId, clientSecret, this.m_profile.TenantId, certificateFile, certificatePassword, null);
     }
 
     private void ConnectAndLoad()
@@ -158,7 +158,7 @@ namespace ECMCommander.Controls
         this.m_lstLibraries.Items.Clear();
         this.m_lstLibraries.DisplayMember = "Title";
         foreach (Microsoft.SharePoint.Client.List docLibrary in this.m_sharePoint.GetDocLibraries())
-          this.m_lstLibraries.Items.Add((object) docLibrary);
+          this.m_lstLibraries.Items.Add(docLibrary);
         // Selecting the first library raises SelectedIndexChanged, which opens its root folder.
         // With no libraries the grid stays empty.
         if (this.m_lstLibraries.Items.Count <= 0)
@@ -167,7 +167,7 @@ namespace ECMCommander.Controls
       }
       catch (Exception ex)
       {
-        int num = (int) DevExpress.XtraEditors.XtraMessageBox.Show((IWin32Window) this, "Fehler beim Verbinden mit SharePoint: " + ex.Message, "SharePoint");
+        DevExpress.XtraEditors.XtraMessageBox.Show(this, "Fehler beim Verbinden mit SharePoint: " + ex.Message, "SharePoint");
       }
     }
 
@@ -193,13 +193,13 @@ namespace ECMCommander.Controls
       try
       {
         this.m_currentFolder = this.m_sharePoint.GetFolder(fullFolderUrl);
-        ((Control) this.m_lblPath).Text = fullFolderUrl;
+        this.m_lblPath.Text = fullFolderUrl;
         this.m_fileNames = this.m_sharePoint.GetFileNames(this.m_currentFolder).ToList<string>();
         this.BindGrid();
       }
       catch (Exception ex)
       {
-        int num = (int) DevExpress.XtraEditors.XtraMessageBox.Show((IWin32Window) this, "Fehler beim Laden des Ordners: " + ex.Message, "SharePoint");
+        DevExpress.XtraEditors.XtraMessageBox.Show(this, "Fehler beim Laden des Ordners: " + ex.Message, "SharePoint");
       }
     }
 
@@ -207,14 +207,14 @@ namespace ECMCommander.Controls
 
     private void BindGrid()
     {
-      string filter = ((Control) this.m_txtFilter).Text;
+      string filter = this.m_txtFilter.Text;
       // The filter is a case-insensitive substring match on the cached names and makes no server
       // call. For example "rep" matches "Report.docx". A blank filter shows every name.
-      List<string> list = string.IsNullOrWhiteSpace(filter) ? this.m_fileNames : this.m_fileNames.Where<string>((Func<string, bool>) (n => n.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0)).ToList<string>();
+      List<string> list = string.IsNullOrWhiteSpace(filter) ? this.m_fileNames : this.m_fileNames.Where<string>(n => n.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0).ToList<string>();
       // Each name is wrapped in an object with a Name property so it binds to the "Name" column
       // created in InitializeComponent.
       var rows = list.Select(n => new { Name = n }).ToList();
-      this.m_grid.DataSource = (object) rows;
+      this.m_grid.DataSource = rows;
     }
 
     private void NavigateUp()
@@ -229,7 +229,7 @@ namespace ECMCommander.Controls
       }
       catch (Exception ex)
       {
-        int num = (int) DevExpress.XtraEditors.XtraMessageBox.Show((IWin32Window) this, "Fehler beim Navigieren: " + ex.Message, "SharePoint");
+        DevExpress.XtraEditors.XtraMessageBox.Show(this, "Fehler beim Navigieren: " + ex.Message, "SharePoint");
       }
     }
 
@@ -285,8 +285,8 @@ namespace ECMCommander.Controls
     {
       if (this.m_sharePoint == null || this.m_currentFolder == null || files == null || files.Length == 0)
         return;
-      int num1 = 0;
-      int num2 = 0;
+      int uploaded = 0;
+      int failed = 0;
       Cursor.Current = Cursors.WaitCursor;
       try
       {
@@ -297,11 +297,11 @@ namespace ECMCommander.Controls
             try
             {
               this.m_sharePoint.UploadFile(file, this.m_currentFolder);
-              ++num1;
+              ++uploaded;
             }
             catch
             {
-              ++num2;
+              ++failed;
             }
           }
         }
@@ -313,11 +313,11 @@ namespace ECMCommander.Controls
       }
       // Example: 3 successes and 1 failure read "3 Datei(en) erfolgreich hochgeladen, 1
       // fehlgeschlagen."
-      int num3 = (int) DevExpress.XtraEditors.XtraMessageBox.Show((IWin32Window) this, num1.ToString() + " Datei(en) erfolgreich hochgeladen" + (num2 > 0 ? ", " + num2.ToString() + " fehlgeschlagen." : "."), "SharePoint - Upload");
+      DevExpress.XtraEditors.XtraMessageBox.Show(this, uploaded.ToString() + " Datei(en) erfolgreich hochgeladen" + (failed > 0 ? ", " + failed.ToString() + " fehlgeschlagen." : "."), "SharePoint - Upload");
       this.LoadFolder(this.m_sharePoint.GetFolderUrl(this.m_currentFolder));
     }
 
-    public string FileName => (string) null;
+    public string FileName => null;
 
     public void Delete()
     {
