@@ -27,7 +27,7 @@ namespace ECMCommander.Controls
 
     public bool ExportToZip => this.m_rbZip.Checked;
 
-    public string TargetPath => ((Control) this.m_txtTarget).Text;
+    public string TargetPath => this.m_txtTarget.Text;
 
     public FormNgxExport(int selectedCount, int viewCount)
     {
@@ -45,7 +45,7 @@ namespace ECMCommander.Controls
         Left = 16,
         Top = 18,
         Width = 500,
-        Text = string.Format(Translator.T("Ausgewählte Einträge exportieren ({0})"), (object) selectedCount),
+        Text = string.Format(Translator.T("Ausgewählte Einträge exportieren ({0})"), selectedCount),
         Enabled = selectedCount > 0,
         Checked = selectedCount > 0
       };
@@ -54,7 +54,7 @@ namespace ECMCommander.Controls
         Left = 16,
         Top = 44,
         Width = 500,
-        Text = string.Format(Translator.T("Aktuelle Ordneransicht exportieren ({0})"), (object) viewCount),
+        Text = string.Format(Translator.T("Aktuelle Ordneransicht exportieren ({0})"), viewCount),
         Checked = selectedCount <= 0
       };
       GroupBox groupBox = new GroupBox()
@@ -82,12 +82,12 @@ namespace ECMCommander.Controls
       };
       // Switching between folder and ZIP mode clears the target, so a folder path is never kept as
       // a ZIP name or the other way round.
-      this.m_rbFolder.CheckedChanged += (EventHandler) ((s, e) => this.UpdateTargetButton());
-      this.m_rbZip.CheckedChanged += (EventHandler) ((s, e) => this.UpdateTargetButton());
+      this.m_rbFolder.CheckedChanged += (s, e) => this.UpdateTargetButton();
+      this.m_rbZip.CheckedChanged += (s, e) => this.UpdateTargetButton();
       groupBox.Controls.AddRange(new Control[2]
       {
-        (Control) this.m_rbFolder,
-        (Control) this.m_rbZip
+        this.m_rbFolder,
+        this.m_rbZip
       });
       Label label = new Label()
       {
@@ -110,45 +110,45 @@ namespace ECMCommander.Controls
         Height = 24,
         Text = "..."
       };
-      ((BaseButton) this.m_btnBrowse).Click += (EventHandler) ((s, e) => this.BrowseTarget());
+      this.m_btnBrowse.Click += (s, e) => this.BrowseTarget();
       SimpleButton simpleButton1 = new SimpleButton();
       simpleButton1.Left = 360;
       simpleButton1.Top = 184;
       simpleButton1.Width = 78;
       simpleButton1.Height = 28;
       simpleButton1.Text = "OK";
-      ((BaseButton) simpleButton1).DialogResult = DialogResult.OK;
+      simpleButton1.DialogResult = DialogResult.OK;
       this.m_btnOk = simpleButton1;
       // Leaving DialogResult alone lets the button's OK close the form. Setting it to None keeps
       // the dialog open after a failed check.
-      EventHandler eventHandler1 = (EventHandler) ((s, e) =>
+      EventHandler eventHandler1 = (s, e) =>
       {
         if (this.ValidateTarget())
           return;
         this.DialogResult = DialogResult.None;
-      });
-      ((BaseButton) this.m_btnOk).Click += eventHandler1;
+      };
+      this.m_btnOk.Click += eventHandler1;
       SimpleButton simpleButton2 = new SimpleButton();
       simpleButton2.Left = 448;
       simpleButton2.Top = 184;
       simpleButton2.Width = 78;
       simpleButton2.Height = 28;
       simpleButton2.Text = Translator.T("Abbrechen");
-      ((BaseButton) simpleButton2).DialogResult = DialogResult.Cancel;
+      simpleButton2.DialogResult = DialogResult.Cancel;
       this.m_btnCancel = simpleButton2;
       this.Controls.AddRange(new Control[8]
       {
-        (Control) this.m_rbSelected,
-        (Control) this.m_rbView,
-        (Control) groupBox,
-        (Control) label,
-        (Control) this.m_txtTarget,
-        (Control) this.m_btnBrowse,
-        (Control) this.m_btnOk,
-        (Control) this.m_btnCancel
+        this.m_rbSelected,
+        this.m_rbView,
+        groupBox,
+        label,
+        this.m_txtTarget,
+        this.m_btnBrowse,
+        this.m_btnOk,
+        this.m_btnCancel
       });
-      this.AcceptButton = (IButtonControl) this.m_btnOk;
-      this.CancelButton = (IButtonControl) this.m_btnCancel;
+      this.AcceptButton = this.m_btnOk;
+      this.CancelButton = this.m_btnCancel;
       this.UpdateTargetButton();
     }
 
@@ -162,8 +162,8 @@ namespace ECMCommander.Controls
           // The suggested name stamps the local time to the second as 14 digits, so exports made
           // in different seconds get different default names.
           saveFileDialog.FileName = "ngxExport_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".zip";
-          if (saveFileDialog.ShowDialog((IWin32Window) this) == DialogResult.OK)
-            ((Control) this.m_txtTarget).Text = saveFileDialog.FileName;
+          if (saveFileDialog.ShowDialog(this) == DialogResult.OK)
+            this.m_txtTarget.Text = saveFileDialog.FileName;
         }
       }
       else
@@ -172,10 +172,10 @@ namespace ECMCommander.Controls
         {
           // The folder browser only starts at the typed path when that directory exists. Otherwise
           // it opens at its default location.
-          if (Directory.Exists(((Control) this.m_txtTarget).Text))
-            folderBrowserDialog.SelectedPath = ((Control) this.m_txtTarget).Text;
-          if (folderBrowserDialog.ShowDialog((IWin32Window) this) == DialogResult.OK)
-            ((Control) this.m_txtTarget).Text = folderBrowserDialog.SelectedPath;
+          if (Directory.Exists(this.m_txtTarget.Text))
+            folderBrowserDialog.SelectedPath = this.m_txtTarget.Text;
+          if (folderBrowserDialog.ShowDialog(this) == DialogResult.OK)
+            this.m_txtTarget.Text = folderBrowserDialog.SelectedPath;
         }
       }
     }
@@ -183,9 +183,9 @@ namespace ECMCommander.Controls
     private void UpdateTargetButton()
     {
       // Guards calls made before the text box is created.
-      if ((object) this.m_txtTarget == null)
+      if (this.m_txtTarget == null)
         return;
-      ((Control) this.m_txtTarget).Text = string.Empty;
+      this.m_txtTarget.Text = string.Empty;
     }
 
     /// <summary>
@@ -194,15 +194,15 @@ namespace ECMCommander.Controls
     /// </summary>
     private bool ValidateTarget()
     {
-      if (string.IsNullOrWhiteSpace(((Control) this.m_txtTarget).Text))
+      if (string.IsNullOrWhiteSpace(this.m_txtTarget.Text))
       {
-        int num = (int) XtraMessageBox.Show((IWin32Window) this, Translator.T("Bitte wählen Sie ein Exportziel aus."), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+        XtraMessageBox.Show(this, Translator.T("Bitte wählen Sie ein Exportziel aus."), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         return false;
       }
       // The check ignores case. For example "a.ZIP" is kept, "backup" becomes "backup.zip" and
       // "x.rar" becomes "x.rar.zip".
-      if (this.m_rbZip.Checked && string.Compare(Path.GetExtension(((Control) this.m_txtTarget).Text), ".zip", true) != 0)
-        ((Control) this.m_txtTarget).Text += ".zip";
+      if (this.m_rbZip.Checked && string.Compare(Path.GetExtension(this.m_txtTarget.Text), ".zip", true) != 0)
+        this.m_txtTarget.Text += ".zip";
       return true;
     }
   }
