@@ -46,46 +46,44 @@ namespace ECMCommander.Controls
       // Items keep the order of availableFields. A field is pre-checked only when currentColumns
       // contains exactly the same string, with case counting.
       foreach (string availableField in availableFields)
-        ((BaseCheckedListBoxControl) this.m_list).Items.Add((object) availableField, currentColumns.Contains(availableField));
-      FormNgxColumnPicker ngxColumnPicker = this;
+        this.m_list.Items.Add(availableField, currentColumns.Contains(availableField));
       SimpleButton simpleButton1 = new SimpleButton();
       simpleButton1.Text = Translator.T("OK");
       simpleButton1.Left = 148;
       simpleButton1.Top = 340;
       simpleButton1.Width = 70;
       simpleButton1.Height = 28;
-      ((BaseButton) simpleButton1).DialogResult = DialogResult.OK;
-      ngxColumnPicker.m_btnOk = simpleButton1;
-      ((BaseButton) this.m_btnOk).Click += (System.EventHandler) ((s, e) =>
+      simpleButton1.DialogResult = DialogResult.OK;
+      this.m_btnOk = simpleButton1;
+      this.m_btnOk.Click += (s, e) =>
       {
         // Rebuilt on each OK click from the checked rows, in list order.
         this.SelectedColumns = new List<string>();
-        for (int index = 0; index < ((BaseCheckedListBoxControl) this.m_list).Items.Count; ++index)
+        for (int index = 0; index < this.m_list.Items.Count; ++index)
         {
-          if (((BaseCheckedListBoxControl) this.m_list).GetItemChecked(index))
-            this.SelectedColumns.Add(((ListBoxItem) ((BaseCheckedListBoxControl) this.m_list).Items[index]).Value?.ToString());
+          if (this.m_list.GetItemChecked(index))
+            this.SelectedColumns.Add(this.m_list.Items[index].Value?.ToString());
         }
         // Null values from the ?. above and empty names are dropped, so callers get only non-empty
         // names.
         this.SelectedColumns.RemoveAll(new System.Predicate<string>(string.IsNullOrEmpty));
-      });
-      FormNgxColumnPicker ngxColumnPicker1 = this;
+      };
       SimpleButton simpleButton2 = new SimpleButton();
       simpleButton2.Text = Translator.T("Abbrechen");
       simpleButton2.Left = 224;
       simpleButton2.Top = 340;
       simpleButton2.Width = 84;
       simpleButton2.Height = 28;
-      ((BaseButton) simpleButton2).DialogResult = DialogResult.Cancel;
-      ngxColumnPicker1.m_btnCancel = simpleButton2;
-      this.AcceptButton = (IButtonControl) this.m_btnOk;
-      this.CancelButton = (IButtonControl) this.m_btnCancel;
+      simpleButton2.DialogResult = DialogResult.Cancel;
+      this.m_btnCancel = simpleButton2;
+      this.AcceptButton = this.m_btnOk;
+      this.CancelButton = this.m_btnCancel;
       this.Controls.AddRange(new Control[4]
       {
-        (Control) label,
-        (Control) this.m_list,
-        (Control) this.m_btnOk,
-        (Control) this.m_btnCancel
+        label,
+        this.m_list,
+        this.m_btnOk,
+        this.m_btnCancel
       });
     }
   }
