@@ -13,23 +13,23 @@ namespace ECMCommander.ComServer
   public class ELOClientApplication : IClientApplication
   {
     private static object m_syncObject = new object();
-    private static ELOClientApplication m_singleton = (ELOClientApplication) null;
+    private static ELOClientApplication m_singleton = null;
 
     /// <summary>
     /// Creates the instance on first use. m_syncObject also serializes the forwarding calls below.
     /// </summary>
     public static ELOClientApplication GetInstance()
     {
-      ELOClientApplication instance1 = ELOClientApplication.m_singleton;
-      if (instance1 == null)
+      ELOClientApplication instance = ELOClientApplication.m_singleton;
+      if (instance == null)
       {
         lock (ELOClientApplication.m_syncObject)
         {
           ELOClientApplication.m_singleton = new ELOClientApplication();
-          instance1 = ELOClientApplication.m_singleton;
+          instance = ELOClientApplication.m_singleton;
         }
       }
-      return instance1;
+      return instance;
     }
 
     public event EventHandler CurrentObjectChanged;
@@ -38,7 +38,7 @@ namespace ECMCommander.ComServer
     {
       if (this.CurrentObjectChanged == null)
         return;
-      this.CurrentObjectChanged((object) this, new EventArgs());
+      this.CurrentObjectChanged(this, new EventArgs());
     }
 
     public void About()
@@ -56,7 +56,7 @@ namespace ECMCommander.ComServer
     /// <summary>
     /// Each read returns a new ELOComServer object.
     /// </summary>
-    public object AutomationObject => (object) new ELOComServer();
+    public object AutomationObject => new ELOComServer();
 
     public Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode GetCurrentObject()
     {
@@ -65,7 +65,7 @@ namespace ECMCommander.ComServer
         if (ELOComServerStack.MainForm != null)
           return ELOComServerStack.MainForm.GetCurrentObject();
       }
-      return (Belveza.Runtime.Wrappers.ELOIndexServerBS.Objects.ELORepositoryNode) null;
+      return null;
     }
 
     public void GotoId(string idObject)
@@ -92,7 +92,7 @@ namespace ECMCommander.ComServer
     {
       get
       {
-        return ELOComServerStack.MainForm != null ? ELOComServerStack.MainForm.PostboxControl : (IPostboxControl) null;
+        return ELOComServerStack.MainForm != null ? ELOComServerStack.MainForm.PostboxControl : null;
       }
     }
 
@@ -100,7 +100,7 @@ namespace ECMCommander.ComServer
     {
       get
       {
-        return ELOComServerStack.MainForm != null ? ELOComServerStack.MainForm.IXWrapper : (Belveza.Runtime.Wrappers.ELOIndexServerBS.IELOIXWrapper) null;
+        return ELOComServerStack.MainForm != null ? ELOComServerStack.MainForm.IXWrapper : null;
       }
     }
 
@@ -128,7 +128,7 @@ namespace ECMCommander.ComServer
 
     public IRibbon Ribbon
     {
-      get => ELOComServerStack.MainForm != null ? ELOComServerStack.MainForm.RibbonWrapper : (IRibbon) null;
+      get => ELOComServerStack.MainForm != null ? ELOComServerStack.MainForm.RibbonWrapper : null;
     }
 
     /// <summary>
@@ -138,33 +138,33 @@ namespace ECMCommander.ComServer
     /// </summary>
     public void SetUIState(UIPart uiPart, UIState uiState)
     {
-      Control control = (Control) null;
-      bool flag = false;
+      Control control = null;
+      bool isCommandBar = false;
       switch (uiPart)
       {
         case UIPart.Ribbon:
-          control = (Control) ELOComServerStack.MainForm.NavBar;
+          control = ELOComServerStack.MainForm.NavBar;
           break;
         case UIPart.CommandBar:
-          flag = true;
-          control = (Control) ELOComServerStack.MainForm.Ribbon;
+          isCommandBar = true;
+          control = ELOComServerStack.MainForm.Ribbon;
           break;
         case UIPart.ViewerToolbar:
-          control = (Control) ELOComServerStack.MainForm.WebBrowser;
+          control = ELOComServerStack.MainForm.WebBrowser;
           break;
       }
-      control.Enabled = !uiState.HasFlag((Enum) UIState.Disabled);
+      control.Enabled = !uiState.HasFlag(UIState.Disabled);
       // For the command bar, hiding goes through RibbonVisibility rather than the control's
       // Visible property.
-      if (flag)
+      if (isCommandBar)
       {
-        if (uiState.HasFlag((Enum) UIState.Hidden))
+        if (uiState.HasFlag(UIState.Hidden))
           ELOComServerStack.MainForm.RibbonVisibility = DevExpress.XtraBars.Ribbon.RibbonVisibility.Hidden;
         else
           ELOComServerStack.MainForm.RibbonVisibility = DevExpress.XtraBars.Ribbon.RibbonVisibility.Visible;
       }
       else
-        control.Visible = !uiState.HasFlag((Enum) UIState.Hidden);
+        control.Visible = !uiState.HasFlag(UIState.Hidden);
     }
   }
 }
