@@ -11,9 +11,9 @@ namespace ECMCommander.ComServer
   /// </summary>
   public class RibbonButtonWrapper : IRibbonButton
   {
-    private BarItem m_button = (BarItem) null;
-    private EventHandler m_eventHandler = (EventHandler) null;
-    private BarItemLink m_itemLink = (BarItemLink) null;
+    private BarItem m_button = null;
+    private EventHandler m_eventHandler = null;
+    private BarItemLink m_itemLink = null;
 
     internal RibbonButtonWrapper(BarItem bbi, BarItemLink bil)
     {
@@ -105,7 +105,7 @@ namespace ECMCommander.ComServer
         return;
       // The sender is this wrapper, not the BarItem. The DevExpress click arguments are passed on
       // typed as EventArgs.
-      this.m_eventHandler((object) this, (EventArgs) e);
+      this.m_eventHandler(this, e);
     }
   }
 }
