@@ -9,7 +9,7 @@ namespace ECMCommander.Commands
 {
   public class CommonCommands
   {
-    private FormCommander m_commander = (FormCommander) null;
+    private FormCommander m_commander = null;
 
     public CommonCommands(FormCommander parentCommander) => this.m_commander = parentCommander;
 
@@ -26,7 +26,7 @@ namespace ECMCommander.Commands
       }
       catch (Exception ex)
       {
-        int num = (int) XtraMessageBox.Show("Fehler beim Drucken des Dokuments: " + ex.Message, "PROBLEM", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+        XtraMessageBox.Show("Fehler beim Drucken des Dokuments: " + ex.Message, "PROBLEM", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
       }
     }
   }
