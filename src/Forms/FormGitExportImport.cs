@@ -516,9 +516,7 @@ namespace ECMCommander.Forms
 							}
 							// Looked up after the conflict has been resolved, so a skipped
 							// document can carry its previous hash forward.
-							GitTransferDocumentMetadata knownDocument = m_syncMetadata == null || m_syncMetadata.Documents == null
-								? null
-								: m_syncMetadata.Documents.FirstOrDefault(document => string.Equals(document.Guid, repNode.GUID, StringComparison.OrdinalIgnoreCase));
+							GitTransferDocumentMetadata knownDocument = FindLastSyncedDocument(repNode.GUID);
 							// A skipped document with no earlier entry is left out of the
 							// metadata. The next sync then treats it as never synced and asks
 							// again.
@@ -558,9 +556,7 @@ namespace ECMCommander.Forms
 			if (string.Equals(fileHash, repositoryHash, StringComparison.OrdinalIgnoreCase))
 				return false;
 
-			GitTransferDocumentMetadata knownDocument = m_syncMetadata == null || m_syncMetadata.Documents == null
-				? null
-				: m_syncMetadata.Documents.FirstOrDefault(document => string.Equals(document.Guid, repositoryNode.GUID, StringComparison.OrdinalIgnoreCase));
+			GitTransferDocumentMetadata knownDocument = FindLastSyncedDocument(repositoryNode.GUID);
 			// With no recorded entry, both sides count as changed, so any difference between file
 			// and repository goes to the user.
 			bool fileChangedSinceLastSync = knownDocument == null || !string.Equals(fileHash, knownDocument.ContentHash, StringComparison.OrdinalIgnoreCase);
@@ -589,6 +585,14 @@ namespace ECMCommander.Forms
 			}
 			Log("KONFLIKT " + RelativeTo(filePath) + ": " + (result == DialogResult.Yes ? "Dateisystem-Version gewählt" : "ELO-Version gewählt"));
 			return result == DialogResult.Yes;
+		}
+
+		/// <summary>The document's entry in the metadata of the last sync, or null.</summary>
+		private GitTransferDocumentMetadata FindLastSyncedDocument(string guid)
+		{
+			return m_syncMetadata == null || m_syncMetadata.Documents == null
+				? null
+				: m_syncMetadata.Documents.FirstOrDefault(document => string.Equals(document.Guid, guid, StringComparison.OrdinalIgnoreCase));
 		}
 
 		/// <summary>
@@ -862,9 +866,7 @@ namespace ECMCommander.Forms
 							if (m_syncMode)
 							{
 								string failedGuid = resolved.Match.GUID;
-								GitTransferDocumentMetadata previousDocument = m_syncMetadata == null || m_syncMetadata.Documents == null
-									? null
-									: m_syncMetadata.Documents.FirstOrDefault(document => string.Equals(document.Guid, failedGuid, StringComparison.OrdinalIgnoreCase));
+								GitTransferDocumentMetadata previousDocument = FindLastSyncedDocument(failedGuid);
 								m_exportedDocuments.RemoveAll(document => string.Equals(document.Guid, failedGuid, StringComparison.OrdinalIgnoreCase));
 								if (previousDocument != null)
 									m_exportedDocuments.Add(previousDocument);
