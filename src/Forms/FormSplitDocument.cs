@@ -1207,7 +1207,7 @@ namespace ECMCommander.Forms
                                 if (item.TryGetProperty("metadata", out var mdEl))
                                 {
                                     foreach (var kv in mdEl.EnumerateObject())
-                                        meta.FieldValues[kv.Name] = (kv.Value.ValueKind == System.Text.Json.JsonValueKind.String ? kv.Value.GetString() : kv.Value.ToString()) ?? string.Empty;
+                                        meta.FieldValues[kv.Name] = kv.Value.ToString();
                                 }
                             }
                         }
@@ -1240,7 +1240,7 @@ namespace ECMCommander.Forms
                             if (grp.TryGetProperty("metadata", out var mdEl))
                             {
                                 foreach (var kv in mdEl.EnumerateObject())
-                                    meta.FieldValues[kv.Name] = (kv.Value.ValueKind == System.Text.Json.JsonValueKind.String ? kv.Value.GetString() : kv.Value.ToString()) ?? string.Empty;
+                                    meta.FieldValues[kv.Name] = kv.Value.ToString();
                             }
                         }
                     }
