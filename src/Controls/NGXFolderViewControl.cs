@@ -872,10 +872,10 @@ namespace ECMCommander.Controls
 
         private void SaveListDefinition(List<string> columnNames)
         {
-            var def = FindOrCreateListDefinition(persist: true);
-            if (def == null) return;
+            // The displayed list takes the columns; without settings they are kept for this view only.
+            var def = ActiveListDefinition ?? FindOrCreateListDefinition(persist: true) ?? (ActiveListDefinition = new NgxListDefinition());
             def.ColumnFieldNames = columnNames;
-            Settings.Save();
+            Settings?.Save();
             NotifyListDefinitionsChanged();
         }
 

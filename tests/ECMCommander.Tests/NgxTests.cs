@@ -247,6 +247,20 @@ namespace ECMCommander.Tests
                     Assert.Equal(10.00m, view.GetRowCellValue(0, "Betrag"));
                     NgxListDefinition saved = CommanderUiSettings.Load().NgxListDefinitions.Single(d => d.Name == "Belege – Vertrag");
                     Assert.Equal("Decimal", saved.GetColumnType("Betrag"));
+
+                    // Columns picked while a saved list of another folder is shown go into that list.
+                    TreeNodeAt(form, "Belege").TreeView.SelectedNode = TreeNodeAt(form, "Belege", "Tags", "Wichtig");
+                    folder = Field<NGXFolderViewControl>(form, "m_ngxFolderView");
+                    view = (GridView)Field<GridControl>(folder, "m_grid").MainView;
+                    combo.EditValue = "Belege – Vertrag";
+                    AnswerDialogs(Field<SimpleButton>(folder, "m_btnColumns").PerformClick, f =>
+                    {
+                        f.Controls.OfType<CheckedListBoxControl>().Single().SetItemChecked(2, true);
+                        f.Controls.OfType<SimpleButton>().Single(b => b.Text == "OK").PerformClick();
+                        return true;
+                    });
+                    Assert.Equal("Wichtig", view.GetRowCellValue(0, "Tags"));
+                    Assert.Contains("Tags", CommanderUiSettings.Load().NgxListDefinitions.Single(d => d.Name == "Belege – Vertrag").ColumnFieldNames);
                 }
             }
             finally
@@ -286,6 +300,15 @@ namespace ECMCommander.Tests
                 Field<TextEdit>(folder, "m_txtSearch").Text = "Dokument 13";
                 Field<SimpleButton>(folder, "m_btnSearch").PerformClick();
                 Assert.Equal(new[] { "Dok 13" }, Titles(view));
+
+                // Without settings, picked columns are still filled.
+                AnswerDialogs(Field<SimpleButton>(folder, "m_btnColumns").PerformClick, f =>
+                {
+                    f.Controls.OfType<CheckedListBoxControl>().Single().SetItemChecked(5, true);
+                    f.Controls.OfType<SimpleButton>().Single(b => b.Text == "OK").PerformClick();
+                    return true;
+                });
+                Assert.Equal("13,00", view.GetRowCellValue(0, "Betrag"));
             }
         }
 
