@@ -193,7 +193,7 @@ namespace ECMCommander.Forms
         /// </summary>
         private void RefreshSearchMaskButtons()
         {
-            // alte Suchmasken-Buttons (mit string-Tag) entfernen, rbtnDoSearch bleibt erhalten
+            // alte Suchmasken-Buttons (mit int-Tag) entfernen, rbtnDoSearch bleibt erhalten
             for (int i = grpSearchMain.ItemLinks.Count - 1; i >= 0; i--)
             {
                 BarItemLink link = grpSearchMain.ItemLinks[i];
