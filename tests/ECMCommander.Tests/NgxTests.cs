@@ -149,6 +149,17 @@ namespace ECMCommander.Tests
             return Enumerable.Range(0, view.RowCount).Select(i => (string)view.GetRowCellValue(i, "Title")).ToArray();
         }
 
+        /// <summary>Clicks the folder view's columns button, lets pick check the fields and confirms with OK.</summary>
+        private static void PickColumns(NGXFolderViewControl folder, Action<CheckedListBoxControl> pick)
+        {
+            AnswerDialogs(Field<SimpleButton>(folder, "m_btnColumns").PerformClick, f =>
+            {
+                pick(f.Controls.OfType<CheckedListBoxControl>().Single());
+                f.Controls.OfType<SimpleButton>().Single(b => b.Text == "OK").PerformClick();
+                return true;
+            });
+        }
+
         /// <summary>Right-clicks the row of the folder view and clicks the context menu item held in field.</summary>
         private static void ContextMenu(NGXFolderViewControl folder, int row, string field)
         {
@@ -217,13 +228,10 @@ namespace ECMCommander.Tests
                     TreeNodeAt(form, "Belege").TreeView.SelectedNode = TreeNodeAt(form, "Belege", "Dokumenttypen", "Vertrag");
                     NGXFolderViewControl folder = Field<NGXFolderViewControl>(form, "m_ngxFolderView");
                     var view = (GridView)Field<GridControl>(folder, "m_grid").MainView;
-                    AnswerDialogs(Field<SimpleButton>(folder, "m_btnColumns").PerformClick, f =>
+                    PickColumns(folder, list =>
                     {
-                        var list = f.Controls.OfType<CheckedListBoxControl>().Single();
                         list.SetItemChecked(2, false);
                         list.SetItemChecked(5, true);
-                        f.Controls.OfType<SimpleButton>().Single(b => b.Text == "OK").PerformClick();
-                        return true;
                     });
                     Assert.Equal(new[] { "Title", "DocumentType", "Created", "Betrag" }, view.Columns.Select(c => c.FieldName));
                     Assert.Equal("10,00", view.GetRowCellValue(0, "Betrag"));
@@ -253,12 +261,7 @@ namespace ECMCommander.Tests
                     folder = Field<NGXFolderViewControl>(form, "m_ngxFolderView");
                     view = (GridView)Field<GridControl>(folder, "m_grid").MainView;
                     combo.EditValue = "Belege – Vertrag";
-                    AnswerDialogs(Field<SimpleButton>(folder, "m_btnColumns").PerformClick, f =>
-                    {
-                        f.Controls.OfType<CheckedListBoxControl>().Single().SetItemChecked(2, true);
-                        f.Controls.OfType<SimpleButton>().Single(b => b.Text == "OK").PerformClick();
-                        return true;
-                    });
+                    PickColumns(folder, list => list.SetItemChecked(2, true));
                     Assert.Equal("Wichtig", view.GetRowCellValue(0, "Tags"));
                     Assert.Contains("Tags", CommanderUiSettings.Load().NgxListDefinitions.Single(d => d.Name == "Belege – Vertrag").ColumnFieldNames);
                 }
@@ -302,12 +305,7 @@ namespace ECMCommander.Tests
                 Assert.Equal(new[] { "Dok 13" }, Titles(view));
 
                 // Without settings, picked columns are still filled.
-                AnswerDialogs(Field<SimpleButton>(folder, "m_btnColumns").PerformClick, f =>
-                {
-                    f.Controls.OfType<CheckedListBoxControl>().Single().SetItemChecked(5, true);
-                    f.Controls.OfType<SimpleButton>().Single(b => b.Text == "OK").PerformClick();
-                    return true;
-                });
+                PickColumns(folder, list => list.SetItemChecked(5, true));
                 Assert.Equal("13,00", view.GetRowCellValue(0, "Betrag"));
             }
         }
